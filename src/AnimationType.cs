@@ -1,0 +1,8 @@
+public enum AnimationType
+{
+    NONE,
+    PERCENT,
+    FRAME,
+    SITUATION,
+    STATIC,
+}

@@ -1,0 +1,419 @@
+using UnityEngine;
+
+public class EntityFlowerBush : EntityBase
+{
+	private PercentView currentView;
+	private float myDeltaTime;
+	private float nextPercent;
+
+	public EntityFlowerBush()
+	{
+	}
+
+	public override void Show()
+	{
+		if (texturedObject != null && !texturedObject.activeSelf)
+		{
+			texturedObject.SetActive(true);
+		}
+	}
+
+	public override void Hide()
+	{
+		if (texturedObject != null && texturedObject.activeSelf)
+		{
+			texturedObject.SetActive(false);
+		}
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+		WhoAmI = EntityTypes.FlowerBush;
+		currentState = null;
+		if (Profile.loaded)
+		{
+			lounch(false);
+		}
+	}
+
+	public override void lounch(bool forcibly = false)
+	{
+		if (lounched && !forcibly)
+		{
+			return;
+		}
+		lounched = true;
+		if (currentState == null || string.IsNullOrEmpty(currentState.name))
+		{
+			NextState();
+		}
+		if (currentState != null)
+		{
+			currentSituation = currentState.situations[0];
+		}
+		ChangeViewState(AnimationSituation.DEFAULT);
+	}
+
+	private void Update()
+	{
+		if (!lounched)
+		{
+			return;
+		}
+		myDeltaTime += Time.deltaTime;
+		if (myDeltaTime < 0.5f)
+		{
+			return;
+		}
+		myDeltaTime = 0f;
+		if (currentTimer > 0L)
+		{
+			if (currentTimer < Clocks.time)
+			{
+				if (nextPercent <= 100f)
+				{
+					ChangeViewState(AnimationSituation.DEFAULT);
+					TimerEnd();
+				}
+			}
+			else
+			{
+				float num = (float)(currentTimer - Clocks.time);
+				if (num > (float)currentState.timer)
+				{
+					currentTimer = Clocks.time + currentState.timer;
+					num = (float)currentState.timer;
+				}
+				if (percent >= nextPercent)
+				{
+					ChangeViewState(AnimationSituation.DEFAULT);
+				}
+			}
+		}
+	}
+
+	public void TimerEnd()
+	{
+		Traning.changeState(EnableAction.ENTITY_TIMER_END, base.gameObject);
+		currentTimer = -1L;
+		nextPercent = -1f;
+		if (currentState.dropItems == null || currentState.dropItems.Length < 1)
+		{
+			if (currentState != null && currentState.nextState != null && currentState.nextState != string.Empty)
+			{
+				EntityStateType stateByName = GetStateByName(currentState.nextState);
+				if (stateByName.requiredItems == null || stateByName.requiredItems.Length < 1)
+				{
+					NextState();
+				}
+			}
+		}
+	}
+
+	private System.Collections.IEnumerator destroyer()
+	{
+		yield return new WaitForSeconds(currentState.situations[0].PlayTime);
+		Effects.Spawn("destroy", base.transform.position, 0f);
+		yield return new WaitForSeconds(1f);
+		Entities.DestroyEntity(base.gameObject);
+	}
+
+	public override void harvest()
+	{
+		if (currentState.name == "dead")
+		{
+			Dead();
+			return;
+		}
+		EntityDropItem[] dropItems = currentState.dropItems;
+		foreach (EntityDropItem entityDropItem in dropItems)
+		{
+			if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
+			{
+				int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount);
+				dropItem(entityDropItem.itemType, count, "Harvest");
+				currentState.droppedCount++;
+			}
+		}
+		NextState();
+	}
+
+	public void Dead()
+	{
+		EntityStateType entityStateType = GetStateByName(currentState.nextState);
+		
+		if (PlayerItems.Enought(entityStateType.requiredItems))
+		{
+			foreach (ItemPrice itemPrice in entityStateType.requiredItems)
+			{
+				PlayerItems.RemoveItem(itemPrice.typeName, itemPrice.count, base.gameObject, "harvest");
+			}
+			EntityDropItem[] dropItems = currentState.dropItems;
+			foreach (EntityDropItem entityDropItem in dropItems)
+			{
+				if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
+				{
+					int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount);
+					dropItem(entityDropItem.itemType, count, "Harvest");
+				}
+			}
+			Traning.changeState(EnableAction.ENTITY_HARVEST, null);
+			NextState();
+		}
+		else
+		{
+			UINeedResources window = UIManager.Instance.GetWindow<UINeedResources>();
+			string label = UINeedResources.TextTag(this);
+			window.MainInit(entityStateType.requiredItems, Dead, null, true, "NAWINDOW", label, "NAWBUTTON");
+		}
+	}
+
+	public override void AttachToParent()
+	{
+		if (myTrans.parent == null)
+		{
+			myTrans.parent = PlayerEntities.instance.gameObject.transform;
+		}
+	}
+
+	public override bool revert
+	{
+		get;
+		set;
+	}
+
+	public override void Placed()
+	{
+		lounch(false);
+		base.Placed();
+	}
+
+	public override void stop()
+	{
+		lounched = false;
+		currentState = null;
+		currentSituation = null;
+	}
+
+	public override bool IsReadyForDrop(DropType dropType = DropType.FIELD)
+	{
+		if (dropType == DropType.TABLE)
+		{
+			return false;
+		}
+		if (currentTimer > 0L)
+		{
+			return false;
+		}
+		if (currentTimer < 1L && currentState.dropItems.Length > 0)
+		{
+			if (EntityStorage.instance.canAccommodate(currentState.dropItems))
+			{
+				return true;
+			}
+			UIManager.Instance.OpenWindow<UIExtendStorage>();
+			return false;
+		}
+		return false;
+	}
+
+	public override PlaintState ActionState()
+	{
+		if (currentTimer != -1L && percent < 100f)
+		{
+			return PlaintState.GROW;
+		}
+		return PlaintState.READY;
+	}
+
+	public override bool setJob(string pName)
+	{
+		return false;
+	}
+
+	public override int boostPrice()
+	{
+		if (currentTimer < 1L)
+		{
+			return 0;
+		}
+		float num = (float)(currentTimer - Clocks.time);
+		return (int)((num / 1800f) + 1f);
+	}
+
+	public override void boost()
+	{
+		int num = PlayerItems.itemCount("ruby");
+		int num2 = boostPrice();
+		if (num >= num2)
+		{
+			PlayerItems.RemoveItem("ruby", num2, base.gameObject, "boost");
+			EntityBase entityBase = EntityBase.findNearSimilar(this, true);
+			if (entityBase != null)
+			{
+				base.StartCoroutine(Control.instance.delayChangeTarget(entityBase.gameObject));
+			}
+			else
+			{
+				openMenuOnStateChange = true;
+			}
+			currentTimer = Clocks.time + 1L;
+		}
+		else
+		{
+			GUID.instance.NotEnoughtDelay("ruby", num2 - num, "Speed-up");
+		}
+		Traning.changeState(EnableAction.ENTITY_BOOST, null);
+	}
+
+	public override void NextState()
+	{
+		if (currentState == null)
+		{
+			ChangeState(defaultState);
+		}
+		if (currentState.countCanDrop > 0)
+		{
+			if (currentState.droppedCount >= currentState.countCanDrop)
+			{
+				ChangeState(currentState.nextState);
+			}
+			else
+			{
+				ChangeState(currentState.name);
+				currentTimer = Clocks.time + currentState.timer;
+			}
+		}
+		else
+		{
+			ChangeState(currentState.nextState);
+		}
+	}
+
+	public override void ChangeState(string stateName)
+	{
+		if (states.Length == 0)
+		{
+			return;
+		}
+		currentState = GetStateByName(stateName);
+		currentTimer = 0L;
+		currentSituation = null;
+		if (currentState != null && currentState.plaintState == PlaintState.HARVEST)
+		{
+			base.StartCoroutine(destroyer());
+		}
+		if (currentState.situations != null && currentState.situations.Length > 0 && currentState.situations[0].views != null && currentState.situations[0].views.Length > 0)
+		{
+			player.playAnimation(currentState.situations[0].views[0], 0f);
+			if (currentState.situations[0].views[0].playSound && SoundControl.instance.enableSounds)
+			{
+				SoundControl.instance.PlaySound(soundName);
+			}
+		}
+	}
+
+	public override void ChangeViewState(AnimationSituation pSituation)
+	{
+		if (currentSituation == null || (currentSituation.situation != pSituation && pSituation != AnimationSituation.DEFAULT))
+		{
+			currentSituation = currentState.situations[0];
+			currentView = null;
+		}
+		if (currentSituation == null)
+		{
+			return;
+		}
+		if ((currentSituation.animation == AnimationType.PERCENT && (percent >= nextPercent || currentTimer < 1L)) || (currentSituation.animation != AnimationType.PERCENT && currentView == null))
+		{
+			int num = currentSituation.views.Length;
+			for (int i = 0; i < num; i++)
+			{
+				if (percent < currentSituation.views[i].percent && currentView != null)
+				{
+					break;
+				}
+				currentView = currentSituation.views[i];
+				if (i < num - 1)
+				{
+					nextPercent = currentSituation.views[i + 1].percent;
+				}
+				else
+				{
+					nextPercent = 100f;
+				}
+			}
+			if (currentView.name != string.Empty)
+			{
+				if (currentView.playSound && SoundControl.instance.enableSounds)
+				{
+					SoundControl.instance.PlaySound(soundName);
+				}
+				if (playAnimation(currentView, 0f, false))
+				{
+					Show();
+				}
+				else
+				{
+					Hide();
+				}
+			}
+			else
+			{
+				Hide();
+			}
+		}
+	}
+
+	public override JSONObject Serialize()
+	{
+		JSONObject json = base.Serialize();
+		if (currentState != null && json != null)
+		{
+			json.AddField("state", currentState.name);
+			json.AddField("stateVals", currentState.serialize());
+		}
+		return json;
+	}
+    public override void LoadParameters(JSONObject data)
+    {
+        stop();
+        currentTimer = 0L;
+        base.LoadParameters(data);
+        AttachToParent();
+        if (data.HasField("stateVals") && currentState != null)
+        {
+            currentState.unserialize(data.GetField("stateVals", null));
+        }
+        if (data.HasField("fruits"))
+        {
+            foreach (JSONObject j in data.GetField("fruits", (JSONObject)null).list)
+            {
+                long res = 0;
+                long.TryParse(j.str, out res);
+                if (res != 0L)
+                {
+                    currentTimer = res;
+                    break;
+                }
+            }
+        }
+    }
+
+    public override void OnClick()
+    {
+        IsoCameraMove.SetTarget(mapObject.ObjectWorldCenter);
+        ShowMenu();
+    }
+
+    public override void ShowMenu()
+    {
+        Control.ShowSimpleMenu(this);
+    }
+
+    public override EntityBase getElementAtPoint(Vector3 pPoint, PlaintState pState)
+    {
+        return this;
+    }
+}

@@ -1,0 +1,342 @@
+using UnityEngine;
+using Mimenia.SDK.Achievements;
+using Mimenia.SDK.Collections.Shops;
+using Mimenia.SDK.Plugins;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+public class PlayerItems : MonoBehaviour
+{
+	public const string ExperienceName = "experience";
+	public const string rubyName = "ruby";
+	public const string coinName = "coin";
+	public const string nailName = "metal";
+	public string serializedItems;
+	public static PlayerItems instance;
+	public static int TotalCount;
+	private Dictionary<string, counter> items = new Dictionary<string, counter>();
+	private static PlayerItemsHandler ki;
+	private static ItemUpdatedHandler kj;
+
+	public static event PlayerItemsHandler ItemsUpdatedEvent
+	{
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		add
+		{
+			ki += value;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		remove
+		{
+			ki -= value;
+		}
+	}
+
+	public static event ItemUpdatedHandler ItemUpdatedExtendedEvent
+	{
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		add
+		{
+			kj += value;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		remove
+		{
+			kj -= value;
+		}
+	}
+
+	private void Awake()
+	{
+		instance = this;
+	}
+
+	public static void callEvent()
+	{
+		ki();
+	}
+
+	public static void OnItemsUpdate(string pName, int pCount, GameObject pObject, bool free = false)
+	{
+		TotalCount = totalCount();
+		if (pObject != null && pCount != 0)
+		{
+			GUID.instance.DropContainer.DropItem(pName, (!pObject) ? Control.currentTarget : pObject, pCount);
+		}
+		ki();
+		if (!string.IsNullOrEmpty(pName) && !free && pObject != null)
+		{
+			kj(pName, pCount, pObject);
+		}
+	}
+
+	public static void adddelayed(string pName, int count, GameObject obj)
+	{
+		instance.StartCoroutine(instance.delayer(pName, count, obj));
+	}
+
+	private IEnumerator delayer(string pName, int count, GameObject obj)
+	{
+		yield return new WaitForSeconds(2f);
+		AddItem(pName, count, obj, false, false);
+	}
+
+	public static void purchase(string sku)
+	{
+		var virtualGood = BankAssets.getGood(sku);
+		if (virtualGood == null)
+		{
+			Debug.LogError("not found good for " + sku);
+		}
+		else
+		{
+			if (virtualGood.bonuses != null && virtualGood.bonuses.Length > 0)
+			{
+				var array = virtualGood.bonuses;
+				foreach (var virtualBonus in array)
+				{
+					if (virtualBonus.count > 0)
+					{
+						AddItem(virtualBonus.name, virtualBonus.count, EntityStorage.instance.gameObject, true, false);
+					}
+				}
+			}
+			Mimenia.SDK.BannerRouter.BannerRouter.SetEvent(Mimenia.SDK.BannerRouter.RouterEvent.BUY, virtualGood.item + ":" + virtualGood.price + "/" + virtualGood.tag);
+			GUID.instance.message(Language.GetValue("BUY"), Language.GetValue("BUY_" + virtualGood.item.ToUpper(), virtualGood.count), string.Empty, string.Empty);
+			Profile.addBuy(sku);
+			SpecialOffer.checkCurrentOffer();
+			Profile.instance.SaveNow(true, false);
+			Statistics.TrackPurchase(virtualGood);
+		}
+	}
+
+	public static void AddItem(string pName, int count, GameObject obj, bool delay, bool free)
+	{
+		if (instance == null)
+			return;
+		if (delay)
+		{
+			adddelayed(pName, count, obj);
+		}
+		else if (pName == "experience")
+		{
+			if (obj != null)
+			{
+				SoundControl.instance.PlaySound(SoundControl.instance.expSound);
+			}
+			Player.AddExperience(count);
+			OnItemsUpdate(pName, count, obj);
+		} else {
+			if (pName == "coin" && obj != null)
+			{
+				SoundControl.instance.PlaySound(SoundControl.instance.coinSound);
+			}
+			if (string.IsNullOrEmpty(pName))
+			{
+				return;
+			}
+			if (instance.items.ContainsKey(pName))
+			{
+				instance.items[pName].Add(count);
+			} 
+			else 
+			{
+				instance.items[pName] = new counter(count);
+			}
+			OnItemsUpdate(pName, count, obj, free);
+		}
+	}
+
+	public static bool RemoveItem(string pName, int rate, GameObject obj, string pStatisticTag)
+	{
+		if (pName == null || pName == string.Empty)
+		{
+			return false;
+		}
+		if (pName == "ruby")
+		{
+			Statistics.TrackEvent("Monetization", "SpentRuby", !(obj == null) ? obj.name : " ", rate);
+		}
+		if (instance.items.ContainsKey(pName))
+		{
+			var rate2 = instance.items[pName].count;
+			if (rate2 < rate)
+			{
+				return false;
+			}
+			if (rate2 == rate)
+			{
+				instance.items.Remove(pName);
+			}
+			else
+			{
+				instance.items[pName].count = rate2 - rate;
+			}
+			OnItemsUpdate(pName, -rate, obj);
+			if (pName == "coin")
+			{
+				SoundControl.instance.PlaySound(SoundControl.instance.coinSound);
+			}
+			return true;
+		}
+		return false;
+	}
+
+	public static void Unserialize()
+	{
+		instance.items.Clear();
+		if (string.IsNullOrEmpty(instance.serializedItems) && Player.instance.level < 2)
+		{
+			AddItem("coin", 100, null, false, true);
+			AddItem("ruby", 10, null, false, true);
+			AddItem("corn", 4, null, false, true);
+			AddItem("wheat", 5, null, false, true);
+			AddItem("feed_chicken", 6, null, false, true);
+			AddItem("egg", 6, null, false, true);
+			AddItem("batton", 5, null, false, true);
+			AddItem("honey", 5, null, false, true);
+			AddItem("icon_axe", 1, null, false, true);
+			AddItem("icon_shovel", 2, null, false, true);
+			AddItem("icon_saw", 2, null, false, true);
+			AddItem("icon_pick", 2, null, false, true);
+		}
+		else
+		{
+			var jSONObject = new JSONObject(instance.serializedItems);
+			var list = jSONObject.list;
+			foreach (var item in list)
+			{
+				if (item.HasField("type"))
+				{
+					instance.items[item.GetField("type", null).str] = new counter((int)item.GetField("count", null).n);
+				}
+			}
+			if (instance.items.ContainsKey("straw"))
+			{
+				if (instance.items["straw"].count > 0)
+				{
+					AddItem("coin", instance.items["straw"].count * 15, null, false, true);
+				}
+				instance.items.Remove("straw");
+			}
+			OnItemsUpdate(string.Empty, 0, null);
+		}
+	}
+
+	public static string Serialize()
+	{
+		var jSONObject = new JSONObject(JSONObject.Type.ARRAY);
+		var enumerator = instance.items.GetEnumerator();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				var current = enumerator.Current;
+				var jSONObject2 = new JSONObject(JSONObject.Type.OBJECT);
+				jSONObject2.AddField("type", current.Key);
+				jSONObject2.AddField("count", current.Value.count);
+				jSONObject.Add(jSONObject2);
+			}
+		}
+		finally
+		{
+			enumerator.Dispose();
+		}
+		instance.serializedItems = jSONObject.print();
+		return instance.serializedItems;
+	}
+
+	public string[] itemsKeys()
+	{
+		var array = new string[items.Count];
+		var num = 0;
+		var enumerator = items.GetEnumerator();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				var current = enumerator.Current;
+				array[num++] = current.Key;
+			}
+		}
+		finally
+		{
+			enumerator.Dispose();
+		}
+		return array;
+	}
+
+	public static void SetItemCount(string pName, int pCount)
+	{
+		if (instance.items.ContainsKey(pName))
+		{
+			instance.items[pName].count = pCount;
+		}
+		else
+		{
+			instance.items[pName] = new counter(pCount);
+		}
+	}
+
+	public static int itemCount(string pName)
+	{
+		if (string.IsNullOrEmpty(pName))
+		{
+			return 0;
+		}
+		return instance.items.ContainsKey(pName) ? instance.items[pName].count : 0;
+	}
+
+	public static bool Enought(ItemPrice[] items)
+	{
+		var array = items;
+		foreach (var itemPrice in array)
+		{
+			if (itemCount(itemPrice.typeName) < itemPrice.count)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	public static void pay(ItemPrice[] items, GameObject go)
+	{
+		var array = items;
+		foreach (var itemPrice in array)
+		{
+			RemoveItem(itemPrice.typeName, itemPrice.count, go, "pay");
+		}
+	}
+
+	private static int totalCount()
+	{
+		var num = 0;
+		var enumerator = instance.items.GetEnumerator();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				var current = enumerator.Current;
+				var itemType = Items.GetItemType(current.Key);
+				if (itemType != null && itemType.category != 0)
+				{
+					if (itemType.category != ItemCategory.TOOL)
+					{
+						num += current.Value.count;
+					}
+				}
+				else if (itemType == null)
+				{
+					Debug.Log(current.Key + " have not category!");
+				}
+			}
+		}
+		finally
+		{
+			enumerator.Dispose();
+		}
+		return num;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TapJoyClick : MonoBehaviour
+{
+	void OnPress (bool isPressed)
+	{
+		if (isPressed)
+			if (Traning.IsEnabled (EnableAction.UI_OPEN))
+			{
+				Control.GUIClick = true;
+				TapjoyMimenia.ShowOffers ();
+			}
+	}
+}

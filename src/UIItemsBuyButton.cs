@@ -1,0 +1,58 @@
+using System;
+using UnityEngine.UI;
+using UnityEngine;
+
+public class UIItemsBuyButton : UIItemIC
+{
+    public Button   BuyButton;
+	public Image	okImage;
+    public Text     price;
+
+    public event System.Action ClickEvent;
+
+
+    public  void    Init(string pName, int needCount, System.Action refresh)
+    {
+		image.sprite = Sprites.GetSpriteByName(pName);
+		int haveCount = PlayerItems.itemCount(pName);
+		int helpCount = needCount - haveCount;
+        int needPrice = 0;
+
+        if (helpCount < 0)
+        {
+            helpCount = 0;
+        }
+        else if (helpCount > 0)
+        {
+            needPrice = QuestTable.ItemPrice(pName) * helpCount;
+            if (needPrice < 1) needPrice = 1;
+        }
+
+        price.text = needPrice.ToString();
+        BuyButton.onClick.AddListener(() => {
+            PlayerItems.AddItem(pName, needCount, EntityStorage.instance.gameObject);
+            if (refresh != null) refresh();
+
+            Control.GUIClick = true;
+            if (String.IsNullOrEmpty(pName))
+            {
+                if (ClickEvent != null) ClickEvent();
+            }
+            else if (PlayerItems.itemCount("ruby") >= needPrice)
+            {
+                PlayerItems.RemoveItem("ruby", needPrice, Control.currentTarget, "rubyButton");
+                if (ClickEvent != null) ClickEvent();
+                ClickEvent = null;
+            }
+            else
+            {
+                GUID.instance.notEnought("ruby", needPrice, "Bank Button");
+            }
+        });
+
+        BuyButton.transform.parent.gameObject.SetActive(helpCount > 0);
+        text.text       = helpCount <= 0 ? needCount + "/" + needCount : haveCount + "/" + needCount;
+        text.color      = helpCount <= 0 ? GoodColor : BadColor;
+		okImage.enabled = helpCount <= 0;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIItemsSprite : UIItems
+{
+	public Image		image;	
+	
+	public void		Init(Sprite sprite) 
+	{	
+		image.sprite = sprite;	
+	}
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+public class UILastSeed : WindowBase
+{
+    public UIItemsList seeds;
+    public Button okButton;
+    public Button noButton;
+    private static EntityBase myEntityState = null;
+    private static string newState;
+
+    private static bool type = false;
+
+    public static bool confirmed = false;
+    public void init(List<string> names, EntityBase pEntity, string pState)
+    {
+        Open();
+        myEntityState = pEntity;
+        newState = pState;
+        type = false;
+
+        for(int i=0; i<names.Count;i++)
+        {
+            (seeds.getElement(i) as UIItemsSprite).Init (Sprites.GetSpriteByName(names[i]));
+        }
+    }
+
+    public void onConfirm()
+    {
+        confirmed = true;
+        if(type)
+        {
+            UIDeskOrder.runQuest();
+        }
+        else if(myEntityState.WhoAmI == EntityTypes.MOB)
+        {
+            myEntityState.gameObject.GetComponent<EntityMOBBase>().execQuest(false);
+        }
+        else
+        {
+            myEntityState.setJob(newState);
+        }
+        Close(false);
+    }
+    #region BaseActions
+    public override void OnOpen()
+    {
+        okButton.onClick.AddListener(onConfirm);
+        noButton.onClick.AddListener(()=>Close());
+        Control.Disable();
+        base.OnOpen();
+    }
+    public override void OnClose()
+    {
+        okButton.onClick.RemoveAllListeners();
+        noButton.onClick.RemoveAllListeners();
+        Control.Enable();
+        base.OnClose();
+    }
+    #endregion
+}

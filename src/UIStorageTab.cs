@@ -1,0 +1,19 @@
+using UnityEngine.EventSystems;
+
+public class UIStorageTab : UIBankTab, IPointerClickHandler
+{
+    public ItemCategory pageName;
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        Control.GUIClick = true;
+        UIStorage.instance.changePage(this.pageName);
+    }
+
+    public void Reset(ItemCategory currentPage)
+    {
+        if (!((UnityEngine.Object) this.myAnimator != (UnityEngine.Object) null))
+            return;
+        this.Reset(this.pageName == currentPage);
+    }
+}

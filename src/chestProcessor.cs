@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// chest processing
+/// </summary>
+public class Chestprocessor : MonoBehaviour
+{
+}

@@ -65,7 +65,7 @@ public class FarmMobs : MonoBehaviour
             {
                 if (GetActiveMobsCount() < 2)
                 {
-                    if (item.state == MobState.IDLE || item.state == MobState.Home)
+                    if (item.state == MobState.Idle || item.state == MobState.Home)
                     {
                         if (item.mob == null)
                         {

@@ -111,7 +111,7 @@ public class PlayerItems : MonoBehaviour
 		}
 	}
 
-	public static void AddItem(string pName, int count, GameObject obj, bool delay, bool free)
+	public static void AddItem(string pName, int count, GameObject obj = null, bool delay = false, bool free = false)
 	{
 		if (instance == null)
 			return;

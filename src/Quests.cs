@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mimenia.SDK.GameData;
 using UnityEngine;
-using Game;
 
 using Mimenia.SDK.Achievements;
 

@@ -161,7 +161,7 @@ public class StoryItem
 					// The last hidden object with the setting's sprite wins, and a new one is
 					// generated only while the item is unfinished; the break leaves the settings
 					// loop once the camera has a target.
-					foreach (TheMap.flowerSetting O in FlowersProcessor.instance.flowerSettings) {
+					foreach (FlowersProcessor.flowerSetting O in FlowersProcessor.instance.flowerSettings) {
 						if (O.itemName == this.name) {
 							hiddenGameObject flower = null;
 							foreach (hiddenGameObject H in FlowersProcessor.HObjects) {

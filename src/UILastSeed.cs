@@ -10,14 +10,16 @@ public class UILastSeed : WindowBase
     private static string newState;
 
     private static bool type = false;
+    private static System.Action acceptAction;
 
     public static bool confirmed = false;
-    public void init(List<string> names, EntityBase pEntity, string pState)
+    public void init(List<string> names, EntityBase pEntity = null, string pState = "")
     {
         Open();
         myEntityState = pEntity;
         newState = pState;
-        type = false;
+        type = pEntity == null;
+        acceptAction = null;
 
         for(int i=0; i<names.Count;i++)
         {
@@ -25,12 +27,18 @@ public class UILastSeed : WindowBase
         }
     }
 
+    public void init(List<string> names, System.Action pAction)
+    {
+        init(names);
+        acceptAction = pAction;
+    }
+
     public void onConfirm()
     {
         confirmed = true;
         if(type)
         {
-            UIDeskOrder.runQuest();
+            if(acceptAction != null) acceptAction(); else UIDeskOrder.runQuest();
         }
         else if(myEntityState.WhoAmI == EntityTypes.MOB)
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Database;
 
 public class UIMessage : WindowBase {
 	

@@ -81,7 +81,7 @@ public class UINeedResources : WindowBase
         }
     }
 
-    public void MainInit(Dictionary<string, int> needItem, System.Action acceptAction, System.Action declineAction, bool addItems = true, string titleTag = "NAWINDOW", string textTag = "RUBY_TRADE", string buttonTextTag = "NAWBUTTON")
+    public void MainInit(Dictionary<string, int> needItem, System.Action acceptAction, System.Action declineAction = null, bool addItems = true, string titleTag = "NAWINDOW", string textTag = "RUBY_TRADE", string buttonTextTag = "NAWBUTTON")
     {
 
         onBuyAction = acceptAction;

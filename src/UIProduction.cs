@@ -65,7 +65,7 @@ public class UIProduction : MonoBehaviour
         var timer = _entity.currentTimer - Clocks.time;
         if (timer > 0)
         {
-            timer = timer - Time.deltaTime;
+            timer = (long)(timer - Time.deltaTime);
             TimerText.text = Clocks.secToStr(timer);
         }
         else

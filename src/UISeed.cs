@@ -378,7 +378,7 @@ public class UISeed : WindowBase
 
     protected override void Awake()
     {
-        Settings = WindowSettings.UseTransparentBack;
+        Settings = WindowSettings.TransparentBack;
         base.Awake();
     }
 }

@@ -78,7 +78,7 @@ public class UIShop : WindowBase
         foreach (ShopType tp in (types.Values))
         {
             float id = 0;
-            id = (tp.disabled != null && tp.disabled.type != disType.NEEDENTITY) ? (tp.disabled.type == disType.LEVEL ? tp.disabled.count : 100) : 0;
+            id = (tp.disabled != null && tp.disabled.type != disType.NEEDENTITY) ? (tp.disabled.type == disType.NEEDLEVEL ? tp.disabled.count : 100) : 0;
             id += (i / 1000f);
             if (!list.ContainsKey(id))
                 list.Add(id, tp);

@@ -58,7 +58,7 @@ public class UIShopItem : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
         this.nameLabel.text = this.myType.localeName;
         this.discriptionLabel.text = this.myType.localeInfo;
         this.icon.sprite = Sprites.GetSpriteByName(this.myType.name);
-        this.avalible = this.myType.disabled == (string) null;
+        this.avalible = this.myType.disabled == null;
     }
 
     public void OnDrag(PointerEventData eventData)
@@ -74,7 +74,7 @@ public class UIShopItem : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
         else
         {
             this.OnEndDrag(eventData);
-            if (this.myType.disabled == (string) null)
+            if (this.myType.disabled == null)
             {
                 EntityBase entityBase = PlayerEntities.AddEntity((MonoBehaviour) this, this.myType.name, true);
                 if ((bool) entityBase)

@@ -67,7 +67,7 @@ public class UITraning : WindowBase
     public void NextButtonClick()
     {
         Control.GUIClick = true;
-        Traning.changeState(EnableAction.TRANING_OK, (object) null);
+        Traning.changeState(EnableAction.TRANING_OK, null);
         if (this.nextButtonClick == null)
             return;
         this.nextButtonClick();

@@ -1,0 +1,321 @@
+// The start's commands, one a line (DESIGN.md "The start"), for the start program and the tests:
+//   tap NAME, hold NAME, drag NAME TARGET, wait SECONDS, screen, quit.
+// NAME is an object's name or the end of its path ("Parent/Child"), in double quotes if it has spaces;
+// active objects are found first. A world object is pressed with the mouse at its screen point, so
+// the game's own input code sees it; a UI object (one with a RectTransform) gets the pointer and drag
+// handlers and Button.onClick, as Unity's event system would call them. `hold` keeps the button down
+// until the next command that presses (or `drag`, which drags from there).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+	const int DragSteps = 10;
+	static GameObject held;
+
+	// Runs one command; false after `quit`.
+	public static bool Execute(string line, TextWriter output)
+	{
+		List<string> words = Split(line);
+		if (words.Count == 0)
+		{
+			return true;
+		}
+		string command = words[0];
+		float seconds;
+		if (command == "quit" && words.Count == 1)
+		{
+			EngineHost.Quit();
+			EngineHost.Run(1f);
+			return false;
+		}
+		if (command == "wait" && words.Count == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+		{
+			EngineHost.Run(seconds);
+		}
+		else if (command == "screen" && words.Count == 1)
+		{
+			PrintScreen(output);
+		}
+		else if ((command == "tap" || command == "hold") && words.Count == 2 || command == "drag" && words.Count == 3)
+		{
+			GameObject target = Find(words[1], output);
+			GameObject to = words.Count == 3 ? Find(words[2], output) : target;
+			if (target != null && to != null)
+			{
+				if (command == "tap")
+				{
+					Tap(target);
+				}
+				else if (command == "hold")
+				{
+					Hold(target);
+				}
+				else
+				{
+					Drag(target, to);
+				}
+			}
+		}
+		else
+		{
+			output.WriteLine("error: unknown command: " + line.Trim());
+		}
+		return true;
+	}
+
+	static List<string> Split(string line)
+	{
+		List<string> words = new List<string>();
+		string[] parts = line.Trim().Split('"');
+		for (int i = 0; i < parts.Length; i++)
+		{
+			if (i % 2 == 1)
+			{
+				words.Add(parts[i]);
+			}
+			else
+			{
+				words.AddRange(parts[i].Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+			}
+		}
+		return words;
+	}
+
+	// The first object, active ones first, whose name (and its parents' names) end the given path.
+	public static GameObject Find(string path, TextWriter output)
+	{
+		GameObject inactive = null;
+		foreach (GameObject go in EngineHost.AllObjects)
+		{
+			if (EndsPath(go.transform, path))
+			{
+				if (go.activeInHierarchy)
+				{
+					return go;
+				}
+				inactive = inactive ?? go;
+			}
+		}
+		output.WriteLine(inactive != null ? "error: " + path + " is not active" : "error: no object " + path);
+		return null;
+	}
+
+	static bool EndsPath(Transform t, string path)
+	{
+		int slash = path.LastIndexOf('/');
+		if (t == null || t.name != path.Substring(slash + 1))
+		{
+			return false;
+		}
+		return slash < 0 || EndsPath(t.parent, path.Substring(0, slash));
+	}
+
+	static bool IsUI(GameObject go)
+	{
+		return go.transform is RectTransform;
+	}
+
+	// Where the object is on the screen: through its canvas's camera for UI, the main camera otherwise.
+	static Vector3 ScreenPoint(GameObject go)
+	{
+		Camera camera = Camera.main;
+		if (IsUI(go))
+		{
+			Canvas canvas = go.transform.GetComponentInParent<Canvas>();
+			camera = canvas != null ? canvas.worldCamera : null;
+			if (camera == null)
+			{
+				return new Vector3(go.transform.position.x, go.transform.position.y, 0f);
+			}
+		}
+		Vector3 p = camera != null ? camera.WorldToScreenPoint(go.transform.position) : Vector3.zero;
+		return new Vector3(p.x, p.y, 0f);
+	}
+
+	static void Tap(GameObject go)
+	{
+		Release();
+		Vector3 point = ScreenPoint(go);
+		if (!IsUI(go))
+		{
+			EngineHost.SetMouse(point, true);
+			EngineHost.RunFrame();
+			EngineHost.SetMouse(point, false);
+			EngineHost.Run(0.1f);
+			return;
+		}
+		PointerEventData data = Pointer(go, point);
+		EngineHost.SetMouse(point, false);
+		Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+		EngineHost.RunFrame();
+		Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+		Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+		EngineHost.Run(0.1f);
+	}
+
+	static void Hold(GameObject go)
+	{
+		Release();
+		Vector3 point = ScreenPoint(go);
+		EngineHost.SetMouse(point, true);
+		if (IsUI(go))
+		{
+			PointerEventData data = Pointer(go, point);
+			Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+		}
+		held = go;
+		EngineHost.Run(1f);
+	}
+
+	static void Release()
+	{
+		if (held == null)
+		{
+			return;
+		}
+		Vector3 point = Input.mousePosition;
+		EngineHost.SetMouse(point, false);
+		if (IsUI(held))
+		{
+			PointerEventData data = Pointer(held, point);
+			Send<IPointerUpHandler>(held, h => h.OnPointerUp(data));
+		}
+		held = null;
+		EngineHost.Run(0.1f);
+	}
+
+	// Presses on the object (or keeps holding it), moves to the target's screen point and lets go.
+	static void Drag(GameObject go, GameObject target)
+	{
+		Vector3 from = ScreenPoint(go);
+		Vector3 to = ScreenPoint(target);
+		bool ui = IsUI(go);
+		PointerEventData data = Pointer(go, from);
+		if (held != go)
+		{
+			Release();
+			EngineHost.SetMouse(from, true);
+			if (ui)
+			{
+				Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+			}
+			EngineHost.RunFrame();
+		}
+		else
+		{
+			from = Input.mousePosition;
+		}
+		held = null;
+		if (ui)
+		{
+			Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
+		}
+		for (int i = 1; i <= DragSteps; i++)
+		{
+			Vector3 point = Vector3.Lerp(from, to, (float)i / DragSteps);
+			EngineHost.SetMouse(point, true);
+			if (ui)
+			{
+				data.position = point;
+				Send<IDragHandler>(go, h => h.OnDrag(data));
+			}
+			EngineHost.RunFrame();
+		}
+		EngineHost.SetMouse(to, false);
+		if (ui)
+		{
+			Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+			Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
+		}
+		EngineHost.Run(0.1f);
+	}
+
+	static PointerEventData Pointer(GameObject go, Vector3 point)
+	{
+		PointerEventData data = new PointerEventData();
+		data.position = point;
+		data.pressPosition = point;
+		for (Transform t = go.transform; t != null; t = t.parent)
+		{
+			data.hovered.Add(t.gameObject);
+		}
+		return data;
+	}
+
+	// As the event system does: the handlers of the nearest object, from this one up, that has an
+	// enabled one. A Button takes a click as its onClick.
+	static void Send<T>(GameObject go, Action<T> handle) where T : class
+	{
+		for (Transform t = go.transform; t != null; t = t.parent)
+		{
+			bool handled = false;
+			foreach (Component c in t.gameObject.GetComponents<Component>())
+			{
+				Behaviour b = c as Behaviour;
+				if (b != null && !b.enabled)
+				{
+					continue;
+				}
+				if (c is T)
+				{
+					handled = true;
+					Call(() => handle(c as T));
+				}
+				else if (c is Button && typeof(T) == typeof(IPointerClickHandler))
+				{
+					handled = true;
+					Call(() => ((Button)c).onClick.Invoke());
+				}
+			}
+			if (handled)
+			{
+				return;
+			}
+		}
+	}
+
+	// Game code called from here logs its exceptions, as it would under Unity's event system.
+	static void Call(Action action)
+	{
+		try
+		{
+			action();
+		}
+		catch (Exception e)
+		{
+			Debug.LogError(e.ToString());
+		}
+	}
+
+	// Every enabled Text on an active object, under the name of its top-level object.
+	static void PrintScreen(TextWriter output)
+	{
+		foreach (GameObject go in EngineHost.AllObjects)
+		{
+			if (go.transform.parent != null || !go.activeInHierarchy)
+			{
+				continue;
+			}
+			bool named = false;
+			foreach (Text text in go.GetComponentsInChildren<Text>())
+			{
+				if (!text.enabled || string.IsNullOrEmpty(text.text))
+				{
+					continue;
+				}
+				if (!named)
+				{
+					output.WriteLine(go.name);
+					named = true;
+				}
+				output.WriteLine("  " + text.name + ": " + text.text.Replace("\r", "").Replace("\n", " / "));
+			}
+		}
+	}
+}

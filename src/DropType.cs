@@ -1,0 +1,6 @@
+public enum DropType
+{
+	FIELD,
+	TABLE,
+	NONE,
+}

@@ -1,0 +1,22 @@
+public enum EntityTypes
+{
+	NONE,
+	GARDENBED,
+	TREE,
+	FRUIT,
+	FlowerBush,
+	ANIMAL,
+	YARD,
+	PADDOCK,
+	DEADPLANT,
+	PLANT,
+	Garden,
+	FACTORY,
+	MINE,
+	STORAGE,
+	BUILDING,
+	DECOR,
+	MAILBOX,
+	MOB,
+	CAR,
+}

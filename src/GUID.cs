@@ -1,0 +1,121 @@
+using System.Collections;
+using UnityEngine;
+using Mimenia.SDK.Plugins;
+
+/// <summary>
+/// The scene's shared references (drop container, delivery car, quest list, tutorial window) and
+/// the helpers that open the common windows.
+/// </summary>
+public class GUID : MonoBehaviour
+{
+	public static GUID instance;
+
+	public DropContainer DropContainer;
+	public EntityCar Car;
+	public UIQuestsList facedQList;
+	public UITraning traningWindow;
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	public void message(string pTitle, string pText, string pButton = "", string pLink = "")
+	{
+		UIManager.Instance.GetWindow<UIMessage>().MSG(pTitle, pText, pButton, pLink);
+	}
+
+	public void ShowBank(string pPage, bool pTrack, string pFrom)
+	{
+		if (pTrack)
+		{
+			Statistics.TrackEvent("Monetization", "OpenBank", pFrom, 0);
+		}
+		UIBank.from = pFrom;
+		UIManager.Instance.GetWindow<UIBank>().Init(pPage);
+	}
+
+	/// <summary>
+	/// Not enough of pItem (pCount short): opens the bank on its page.
+	/// </summary>
+	public void notEnought(string pItem, int pCount, string pFrom)
+	{
+		Statistics.TrackEvent("Monetization", "NotEnough", pFrom, pCount);
+		ShowBank(pItem, false, pFrom);
+	}
+
+	/// <summary>
+	/// As notEnought, once the window that asked has closed at the end of the frame.
+	/// </summary>
+	public void NotEnoughtDelay(string pItem, int pCount, string pFrom)
+	{
+		StartCoroutine(notEnoughtLater(pItem, pCount, pFrom));
+	}
+
+	private IEnumerator notEnoughtLater(string pItem, int pCount, string pFrom)
+	{
+		yield return new WaitForEndOfFrame();
+		notEnought(pItem, pCount, pFrom);
+	}
+
+	/// <summary>
+	/// Sends the truck with an order's goods; the truck brings the reward back.
+	/// </summary>
+	public void DoSendCar(QuestType pQuest)
+	{
+		foreach (QuestItem item in pQuest.requiredItems)
+		{
+			PlayerItems.RemoveItem(item.itemName, item.count, null, "Order");
+		}
+		pQuest.onWay = true;
+		Car.setQuest(pQuest, CarStateEnum.GO_FOR_MONEY);
+	}
+
+	public void ShowInviteFriends()
+	{
+		Facebook.Unity.FB.AppRequest(Language.GetValue("INVITE_FRIENDS"), title: Language.GetValue("FRIEND_INVITION_TITLE"));
+	}
+
+	public void hideLevelUp()
+	{
+		Traning.changeState(EnableAction.LEVELUP_HIDE);
+	}
+
+	/// <summary>
+	/// Opens the daily bonus on the own farm once a day (the day DailyBonus records).
+	/// </summary>
+	public void showDailyBonusWindow()
+	{
+		if (Profile.MyFarm && !Traning.Active && Player.lastBonusDay != System.DateTime.Now.ToString("yyyy-MM-dd"))
+		{
+			UIManager.Instance.OpenWindow<DailyBonus>();
+		}
+	}
+
+	/// <summary>
+	/// Asks once a session a player who has not rated yet to rate the game.
+	/// </summary>
+	public void showRateWindow()
+	{
+		if (Player.needLike && !UIVote.wasLikeReq && !Traning.Active)
+		{
+			UIVote.wasLikeReq = true;
+			UIManager.Instance.GetWindow<UIVote>().init(Language.GetValue("RATE_GAME"), Player.instance.DoRate);
+		}
+	}
+
+	public void showRepairWindow(EntityBase pEntity, string pName)
+	{
+		UIManager.Instance.GetWindow<UIMine>().Init(pEntity, pName);
+	}
+
+	public void showTerrainWindow(closedTerrain pTerrain)
+	{
+		UIManager.Instance.GetWindow<UIMessage>().Init(pTerrain);
+	}
+
+	public void showMobQuest(EntityBase pEntity)
+	{
+		UIManager.Instance.GetWindow<UIMobs>().Init(pEntity);
+	}
+}

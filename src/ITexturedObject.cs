@@ -1,0 +1,4 @@
+/// <summary>An object the camera can be sent to by its textured part.</summary>
+public interface ITexturedObject
+{
+}

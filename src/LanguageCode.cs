@@ -1,0 +1,9 @@
+public enum LanguageCode
+{
+	EN,
+	RU,
+	DE,
+	JA,
+	KO,
+	PT
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Index into Materials' list.
+/// </summary>
+public enum MaterialType : byte
+{
+	Sprite,
+	Grayscale
+}

@@ -1,0 +1,6 @@
+namespace Mimenia.SDK.Achievements
+{
+	using UnityEngine;
+
+	public delegate void QuestDoneHandler(GameObject pObject);
+}

@@ -1,0 +1,4 @@
+namespace Mimenia.SDK.Collections.Shops
+{
+	public delegate void PlayerItemsHandler();
+}

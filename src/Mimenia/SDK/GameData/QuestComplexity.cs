@@ -1,0 +1,14 @@
+namespace Mimenia.SDK.GameData
+{
+	/// <summary>
+	/// How hard the delivery orders generated for a level are.
+	/// </summary>
+	public enum QuestComplexity
+	{
+		Premade,
+		Tutorial,
+		Easy,
+		Normal,
+		Challenge
+	}
+}

@@ -1,0 +1,8 @@
+namespace Mimenia.SDK.Networking
+{
+	public interface ISerializable<T>
+	{
+		T Serialize();
+		void Deserialize(T pData);
+	}
+}

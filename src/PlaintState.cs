@@ -1,0 +1,13 @@
+public enum PlaintState
+{
+	NONE,
+	EMPTY,
+	SOW,
+	GROW,
+	READY,
+	HARVEST,
+	BROKEN,
+	REPAIRED,
+	FREE,
+	UNACTIVE,
+}

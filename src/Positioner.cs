@@ -1,0 +1,4 @@
+/// <summary>A place for an animal inside a yard.</summary>
+public class Positioner
+{
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Finds the windows among its children (open or not), opens and closes them, keeps the list of
+/// open windows and puts the dark or transparent back behind the top one.
+/// </summary>
+public class UIManager : MonoBehaviour
+{
+	public static UIManager Instance;
+	public static event Action<WindowBase> OnWindowOpened;
+	public static event Action<WindowBase> OnWindowClosed;
+
+	public Canvas canvas;
+
+	private List<WindowBase> opened = new List<WindowBase>();
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	public T GetWindow<T>() where T : WindowBase
+	{
+		T[] windows = GetComponentsInChildren<T>(true);
+		return windows.Length > 0 ? windows[0] : null;
+	}
+
+	public void OpenWindow<T>() where T : WindowBase
+	{
+		GetWindow<T>().Open();
+	}
+
+	public bool AnyWindowsOpened()
+	{
+		return opened.Count > 0;
+	}
+
+	/// <summary>
+	/// Closes the open windows, except those that close only by their own buttons unless forced.
+	/// </summary>
+	public void CloseAllWindows(bool force)
+	{
+		foreach (WindowBase window in opened.ToArray())
+		{
+			if (force || !window.Settings.IsManualCloseOnly())
+			{
+				window.Close(force);
+			}
+		}
+	}
+
+	public void WindowOpened(WindowBase pWindow)
+	{
+		if (!pWindow.Settings.IsNoCloseallOnOpen())
+		{
+			CloseAllWindows(false);
+		}
+		opened.Add(pWindow);
+		ShowBack();
+		if (OnWindowOpened != null)
+		{
+			OnWindowOpened(pWindow);
+		}
+	}
+
+	public void WindowClosed(WindowBase pWindow)
+	{
+		opened.Remove(pWindow);
+		ShowBack();
+		if (OnWindowClosed != null)
+		{
+			OnWindowClosed(pWindow);
+		}
+	}
+
+	private void ShowBack()
+	{
+		WindowBase top = opened.Count > 0 ? opened[opened.Count - 1] : null;
+		if (top == null || top.Settings.IsHideDarkBack())
+		{
+			WindowBackground.Close();
+		}
+		else if (top.Settings.IsTransparentBack())
+		{
+			WindowBackground.ShowTransparent(top);
+		}
+		else
+		{
+			WindowBackground.Show(true, top);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+public enum changeViewType
+{
+	TODEFAULT,
+	RANDOM,
+	SERIESLY,
+	MOVINGBACK,
+}

@@ -1,0 +1,6 @@
+public enum loopType
+{
+	PERMANENT,
+	DELAYED,
+	PLAY_ONCE,
+}

@@ -1,0 +1,6 @@
+public enum mirrorType
+{
+	NO,
+	YES,
+	RANDOM,
+}

@@ -1,0 +1,129 @@
+// Stand-in for the game's server: a small HTTP server on 127.0.0.1 that keeps each player's profile as
+// user_<key>.txt files in a folder of its own, answers the profile folder look-up
+// (profiles/?id=..&mode=PATH[&cc=1]), serves the files, and stores the keys a save posts
+// (profiles/?id=..&mode=SAVE, one form field per key).
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Web;
+
+public class GameServer : IDisposable
+{
+	private readonly HttpListener listener = new HttpListener();
+	private readonly string folder;
+
+	public string Url { get; private set; }
+
+	public GameServer(string folder, int port = 0)
+	{
+		this.folder = Path.GetFullPath(folder);
+		Directory.CreateDirectory(this.folder);
+		if (port == 0)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+		}
+		Url = "http://127.0.0.1:" + port + "/";
+		listener.Prefixes.Add(Url);
+		listener.Start();
+		new Thread(Serve) { IsBackground = true }.Start();
+	}
+
+	private void Serve()
+	{
+		while (listener.IsListening)
+		{
+			HttpListenerContext context;
+			try
+			{
+				context = listener.GetContext();
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			try
+			{
+				Answer(context);
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("server: " + e.Message);
+				context.Response.StatusCode = 500;
+			}
+			context.Response.Close();
+		}
+	}
+
+	private void Answer(HttpListenerContext context)
+	{
+		var request = context.Request;
+		var path = request.Url.AbsolutePath.Trim('/');
+		var query = request.QueryString;
+		string body = null;
+		if (path == "profiles")
+		{
+			var id = Safe(query["id"]);
+			var dir = Path.Combine(folder, id);
+			if (query["mode"] == "SAVE")
+			{
+				string form;
+				using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+				{
+					form = reader.ReadToEnd();
+				}
+				Directory.CreateDirectory(dir);
+				var fields = HttpUtility.ParseQueryString(form);
+				foreach (string key in fields.AllKeys)
+				{
+					File.WriteAllText(Path.Combine(dir, "user_" + Safe(key) + ".txt"), fields[key]);
+				}
+				body = "OK";
+			}
+			else
+			{
+				if (!Directory.Exists(dir) && query["cc"] == "1")
+				{
+					Directory.CreateDirectory(dir);
+				}
+				body = Directory.Exists(dir) ? Url + "files/" + id + "/" : "-";
+			}
+		}
+		else if (path.StartsWith("files/"))
+		{
+			var file = Path.Combine(folder, path.Substring(6));
+			if (File.Exists(file) && Path.GetFullPath(file).StartsWith(folder))
+			{
+				body = File.ReadAllText(file);
+			}
+		}
+		if (body == null)
+		{
+			context.Response.StatusCode = 404;
+			return;
+		}
+		var bytes = Encoding.UTF8.GetBytes(body);
+		context.Response.ContentType = "text/plain; charset=utf-8";
+		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+	}
+
+	private static string Safe(string name)
+	{
+		if (string.IsNullOrEmpty(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || name.Contains(".."))
+		{
+			throw new ArgumentException("bad name: " + name);
+		}
+		return name;
+	}
+
+	public void Dispose()
+	{
+		listener.Stop();
+		listener.Close();
+	}
+}

@@ -1,0 +1,339 @@
+// Part of the stand-in for Unity: the engine loop, for the start program and the tests. It holds the
+// one scene, runs frames (Start, Update, coroutines, LateUpdate, end of frame, destroys), advances
+// game time only as frames run, and passes on the input the start program gives it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		public const float FrameTime = 1f / 30f;
+		// A long wait is run in at most this many frames, in longer steps.
+		const int MaxFramesPerRun = 2000;
+
+		internal static readonly List<Transform> roots = new List<Transform>();
+		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
+		static DateTime clockAtReset = DateTime.UtcNow;
+		internal static int frame;
+
+		// The UTC wall clock at Reset plus the game time run since.
+		public static DateTime Now
+		{
+			get { return clockAtReset.AddSeconds(Time.now); }
+		}
+
+		// Every object of the scene, active or not, parents before children (prefab templates excluded).
+		public static IEnumerable<GameObject> AllObjects
+		{
+			get
+			{
+				List<GameObject> all = new List<GameObject>();
+				foreach (Transform root in roots)
+				{
+					if (!root.gameObject.isAsset)
+					{
+						AddTree(root, all);
+					}
+				}
+				return all;
+			}
+		}
+
+		static void AddTree(Transform t, List<GameObject> all)
+		{
+			all.Add(t.gameObject);
+			foreach (Transform child in t.children)
+			{
+				AddTree(child, all);
+			}
+		}
+
+		// An object standing for a prefab asset: outside the scene (no messages), copied by Instantiate.
+		public static GameObject NewPrefab(string name)
+		{
+			GameObject prefab = new GameObject(name);
+			prefab.isAsset = true;
+			return prefab;
+		}
+
+		// An empty scene at time 0; objects of the old scene count as destroyed.
+		public static void Reset()
+		{
+			QuitRequested = false;
+			foreach (Transform root in roots)
+			{
+				MarkDestroyed(root);
+			}
+			roots.Clear();
+			behaviours.Clear();
+			coroutines.Clear();
+			destroyQueue.Clear();
+			Camera.all.Clear();
+			Collider.all.Clear();
+			WWW.running.Clear();
+			PlayerPrefs.Forget();
+			Input.Clear();
+			Time.now = 0;
+			Time.deltaTime = 0f;
+			frame = 0;
+			clockAtReset = DateTime.UtcNow;
+		}
+
+		static void MarkDestroyed(Transform t)
+		{
+			foreach (Transform child in t.children)
+			{
+				MarkDestroyed(child);
+			}
+			foreach (Component c in t.gameObject.components)
+			{
+				c.destroyed = true;
+			}
+			t.gameObject.destroyed = true;
+		}
+
+		public static void RunFrame()
+		{
+			Frame(FrameTime);
+		}
+
+		// Runs frames for that much game time: frames of FrameTime, longer ones for long waits.
+		public static void Run(float seconds)
+		{
+			int frames = (int)Math.Ceiling(seconds / FrameTime - 0.001);
+			if (frames < 1)
+			{
+				return;
+			}
+			frames = Math.Min(frames, MaxFramesPerRun);
+			for (int i = 0; i < frames; i++)
+			{
+				Frame(seconds / frames);
+			}
+		}
+
+		static void Frame(float deltaTime)
+		{
+			frame++;
+			Time.deltaTime = deltaTime;
+			Time.now += deltaTime;
+			Input.NextFrame();
+			WWW.AwaitRunning();
+			for (int pass = 0; pass < 10; pass++)
+			{
+				bool any = false;
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+				{
+					if (!mb.started && IsRunning(mb))
+					{
+						any = true;
+						mb.started = true;
+						object routine;
+						Messages.Send(mb, "Start", null, out routine);
+						if (routine is IEnumerator)
+						{
+							mb.Begin((IEnumerator)routine, null);
+						}
+					}
+				}
+				if (!any)
+				{
+					break;
+				}
+			}
+			SendToRunning("Update");
+			ResumeCoroutines(false);
+			SendToRunning("LateUpdate");
+			ResumeCoroutines(true);
+			Predicate<KeyValuePair<Object, double>> isDue = d => d.Value <= Time.now + 1E-06;
+			List<KeyValuePair<Object, double>> due = destroyQueue.FindAll(isDue);
+			destroyQueue.RemoveAll(isDue);
+			foreach (KeyValuePair<Object, double> d in due)
+			{
+				DestroyNow(d.Key);
+			}
+			behaviours.RemoveAll(mb => mb.destroyed);
+			coroutines.RemoveAll(c => c.done);
+		}
+
+		static bool IsRunning(MonoBehaviour mb)
+		{
+			return !mb.destroyed && mb.isEnabled && mb.awoken && mb.gameObject.activeInHierarchy;
+		}
+
+		static void SendToRunning(string message)
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+			{
+				if (mb.started && IsRunning(mb))
+				{
+					Messages.Send(mb, message, null);
+				}
+			}
+		}
+
+		static void ResumeCoroutines(bool endOfFrame)
+		{
+			foreach (Coroutine c in coroutines.ToArray())
+			{
+				if (c.owner.destroyed)
+				{
+					c.done = true;
+				}
+				if (!c.done && c.Ready(endOfFrame))
+				{
+					c.Step();
+				}
+			}
+		}
+
+		public static bool QuitRequested;
+
+		// OnApplicationQuit to every script of the scene.
+		public static void Quit()
+		{
+			SendToActive("OnApplicationQuit", null);
+		}
+
+		// OnApplicationPause(paused) to every script of the scene.
+		public static void Pause(bool paused)
+		{
+			SendToActive("OnApplicationPause", paused);
+		}
+
+		static void SendToActive(string message, object arg)
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+			{
+				if (mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy)
+				{
+					Messages.Send(mb, message, arg);
+				}
+			}
+		}
+
+		// The mouse (button 0) as the next frames see it.
+		public static void SetMouse(Vector3 screenPosition, bool buttonDown)
+		{
+			Input.SetMouse(screenPosition, buttonDown);
+		}
+
+		public static void SetKey(KeyCode key, bool down)
+		{
+			Input.SetKey(key, down);
+		}
+
+		// A script added to an active object, or on an object just activated: Awake once, then OnEnable.
+		internal static void Wake(MonoBehaviour mb)
+		{
+			if (!mb.awoken)
+			{
+				mb.awoken = true;
+				Messages.Send(mb, "Awake", null);
+			}
+			if (mb.isEnabled && !mb.destroyed && mb.gameObject.activeInHierarchy)
+			{
+				Messages.Send(mb, "OnEnable", null);
+			}
+		}
+
+		// The object went active or inactive in the hierarchy, and so did its children that are active
+		// themselves.
+		internal static void ActiveChanged(GameObject go, bool nowActive)
+		{
+			foreach (Component c in go.components.ToArray())
+			{
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb == null || mb.destroyed || go.activeInHierarchy != nowActive)
+				{
+					continue;
+				}
+				if (nowActive)
+				{
+					Wake(mb);
+				}
+				else
+				{
+					mb.StopAllCoroutines();
+					if (mb.awoken && mb.isEnabled)
+					{
+						Messages.Send(mb, "OnDisable", null);
+					}
+				}
+			}
+			foreach (Transform child in go.transform.children.ToArray())
+			{
+				if (child.gameObject.active && !child.gameObject.destroyed)
+				{
+					ActiveChanged(child.gameObject, nowActive);
+				}
+			}
+		}
+
+		internal static void DestroyLater(Object obj, float delay)
+		{
+			destroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.now + delay));
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (!Object.IsAlive(obj))
+			{
+				return;
+			}
+			GameObject go = obj as GameObject;
+			if (go != null)
+			{
+				Retire(go, go.activeInHierarchy);
+				go.transform.Siblings.Remove(go.transform);
+			}
+			else if (obj is Transform)
+			{
+				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+			}
+			else if (obj is Component)
+			{
+				Component c = (Component)obj;
+				Retire(c, c.gameObject.activeInHierarchy);
+				c.gameObject.components.Remove(c);
+			}
+			else
+			{
+				obj.destroyed = true;
+			}
+		}
+
+		static void Retire(GameObject go, bool wasActive)
+		{
+			foreach (Component c in go.components.ToArray())
+			{
+				Retire(c, wasActive);
+			}
+			foreach (Transform child in go.transform.children.ToArray())
+			{
+				Retire(child.gameObject, wasActive && child.gameObject.active);
+			}
+			go.destroyed = true;
+		}
+
+		// OnDisable and OnDestroy for a script that was awake, then the component is gone.
+		static void Retire(Component c, bool wasActive)
+		{
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb != null && mb.awoken && !mb.destroyed)
+			{
+				mb.StopAllCoroutines();
+				if (wasActive && mb.isEnabled)
+				{
+					Messages.Send(mb, "OnDisable", null);
+				}
+				Messages.Send(mb, "OnDestroy", null);
+			}
+			c.destroyed = true;
+		}
+	}
+}

@@ -294,28 +294,28 @@ public static class Commands
 	}
 
 	// Every enabled Text on an active object, under the name of its top-level object.
+	// The texts on screen, under the open window (or the top-level object) that shows them.
 	static void PrintScreen(TextWriter output)
 	{
+		string shown = null;
 		foreach (GameObject go in EngineHost.AllObjects)
 		{
-			if (go.transform.parent != null || !go.activeInHierarchy)
+			Text text = go.GetComponent<Text>();
+			if (text == null || !text.enabled || !go.activeInHierarchy || string.IsNullOrEmpty(text.text))
 			{
 				continue;
 			}
-			bool named = false;
-			foreach (Text text in go.GetComponentsInChildren<Text>())
+			Transform owner = go.transform;
+			while (owner.parent != null && owner.GetComponent<WindowBase>() == null)
 			{
-				if (!text.enabled || string.IsNullOrEmpty(text.text))
-				{
-					continue;
-				}
-				if (!named)
-				{
-					output.WriteLine(go.name);
-					named = true;
-				}
-				output.WriteLine("  " + text.name + ": " + text.text.Replace("\r", "").Replace("\n", " / "));
+				owner = owner.parent;
 			}
+			if (owner.name != shown)
+			{
+				shown = owner.name;
+				output.WriteLine(owner.GetComponent<WindowBase>() != null ? "window " + shown : shown);
+			}
+			output.WriteLine("  " + text.name + ": " + text.text.Replace("\r", "").Replace("\n", " / "));
 		}
 	}
 }

@@ -170,9 +170,12 @@ public abstract class EntityBase : MonoBehaviour, iClickable, TentGenerator.ITen
 		return res;
 	}
 
+	/// <summary>A loaded entity belongs to the player's entities (kinds with a parent of their own move there after).</summary>
 	public virtual void LoadParameters(JSONObject data)
 	{
 		serialized = data;
+		if (transform.parent == null)
+			transform.parent = PlayerEntities.instance.gameObject.transform;
 		if (data.HasField("ID"))
 		{
 			id = (int)data.GetField("ID").n;

@@ -93,11 +93,11 @@ public class GUID : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Asks once a session a player who has not rated yet to rate the game.
+	/// Asks once a session a player who has not rated yet to rate the game, once the farm is loaded.
 	/// </summary>
 	public void showRateWindow()
 	{
-		if (Player.needLike && !UIVote.wasLikeReq && !Traning.Active)
+		if (Profile.loaded && Player.needLike && !UIVote.wasLikeReq && !Traning.Active)
 		{
 			UIVote.wasLikeReq = true;
 			UIManager.Instance.GetWindow<UIVote>().init(Language.GetValue("RATE_GAME"), Player.instance.DoRate);

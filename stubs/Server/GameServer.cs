@@ -1,7 +1,8 @@
 // Stand-in for the game's server: a small HTTP server on 127.0.0.1 that keeps each player's profile as
 // user_<key>.txt files in a folder of its own, answers the profile folder look-up
-// (profiles/?id=..&mode=PATH[&cc=1]), serves the files, and stores the keys a save posts
-// (profiles/?id=..&mode=SAVE, one form field per key).
+// (profiles/?id=..&mode=PATH[&cc=1]; cc=1 lets a new player's folder be made as a copy of the
+// starting profile), serves the files, and stores the keys a save posts (profiles/?id=..&mode=SAVE,
+// one form field per key).
 using System;
 using System.IO;
 using System.Net;
@@ -14,12 +15,14 @@ public class GameServer : IDisposable
 {
 	private readonly HttpListener listener = new HttpListener();
 	private readonly string folder;
+	private readonly string startProfile;
 
 	public string Url { get; private set; }
 
-	public GameServer(string folder, int port = 0)
+	public GameServer(string folder, string startProfile, int port = 0)
 	{
 		this.folder = Path.GetFullPath(folder);
+		this.startProfile = startProfile;
 		Directory.CreateDirectory(this.folder);
 		if (port == 0)
 		{
@@ -90,6 +93,10 @@ public class GameServer : IDisposable
 				if (!Directory.Exists(dir) && query["cc"] == "1")
 				{
 					Directory.CreateDirectory(dir);
+					foreach (string file in Directory.GetFiles(startProfile))
+					{
+						File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+					}
 				}
 				body = Directory.Exists(dir) ? Url + "files/" + id + "/" : "-";
 			}

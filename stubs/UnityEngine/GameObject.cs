@@ -71,7 +71,7 @@ namespace UnityEngine
 
 		// As Unity does: required components first, the inspector's part (Prefabs.FillBlanks), then
 		// Awake and OnEnable when the object is active.
-		internal Component AddComponent(Type type)
+		public Component AddComponent(Type type)
 		{
 			if (type == typeof(RectTransform))
 			{
@@ -104,7 +104,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal Component GetComponent(Type type)
+		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components)
 			{

@@ -33,9 +33,11 @@ public static class Program
 		Application.persistentDataPath = Path.GetFullPath(saveFolder);
 		Directory.CreateDirectory(Application.persistentDataPath);
 		EngineHost.Reset();
+		EngineHost.ReloadStatics(typeof(Game).Assembly);
 		string resources = Path.Combine(AppContext.BaseDirectory, "Resources");
 		GameServer server = new GameServer(serverFolder ?? Path.Combine(Application.persistentDataPath, "server"), Path.Combine(resources, "StartProfile"));
 		Mimenia.SDK.Networking.ServerConfig.uServer = server.Url;
+		Mimenia.SDK.BannerRouter.BannerRouterConfig.serverURL = server.Url + "content/";
 		SceneLoader.Load();
 		EngineHost.Run(2f);
 		return server;

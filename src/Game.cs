@@ -47,6 +47,10 @@ public class Game : MonoBehaviour
 			EntityStorage.instance.lounch(false);
 			Quests.Unserialize();
 			Profile.loaded = true;
+			if (Traning.Active)
+			{
+				Traning.Resume();
+			}
 			GUID.instance.showDailyBonusWindow();
 		}
 		if (gameLoaded != null)

@@ -146,7 +146,7 @@ public class Traning
 
 	private static void FarmOnStart()
 	{
-		List<EntityGardenBed> beds = PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.PLANT, string.Empty);
+		List<EntityGardenBed> beds = PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.GARDENBED, string.Empty);
 		for (int i = 0; i < beds.Count; i++)
 		{
 			if (i < 2)
@@ -247,7 +247,7 @@ public class Traning
 				
 				case TranStateNums.HARVEST_1:
 					nedded = 0;
-					foreach (EntityGardenBed factory in PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.PLANT, string.Empty))
+					foreach (EntityGardenBed factory in PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.GARDENBED, string.Empty))
 					{
 						if (factory.currentState.plaintState == PlaintState.SOW)
 						{

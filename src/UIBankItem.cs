@@ -38,6 +38,7 @@ public class UIBankItem : UIItems {
             sticker.enabled = true;
         }
 
+        button.onClick.RemoveAllListeners();
         button.onClick.AddListener(() =>
         {
             onClick(myGood);

@@ -220,18 +220,18 @@ public class UIDeskOrder : WindowBase
     {
         if(!Traning.IsEnabled(EnableAction.CAR_DESK_DELETE)) return;
         Quests.delQuest(myQuest);
-        Quests.fillQuests();
+        Quests.fillQuests(true);
         DeskBuilding.instance.check();
         FillQuests();
     }
 
     /// <summary>
     /// The price is one gem per started 180 seconds of remaining cooldown. With 400 seconds left,
-    /// 400 / 180 truncates to 2, plus 1 gives 3 gems. A coolDown of 0 or less costs 0.
+    /// 400 / 180 truncates to 2, plus 1 gives 3 gems. A cooldown that has run out costs 0.
     /// </summary>
     public static int SpeedUpPrice(QuestType myQuest)
     {
-        return myQuest.coolDown > 0 ? (int)((myQuest.coolDown - Clocks.time) / 180) + 1 : 0;
+        return myQuest.coolDown > Clocks.time ? (int)((myQuest.coolDown - Clocks.time) / 180) + 1 : 0;
     }
 
     public void SpeedUpCoolDown(QuestType myQuest)

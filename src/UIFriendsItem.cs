@@ -101,11 +101,6 @@ public class UIFriendsItem : UIItems {
         );
 
         level.text = friend.level.ToString();
-        if (!string.IsNullOrEmpty(friend.picture))
-        {
-            Texture2D texture2D = new Texture2D(160, 160);
-            texture2D.LoadImage(System.IO.File.ReadAllBytes(friend.picture));
-        }
         lvlPrice = false;
         if (friend.FBid == Friends.James)
         {

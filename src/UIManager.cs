@@ -16,9 +16,21 @@ public class UIManager : MonoBehaviour
 
 	private List<WindowBase> opened = new List<WindowBase>();
 
+	/// <summary>
+	/// The windows are saved in the scene as woken objects (callers reach UIShop.instance and the
+	/// like before they first open): each closed one wakes and is put away again.
+	/// </summary>
 	void Awake()
 	{
 		Instance = this;
+		foreach (WindowBase window in GetComponentsInChildren<WindowBase>(true))
+		{
+			if (!window.gameObject.activeSelf)
+			{
+				window.gameObject.SetActive(true);
+				window.gameObject.SetActive(false);
+			}
+		}
 	}
 
 	public T GetWindow<T>() where T : WindowBase

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 
@@ -17,6 +18,24 @@ public static class Farm
 		if (server != null) server.Dispose();
 		Save = save ?? Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
 		server = Program.Boot(Save, null);
+	}
+
+	// A second start, as its own process (a new run of the program), on the same save folder; gives
+	// what it printed.
+	public static string Restart(string commands)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" \"" + Save + "\"");
+		start.RedirectStandardInput = start.RedirectStandardOutput = start.RedirectStandardError = true;
+		using (Process process = Process.Start(start))
+		{
+			process.StandardInput.Write(commands);
+			process.StandardInput.Close();
+			process.ErrorDataReceived += (sender, e) => { };
+			process.BeginErrorReadLine();
+			string output = process.StandardOutput.ReadToEnd();
+			process.WaitForExit();
+			return output;
+		}
 	}
 
 	public static string Do(params string[] lines)

@@ -2,7 +2,9 @@
 // user_<key>.txt files in a folder of its own, answers the profile folder look-up
 // (profiles/?id=..&mode=PATH[&cc=1]; cc=1 lets a new player's folder be made as a copy of the
 // starting profile), serves the files, and stores the keys a save posts (profiles/?id=..&mode=SAVE,
-// one form field per key).
+// one form field per key). It is the banner server too (content/...): a POST of the banner router's
+// events is logged to banner-events.txt and answered with banners.txt; a GET with art=NAME gets that
+// picture; both files are in its folder.
 using System;
 using System.IO;
 using System.Net;
@@ -69,6 +71,7 @@ public class GameServer : IDisposable
 		var path = request.Url.AbsolutePath.Trim('/');
 		var query = request.QueryString;
 		string body = null;
+		byte[] data = null;
 		if (path == "profiles")
 		{
 			var id = Safe(query["id"]);
@@ -106,15 +109,31 @@ public class GameServer : IDisposable
 			var file = Path.Combine(folder, path.Substring(6));
 			if (File.Exists(file) && Path.GetFullPath(file).StartsWith(folder))
 			{
-				body = File.ReadAllText(file);
+				data = File.ReadAllBytes(file);
 			}
 		}
-		if (body == null)
+		else if (path.StartsWith("content/"))
+		{
+			if (request.HttpMethod == "POST")
+			{
+				using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+				{
+					File.AppendAllText(Path.Combine(folder, "banner-events.txt"), HttpUtility.ParseQueryString(reader.ReadToEnd())["event"] + "\n");
+				}
+				var list = Path.Combine(folder, "banners.txt");
+				body = File.Exists(list) ? File.ReadAllText(list) : string.Empty;
+			}
+			else if (query["art"] != null && File.Exists(Path.Combine(folder, Safe(query["art"]))))
+			{
+				data = File.ReadAllBytes(Path.Combine(folder, query["art"]));
+			}
+		}
+		if (body == null && data == null)
 		{
 			context.Response.StatusCode = 404;
 			return;
 		}
-		var bytes = Encoding.UTF8.GetBytes(body);
+		var bytes = data ?? Encoding.UTF8.GetBytes(body);
 		context.Response.ContentType = "text/plain; charset=utf-8";
 		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 	}

@@ -60,6 +60,143 @@ namespace UnityEngine
 			return prefab;
 		}
 
+		// As Unity's domain reload before play: the scripts' static fields get their first values again
+		// (their static initializers run anew), so a scene loaded again in the same process (the
+		// tests) starts as in a new one.
+		public static void ReloadStatics(System.Reflection.Assembly scripts)
+		{
+			const System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			foreach (Type type in scripts.GetTypes())
+			{
+				if (type.ContainsGenericParameters)
+				{
+					continue;
+				}
+				foreach (System.Reflection.FieldInfo field in type.GetFields(statics))
+				{
+					if (!field.IsLiteral && !field.IsInitOnly)
+					{
+						field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+					}
+				}
+				if (type.TypeInitializer != null)
+				{
+					Rerun(type.TypeInitializer);
+				}
+			}
+		}
+
+		static Dictionary<short, System.Reflection.Emit.OpCode> opCodes;
+
+		// Runs a static constructor again: its IL copied into a dynamic method.
+		static void Rerun(System.Reflection.ConstructorInfo cctor)
+		{
+			if (opCodes == null)
+			{
+				opCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
+				foreach (System.Reflection.FieldInfo f in typeof(System.Reflection.Emit.OpCodes).GetFields())
+				{
+					System.Reflection.Emit.OpCode op = (System.Reflection.Emit.OpCode)f.GetValue(null);
+					opCodes[op.Value] = op;
+				}
+			}
+			System.Reflection.MethodBody body = cctor.GetMethodBody();
+			if (body.ExceptionHandlingClauses.Count > 0)
+			{
+				return;
+			}
+			System.Reflection.Module module = cctor.Module;
+			byte[] code = body.GetILAsByteArray();
+			var method = new System.Reflection.Emit.DynamicMethod("reload", null, Type.EmptyTypes, cctor.DeclaringType, true);
+			System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
+			foreach (System.Reflection.LocalVariableInfo local in body.LocalVariables)
+			{
+				il.DeclareLocal(local.LocalType);
+			}
+			var labels = new Dictionary<int, System.Reflection.Emit.Label>();
+			Func<int, System.Reflection.Emit.Label> label = at =>
+			{
+				if (!labels.ContainsKey(at)) labels[at] = il.DefineLabel();
+				return labels[at];
+			};
+			// First pass: the branch targets; second pass: the instructions.
+			for (int pass = 0; pass < 2; pass++)
+			{
+				for (int i = 0; i < code.Length;)
+				{
+					if (pass == 1 && labels.ContainsKey(i)) il.MarkLabel(labels[i]);
+					short value = code[i] == 0xFE ? (short)(0xFE00 | code[i + 1]) : code[i];
+					i += code[i] == 0xFE ? 2 : 1;
+					System.Reflection.Emit.OpCode op = opCodes[value];
+					switch (op.OperandType)
+					{
+						case System.Reflection.Emit.OperandType.InlineNone:
+							if (pass == 1) il.Emit(op);
+							break;
+						case System.Reflection.Emit.OperandType.ShortInlineBrTarget:
+							int near = i + 1 + (sbyte)code[i];
+							if (pass == 0) label(near); else il.Emit(op, label(near));
+							i += 1;
+							break;
+						case System.Reflection.Emit.OperandType.InlineBrTarget:
+							int far = i + 4 + BitConverter.ToInt32(code, i);
+							if (pass == 0) label(far); else il.Emit(op, label(far));
+							i += 4;
+							break;
+						case System.Reflection.Emit.OperandType.InlineSwitch:
+							int count = BitConverter.ToInt32(code, i);
+							int end = i + 4 + 4 * count;
+							var targets = new System.Reflection.Emit.Label[count];
+							for (int k = 0; k < count; k++) targets[k] = label(end + BitConverter.ToInt32(code, i + 4 + 4 * k));
+							if (pass == 1) il.Emit(op, targets);
+							i = end;
+							break;
+						case System.Reflection.Emit.OperandType.ShortInlineI:
+						case System.Reflection.Emit.OperandType.ShortInlineVar:
+							if (pass == 1) il.Emit(op, code[i]);
+							i += 1;
+							break;
+						case System.Reflection.Emit.OperandType.InlineVar:
+							if (pass == 1) il.Emit(op, BitConverter.ToInt16(code, i));
+							i += 2;
+							break;
+						case System.Reflection.Emit.OperandType.InlineI:
+							if (pass == 1) il.Emit(op, BitConverter.ToInt32(code, i));
+							i += 4;
+							break;
+						case System.Reflection.Emit.OperandType.InlineI8:
+							if (pass == 1) il.Emit(op, BitConverter.ToInt64(code, i));
+							i += 8;
+							break;
+						case System.Reflection.Emit.OperandType.ShortInlineR:
+							if (pass == 1) il.Emit(op, BitConverter.ToSingle(code, i));
+							i += 4;
+							break;
+						case System.Reflection.Emit.OperandType.InlineR:
+							if (pass == 1) il.Emit(op, BitConverter.ToDouble(code, i));
+							i += 8;
+							break;
+						default:
+							int token = BitConverter.ToInt32(code, i);
+							i += 4;
+							if (pass == 0) break;
+							if (op.OperandType == System.Reflection.Emit.OperandType.InlineString)
+							{
+								il.Emit(op, module.ResolveString(token));
+								break;
+							}
+							System.Reflection.MemberInfo member = module.ResolveMember(token);
+							if (member is System.Reflection.FieldInfo) il.Emit(op, (System.Reflection.FieldInfo)member);
+							else if (member is System.Reflection.ConstructorInfo) il.Emit(op, (System.Reflection.ConstructorInfo)member);
+							else if (member is System.Reflection.MethodInfo) il.Emit(op, (System.Reflection.MethodInfo)member);
+							else il.Emit(op, (Type)member);
+							break;
+					}
+				}
+			}
+			method.Invoke(null, null);
+		}
+
 		// An empty scene at time 0; objects of the old scene count as destroyed.
 		public static void Reset()
 		{

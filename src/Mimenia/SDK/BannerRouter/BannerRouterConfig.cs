@@ -2,7 +2,7 @@ namespace Mimenia.SDK.BannerRouter
 {
 	public static class BannerRouterConfig
 	{
-		public static readonly string serverURL 		= "http://twist.mimenia.com/content/";
+		public static string serverURL 		= "http://twist.mimenia.com/content/";
 		public static readonly string folderName 		= "twist";
 	}
 }

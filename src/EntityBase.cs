@@ -200,9 +200,11 @@ public abstract class EntityBase : MonoBehaviour, iClickable, TentGenerator.ITen
 	#endregion
 
 	#region placing
-	/// <summary>The player confirmed the place: the entity is bought and its box (if any) drops.</summary>
+	/// <summary>The player confirmed the place: the entity takes its cells, is bought and its box (if any) drops.</summary>
 	public virtual void Placed()
 	{
+		if (mapObject != null)
+			mapObject.normalize();
 		shopItem = null;
 		if (currentState != null && (currentState.plaintState == PlaintState.BROKEN || currentState.plaintState == PlaintState.REPAIRED))
 			ShowBox();

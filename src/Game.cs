@@ -47,6 +47,7 @@ public class Game : MonoBehaviour
 			EntityStorage.instance.lounch(false);
 			Quests.Unserialize();
 			Profile.loaded = true;
+			FarmMobs.ReGenerate();
 			if (Traning.Active)
 			{
 				Traning.Resume();

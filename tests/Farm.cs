@@ -12,11 +12,20 @@ public static class Farm
 	static GameServer server;
 	public static string Save;
 
-	// A new player unless the save folder of an earlier start is given.
-	public static void Start(string save = null)
+	// A new player unless the save folder of an earlier start is given; a player profile text
+	// (user_profile) makes the new farm's player that one (e.g. past the tutorial).
+	public static void Start(string save = null, string profile = null)
 	{
 		if (server != null) server.Dispose();
 		Save = save ?? Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
+		if (profile != null)
+		{
+			string folder = Path.Combine(Save, "server", "local-player");
+			Directory.CreateDirectory(folder);
+			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
+				File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+			File.WriteAllText(Path.Combine(folder, "user_profile.txt"), profile);
+		}
 		server = Program.Boot(Save, null);
 	}
 

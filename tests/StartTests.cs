@@ -29,11 +29,35 @@ public class StartTests
 		Assert.Contains("rubyText: 7", screen);
 	}
 
+	const string PastTutorial = "{\"experience\":300,\"level\":5}";
+
 	[Fact]
 	public void ATapOnTheMapReachesTheObjectUnderIt()
 	{
+		Farm.Start(profile: PastTutorial);
+		Farm.Do("tap GetButton");
+		Assert.False(UIManager.Instance.AnyWindowsOpened());
+		Assert.Contains("window UIStorage", Farm.Do("tap storage", "screen"));
+		Farm.Do("tap WindowBackground");
+		Assert.False(UIManager.Instance.AnyWindowsOpened());
+	}
+
+	[Fact]
+	public void ADragOnTheMapPansTheCamera()
+	{
+		Farm.Start(profile: PastTutorial);
+		Farm.Do("tap GetButton");
+		Vector3 before = Camera.main.transform.position;
+		Farm.Do("drag storage Terrain4", "wait 1");
+		Assert.NotEqual(before, Camera.main.transform.position);
+	}
+
+	[Fact]
+	public void TheSceneExportListsEveryEntityUnderTheEntitiesRoot()
+	{
 		Farm.Start();
-		Farm.Do("tap storage");
-		Assert.True(UIManager.Instance.AnyWindowsOpened());
+		JSONObject exported = new JSONObject(Scene.instance.SerializeSceneEntities());
+		Assert.Equal(PlayerEntities.getEnteties().Length, exported.list.Count);
+		Assert.Contains(exported.list, e => e.GetField("asset").str == "storage");
 	}
 }

@@ -1,0 +1,25 @@
+using Xunit;
+
+// Rules the game's own classes carry (issue 3), through their first-commit callers.
+public class RulesTests
+{
+	[Fact]
+	public void ItemsAreAddedAndSpentOnlyWhenThereAreEnough()
+	{
+		Farm.Start();
+		PlayerItems.AddItem("wheat", 3);
+		Assert.Equal(8, PlayerItems.itemCount("wheat"));
+		Assert.False(PlayerItems.RemoveItem("wheat", 9, null, "test"));
+		Assert.Equal(8, PlayerItems.itemCount("wheat"));
+		Assert.True(PlayerItems.RemoveItem("wheat", 8, null, "test"));
+		Assert.Equal(0, PlayerItems.itemCount("wheat"));
+		Assert.Contains("coinText: 100", Farm.Do("screen"));
+	}
+
+	[Fact]
+	public void TimersReadAsMinutesOrHours()
+	{
+		Assert.Equal("0:59", Clocks.secToStr(59));
+		Assert.Equal("1:01:01", Clocks.secToStr(3661));
+	}
+}

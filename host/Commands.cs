@@ -1,5 +1,6 @@
 // The start's commands, one a line (DESIGN.md "The start"), for the start program and the tests:
-//   tap NAME, hold NAME, drag NAME TARGET, wait SECONDS, screen, quit.
+//   tap NAME, hold NAME, drag NAME TARGET, wait SECONDS, screen, key KEY (a key pressed for a frame,
+//   e.g. key Escape), quit.
 // NAME is an object's name or the end of its path ("Parent/Child"), in double quotes if it has spaces;
 // active objects are found first. A world object is pressed with the mouse at its screen point, so
 // the game's own input code sees it; a UI object (one with a RectTransform) gets the pointer and drag
@@ -28,6 +29,7 @@ public static class Commands
 		}
 		string command = words[0];
 		float seconds;
+		KeyCode key;
 		if (command == "quit" && words.Count == 1)
 		{
 			EngineHost.Quit();
@@ -41,6 +43,13 @@ public static class Commands
 		else if (command == "screen" && words.Count == 1)
 		{
 			PrintScreen(output);
+		}
+		else if (command == "key" && words.Count == 2 && Enum.TryParse(words[1], out key))
+		{
+			EngineHost.SetKey(key, true);
+			EngineHost.RunFrame();
+			EngineHost.SetKey(key, false);
+			EngineHost.RunFrame();
 		}
 		else if ((command == "tap" || command == "hold") && words.Count == 2 || command == "drag" && words.Count == 3)
 		{

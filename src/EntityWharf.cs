@@ -157,6 +157,11 @@ public class EntityWharf : EntityBase
     
     public override void boost()
     {
+        if (PlayerItems.itemCount("ruby") < boostPrice())
+        {
+            GUID.instance.NotEnoughtDelay("ruby", boostPrice() - PlayerItems.itemCount("ruby"), "Speed-up");
+            return;
+        }
         nextArrivalTime = Clocks.time;
         
         if(boostPrice() != 0)

@@ -55,7 +55,7 @@ public class Player : MonoBehaviour {
 
     public static void wasLevelUp()
     {
-        LevelUpEvent();
+        if (LevelUpEvent != null) LevelUpEvent();
     }
 
     public static void AddExperience(int amount)

@@ -137,7 +137,7 @@ public class TheMap : MonoBehaviour {
 		Rect r = instance.availRect;
 		int x0 = (int)((r.width - r.x) / 2f + r.x);
 		int y0 = (int)((r.height - r.y) / 2f + r.y);
-		Point p = new Point(y0, x0);
+		Point p = new Point(x0, y0);
 		x0 -= (int)r.x;
 		y0 -= (int)r.y;
 		p.X += Random.Range(-x0, x0);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's WWW: a real HTTP request (GET, or POST of a WWWForm) made in the background. A
 // coroutine can yield it. The frame loop waits for open requests, so each is answered by the next
-// frame (a request that fails or times out ends with an error).
+// frame (a request that fails or times out ends with an error). This machine has no network: only
+// this machine's own servers are asked; any other host fails at once with an error.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -34,6 +35,10 @@ namespace UnityEngine
 			await Task.Yield();
 			try
 			{
+				if (!new Uri(url).IsLoopback)
+				{
+					throw new HttpRequestException("no network here: " + new Uri(url).Host);
+				}
 				using (HttpResponseMessage response = form == null ? await client.GetAsync(url) : await client.PostAsync(url, form.Content()))
 				{
 					body = await response.Content.ReadAsByteArrayAsync();

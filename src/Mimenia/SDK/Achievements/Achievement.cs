@@ -3,8 +3,8 @@ namespace Mimenia.SDK.Achievements
 	using System.Collections.Generic;
 
 	/// <summary>
-	/// A counter with up to three levels. Level is the number of levels reached; the reward of each
-	/// reached level is claimed separately, so Rewarded trails Level until GetReward catches up.
+	/// A counter with up to three levels. Level is the number of levels whose reward was claimed;
+	/// the next level is Done once Progress reaches its target, and GetReward claims it.
 	/// </summary>
 	public class Achievement
 	{
@@ -12,20 +12,7 @@ namespace Mimenia.SDK.Achievements
 		public string Event;
 		public List<AchievementLevel> Levels = new List<AchievementLevel>();
 		public float Progress;
-		public int Rewarded;
-
-		public int Level
-		{
-			get
-			{
-				int level = 0;
-				while (level < Levels.Count && Progress >= Levels[level].Target)
-				{
-					level++;
-				}
-				return level;
-			}
-		}
+		public int Level;
 
 		public bool Finishded
 		{
@@ -34,12 +21,12 @@ namespace Mimenia.SDK.Achievements
 
 		public bool Done
 		{
-			get { return Level > 0; }
+			get { return !Finishded && Progress >= Levels[Level].Target; }
 		}
 
 		public bool RewardDone
 		{
-			get { return Rewarded >= Level; }
+			get { return !Done; }
 		}
 
 		public float MaxProgress
@@ -48,7 +35,7 @@ namespace Mimenia.SDK.Achievements
 		}
 
 		/// <summary>
-		/// Reached levels plus the share of the next one, as a part of all levels.
+		/// Claimed levels plus the share of the next one, as a part of all levels.
 		/// </summary>
 		public float PartCompleted
 		{
@@ -59,18 +46,18 @@ namespace Mimenia.SDK.Achievements
 					return 1f;
 				}
 				float from = Level > 0 ? Levels[Level - 1].Target : 0f;
-				return (Level + (Progress - from) / (MaxProgress - from)) / Levels.Count;
+				return (Level + System.Math.Min(1f, (Progress - from) / (MaxProgress - from))) / Levels.Count;
 			}
 		}
 
 		public void GetReward()
 		{
-			if (RewardDone)
+			if (!Done)
 			{
 				return;
 			}
-			AchievementLevel level = Levels[Rewarded];
-			Rewarded++;
+			AchievementLevel level = Levels[Level];
+			Level++;
 			PlayerItems.AddItem(PlayerItems.ExperienceName, level.ExpirienceReward, null, false, false);
 			PlayerItems.AddItem(PlayerItems.rubyName, level.RubyReward, null, false, false);
 			AchievementManager.Instance.Notify();

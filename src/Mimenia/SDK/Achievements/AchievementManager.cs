@@ -78,9 +78,9 @@ namespace Mimenia.SDK.Achievements
 			int best = -1;
 			foreach (Achievement achievement in Achivements)
 			{
-				if (!achievement.RewardDone)
+				if (achievement.Done)
 				{
-					best = Mathf.Max(best, achievement.Level - 1);
+					best = Mathf.Max(best, achievement.Level);
 				}
 			}
 			if (EntityHome.Instance != null)
@@ -95,12 +95,12 @@ namespace Mimenia.SDK.Achievements
 			foreach (Achievement achievement in Achivements)
 			{
 				achievement.Progress = 0;
-				achievement.Rewarded = 0;
+				achievement.Level = 0;
 				if (data.HasField(achievement.Name))
 				{
 					JSONObject saved = data.GetField(achievement.Name);
 					achievement.Progress = saved.GetField("p").n;
-					achievement.Rewarded = (int)saved.GetField("r").n;
+					achievement.Level = (int)saved.GetField("r").n;
 				}
 			}
 			Notify();
@@ -113,7 +113,7 @@ namespace Mimenia.SDK.Achievements
 			{
 				JSONObject saved = new JSONObject(JSONObject.Type.OBJECT);
 				saved.AddField("p", achievement.Progress);
-				saved.AddField("r", achievement.Rewarded);
+				saved.AddField("r", achievement.Level);
 				data.AddField(achievement.Name, saved);
 			}
 			SerializedData = data.print();

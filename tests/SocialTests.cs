@@ -1,0 +1,397 @@
+using System;
+using System.IO;
+using Mimenia.SDK.BannerRouter;
+using Mimenia.SDK.Networking;
+using UnityEngine;
+using Xunit;
+
+// Friends, bank, settings, ads, banners, analytics, the quit prompt, messages and the visual helpers,
+// from the start. Most need a player past the tutorial: a returning level 5 player whose profile is
+// on the server stand-in before the start.
+public class SocialTests
+{
+	static string Server { get { return Path.Combine(Farm.Save, "server"); } }
+
+	static void Write(string file, string text)
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, text);
+	}
+
+	// A farm on the server stand-in: the starting farm with the given profile.
+	static void MakeFarm(string save, string id, string profile)
+	{
+		string folder = Path.Combine(save, "server", id);
+		Directory.CreateDirectory(folder);
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
+		{
+			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+		}
+		Write(Path.Combine(folder, "user_profile.txt"), profile);
+	}
+
+	static void Returning(string bannerList = null)
+	{
+		string save = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
+		MakeFarm(save, "local-player", "{\"experience\":300,\"level\":5,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}");
+		Write(Path.Combine(save, "server", "local-player", "user_Friends.txt"), "{\"stage\":1,\"list\":[]}");
+		Write(Path.Combine(save, "server", "local-player", "user_items.txt"), "[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10}]");
+		if (bannerList != null)
+		{
+			Write(Path.Combine(save, "server", "banners.txt"), bannerList);
+		}
+		Farm.Start(save);
+	}
+
+	// The log lines (standard error) and printed lines (standard output) of the commands.
+	static string Logged(Action action)
+	{
+		TextWriter error = Console.Error, output = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetError(error);
+			Console.SetOut(output);
+		}
+		return log.ToString();
+	}
+
+	// The Escape key for a frame, as the engine stand-in takes keys (the start has no key command).
+	static void Escape()
+	{
+		EngineHost.SetKey(KeyCode.Escape, true);
+		EngineHost.RunFrame();
+		EngineHost.SetKey(KeyCode.Escape, false);
+		EngineHost.Run(0.5f);
+	}
+
+	// a 4 x 4 PNG picture
+	static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAYAAACp8Z5+AAAAEUlEQVR4nGNgGAWjYBQMFQAAA4QAAXzfkZkAAAAASUVORK5CYII=");
+
+	[Fact]
+	public void FriendsListVisitAndGoHome()
+	{
+		Returning();
+		// Anna's farm: a storage and one garden bed; her picture is on the server too. The friends
+		// list names her (with the picture's address on this start's server) and Bob, still level 1.
+		MakeFarm(Farm.Save, "anna", "{\"experience\":200,\"level\":6}");
+		string storage = "{\"asset\":\"storage\",\"ID\":1,\"x\":0.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"}";
+		Write(Path.Combine(Server, "anna", "user_entities.txt"), "[" + storage + ",{\"asset\":\"garden_bed\",\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"}]");
+		Write(Path.Combine(Server, "anna", "user_store.txt"), storage);
+		Write(Path.Combine(Server, "anna", "user_sections.txt"), "[{\"sectionNumber\":0,\"entities\":[]}]");
+		Write(Path.Combine(Server, "anna", "user_mobs.txt"), "{\"mobs\":[]}");
+		File.WriteAllBytes(Path.Combine(Server, "anna", "face.png"), Png);
+		Write(Path.Combine(Server, "local-player", "user_Friends.txt"), "{\"stage\":1,\"list\":[{\"id\":\"anna\",\"name\":\"Anna Smith\",\"level\":6,\"picture\":\"" + ServerConfig.uServer + "files/anna/face.png\"},{\"id\":\"bob\",\"name\":\"Bob\",\"level\":1}]}");
+		// the own farm loaded again, with its friends list
+		Profile.instance.goHome();
+		Farm.Do("wait 2");
+
+		string screen = Farm.Do("tap friendsButton", "wait 1", "screen");
+		Assert.Contains("window UIFriends", screen);
+		Assert.Contains("nm: Anna", screen);
+		Assert.DoesNotContain("Bob", screen);
+		Assert.Equal(4, Commands.Find("FriendItem(Clone)/face", Console.Out).GetComponent<UnityEngine.UI.RawImage>().texture.width);
+		// invite: the signed-in player gets the sign-in stand-in's app request
+		Assert.Contains("FB: app request Invite friends", Logged(() => Farm.Do("tap addButton")));
+
+		Farm.Do("tap \"FriendItem(Clone)/visitButton\"", "wait 2");
+		Assert.False(Profile.MyFarm);
+		Assert.Equal("anna", Profile.curFriend.FBid);
+		Assert.Single(PlayerEntities.getEnteties("garden_bed"));
+		// on a friend's farm nothing moves, and only buildings showing a help icon take taps
+		Assert.False(PlayerEntities.getEnteties("garden_bed")[0].canMove());
+		Assert.False(PlayerEntities.getEnteties("garden_bed")[0].canClick());
+		Assert.Equal("home", UIMain.Instance.shopButtonImage.sprite.name);
+
+		Farm.Do("tap shopButton", "wait 2");
+		Assert.True(Profile.MyFarm);
+		Assert.Null(Profile.curFriend);
+		Assert.Equal(3, PlayerEntities.getEnteties("garden_bed").Length);
+		Assert.Equal("shop", UIMain.Instance.shopButtonImage.sprite.name);
+
+		// a friend with no farm on the server: the player is told and stays home
+		NetworkProfile.Load(new Friend("ghost"));
+		Assert.Contains("window UIMessage", Farm.Do("wait 2", "screen"));
+		Assert.True(Profile.MyFarm);
+	}
+
+	[Fact]
+	public void BankAndSpecialOfferStayUnpaid()
+	{
+		Returning();
+		string screen = Farm.Do("tap rubyButton", "wait 1", "screen");
+		Assert.Contains("title: Rubies", screen);
+		Assert.Contains("count: 300", screen);
+		Assert.Contains("price: $0.99", screen);
+		Assert.Contains("title: Coins", Farm.Do("tap coinTab", "wait 1", "screen"));
+		Assert.Contains("store: purchase coin_small not paid", Logged(() => Farm.Do("tap \"BankItem(Clone)/button\"", "wait 3")));
+		Assert.Equal(100, PlayerItems.itemCount("coin"));
+
+		screen = Farm.Do("tap specialOfferButton", "screen");
+		Assert.Contains("percentText: 150%", screen);
+		Assert.Contains("newPriceText: 1.99", screen);
+		Farm.Do("tap buyNowButton", "wait 3");
+		Assert.Equal(10, PlayerItems.itemCount("ruby"));
+
+		// only a paid answer grants the pack
+		Billing.Store.Paid = true;
+		try
+		{
+			Farm.Do("tap rubyButton", "wait 1", "tap \"BankItem(Clone)/button\"", "wait 3");
+		}
+		finally
+		{
+			Billing.Store.Paid = false;
+		}
+		Assert.Equal(310, PlayerItems.itemCount("ruby"));
+	}
+
+	[Fact]
+	public void SettingsSoundMusicLanguageAndSignIn()
+	{
+		Returning();
+		Assert.Contains("infoText: com.mimenia.farmtown v.1.85 (4562) - android", Farm.Do("tap settingButton", "screen"));
+		bool sounds = SoundControl.instance.enableSounds, music = SoundControl.enableMusic;
+		Farm.Do("tap SoundToggle", "tap MusicToggle");
+		Assert.Equal(!sounds, SoundControl.instance.enableSounds);
+		Assert.Equal(!music, SoundControl.enableMusic);
+		Assert.Contains("LangENOn: EN", Farm.Do("screen"));
+		Farm.Do("tap LangRU");
+		Assert.Equal(LanguageCode.RU, Language.CurrentLanguage);
+		Assert.Contains("title: Рубины", Farm.Do("tap rubyButton", "screen"));
+		Farm.Do("tap closeButton", "tap settingButton", "tap LangEN");
+		Assert.Equal(LanguageCode.EN, Language.CurrentLanguage);
+		// signing in again reloads the own farm
+		Assert.Contains("FB: logged in as local-player", Logged(() => Farm.Do("tap facebookButton", "wait 2")));
+		Assert.Equal("local-player", WrapperBase.myAcc.FBid);
+		Assert.False(UIManager.Instance.GetWindow<UISettings>().IsOpened);
+		SoundControl.instance.enableSounds = sounds;
+		SoundControl.enableMusic = music;
+	}
+
+	[Fact]
+	public void TapjoyOfferWallGivesNothing()
+	{
+		Returning();
+		string log = Logged(() => Farm.Do("tap tapJoyButton", "wait 4"));
+		Assert.Contains("Tapjoy: offer wall, no offers", log);
+		Assert.Contains("C#: Handle Ballance currency 0", log);
+		GameObject buttons = new GameObject("TapjoyButtons");
+		buttons.AddComponent<TapJoyClick>();
+		buttons.AddComponent<TapJoyVideoClick>();
+		log = Logged(() => buttons.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver));
+		Assert.Equal(2, log.Split("offer wall").Length - 1);
+		Assert.Equal(10, PlayerItems.itemCount("ruby"));
+	}
+
+	const string Banners = "Name\t CHECKSUM \tlink\tart\tperc\n"
+		+ "spring\tb1\thttp://example.test/spring\t?art=spring.png\t100\n"
+		+ "short row\tb2\n"
+		+ "nolink\tb3\t\t?art=spring.png\t10\n"
+		+ "badname\ta/b\thttp://example.test/x\t?art=spring.png\t10\n";
+
+	[Fact]
+	public void BannerRouterLoadsBannersAndQuitWindowShowsThem()
+	{
+		string log = Logged(() =>
+		{
+			Returning(Banners);
+			File.WriteAllBytes(Path.Combine(Server, "spring.png"), Png);
+			Farm.Do("wait 12");
+		});
+		// the first start's event reached the banner server stand-in, and one banner of four was good
+		Assert.Equal("1|^", File.ReadAllLines(Path.Combine(Server, "banner-events.txt"))[0]);
+		Assert.Contains("error parcing short row|b2|", log);
+		Assert.Single(BannerRouter.banners);
+		Assert.Equal("b1", BannerRouter.banners[0].check);
+		Assert.Equal("spring", BannerRouter.banners[0].GetValue(FileParam.EVENT));
+		Assert.True(File.Exists(Path.Combine(Farm.Save, "Loaded", "twist", "b1.png")));
+		Assert.Contains("b1", PlayerPrefs.GetString("twist"));
+
+		Escape();
+		UIQuitGame quit = UIManager.Instance.GetWindow<UIQuitGame>();
+		Assert.True(quit.IsOpened);
+		Assert.Equal(4, quit.bannerButton.image.texture.width);
+		Assert.Contains("OpenURL http://example.test/spring", Logged(() => Farm.Do("tap QuitBanner/button", "wait 1")));
+		Assert.Contains("5|b1^", File.ReadAllText(Path.Combine(Server, "banner-events.txt")));
+		Farm.Do("tap QuitButton");
+		Assert.True(EngineHost.QuitRequested);
+	}
+
+	[Fact]
+	public void FileLoaderKeepsOnlyListedFilesAndRestoresThem()
+	{
+		Farm.Start();
+		string folder = Path.Combine(Farm.Save, "Loaded", "cache");
+		FileLoader loader = new FileLoader("cache", GUID.instance, ServerConfig.uServer);
+		LoadedFile notes = loader.getFile("notes", FileType.SETTINGS);
+		notes.name = "notes";
+		notes.check = "n1";
+		notes.asString = "hello";
+		Assert.Same(notes, loader.getFile("notes", FileType.SETTINGS));
+		Assert.NotSame(notes, loader.getFile("notes", FileType.PICTURE));
+		Assert.Equal("hello", File.ReadAllText(Path.Combine(folder, "n1.txt")));
+
+		// a new loader restores the list; the text comes back from the disk
+		FileLoader again = new FileLoader("cache", GUID.instance, ServerConfig.uServer);
+		again.Deserialize(loader.Serialize());
+		LoadedFile restored = again.getFile("notes", FileType.SETTINGS);
+		Assert.Equal("n1", restored.check);
+		Assert.True(restored.loaded);
+		Assert.Equal("hello", restored.asString);
+
+		// a file not marked actual again is deleted
+		again.Actualize(false);
+		again.DelNonActual();
+		Assert.Empty(again.files);
+		Assert.False(File.Exists(Path.Combine(folder, "n1.txt")));
+	}
+
+	[Fact]
+	public void AnalyticsEventsReachTheStandIn()
+	{
+		Returning();
+		string log = Logged(() => Farm.Do("tap rubyButton"));
+		Assert.Contains("Tapjoy: event Monetization OpenBank Bank Button  Level=5 Amount=0", log);
+		Assert.Contains("Analytics OpenBank: category=Monetization, level=5, count=0, entity=Bank Button", log);
+		Billing.Store.Paid = true;
+		try
+		{
+			log = Logged(() => Farm.Do("wait 1", "tap \"BankItem(Clone)/button\"", "wait 3"));
+		}
+		finally
+		{
+			Billing.Store.Paid = false;
+		}
+		Assert.Contains("Tapjoy: purchase ruby_big 4.9", log);
+		Assert.Contains("Analytics purchase: item=ruby, price=4.99, bundle=ruby_big", log);
+	}
+
+	[Fact]
+	public void EscapeClosesWindowsThenSavesAndQuits()
+	{
+		Returning();
+		Farm.Do("tap rubyButton");
+		Escape();
+		Assert.False(UIManager.Instance.GetWindow<UIBank>().IsOpened);
+		Assert.False(EngineHost.QuitRequested);
+		PlayerItems.AddItem("coin", 5);
+		// no banner: the quit window quits at once, the farm saved
+		Escape();
+		Assert.True(EngineHost.QuitRequested);
+		Assert.Contains("105", File.ReadAllText(Path.Combine(Server, "local-player", "user_items.txt")));
+
+		// in the tutorial Escape does nothing
+		Farm.Start();
+		Escape();
+		Assert.False(EngineHost.QuitRequested);
+	}
+
+	[Fact]
+	public void MessagesYesNoHintsAndSoaringText()
+	{
+		Returning();
+		GUID.instance.message("Hello", "A message");
+		string screen = Farm.Do("screen");
+		Assert.Contains("window UIMessage", screen);
+		Assert.Contains("nameLabel: Hello", screen);
+		Assert.Contains("message: A message", screen);
+		Assert.DoesNotContain("window UIMessage", Farm.Do("tap OkButton", "screen"));
+
+		// yes/no: the rate request once a session; no leaves it asked, yes opens the store page
+		Player.needLike = true;
+		UIVote.wasLikeReq = false;
+		GUID.instance.showRateWindow();
+		Assert.Contains("window UIVote", Farm.Do("screen"));
+		Farm.Do("tap noButton");
+		GUID.instance.showRateWindow();
+		Assert.False(UIManager.Instance.GetWindow<UIVote>().IsOpened);
+		UIManager.Instance.GetWindow<UIVote>().init("Rate?", Player.instance.DoRate);
+		Assert.Contains("OpenURL market://details?id=", Logged(() => Farm.Do("tap okButton")));
+		Assert.False(Player.needLike);
+
+		// the hint of an item: how many the player has, and where it is made
+		UIHint hint = UIManager.Instance.GetWindow<UIHint>();
+		Assert.True(hint.Init("wheat", 2, hint.ItemsList.GetItem() as UINeedItem));
+		screen = Farm.Do("wait 1", "screen");
+		Assert.Contains("window UIHint", screen);
+		Assert.Contains("count: 0/2", screen);
+		Farm.Do("tap hintShadow");
+		Assert.False(hint.IsOpened);
+
+		UIQuestHint questHint = UIManager.Instance.GetWindow<UIQuestHint>();
+		Assert.True(questHint.Init(new StoryItem { name = "rock", target = "rock", type = StoryQuestType.DESTROY }, null));
+		questHint.Open();
+		Assert.Contains("window UIQuestHint", Farm.Do("screen"));
+		Farm.Do("tap UIQuestHint");
+		Assert.False(questHint.IsOpened);
+
+		// a floating line, gone after its delay
+		SoaringText.instance.Show(7);
+		Assert.Contains("SoaringLabel: ", Farm.Do("screen"));
+		Assert.DoesNotContain("SoaringLabel", Farm.Do("wait 4", "screen"));
+	}
+
+	[Fact]
+	public void VisualHelpersRunThroughTheEngine()
+	{
+		Farm.Start();
+		UIManager.Instance.CloseAllWindows(true);
+		string log = Logged(() =>
+		{
+			// gains and spending go through the drop container (no art here: no icon, nothing flies)
+			PlayerItems.AddItem("coin", 25, EntityStorage.instance.gameObject);
+			PlayerItems.RemoveItem("coin", 5, EntityStorage.instance.gameObject, "test");
+			Farm.Do("wait 4");
+			// with an icon, particles fly to the coin counter, which pulses at the last hit
+			string ended = null;
+			HUD.OnAnimationEnd += name => ended = name;
+			Sprite icon = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+			icon.name = "coin";
+			Transform particles = HUD.instance.SetupResourceParticles(icon, Vector3.zero, 25, GUID.instance.DropContainer.CoinIcon);
+			EngineHost.RunFrame();
+			Assert.True(particles.GetComponent<AttractedParticles>().ParticleSystem.particleCount > 0);
+			Farm.Do("wait 4");
+			Assert.Equal("coin", ended);
+			Assert.False(particles.gameObject.activeSelf);
+			GameObject fx = Effects.Spawn("magic", Vector3.one);
+			Assert.True(fx);
+			Farm.Do("wait 6");
+			Assert.False(fx);
+			Firework firework = UIManager.Instance.GetWindow<Firework>();
+			firework.Init(0.5f);
+			firework.Open(EntityStorage.instance);
+			Farm.Do("wait 1");
+			Assert.Equal(3, firework.GetComponentsInChildren<ParticleSystem>().Length);
+			Farm.Do("wait 5");
+			Assert.False(firework.IsOpened);
+
+			// a sprite sheet of 4 x 2 tiles steps through them; a clip plays its labelled frames
+			GameObject sheet = new GameObject("Sheet");
+			sheet.SetActive(false);
+			sheet.AddComponent<MeshRenderer>();
+			sheet.AddComponent<AnimatedSpriteSheet>().animations = new[] { new AnimatedSprite { materialName = "", uvTileX = 4, uvTileY = 2, fps = 10 } };
+			pumpkin.display.MovieClip.frameLabels["fx/sparkle"] = new System.Collections.Generic.Dictionary<string, int> { { "glow", 2 }, { "glow_end", 5 } };
+			SpriteSheetMovieClipBehaviour clip = sheet.AddComponent<SpriteSheetMovieClipBehaviour>();
+			clip.swf = "fx";
+			clip.symbolName = "sparkle";
+			sheet.AddComponent<Anim>().Stages = new[] { "glow", "dim" };
+			sheet.SetActive(true);
+			Farm.Do("wait 0.35");
+			Material material = sheet.GetComponent<Renderer>().material;
+			Assert.Equal(new Vector2(0.25f, 0.5f), material.mainTextureScale);
+			Assert.NotEqual(Vector2.zero, material.mainTextureOffset);
+			sheet.GetComponent<Anim>().play("glow", true);
+			Assert.Equal(new[] { 1, 2, 3, 4 }, ((AnimInfo)clip.spriteSheet.anims[0]).frameIDs);
+			Assert.True(clip.spriteSheet.playing);
+		});
+		Assert.DoesNotContain("Error", log);
+		Assert.Equal(120, PlayerItems.itemCount("coin"));
+	}
+}

@@ -1,0 +1,242 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Orders, trade and visitors (issue 7) on a farm past the tutorial: the starting farm at level 7, with
+// the city (festival trader, wharf, casino, home, mailbox, citizen) and the order desk beside it.
+public class TradeTests
+{
+	const string Goods = "egg,wheat,corn,carrot,cabbage,beet,potato,pumpkin,milk,honey,batton,honey_cake,apple";
+
+	// The order board: the kindergarten asks for carrots (none in stock), the school for eggs.
+	const string Board = "[{\"name\":\"kindergarten\",\"building\":\"kindergarten\",\"onway\":false,\"required\":[{\"name\":\"carrot\",\"count\":3}],\"reward\":[{\"name\":\"experience\",\"count\":8},{\"name\":\"coin\",\"count\":30}]},"
+		+ "{\"name\":\"school\",\"building\":\"school\",\"onway\":false,\"required\":[{\"name\":\"egg\",\"count\":2}],\"reward\":[{\"name\":\"experience\",\"count\":9},{\"name\":\"coin\",\"count\":40}]}]";
+
+	// Starts a farm whose player is at level 7 with the coins and rubies given, that many of each good
+	// (six eggs if none), the order board given, a trader last seen two days ago, and the farm's
+	// entities with the one given added.
+	static void Town(int coins, int rubies, int goods, string board = "[]", string entity = null)
+	{
+		string save = Path.Combine(Path.GetTempPath(), "trade-" + Guid.NewGuid().ToString("N"));
+		string player = Path.Combine(save, "server", "local-player");
+		Directory.CreateDirectory(player);
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
+			File.Copy(file, Path.Combine(player, Path.GetFileName(file)));
+		File.WriteAllText(Path.Combine(player, "user_profile.txt"), "{\"experience\":700,\"level\":7,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}");
+		string items = "{\"type\":\"coin\",\"count\":" + coins + "},{\"type\":\"ruby\",\"count\":" + rubies + "}";
+		items += goods > 0 ? string.Concat(Goods.Split(',').Select(x => ",{\"type\":\"" + x + "\",\"count\":" + goods + "}")) : ",{\"type\":\"egg\",\"count\":6}";
+		File.WriteAllText(Path.Combine(player, "user_items.txt"), "[" + items + "]");
+		File.WriteAllText(Path.Combine(player, "user_quests.txt"), board);
+		if (entity != null)
+		{
+			string entities = File.ReadAllText(Path.Combine(player, "user_entities.txt")).TrimEnd();
+			File.WriteAllText(Path.Combine(player, "user_entities.txt"), entities.Substring(0, entities.Length - 1) + "," + entity + "]");
+		}
+		File.WriteAllText(Path.Combine(player, "user_festival.txt"), "{\"last\":\"" + DateTime.Now.AddDays(-2).ToBinary() + "\"}");
+		Farm.Start(save);
+	}
+
+	static QuestType Quest(string building)
+	{
+		return Quests.quests.Find(q => q.building == building);
+	}
+
+	[Fact]
+	public void DeliveryOrdersSendDeleteAndSpeedUp()
+	{
+		Town(100, 10, 0, Board);
+		// the desk opens the board; the school's order, which the stock covers, is selected
+		string screen = Farm.Do("tap Desk", "wait 1", "screen");
+		Assert.Contains("window UIDeskOrder", screen);
+		Assert.Contains("_name: Kindergarten", screen);
+		Assert.Contains("count: 6/2", screen);
+		Farm.Do("tap send", "wait 1");
+		Assert.Equal(CarStateEnum.GO_FOR_MONEY, GUID.instance.Car.carState);
+		Assert.Equal(4, PlayerItems.itemCount("egg"));
+		Farm.Do("wait 61");
+		Assert.Equal(140, PlayerItems.itemCount("coin"));
+		Assert.Equal(709, Player.instance.experience);
+		// the board is refilled: one order per building open at level 7
+		Assert.Equal(new[] { "cityhall", "festival", "kindergarten", "school" }, Quests.quests.Select(q => q.building).OrderBy(b => b));
+
+		// no carrots: sending the kindergarten's order offers to buy them and sends nothing
+		Farm.Do("tap Desk", "wait 1", "tap sticker0/button", "tap send", "wait 1");
+		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
+		Assert.False(Quest("kindergarten").onWay);
+		UIManager.Instance.CloseAllWindows(true);
+
+		// deleting it brings a new kindergarten order after the cooldown, which rubies cut short
+		Farm.Do("tap Desk", "wait 1", "tap sticker0/button", "tap delete", "wait 1");
+		QuestType next = Quest("kindergarten");
+		Assert.True(next.coolDown > Clocks.time);
+		Assert.Equal(3, Quests.quests.IndexOf(next));
+		screen = Farm.Do("tap sticker3/button", "wait 1", "screen");
+		Assert.Contains("price: 1", screen);
+		Farm.Do("tap speedUpButton", "wait 1");
+		Assert.Equal(9, PlayerItems.itemCount("ruby"));
+		Assert.True(next.coolDown < Clocks.time);
+	}
+
+	[Fact]
+	public void FestivalTraderSellsCollectsBuysAndRerolls()
+	{
+		Town(1000, 10, 0);
+		Assert.Equal(4, FestivalManager.Current.BuyingItems.Count);
+		Assert.Contains("window UIFestival", Farm.Do("tap festival", "wait 1", "screen"));
+		// an empty slot opens the storage; the eggs are loaded three at a time at most
+		Assert.Contains("window UIStorage", Farm.Do("tap slot0", "wait 1", "screen"));
+		Assert.Contains("itemForLoadText: 1/3", Farm.Do("tap ItemStorage(Clone)", "wait 1", "screen"));
+		string screen = Farm.Do("tap upButton", "tap upButton", "tap upButton", "tap UILoadGoods/sendOrder", "wait 1", "screen");
+		Assert.Contains("slot0Count: x3", screen);
+		// 3 eggs at 8 coins, 10% off; the trader is away round(24 / 1.7) * 30 s
+		Assert.Contains("slot0Price: 22", screen);
+		Assert.Contains("timeExport: 7:00", screen);
+		Farm.Do("tap UIFestival/sendOrder", "wait 1");
+		Assert.Equal(3, PlayerItems.itemCount("egg"));
+		Assert.Equal("work", EntityFestival.Instance.currentState.name);
+		Assert.Equal(PlaintState.GROW, EntityFestival.Instance.ActionState());
+		Farm.Do("wait 421", "tap festival", "wait 1");
+		Assert.Equal("idle", EntityFestival.Instance.currentState.name);
+		Assert.Equal(1022, PlayerItems.itemCount("coin"));
+		Assert.False(FestivalManager.Current.IsPendingReward);
+
+		// buy the first offer, then reroll the offers for 5 rubies
+		UIManager.Instance.CloseAllWindows(true);
+		FestivalManager.ItemFlagged offer = FestivalManager.Current.BuyingItems[0];
+		int price = FestivalManager.Current.GetBuyPrice(offer.name, offer.Count);
+		int had = PlayerItems.itemCount(offer.name);
+		Farm.Do("tap festival", "wait 1", "tap offer0", "wait 1");
+		Assert.True(offer.IsBought);
+		Assert.Equal(1022 - price, PlayerItems.itemCount("coin"));
+		Assert.Equal(had + offer.Count, PlayerItems.itemCount(offer.name));
+		Farm.Do("tap reRollItems", "wait 1");
+		Assert.Equal(5, PlayerItems.itemCount("ruby"));
+		Assert.DoesNotContain(offer, FestivalManager.Current.BuyingItems);
+	}
+
+	[Fact]
+	public void FarmVisitorsAskGetPaidAndLeave()
+	{
+		Town(100, 10, 20);
+		Farm.Do("wait 30");
+		EntityMOB fermer = (EntityMOB)Mobs.getMob("fermer");
+		EntityMOB teacher = (EntityMOB)Mobs.getMob("teacher");
+		Assert.Equal(PlaintState.EMPTY, fermer.ActionState());
+		Assert.Equal(PlaintState.EMPTY, teacher.ActionState());
+		ItemPrice wish = fermer.currentState.requiredItems[0];
+		int pay = fermer.currentState.dropItems[0].maxCount;
+		Assert.Contains("dialogName: James", Farm.Do("tap fermer", "wait 1", "screen"));
+		Farm.Do("drag mobNeed fermer", "wait 1");
+		Assert.Equal(20 - wish.count, PlayerItems.itemCount(wish.typeName));
+		Assert.Equal(100 + pay, PlayerItems.itemCount("coin"));
+		Farm.Do("wait 4");
+		Assert.Equal("back", fermer.currentState.name);
+		// the teacher is sent away with nothing
+		Assert.Contains("window UIMobs", Farm.Do("tap teacher", "wait 1", "screen"));
+		Farm.Do("tap NoButton", "wait 1");
+		Assert.Equal("back", teacher.currentState.name);
+		Assert.Equal(100 + pay, PlayerItems.itemCount("coin"));
+	}
+
+	[Fact]
+	public void WharfShipBringsTouristsAndAGift()
+	{
+		Town(100, 20, 20);
+		Assert.Contains("textLabel: Ship arrives in:", Farm.Do("tap wharf", "wait 1", "screen"));
+		Farm.Do("tap boostButton", "wait 40");
+		Assert.Equal(8, PlayerItems.itemCount("ruby"));
+		Assert.Equal(ShipController.ShipState.STOP, ShipController.Instance.GetShipState());
+		Assert.True(EntityWharf.instance.isTask);
+		int coins = 100;
+		foreach (MobItem tourist in EntityWharf.instance.mobs)
+		{
+			Assert.Equal(MobState.Wait, tourist.state);
+			coins += tourist.mob.currentState.dropItems[0].maxCount;
+			Assert.Contains("timeName: Leaves in:", Farm.Do("tap " + tourist.name, "wait 1", "screen"));
+			Farm.Do("drag mobNeed " + tourist.name, "wait 1");
+		}
+		Assert.Equal(coins, PlayerItems.itemCount("coin"));
+		Assert.True(UIManager.Instance.GetWindow<UIWharfGift>().IsOpened);
+		Farm.Do("tap takeButton", "wait 1");
+		Assert.Equal(1, PlayerItems.itemCount("metal"));
+		Assert.Equal(1, PlayerItems.itemCount("icon_saw"));
+	}
+
+	[Fact]
+	public void SmallBuildings()
+	{
+		Town(100, 10, 20, "[]", "{\"asset\":\"fountain\",\"ID\":50,\"x\":4.25,\"y\":0,\"z\":2.25}");
+		// the decor shows the view named after it
+		Assert.Equal("fountain", PlayerEntities.getEnteties("fountain")[0].currentState.name);
+		// the casino's free spin comes back a day after it is used
+		Assert.True(EntityCasino.IsFreeGame);
+		EntityCasino.IsFreeGame = false;
+		Farm.Do("wait 86399");
+		Assert.False(EntityCasino.IsFreeGame);
+		Farm.Do("wait 2");
+		Assert.True(EntityCasino.IsFreeGame);
+		// home opens the achievements; the citizen shows its wish
+		UIManager.Instance.CloseAllWindows(true);
+		Farm.Do("tap home", "wait 1");
+		Assert.True(UIManager.Instance.GetWindow<UIAchievement>().IsOpened);
+		UIManager.Instance.CloseAllWindows(true);
+		Farm.Do("tap citizen", "wait 1");
+		Assert.True(UIManager.Instance.GetWindow<UIMobs>().IsOpened);
+	}
+
+	[Fact]
+	public void BoardRules()
+	{
+		Town(100, 10, 0);
+		// one order per building open at the player's level
+		Assert.Equal(new[] { "cityhall", "festival", "kindergarten", "school" }, Quests.quests.Select(q => q.building).OrderBy(b => b));
+		foreach (QuestType q in Quests.quests)
+		{
+			Assert.NotEmpty(q.requiredItems);
+			Assert.All(q.requiredItems, i => Assert.Contains(QuestTable.buildings[q.building], t => t.itemName == i.itemName));
+			Assert.True(q.rewardItems.Find(r => r.itemName == "coin").count > 0);
+		}
+		// a deleted order comes back after the board's cooldown; a speed-up costs a ruby per started 180 s
+		QuestType school = Quest("school");
+		Assert.True(Quests.delQuest(school));
+		Quests.fillQuests(true);
+		QuestType next = Quest("school");
+		Assert.Equal(Clocks.time + Quests.instance.CoolDown, next.coolDown);
+		next.coolDown = Clocks.time + 400;
+		Assert.Equal(3, UIDeskOrder.SpeedUpPrice(next));
+		next.coolDown = Clocks.time - 10;
+		Assert.Equal(0, UIDeskOrder.SpeedUpPrice(next));
+		// an order on its way can't be deleted
+		next.onWay = true;
+		Assert.False(Quests.delQuest(next));
+	}
+
+	[Fact]
+	public void FestivalStockSaleAndRewardRules()
+	{
+		Town(100, 10, 0);
+		FestivalManager fm = FestivalManager.Current;
+		// level 6's first stock is the given goods (and maybe a tool)
+		Player.instance.level = 6;
+		fm.GenerateItems(true);
+		Assert.Equal(new[] { "wheat", "egg", "icon_axe" }, fm.BuyingItems.Take(3).Select(i => i.name));
+		Player.instance.level = 7;
+		fm.GenerateItems(false);
+		Assert.Equal(fm.SellItems, fm.BuyingItems.Count);
+		// prices: sold at 90% of the table price, bought at 110%, tools at three times
+		Assert.Equal(22, fm.GetSellPrice("egg", 3));
+		Assert.Equal(26, fm.GetBuyPrice("egg", 3));
+		Assert.Equal(1, fm.GetSellPrice("icon_axe", 1));
+		// selling more than the stock fails; a sale pays on collection after the wait
+		Assert.False(fm.Sell(new System.Collections.Generic.List<ItemPrice> { new ItemPrice("egg", 7) }));
+		Assert.True(fm.Sell(new System.Collections.Generic.List<ItemPrice> { new ItemPrice("egg", 2), null }));
+		Assert.Equal(4, PlayerItems.itemCount("egg"));
+		Assert.Equal(14, fm.Reward[0].count);
+		Assert.Equal(270, EntityFestival.Instance.currentState.timer);
+		Assert.True(fm.GetRewards());
+		Assert.Equal(114, PlayerItems.itemCount("coin"));
+		Assert.False(fm.IsPendingReward);
+	}
+}

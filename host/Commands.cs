@@ -162,8 +162,10 @@ public static class Commands
 		PointerEventData data = Pointer(go, point);
 		EngineHost.SetMouse(point, false);
 		Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		EngineHost.RunFrame();
 		Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
 		EngineHost.Run(0.1f);
 	}

@@ -35,12 +35,12 @@ public class DailyBonus : WindowBase
     private DayItemPrefab[] allDays = new DayItemPrefab[0];
 
     /// <summary>
-    /// Shifts the grid right by one cell, refused once x is already greater than LIST_DEF_POS.
+    /// Shifts the grid right by one cell, refused once x has reached LIST_DEF_POS.
     /// </summary>
     private void MoveLeft()
     {
         var pos = daysList.grid.transform.localPosition;
-        if (pos.x > LIST_DEF_POS)
+        if (pos.x >= LIST_DEF_POS)
         {
             return;
         }
@@ -53,7 +53,7 @@ public class DailyBonus : WindowBase
         var pos = daysList.grid.transform.localPosition;
         // The limit is LIST_DEF_POS minus one cell width per day beyond the shown seven; e.g. 30
         // days gives -400 - 126.5 * 23 = -3309.5.
-        if (pos.x < LIST_DEF_POS - (CELL_WIDTH * (allDays.Length - CELL_SHOWN)))
+        if (pos.x <= LIST_DEF_POS - (CELL_WIDTH * (allDays.Length - CELL_SHOWN)))
         {
             return;
         }

@@ -10,7 +10,6 @@ public enum EntityTypes
 	PADDOCK,
 	DEADPLANT,
 	PLANT,
-	Garden,
 	FACTORY,
 	MINE,
 	STORAGE,

@@ -29,10 +29,8 @@ public class UIItemsBuyButton : UIItemIC
         }
 
         price.text = needPrice.ToString();
+        BuyButton.onClick.RemoveAllListeners();
         BuyButton.onClick.AddListener(() => {
-            PlayerItems.AddItem(pName, needCount, EntityStorage.instance.gameObject);
-            if (refresh != null) refresh();
-
             Control.GUIClick = true;
             if (String.IsNullOrEmpty(pName))
             {
@@ -41,6 +39,8 @@ public class UIItemsBuyButton : UIItemIC
             else if (PlayerItems.itemCount("ruby") >= needPrice)
             {
                 PlayerItems.RemoveItem("ruby", needPrice, Control.currentTarget, "rubyButton");
+                PlayerItems.AddItem(pName, needCount, EntityStorage.instance.gameObject);
+                if (refresh != null) refresh();
                 if (ClickEvent != null) ClickEvent();
                 ClickEvent = null;
             }

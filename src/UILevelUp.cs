@@ -123,7 +123,7 @@ public class UILevelUp : WindowBase
         loginButton.onClick.RemoveAllListeners();
         if (Player.instance.level > 3)
         {
-            List<EntityGardenBed> gardenBeds = PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.Garden, string.Empty);
+            List<EntityGardenBed> gardenBeds = PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.GARDENBED, string.Empty);
             int cnt = 0;
 
             foreach (EntityGardenBed gb in gardenBeds)

@@ -46,7 +46,8 @@ public class UIManager : MonoBehaviour
 
 	public bool AnyWindowsOpened()
 	{
-		return opened.Count > 0;
+		// a window that is closing (its OnClose enables the control) no longer counts
+		return opened.Exists(w => w.IsOpened);
 	}
 
 	/// <summary>

@@ -9,7 +9,8 @@ using Xunit;
 // with a player past the tutorial (level 4, experience 250 of the 260 that level 5 needs).
 public class ShopTests
 {
-	// The starting farm with these coins and experience; the bakery's tray may hold products.
+	// The starting farm with these coins and experience; the bakery's tray may hold products (and
+	// then the first bed grows wheat for another 100 s).
 	static void MakeFarm(int coins, int experience = 250, string tray = null)
 	{
 		string save = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
@@ -22,7 +23,8 @@ public class ShopTests
 		if (tray != null)
 		{
 			string entities = Path.Combine(folder, "user_entities.txt");
-			File.WriteAllText(entities, File.ReadAllText(entities).Replace("\"slotAvail\":2", "\"slotAvail\":2,\"table\":\"" + tray + "\""));
+			File.WriteAllText(entities, File.ReadAllText(entities).Replace("\"slotAvail\":2", "\"slotAvail\":2,\"table\":\"" + tray + "\"")
+				.Replace("\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"idle\"", "\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"wheat\",\"timer\":\"-100\""));
 		}
 		Farm.Start(save);
 		UIManager.Instance.CloseAllWindows(true);
@@ -123,12 +125,14 @@ public class ShopTests
 		Assert.Equal(1100, PlayerItems.itemCount("coin"));
 		UILevelUpItem[] items = UIManager.Instance.GetWindow<UILevelUp>().GetComponentsInChildren<UILevelUpItem>();
 		Assert.Equal(new[] { "coop +1", "potato new" }, items.Select(i => i.image.sprite.name + (i.NewImage.enabled ? " new" : " " + i.text.text)).ToArray());
-		// the section of level 5 opened; the level-up window closes and the map takes taps again
+		// the section of level 5 opened; closing the window finishes the growing crops, the map takes taps again
 		Assert.True(port.collide == null);
 		// the order board gets an order for the city hall, which opens at level 5
 		Assert.Contains(Quests.quests, q => q.building == "cityhall");
 		Assert.DoesNotContain("UILevelUp", Farm.Do("tap closeButton", "wait 1", "screen"));
 		Assert.True(Control.enableControl);
+		Farm.Do("wait 2");
+		Assert.Equal(PlaintState.READY, PlayerEntities.getEnteties("garden_bed", "wheat")[0].ActionState());
 	}
 
 	[Fact]
@@ -154,7 +158,7 @@ public class ShopTests
 		Farm.Do("tap shopButton", "wait 1", "drag ShopItem(Clone) Wall0S", "wait 1");
 		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
 		Assert.Equal(5, PlayerItems.itemCount("coin"));
-		Farm.Do("tap UINeedResources/CloseButton", "wait 1");
+		Farm.Do("tap NeedClose", "wait 1");
 		Assert.Equal(4, PlayerEntities.getEnteties("garden_bed").Length);
 		Farm.Do("quit");
 		Assert.Equal(4, Saved("entities").Split("garden_bed").Length - 1);
@@ -191,7 +195,7 @@ public class ShopTests
 		Farm.Do("tap Terrain2", "wait 1", "tap OkButton", "wait 1");
 		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
 		Assert.False(TheMap.instance.enTerrs[2]);
-		Farm.Do("tap UINeedResources/CloseButton", "wait 1");
+		Farm.Do("tap NeedClose", "wait 1");
 		string screen = Farm.Do("tap Terrain1", "wait 1", "screen");
 		Assert.Contains("window UIMessage\n  nameLabel: Expand your farm\n  message: Buy this plot of land to grow your farm?\n  price: 500", screen.Replace("\r", ""));
 		Farm.Do("tap OkButton", "wait 1");

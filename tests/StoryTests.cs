@@ -108,6 +108,12 @@ public class StoryTests
 		Assert.Contains("window DailyBonus", screen);
 		Assert.Contains("bonusCount: 100", screen);
 		Assert.Contains("dayText: Day 7", screen);
+		// the seven days fit the window: the arrows don't scroll past either end
+		Transform days = UIManager.Instance.GetWindow<DailyBonus>().daysList.grid.transform;
+		Farm.Do("tap prevButton");
+		Assert.Equal(-400f, days.localPosition.x);
+		Farm.Do("tap nextButton");
+		Assert.Equal(-400f, days.localPosition.x);
 
 		screen = Farm.Do("tap GetButton", "screen");
 		Assert.DoesNotContain("window DailyBonus", screen);

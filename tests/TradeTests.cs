@@ -145,7 +145,14 @@ public class TradeTests
 	{
 		Town(100, 20, 20);
 		Assert.Contains("textLabel: Ship arrives in:", Farm.Do("tap wharf", "wait 1", "screen"));
-		Farm.Do("tap boostButton", "wait 40");
+		// six hours cost 12 rubies: with 10 the ship doesn't come and the bank opens
+		PlayerItems.RemoveItem("ruby", 10, null, "test");
+		Farm.Do("tap boostButton", "wait 2");
+		Assert.True(UIManager.Instance.GetWindow<UIBank>().IsOpened);
+		Assert.Equal(ShipController.ShipState.AWAY, ShipController.Instance.GetShipState());
+		UIManager.Instance.CloseAllWindows(true);
+		PlayerItems.AddItem("ruby", 10);
+		Farm.Do("tap wharf", "wait 1", "tap boostButton", "wait 40");
 		Assert.Equal(8, PlayerItems.itemCount("ruby"));
 		Assert.Equal(ShipController.ShipState.STOP, ShipController.Instance.GetShipState());
 		Assert.True(EntityWharf.instance.isTask);

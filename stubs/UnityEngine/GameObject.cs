@@ -193,7 +193,7 @@ namespace UnityEngine
 
 		// Calls the method of that name on every MonoBehaviour here, enabled or not; inactive objects
 		// get no messages.
-		internal void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
 			if (activeInHierarchy)

@@ -1,0 +1,369 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The farming jobs on the starting farm (src/Resources/StartProfile: storage, three garden beds,
+// bakery, coop with two chickens, broken mine, apple tree with ripe fruits, rock, stump; a flower
+// bush in the town) of a player past the tutorial, mostly through typed commands.
+public class FarmingTests
+{
+	static T First<T>(string name) where T : EntityBase
+	{
+		return (T)PlayerEntities.getEnteties(name)[0];
+	}
+
+	// the items the game gives a new level-1 player
+	const string StarterPack = "[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10},{\"type\":\"corn\",\"count\":4},"
+		+ "{\"type\":\"wheat\",\"count\":5},{\"type\":\"feed_chicken\",\"count\":6},{\"type\":\"egg\",\"count\":6},{\"type\":\"batton\",\"count\":5},"
+		+ "{\"type\":\"honey\",\"count\":5},{\"type\":\"icon_axe\",\"count\":1},{\"type\":\"icon_shovel\",\"count\":2},{\"type\":\"icon_saw\",\"count\":2},"
+		+ "{\"type\":\"icon_pick\",\"count\":2}]";
+
+	// the starting farm with the starter pack, on a level-5 player past the tutorial; the daily bonus
+	// window comes first: its button takes the bonus
+	// (clickers: false keeps clicker collectibles, which come every minute, from catching the taps)
+	static void NewFarm(string items = StarterPack, string entities = null, bool clickers = false)
+	{
+		string save = Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(save, "server", "local-player");
+		Directory.CreateDirectory(folder);
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
+			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+		File.WriteAllText(Path.Combine(folder, "user_profile.txt"), "{\"experience\":300,\"level\":5}");
+		File.WriteAllText(Path.Combine(folder, "user_items.txt"), items);
+		if (entities != null)
+			File.WriteAllText(Path.Combine(folder, "user_entities.txt"), entities);
+		Farm.Start(save);
+		Farm.Do("tap GetButton");
+		UIManager.Instance.CloseAllWindows(true);
+		if (!clickers)
+			ClickerQuest.instance.maxClickers = 0;
+	}
+
+	[Fact]
+	public void StorageLimitAndUpgrade()
+	{
+		NewFarm();
+		// the starter pack holds 31 stored items (tools, coins and rubies take no room)
+		Assert.Equal(75, EntityStorage.capacity);
+		Assert.Equal(31, PlayerItems.TotalCount);
+		Assert.True(EntityStorage.canAccommodate(44));
+		Assert.False(EntityStorage.canAccommodate(45));
+		Assert.True(EntityStorage.instance.canAccommodate("coin", 1000));
+		// no materials: nothing changes
+		Assert.False(EntityStorage.instance.upGrade());
+		Assert.Equal(75, EntityStorage.capacity);
+		PlayerItems.AddItem("plank", 2);
+		PlayerItems.AddItem("metal", 2);
+		PlayerItems.AddItem("stone", 1);
+		Assert.True(EntityStorage.instance.upGrade());
+		Assert.Equal(100, EntityStorage.capacity);
+		Assert.Equal(0, PlayerItems.itemCount("plank"));
+		// the next step costs two more of each
+		Assert.Equal(new[] { 4, 4, 3 }, EntityStorage.instance.needMaterials.Select(m => m.count).ToArray());
+	}
+
+	[Fact]
+	public void GardenBedPlantGrowHarvest()
+	{
+		NewFarm();
+		EntityGardenBed bed = First<EntityGardenBed>("garden_bed");
+		// no carrot seeds: nothing planted, nothing paid, the missing-resources window opens
+		Assert.False(bed.setJob("carrot"));
+		Assert.Equal("idle", bed.currentState.name);
+		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
+		UIManager.Instance.CloseAllWindows(true);
+
+		Assert.True(bed.setJob("wheat"));
+		Assert.Equal(4, PlayerItems.itemCount("wheat"));
+		Assert.Equal(PlaintState.GROW, bed.ActionState());
+		Farm.Do("wait 121");
+		Assert.Equal(PlaintState.READY, bed.ActionState());
+		Assert.True(bed.IsReadyForDrop(DropType.FIELD));
+		bed.harvest();
+		Assert.Equal("idle", bed.currentState.name);
+		Assert.Equal(6, PlayerItems.itemCount("wheat"));
+		Assert.Equal(301, Player.instance.experience);
+	}
+
+	[Fact]
+	public void SpeedUpPrice()
+	{
+		NewFarm();
+		EntityGardenBed bed = First<EntityGardenBed>("garden_bed");
+		bed.setJob("corn");
+		// 300 s left: 1 ruby per started 30 minutes
+		Assert.Equal(1, bed.boostPrice());
+		bed.currentTimer = Clocks.time + 3600;
+		Assert.Equal(3, bed.boostPrice());
+		bed.boost();
+		Assert.Equal(7, PlayerItems.itemCount("ruby"));
+		Farm.Do("wait 1");
+		Assert.Equal(PlaintState.READY, bed.ActionState());
+		// a factory job below Game.freeSpeedUpTime is free
+		EntityFactory bakery = First<EntityFactory>("bakery");
+		bakery.setJob("batton");
+		bakery.currentTimer = Clocks.time + Game.freeSpeedUpTime - 10;
+		Assert.Equal(0, bakery.boostPrice());
+	}
+
+	[Fact]
+	public void FactoryQueueTimerTray()
+	{
+		NewFarm();
+		EntityFactory bakery = First<EntityFactory>("bakery");
+		Assert.True(bakery.setJob("batton"));
+		Assert.True(bakery.setJob("batton"));
+		Assert.Equal(1, PlayerItems.itemCount("wheat"));
+		// the next job would need 2 wheat: refused, nothing paid, the missing-resources window opens
+		Assert.False(bakery.setJob("batton"));
+		Assert.Equal(1, PlayerItems.itemCount("wheat"));
+		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
+		UIManager.Instance.CloseAllWindows(true);
+		Farm.Do("wait 610");
+		Assert.Equal("idle", bakery.currentState.name);
+		Assert.Equal("batton;experience;experience;batton;experience;experience", string.Join(";", bakery.table));
+		int before = PlayerItems.itemCount("batton");
+		// a tap collects the first product of the tray with its experience
+		Farm.Do("tap bakery");
+		Assert.Equal(before + 1, PlayerItems.itemCount("batton"));
+		Assert.Equal(3, bakery.table.Count);
+	}
+
+	// A tap on the coop shows the feed; dragged onto a chicken it pays one feed; when the chicken is
+	// done, the basket dragged onto it collects the egg.
+	[Fact]
+	public void ChickenFeedCollect()
+	{
+		NewFarm();
+		EntityAnimal chicken = First<EntityAnimal>("chicken");
+		Assert.Equal("coop", chicken.transform.parent.name);
+		Farm.Do("tap coop", "wait 1", "drag \"SeedItem(Clone)\" chicken", "wait 1");
+		Assert.Equal("chicken", chicken.currentState.name);
+		Assert.Equal(5, PlayerItems.itemCount("feed_chicken"));
+		Farm.Do("wait 605");
+		Assert.True(chicken.IsReadyForDrop(DropType.FIELD));
+		Farm.Do("tap coop", "wait 1", "drag \"SeedItem(Clone)\" chicken", "wait 1");
+		Assert.InRange(PlayerItems.itemCount("egg"), 7, 7);
+		Assert.Equal("hungry", chicken.currentState.name);
+	}
+
+	[Fact]
+	public void GarbageClearedWithTool()
+	{
+		NewFarm();
+		// a tap on the rock shows the pick; dragged onto the rock it clears it
+		Farm.Do("tap rock", "wait 1", "drag \"SeedItem(Clone)\" rock", "wait 1");
+		Assert.Equal(1, PlayerItems.itemCount("icon_pick"));
+		Assert.InRange(PlayerItems.itemCount("stone"), 1, 2);
+		Farm.Do("wait 5");
+		Assert.Null(PlayerEntities.getEnteties("rock"));
+	}
+
+	// The broken mine: its repair window asks 50 coins and a plank (bought for a ruby); the repair
+	// shows its progress; then mining costs 20 coins and a pick, and taps collect the ore.
+	[Fact]
+	public void MineRepairStartCollect()
+	{
+		NewFarm();
+		EntityMine mine = First<EntityMine>("mine");
+		string shown = Farm.Do("tap mine", "wait 1", "screen");
+		Assert.Contains("MineCoins: 50", shown);
+		Assert.Contains("MineItemCount: 0/1", shown);
+		Assert.Contains("MineItemCount: 1/1", Farm.Do("tap MineItemBuy", "wait 1", "screen"));
+		Farm.Do("tap MineOk", "wait 1");
+		Assert.Equal("repair", mine.currentState.name);
+		Assert.Equal(100, PlayerItems.itemCount("coin"));
+		Assert.Equal(9, PlayerItems.itemCount("ruby"));
+		Assert.Contains("ProgressName: Repair", Farm.Do("tap mine", "wait 1", "screen"));
+		Farm.Do("key Escape", "wait 600");
+		Assert.Equal("idle", mine.currentState.name);
+		Assert.Contains("MineTime: 30:00", Farm.Do("tap mine", "wait 1", "screen"));
+		Farm.Do("tap MineOk", "wait 1802");
+		Assert.Equal(1, PlayerItems.itemCount("icon_pick"));
+		Assert.True(mine.IsReadyForDrop(DropType.TABLE));
+		Farm.Do("tap mine", "wait 1");
+		Assert.InRange(PlayerItems.itemCount("stone"), 1, 2);
+	}
+
+	[Fact]
+	public void FruitTreeHarvest()
+	{
+		NewFarm();
+		Assert.All(PlayerEntities.getEnteties("apple_fruit"), f => Assert.Equal(PlaintState.READY, f.ActionState()));
+		// a tap on a fruit shows the basket; dragged onto the fruit it picks it
+		Farm.Do("tap apple_fruit", "wait 1", "drag \"SeedItem(Clone)\" apple_fruit", "wait 1");
+		Assert.Equal(1, PlayerItems.itemCount("apple"));
+		// the tree can drop 6 fruits: a new one grows in the picked one's place
+		Farm.Do("wait 2");
+		EntityBase[] fruits = PlayerEntities.getEnteties("apple_fruit");
+		Assert.Equal(3, fruits.Length);
+		Assert.Equal(1, fruits.Count(f => f.ActionState() == PlaintState.GROW));
+	}
+
+	// The seed menu through typed commands: a tap on an empty bed shows the seeds, the first (wheat)
+	// dragged onto the bed plants it; a tap on the growing bed shows its progress, whose speed-up costs a
+	// ruby; the basket dragged onto the ripe bed harvests it.
+	[Fact]
+	public void SeedMenuPlantSpeedUpHarvest()
+	{
+		NewFarm();
+		EntityGardenBed bed = First<EntityGardenBed>("garden_bed");
+		Assert.Contains("SeedItemCount: 5", Farm.Do("tap garden_bed", "wait 1", "screen"));
+		Farm.Do("drag \"SeedItem(Clone)\" garden_bed", "wait 1");
+		Assert.Equal("wheat", bed.currentState.name);
+		Assert.Equal(4, PlayerItems.itemCount("wheat"));
+		string progress = Farm.Do("tap garden_bed", "wait 1", "screen");
+		Assert.Contains("ProgressName: Wheat", progress);
+		Assert.Contains("ProgressCost: 1", progress);
+		Farm.Do("tap ProgressSpeedUp", "wait 2");
+		Assert.Equal(9, PlayerItems.itemCount("ruby"));
+		Farm.Do("tap garden_bed", "wait 1", "drag \"SeedItem(Clone)\" garden_bed", "wait 1");
+		Assert.Equal("idle", bed.currentState.name);
+		Assert.Equal(6, PlayerItems.itemCount("wheat"));
+	}
+
+	// The bakery's menu: an extra slot bought for rubies, a recipe dragged onto the bakery, its free
+	// speed-up, and a tap on the bakery collects the tray.
+	[Fact]
+	public void FactoryMenuSlotBoostTray()
+	{
+		NewFarm();
+		EntityFactory bakery = First<EntityFactory>("bakery");
+		Assert.Contains("ProductionSlotPrice: 10", Farm.Do("tap bakery", "wait 1", "screen"));
+		Assert.Contains("ProductionSlotPrice: 20", Farm.Do("tap ProductionSlotBuy", "wait 1", "screen"));
+		Assert.Equal(3, bakery.stackSlotAvail);
+		Assert.Equal(0, PlayerItems.itemCount("ruby"));
+		string shown = Farm.Do("drag \"SeedItem(Clone)\" bakery", "wait 1", "screen");
+		Assert.Contains("ProductionBoostPrice: Free", shown);
+		Assert.Equal("batton", bakery.currentState.name);
+		Assert.Equal(3, PlayerItems.itemCount("wheat"));
+		Farm.Do("tap ProductionSpeedUp", "wait 2", "key Escape", "wait 1");
+		Assert.Equal("idle", bakery.currentState.name);
+		Farm.Do("tap bakery", "wait 1");
+		Assert.Equal(6, PlayerItems.itemCount("batton"));
+	}
+
+	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby and bought.
+	[Fact]
+	public void BuyMissingResourcesWithRubies()
+	{
+		NewFarm();
+		Farm.Do("tap bakery", "wait 1", "drag \"SeedItem(Clone)\" bakery", "wait 1", "drag \"SeedItem(Clone)\" bakery", "wait 1");
+		string shown = Farm.Do("drag \"SeedItem(Clone)\" bakery", "wait 1", "screen");
+		Assert.Contains("NeedComment: Not enough ingredients. Buy them for rubies?", shown);
+		Assert.Contains("NeedPrice: 1", shown);
+		Assert.Contains("NeedItemCount: 1", shown);
+		Farm.Do("tap NeedBuy", "wait 1");
+		Assert.Equal(9, PlayerItems.itemCount("ruby"));
+		Assert.Equal(2, PlayerItems.itemCount("wheat"));
+	}
+
+	// A full storage: clearing the rock opens the extend window; the missing materials are bought
+	// for rubies one by one and the storage grows to 100.
+	[Fact]
+	public void FullStorageExtendedWithRubies()
+	{
+		NewFarm(StarterPack.Replace("\"egg\",\"count\":6", "\"egg\",\"count\":50").Replace("\"ruby\",\"count\":10", "\"ruby\",\"count\":60"));
+		string shown = Farm.Do("tap rock", "wait 1", "drag \"SeedItem(Clone)\" rock", "wait 1", "screen");
+		Assert.Contains("ExtendCapacity: Storage: 75 / 75", shown);
+		Assert.Contains("ExtendItemPrice: 40", shown);
+		Assert.NotNull(PlayerEntities.getEnteties("rock"));
+		shown = Farm.Do("tap ExtendItemBuy", "wait 1", "tap ExtendItemBuy", "wait 1", "tap ExtendItemBuy", "wait 1", "screen");
+		Assert.Equal(3, shown.Split("ExtendItemCount: ").Length - 1);
+		Assert.DoesNotContain("ExtendItemPrice", shown);
+		Assert.Equal(9, PlayerItems.itemCount("ruby"));
+		Assert.Contains("storeLabel: Storage: 75 / 100", Farm.Do("tap ExtendUp", "wait 1", "screen"));
+		Assert.Equal(100, EntityStorage.capacity);
+	}
+
+	// The last 2 wheat into the bakery: a warning first; "no" keeps them, "ok" uses them.
+	[Fact]
+	public void LastSeedWarning()
+	{
+		NewFarm(StarterPack.Replace("\"wheat\",\"count\":5", "\"wheat\",\"count\":2"));
+		EntityFactory bakery = First<EntityFactory>("bakery");
+		Farm.Do("tap bakery", "wait 1", "drag \"SeedItem(Clone)\" bakery", "wait 1");
+		Assert.True(UIManager.Instance.GetWindow<UILastSeed>().IsOpened);
+		Farm.Do("tap LastSeedNo", "wait 1");
+		Assert.False(UIManager.Instance.GetWindow<UILastSeed>().IsOpened);
+		Assert.Equal(2, PlayerItems.itemCount("wheat"));
+		Farm.Do("tap bakery", "wait 1", "drag \"SeedItem(Clone)\" bakery", "wait 1", "tap LastSeedOk", "wait 1");
+		Assert.Equal(0, PlayerItems.itemCount("wheat"));
+		Assert.Equal("batton", bakery.currentState.name);
+	}
+
+	// The storage window by category: products first, the seed and tool tabs.
+	[Fact]
+	public void StorageWindowTabs()
+	{
+		NewFarm();
+		Assert.Contains("storeLabel: Storage: 31 / 75", Farm.Do("tap storage", "wait 1", "screen"));
+		Assert.Equal("count: 4;count: 5", Counts(Farm.Do("tap TabSEED", "wait 1", "screen")));
+		Assert.Equal("count: 1;count: 2;count: 2;count: 2", Counts(Farm.Do("tap TabTOOL", "wait 1", "screen")));
+	}
+
+	static string Counts(string screen)
+	{
+		return string.Join(";", screen.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("count: ")));
+	}
+
+	// The flower bush in the town: a tap shows it blooming; it yields roses again until its drop count is
+	// spent, then dies and is cleared with a shovel.
+	[Fact]
+	public void FlowerBushYieldsDiesCleared()
+	{
+		NewFarm();
+		EntityFlowerBush bush = Commands.Find("town_flowers", TextWriter.Null).GetComponent<EntityFlowerBush>();
+		Assert.Contains("ProgressName: Blooming", Farm.Do("tap town_flowers", "wait 1", "screen"));
+		Farm.Do("key Escape", "wait 601");
+		Assert.Equal(PlaintState.READY, bush.ActionState());
+		bush.harvest();
+		int roses = PlayerItems.itemCount("rose");
+		Assert.InRange(roses, 1, 2);
+		Assert.Equal(PlaintState.GROW, bush.ActionState());
+		Farm.Do("wait 601");
+		bush.harvest();
+		Assert.True(PlayerItems.itemCount("rose") > roses);
+		Assert.Equal("dead", bush.currentState.name);
+		bush.harvest();
+		Assert.Equal(1, PlayerItems.itemCount("icon_shovel"));
+		Farm.Do("wait 3");
+		Assert.Null(Commands.Find("town_flowers", TextWriter.Null));
+	}
+
+	// A bakery arriving as a construction box: a tap shows the building's progress; when built, a tap
+	// opens the box and the next one the bakery's menu.
+	[Fact]
+	public void ConstructionBoxBuildsAndOpens()
+	{
+		string start = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile", "user_entities.txt"));
+		NewFarm(entities: start.Replace("\"asset\":\"bakery\",\"ID\":5,\"x\":1,\"y\":0,\"z\":3.5,\"state\":\"idle\",\"timer\":\"-1\"",
+			"\"asset\":\"bakery\",\"ID\":5,\"x\":1,\"y\":0,\"z\":3.5,\"state\":\"build\",\"timer\":\"-60\""));
+		EntityFactory bakery = First<EntityFactory>("bakery");
+		Assert.Equal("build", bakery.currentState.name);
+		string shown = Farm.Do("tap bakery", "wait 1", "screen");
+		Assert.Contains("ProgressName: Construction", shown);
+		Assert.Contains("ProgressCost: Free", shown);
+		Farm.Do("key Escape", "wait 61");
+		Assert.Equal("repaired", bakery.currentState.name);
+		Farm.Do("tap bakery", "wait 1");
+		Assert.Equal("idle", bakery.currentState.name);
+		Assert.Contains("ProductionLabel: Bakery", Farm.Do("tap bakery", "wait 1", "screen"));
+	}
+
+	// A clicker collectible comes to the farm within a minute; a tap gives its drops and counts it.
+	[Fact]
+	public void ClickerCollectible()
+	{
+		NewFarm(clickers: true);
+		Farm.Do("wait 61");
+		Assert.NotNull(Commands.Find("butterfly", TextWriter.Null));
+		Farm.Do("tap butterfly", "wait 1");
+		Assert.InRange(PlayerItems.itemCount("coin"), 151, 153);
+		Assert.InRange(Player.instance.experience, 301, 302);
+		Assert.Equal(1, ClickerQuest.instance.clickers[0].currentCount);
+		Assert.Null(Commands.Find("butterfly", TextWriter.Null));
+	}
+}

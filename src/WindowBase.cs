@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Base of every window. A window is a child of UIManager, inactive while closed: Open activates
 /// it, asks TryOpen and hands it to UIManager (which closes the others and places the back);
-/// Close asks TryClose (unless forced), runs OnClose and deactivates it.
+/// Close asks TryClose (unless forced), runs OnClose and deactivates it a frame later.
 /// </summary>
 public class WindowBase : GUIElementBase
 {
@@ -71,9 +71,20 @@ public class WindowBase : GUIElementBase
 		}
 		IsOpened = false;
 		OnClose();
-		gameObject.SetActive(false);
 		UIManager.Instance.WindowClosed(this);
+		// deactivated a frame later, so what the window started as it closed (a buy action) still runs
+		UIManager.Instance.StartCoroutine(Deactivate());
 		return true;
+	}
+
+	private System.Collections.IEnumerator Deactivate()
+	{
+		yield return null;
+		yield return new WaitForEndOfFrame();
+		if (!IsOpened)
+		{
+			gameObject.SetActive(false);
+		}
 	}
 
 	public virtual void OnOpen()

@@ -245,7 +245,8 @@ public class FarmingTests
 		Assert.Equal(6, PlayerItems.itemCount("batton"));
 	}
 
-	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby and bought.
+	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby, bought, and the job
+// queued.
 	[Fact]
 	public void BuyMissingResourcesWithRubies()
 	{
@@ -258,6 +259,11 @@ public class FarmingTests
 		Farm.Do("tap NeedBuy", "wait 1");
 		Assert.Equal(9, PlayerItems.itemCount("ruby"));
 		Assert.Equal(2, PlayerItems.itemCount("wheat"));
+		// the job goes on once bought: the last 2 wheat ask for a confirmation first
+		Assert.True(UIManager.Instance.GetWindow<UILastSeed>().IsOpened);
+		Farm.Do("tap LastSeedOk", "wait 1");
+		Assert.Equal(0, PlayerItems.itemCount("wheat"));
+		Assert.Equal(new[] { "batton", "batton" }, First<EntityFactory>("bakery").jobStack.ToArray());
 	}
 
 	// A full storage: clearing the rock opens the extend window; the missing materials are bought

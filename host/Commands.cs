@@ -2,9 +2,10 @@
 //   tap NAME, hold NAME, drag NAME TARGET, wait SECONDS, screen, key KEY (a key pressed for a frame,
 //   e.g. key Escape), quit.
 // NAME is an object's name or the end of its path ("Parent/Child"), in double quotes if it has spaces;
-// active objects are found first. A world object is pressed with the mouse at its screen point, so
-// the game's own input code sees it; a UI object (one with a RectTransform) gets the pointer and drag
-// handlers and Button.onClick, as Unity's event system would call them. `hold` keeps the button down
+// active objects are found first; NAME#2 is the second active one of that name (e.g. list tiles).
+// A world object is pressed with the mouse at its screen point, so the game's own input code sees it;
+// a UI object (one with a RectTransform) gets the pointer and drag handlers and Button.onClick, as
+// Unity's event system would call them. `hold` keeps the button down
 // until the next command that presses (or `drag`, which drags from there).
 using System;
 using System.Collections.Generic;
@@ -100,11 +101,14 @@ public static class Commands
 	public static GameObject Find(string path, TextWriter output)
 	{
 		GameObject inactive = null;
+		int hash = path.LastIndexOf('#'), skip;
+		skip = hash > 0 && int.TryParse(path.Substring(hash + 1), out skip) ? skip - 1 : 0;
+		path = skip > 0 || hash > 0 && path.Substring(hash + 1) == "1" ? path.Substring(0, hash) : path;
 		foreach (GameObject go in EngineHost.AllObjects)
 		{
 			if (EndsPath(go.transform, path))
 			{
-				if (go.activeInHierarchy)
+				if (go.activeInHierarchy && skip-- == 0)
 				{
 					return go;
 				}

@@ -169,7 +169,7 @@ public class UINeedResources : WindowBase
     #region ROOM
     public void initRoom(EntityBase ent, EntityBase dockState, Action acceptAction)
     {
-        onBuyAction = acceptAction;
+        onBuyAction = () => { dockState.stackSlotAvail++; acceptAction(); };
         addItems = false;
         Label.text = Language.GetValue("NAROOM");
         ButLabel.text = Language.GetValue("ROOMBUTTON");

@@ -149,6 +149,23 @@ public class FarmingTests
 		Assert.Equal("hungry", chicken.currentState.name);
 	}
 
+	// The coop holds 3: a third chicken from the shop moves in, a fourth asks for a place, bought
+	// with rubies, and moves in.
+	[Fact]
+	public void FullYardRoomBoughtWithRubies()
+	{
+		NewFarm();
+		EntityYard coop = First<EntityYard>("coop");
+		Farm.Do("tap shopButton", "tap AnimalTab", "drag ShopItem(Clone)#2 coop", "wait 1");
+		Assert.Equal(3, coop.items.Count);
+		string offer = Farm.Do("tap shopButton", "tap AnimalTab", "drag ShopItem(Clone)#2 coop", "wait 1", "screen");
+		Assert.Contains("NeedPrice: 10", offer);
+		Farm.Do("tap NeedBuy", "wait 1");
+		Assert.Equal(4, coop.items.Count);
+		Assert.Equal(0, PlayerItems.itemCount("ruby"));
+		Assert.Equal(110, PlayerItems.itemCount("coin"));
+	}
+
 	[Fact]
 	public void GarbageClearedWithTool()
 	{

@@ -9,7 +9,6 @@ public enum EntityTypes
 	YARD,
 	PADDOCK,
 	DEADPLANT,
-	PLANT,
 	FACTORY,
 	MINE,
 	STORAGE,

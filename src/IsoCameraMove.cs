@@ -35,12 +35,6 @@ public class IsoCameraMove : MonoBehaviour
 		if (go) Go(go, go.transform.position, needShowMenu, pMoving);
 	}
 
-	public static void SetTarget(ITexturedObject pObject, bool needShowMenu, bool pMoving)
-	{
-		Component c = pObject as Component;
-		if (c) SetTarget(c.gameObject, needShowMenu, pMoving);
-	}
-
 	public static void follow(GameObject go)
 	{
 		if (instance) instance.followed = go;

@@ -11,7 +11,7 @@ using Mimenia.SDK.Networking;
 public class Profile
 {
 	public static Profile instance = new Profile();
-	public static string[] keys = { "entities", "store", "terrains", "sections", "items", "FB", "Friends", "quests", "profile", "story", "flowers", "achieves", "festival", "home", "lang", "mobs" };
+	public static string[] keys = { "entities", "store", "terrains", "sections", "items", "FB", "Friends", "quests", "profile", "story", "flowers", "achieves", "festival", "home", "lang", "mobs", "cq" };
 	public static bool loaded;
 	public static bool MyFarm = true;
 	public static Friend curFriend;
@@ -62,6 +62,7 @@ public class Profile
 		data["home"] = EntityHome.Instance != null ? EntityHome.Instance.Serialize().print() : EntityHome.SerializedData;
 		data["lang"] = Language.CurrentLanguage.ToString();
 		data["mobs"] = FarmMobs.Serialized;
+		data["cq"] = ClickerQuest.Serialize();
 
 		var form = new WWWForm();
 		foreach (KeyValuePair<string, string> pair in data)

@@ -33,7 +33,7 @@ public class UIWharf : WindowBase
     private void OnTouristClick(EntityBase myEntity)
     {
         if ((Object) myEntity != (Object) null)
-            IsoCameraMove.SetTarget(myEntity.texturedObject.GetComponent<ITexturedObject>(), true, false);
+            IsoCameraMove.SetTarget(myEntity.texturedObject, true, false);
         this.Close(false);
     }
 

@@ -36,17 +36,12 @@ public class WindowBase : GUIElementBase
 		return true;
 	}
 
-	public virtual bool Open()
-	{
-		return DoOpen();
-	}
-
 	public virtual bool Open(EntityBase es)
 	{
-		return DoOpen();
+		return Open();
 	}
 
-	private bool DoOpen()
+	public virtual bool Open()
 	{
 		if (!TryOpen())
 		{

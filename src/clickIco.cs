@@ -12,6 +12,7 @@ public class clickIco : MonoBehaviour
 		gameObject.SetActive(false);
 		Effects.Spawn("magic", transform.position, 0f);
 		pFactory.AnimateClick();
+		Profile.curFriend.clicked.Add(pFactory.ID);
 		Profile.curFriend.clickLost();
 	}
 }

@@ -19,10 +19,5 @@ namespace B83.ExpressionParser
 		{
 			return new ExpressionParser().Parse( aExpression );
 		}
-
-		public override string ToString()
-		{
-			return ExpressionTree.ToString();
-		}
 	}
 }

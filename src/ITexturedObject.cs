@@ -1,4 +1,0 @@
-/// <summary>An object the camera can be sent to by its textured part.</summary>
-public interface ITexturedObject
-{
-}

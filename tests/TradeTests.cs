@@ -177,13 +177,6 @@ public class TradeTests
 		Town(100, 10, 20, "[]", "{\"asset\":\"fountain\",\"ID\":50,\"x\":4.25,\"y\":0,\"z\":2.25}");
 		// the decor shows the view named after it
 		Assert.Equal("fountain", PlayerEntities.getEnteties("fountain")[0].currentState.name);
-		// the casino's free spin comes back a day after it is used
-		Assert.True(EntityCasino.IsFreeGame);
-		EntityCasino.IsFreeGame = false;
-		Farm.Do("wait 86399");
-		Assert.False(EntityCasino.IsFreeGame);
-		Farm.Do("wait 2");
-		Assert.True(EntityCasino.IsFreeGame);
 		// home opens the achievements; the citizen shows its wish
 		UIManager.Instance.CloseAllWindows(true);
 		Farm.Do("tap home", "wait 1");
@@ -191,6 +184,13 @@ public class TradeTests
 		UIManager.Instance.CloseAllWindows(true);
 		Farm.Do("tap citizen", "wait 1");
 		Assert.True(UIManager.Instance.GetWindow<UIMobs>().IsOpened);
+		// the casino's free spin comes back a day after it is used
+		Assert.True(EntityCasino.IsFreeGame);
+		EntityCasino.IsFreeGame = false;
+		Farm.Do("wait 86399");
+		Assert.False(EntityCasino.IsFreeGame);
+		Farm.Do("wait 2");
+		Assert.True(EntityCasino.IsFreeGame);
 	}
 
 	[Fact]

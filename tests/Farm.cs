@@ -12,7 +12,8 @@ public static class Farm
 	static GameServer server;
 	public static string Save;
 
-	// A new player unless the save folder of an earlier start is given; a player profile text
+	// The same random draws each time, so a test sees the same farm. A new player unless the save
+	// folder of an earlier start is given; a player profile text
 	// (user_profile) makes the new farm's player that one (e.g. past the tutorial).
 	public static void Start(string save = null, string profile = null)
 	{
@@ -26,6 +27,7 @@ public static class Farm
 				File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
 			File.WriteAllText(Path.Combine(folder, "user_profile.txt"), profile);
 		}
+		UnityEngine.Random.InitState(1);
 		server = Program.Boot(Save, null);
 	}
 

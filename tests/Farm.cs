@@ -12,21 +12,33 @@ public static class Farm
 	static GameServer server;
 	public static string Save;
 
+	public static string NewSave()
+	{
+		return Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
+	}
+
+	// A player's farm on the server stand-in (SAVE/server/PLAYER): the starting farm with the given
+	// texts put over its files (user_KEY.txt); gives the folder.
+	public static string MakeFarm(string save, string player, params (string key, string text)[] files)
+	{
+		string folder = Path.Combine(save, "server", player);
+		Directory.CreateDirectory(folder);
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
+			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+		foreach (var file in files)
+			File.WriteAllText(Path.Combine(folder, "user_" + file.key + ".txt"), file.text);
+		return folder;
+	}
+
 	// The same random draws each time, so a test sees the same farm. A new player unless the save
-	// folder of an earlier start is given; a player profile text
-	// (user_profile) makes the new farm's player that one (e.g. past the tutorial).
+	// folder of an earlier start is given; a player profile text (user_profile) makes the new farm's
+	// player that one (e.g. past the tutorial).
 	public static void Start(string save = null, string profile = null)
 	{
 		if (server != null) server.Dispose();
-		Save = save ?? Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
+		Save = save ?? NewSave();
 		if (profile != null)
-		{
-			string folder = Path.Combine(Save, "server", "local-player");
-			Directory.CreateDirectory(folder);
-			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
-				File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
-			File.WriteAllText(Path.Combine(folder, "user_profile.txt"), profile);
-		}
+			MakeFarm(Save, "local-player", ("profile", profile));
 		UnityEngine.Random.InitState(1);
 		server = Program.Boot(Save, null);
 	}

@@ -25,13 +25,8 @@ public class FarmingTests
 	// (clickers: false keeps clicker collectibles, which come every minute, from catching the taps)
 	static void NewFarm(string items = StarterPack, string entities = null, bool clickers = false)
 	{
-		string save = Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
-		string folder = Path.Combine(save, "server", "local-player");
-		Directory.CreateDirectory(folder);
-		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
-			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-		File.WriteAllText(Path.Combine(folder, "user_profile.txt"), "{\"experience\":300,\"level\":5}");
-		File.WriteAllText(Path.Combine(folder, "user_items.txt"), items);
+		string save = Farm.NewSave();
+		string folder = Farm.MakeFarm(save, "local-player", ("profile", "{\"experience\":300,\"level\":5}"), ("items", items));
 		if (entities != null)
 			File.WriteAllText(Path.Combine(folder, "user_entities.txt"), entities);
 		Farm.Start(save);

@@ -13,13 +13,10 @@ public class ShopTests
 	// then the first bed grows wheat for another 100 s).
 	static void MakeFarm(int coins, int experience = 250, string tray = null)
 	{
-		string save = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
-		string folder = Path.Combine(save, "server", "local-player");
-		Directory.CreateDirectory(folder);
-		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
-			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-		File.WriteAllText(Path.Combine(folder, "user_profile.txt"), "{\"experience\":" + experience + ",\"level\":4,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}");
-		File.WriteAllText(Path.Combine(folder, "user_items.txt"), "[{\"type\":\"coin\",\"count\":" + coins + "},{\"type\":\"ruby\",\"count\":10}]");
+		string save = Farm.NewSave();
+		string folder = Farm.MakeFarm(save, "local-player",
+			("profile", "{\"experience\":" + experience + ",\"level\":4,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}"),
+			("items", "[{\"type\":\"coin\",\"count\":" + coins + "},{\"type\":\"ruby\",\"count\":10}]"));
 		if (tray != null)
 		{
 			string entities = Path.Combine(folder, "user_entities.txt");

@@ -18,24 +18,11 @@ public class SocialTests
 		File.WriteAllText(file, text);
 	}
 
-	// A farm on the server stand-in: the starting farm with the given profile.
-	static void MakeFarm(string save, string id, string profile)
-	{
-		string folder = Path.Combine(save, "server", id);
-		Directory.CreateDirectory(folder);
-		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
-		{
-			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-		}
-		Write(Path.Combine(folder, "user_profile.txt"), profile);
-	}
-
 	static void Returning(string bannerList = null)
 	{
-		string save = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
-		MakeFarm(save, "local-player", "{\"experience\":300,\"level\":5,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}");
-		Write(Path.Combine(save, "server", "local-player", "user_Friends.txt"), "{\"stage\":1,\"list\":[]}");
-		Write(Path.Combine(save, "server", "local-player", "user_items.txt"), "[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10}]");
+		string save = Farm.NewSave();
+		Farm.MakeFarm(save, "local-player", ("profile", "{\"experience\":300,\"level\":5,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}"),
+			("Friends", "{\"stage\":1,\"list\":[]}"), ("items", "[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10}]"));
 		if (bannerList != null)
 		{
 			Write(Path.Combine(save, "server", "banners.txt"), bannerList);
@@ -80,7 +67,7 @@ public class SocialTests
 		Returning();
 		// Anna's farm: a storage and one garden bed; her picture is on the server too. The friends
 		// list names her (with the picture's address on this start's server) and Bob, still level 1.
-		MakeFarm(Farm.Save, "anna", "{\"experience\":200,\"level\":6}");
+		Farm.MakeFarm(Farm.Save, "anna", ("profile", "{\"experience\":200,\"level\":6}"));
 		string storage = "{\"asset\":\"storage\",\"ID\":1,\"x\":0.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"}";
 		Write(Path.Combine(Server, "anna", "user_entities.txt"), "[" + storage + ",{\"asset\":\"garden_bed\",\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"}]");
 		Write(Path.Combine(Server, "anna", "user_store.txt"), storage);

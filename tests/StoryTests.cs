@@ -13,11 +13,9 @@ public class StoryTests
 	// with 100 coins, 10 rubies and 5 wheat.
 	static void StartPlayer(string profile)
 	{
-		string save = Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
-		string folder = Path.Combine(save, "server", "local-player");
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, "user_items.txt"), "[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10},{\"type\":\"wheat\",\"count\":5}]");
-		Farm.Start(save, profile);
+		string save = Farm.NewSave();
+		Farm.MakeFarm(save, "local-player", ("profile", profile), ("items", "[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10},{\"type\":\"wheat\",\"count\":5}]"));
+		Farm.Start(save);
 	}
 
 	// Gains of an item from a bed, as a harvest gives them (counted by quests and achievements).

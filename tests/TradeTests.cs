@@ -19,22 +19,16 @@ public class TradeTests
 	// entities with the one given added.
 	static void Town(int coins, int rubies, int goods, string board = "[]", string entity = null)
 	{
-		string save = Path.Combine(Path.GetTempPath(), "trade-" + Guid.NewGuid().ToString("N"));
-		string player = Path.Combine(save, "server", "local-player");
-		Directory.CreateDirectory(player);
-		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile")))
-			File.Copy(file, Path.Combine(player, Path.GetFileName(file)));
-		File.WriteAllText(Path.Combine(player, "user_profile.txt"), "{\"experience\":700,\"level\":7,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}");
+		string save = Farm.NewSave();
 		string items = "{\"type\":\"coin\",\"count\":" + coins + "},{\"type\":\"ruby\",\"count\":" + rubies + "}";
 		items += goods > 0 ? string.Concat(Goods.Split(',').Select(x => ",{\"type\":\"" + x + "\",\"count\":" + goods + "}")) : ",{\"type\":\"egg\",\"count\":6}";
-		File.WriteAllText(Path.Combine(player, "user_items.txt"), "[" + items + "]");
-		File.WriteAllText(Path.Combine(player, "user_quests.txt"), board);
+		string player = Farm.MakeFarm(save, "local-player", ("profile", "{\"experience\":700,\"level\":7,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}"),
+			("items", "[" + items + "]"), ("quests", board), ("festival", "{\"last\":\"" + DateTime.Now.AddDays(-2).ToBinary() + "\"}"));
 		if (entity != null)
 		{
 			string entities = File.ReadAllText(Path.Combine(player, "user_entities.txt")).TrimEnd();
 			File.WriteAllText(Path.Combine(player, "user_entities.txt"), entities.Substring(0, entities.Length - 1) + "," + entity + "]");
 		}
-		File.WriteAllText(Path.Combine(player, "user_festival.txt"), "{\"last\":\"" + DateTime.Now.AddDays(-2).ToBinary() + "\"}");
 		Farm.Start(save);
 	}
 

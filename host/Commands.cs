@@ -5,8 +5,8 @@
 // active objects are found first; NAME#2 is the second active one of that name (e.g. list tiles).
 // A world object is pressed with the mouse at its screen point, so the game's own input code sees it;
 // a UI object (one with a RectTransform) gets the pointer and drag handlers and Button.onClick, as
-// Unity's event system would call them. `hold` keeps the button down
-// until the next command that presses (or `drag`, which drags from there).
+// Unity's event system would call them. `hold` keeps the button down until the next command that
+// presses (or `drag`, which drags from there).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -101,9 +101,12 @@ public static class Commands
 	public static GameObject Find(string path, TextWriter output)
 	{
 		GameObject inactive = null;
-		int hash = path.LastIndexOf('#'), skip;
-		skip = hash > 0 && int.TryParse(path.Substring(hash + 1), out skip) ? skip - 1 : 0;
-		path = skip > 0 || hash > 0 && path.Substring(hash + 1) == "1" ? path.Substring(0, hash) : path;
+		int hash = path.LastIndexOf('#'), number, skip = 0;
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out number))
+		{
+			skip = number - 1;
+			path = path.Substring(0, hash);
+		}
 		foreach (GameObject go in EngineHost.AllObjects)
 		{
 			if (EndsPath(go.transform, path))
@@ -308,7 +311,6 @@ public static class Commands
 		}
 	}
 
-	// Every enabled Text on an active object, under the name of its top-level object.
 	// The texts on screen, under the open window (or the top-level object) that shows them.
 	static void PrintScreen(TextWriter output)
 	{

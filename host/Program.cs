@@ -21,7 +21,7 @@ public static class Program
 					return 0;
 				}
 			}
-			EngineHost.Quit();
+			Commands.Execute("quit", Console.Out);
 			return 0;
 		}
 	}

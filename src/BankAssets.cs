@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 /// <summary>
-/// The bank products, read from Resources/bank.txt: a title line, then one product a line with the
+/// The bank products, read from the "bank" table: a title line, then one product a line with the
 /// tab-separated columns tag, page, item, count, price, OkPrice, exPrice, bonusInside, icon and
 /// bonuses (name:count pairs joined by commas).
 /// </summary>
@@ -18,8 +17,8 @@ public static class BankAssets
 	private static List<virtualGood> Load()
 	{
 		var goods = new List<virtualGood>();
-		string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "bank.txt"));
-		for (int i = 1; i < lines.Length; i++)
+		List<string> lines = Tables.GetTable("bank").lines;
+		for (int i = 1; i < lines.Count; i++)
 		{
 			string[] cells = lines[i].Split('\t');
 			if (cells.Length < 10)

@@ -2,11 +2,10 @@ namespace Mimenia.SDK.Achievements
 {
 	using System;
 	using System.Collections.Generic;
-	using System.IO;
 	using UnityEngine;
 
 	/// <summary>
-	/// Holds the achievements listed in Resources/achievements.txt (name, event, then the targets,
+	/// Holds the achievements listed in the "achievements" table (name, event, then the targets,
 	/// experience and ruby rewards of each level as comma lists) and counts their progress from the
 	/// game's events: "QUEST" for delivered orders, "MOB" for served visitors, "TOURIST" for served
 	/// tourists, any other event name for that item gained.
@@ -21,9 +20,9 @@ namespace Mimenia.SDK.Achievements
 
 		public AchievementManager()
 		{
-			string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "achievements.txt"));
+			List<string> lines = Tables.GetTable("achievements").lines;
 			AppearLevel = int.Parse(lines[0].Split('\t')[1]);
-			for (int i = 1; i < lines.Length; i++)
+			for (int i = 1; i < lines.Count; i++)
 			{
 				string[] cells = lines[i].Split('\t');
 				if (cells.Length < 5)

@@ -311,12 +311,18 @@ public static class Commands
 		}
 	}
 
-	// The texts on screen, under the open window (or the top-level object) that shows them.
+	// The open windows and the texts on screen, under the window (or the top-level object) that shows them.
 	static void PrintScreen(TextWriter output)
 	{
 		string shown = null;
 		foreach (GameObject go in EngineHost.AllObjects)
 		{
+			WindowBase window = go.GetComponent<WindowBase>();
+			if (window != null && window.IsOpened && go.activeInHierarchy && go.name != shown)
+			{
+				shown = go.name;
+				output.WriteLine("window " + shown);
+			}
 			Text text = go.GetComponent<Text>();
 			if (text == null || !text.enabled || !go.activeInHierarchy || string.IsNullOrEmpty(text.text))
 			{

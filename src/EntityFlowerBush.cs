@@ -31,6 +31,10 @@ public class EntityFlowerBush : EntityBase
 		base.Awake();
 		WhoAmI = EntityTypes.FlowerBush;
 		currentState = null;
+	}
+
+	private void Start()
+	{
 		if (Profile.loaded)
 		{
 			lounch(false);

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // The farming jobs on the starting farm (src/Resources/StartProfile: storage, three garden beds,
-// bakery, coop with two chickens, broken mine, apple tree with ripe fruits, rock, stump; a flower
-// bush in the town) of a player past the tutorial, mostly through typed commands.
+// bakery, coop with two chickens, broken mine, apple tree with ripe fruits, rock, stump) of a player
+// past the tutorial, mostly through typed commands.
 public class FarmingTests
 {
 	static T First<T>(string name) where T : EntityBase
@@ -327,28 +327,28 @@ public class FarmingTests
 		return string.Join(";", screen.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("count: ")));
 	}
 
-	// The flower bush in the town: a tap shows it blooming; it yields roses again until its drop count is
-	// spent, then dies and is cleared with a shovel.
+	// A flower bush on the farm, loaded with the profile: a tap shows the basket, dragged onto the bush
+	// it picks roses; the bush blooms again until its drop count is spent, then dies; with no shovel to
+	// clear it, the missing-resources window buys one for rubies and the bush is cleared.
 	[Fact]
 	public void FlowerBushYieldsDiesCleared()
 	{
-		NewFarm();
-		EntityFlowerBush bush = Commands.Find("town_flowers", TextWriter.Null).GetComponent<EntityFlowerBush>();
-		Assert.Contains("ProgressName: Blooming", Farm.Do("tap town_flowers", "wait 1", "screen"));
-		Farm.Do("key Escape", "wait 601");
-		Assert.Equal(PlaintState.READY, bush.ActionState());
-		bush.harvest();
-		int roses = PlayerItems.itemCount("rose");
-		Assert.InRange(roses, 1, 2);
-		Assert.Equal(PlaintState.GROW, bush.ActionState());
-		Farm.Do("wait 601");
-		bush.harvest();
-		Assert.True(PlayerItems.itemCount("rose") > roses);
-		Assert.Equal("dead", bush.currentState.name);
-		bush.harvest();
-		Assert.Equal(1, PlayerItems.itemCount("icon_shovel"));
-		Farm.Do("wait 3");
-		Assert.Null(Commands.Find("town_flowers", TextWriter.Null));
+		string start = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile", "user_entities.txt"));
+		NewFarm("[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10}]", start.Substring(0, start.LastIndexOf(']'))
+			+ ",{\"asset\":\"flower_bush\",\"ID\":14,\"x\":3.75,\"y\":0,\"z\":0.75,\"state\":\"flower\",\"timer\":\"-1\"}]");
+		Assert.Contains("window UISeed", Farm.Do("tap flower_bush", "wait 1", "screen"));
+		Farm.Do("drag \"SeedItem(Clone)\" flower_bush", "wait 1");
+		Assert.Equal(1, PlayerItems.itemCount("rose"));
+		Assert.Contains("ProgressName: Blooming", Farm.Do("tap flower_bush", "wait 1", "screen"));
+		Farm.Do("key Escape", "wait 601", "tap flower_bush", "wait 1", "drag \"SeedItem(Clone)\" flower_bush", "wait 1");
+		Assert.Equal(2, PlayerItems.itemCount("rose"));
+		Assert.Equal("dead", PlayerEntities.getEnteties("flower_bush")[0].currentState.name);
+		string shown = Farm.Do("tap flower_bush", "wait 1", "drag \"SeedItem(Clone)\" flower_bush", "wait 1", "screen");
+		Assert.Contains("window UINeedResources", shown);
+		Farm.Do("tap NeedBuy", "wait 3");
+		Assert.Null(PlayerEntities.getEnteties("flower_bush"));
+		Assert.Equal(0, PlayerItems.itemCount("icon_shovel"));
+		Assert.True(PlayerItems.itemCount("ruby") < 10);
 	}
 
 	// A bakery arriving as a construction box: a tap shows the building's progress; when built, a tap

@@ -50,6 +50,8 @@ public class EntityYard : EntityBase
         stop();
         base.LoadParameters(data);
         AttachToParent();
+        if (data.HasField("slotAvail"))
+            stackSlotAvail = (int)data.GetField("slotAvail").n;
     }
     
     public override JSONObject Serialize()
@@ -57,7 +59,9 @@ public class EntityYard : EntityBase
         if(shopItem != null && shopItem.name == name)
             return null;
         
-        return base.Serialize();
+        JSONObject data = base.Serialize();
+        data.AddField("slotAvail", stackSlotAvail);
+        return data;
     }
     
     public override bool revert

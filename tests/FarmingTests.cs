@@ -145,7 +145,7 @@ public class FarmingTests
 	}
 
 	// The coop holds 3: a third chicken from the shop moves in, a fourth asks for a place, bought
-	// with rubies, and moves in.
+	// with rubies, and moves in; the place is saved.
 	[Fact]
 	public void FullYardRoomBoughtWithRubies()
 	{
@@ -159,6 +159,9 @@ public class FarmingTests
 		Assert.Equal(4, coop.items.Count);
 		Assert.Equal(0, PlayerItems.itemCount("ruby"));
 		Assert.Equal(110, PlayerItems.itemCount("coin"));
+		// the bought place is kept: in the next run a fifth chicken asks for the fifth place
+		Farm.Do("quit");
+		Assert.Contains("NeedPrice: 20", Farm.Restart("tap shopButton\ntap AnimalTab\ndrag ShopItem(Clone)#2 coop\nwait 1\nscreen\n"));
 	}
 
 	[Fact]

@@ -203,7 +203,7 @@ public class FarmingTests
 	}
 
 	[Fact]
-	public void FruitTreeHarvest()
+	public void FruitTreeHarvestDiesCleared()
 	{
 		NewFarm();
 		Assert.All(PlayerEntities.getEnteties("apple_fruit"), f => Assert.Equal(PlaintState.READY, f.ActionState()));
@@ -215,6 +215,14 @@ public class FarmingTests
 		EntityBase[] fruits = PlayerEntities.getEnteties("apple_fruit");
 		Assert.Equal(3, fruits.Length);
 		Assert.Equal(1, fruits.Count(f => f.ActionState() == PlaintState.GROW));
+		// the other two, then the three grown again: the sixth spends the tree, which dies; the axe clears it
+		string pick = "tap apple_fruit\nwait 1\ndrag \"SeedItem(Clone)\" apple_fruit\nwait 1\n";
+		Farm.Do((pick + pick + "wait 901\n" + pick + pick + pick + "wait 3").Split('\n'));
+		Assert.Equal(6, PlayerItems.itemCount("apple"));
+		Assert.Equal("dead", First<EntityTree>("tree_apple").currentState.name);
+		Farm.Do("tap tree_apple", "wait 1", "drag \"SeedItem(Clone)\" tree_apple", "wait 5");
+		Assert.Null(PlayerEntities.getEnteties("tree_apple"));
+		Assert.Equal(0, PlayerItems.itemCount("icon_axe"));
 	}
 
 	// The seed menu through typed commands: a tap on an empty bed shows the seeds, the first (wheat)

@@ -1,6 +1,6 @@
 // The start's commands, one a line (DESIGN.md "The start"), for the start program and the tests:
-//   tap NAME, hold NAME, drag NAME TARGET, wait SECONDS, screen, key KEY (a key pressed for a frame,
-//   e.g. key Escape), quit.
+//   tap NAME, hold NAME, drag NAME TARGET (a NAME, or X,Z on the ground), wait SECONDS, screen,
+//   key KEY (a key pressed for a frame, e.g. key Escape), quit.
 // NAME is an object's name or the end of its path ("Parent/Child"), in double quotes if it has spaces;
 // active objects are found first; NAME#2 is the second active one of that name (e.g. list tiles).
 // A world object is pressed with the mouse at its screen point, so the game's own input code sees it;
@@ -55,7 +55,8 @@ public static class Commands
 		else if ((command == "tap" || command == "hold") && words.Count == 2 || command == "drag" && words.Count == 3)
 		{
 			GameObject target = Find(words[1], output);
-			GameObject to = words.Count == 3 ? Find(words[2], output) : target;
+			Vector3? point = words.Count == 3 ? GroundPoint(words[2]) : null;
+			GameObject to = words.Count == 3 && point == null ? Find(words[2], output) : target;
 			if (target != null && to != null)
 			{
 				if (command == "tap")
@@ -68,7 +69,7 @@ public static class Commands
 				}
 				else
 				{
-					Drag(target, to);
+					Drag(target, point ?? ScreenPoint(to));
 				}
 			}
 		}
@@ -208,11 +209,24 @@ public static class Commands
 		EngineHost.Run(0.1f);
 	}
 
+	// The screen point of the ground at "X,Z" (world coordinates), or null.
+	static Vector3? GroundPoint(string text)
+	{
+		string[] xz = text.Split(',');
+		float x, z;
+		if (xz.Length != 2 || !float.TryParse(xz[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			|| !float.TryParse(xz[1], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
+		{
+			return null;
+		}
+		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
+		return new Vector3(p.x, p.y, 0f);
+	}
+
 	// Presses on the object (or keeps holding it), moves to the target's screen point and lets go.
-	static void Drag(GameObject go, GameObject target)
+	static void Drag(GameObject go, Vector3 to)
 	{
 		Vector3 from = ScreenPoint(go);
-		Vector3 to = ScreenPoint(target);
 		bool ui = IsUI(go);
 		PointerEventData data = Pointer(go, from);
 		if (held != go)

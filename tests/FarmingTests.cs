@@ -362,24 +362,25 @@ public class FarmingTests
 		Assert.True(PlayerItems.itemCount("ruby") < 10);
 	}
 
-	// A bakery arriving as a construction box: a tap shows the building's progress; when built, a tap
-	// opens the box and the next one the bakery's menu.
+	// A food processor bought in the shop and placed on free ground arrives as a construction box: a tap
+	// shows the building's progress; when built, a tap opens the box and the next one its menu.
 	[Fact]
 	public void ConstructionBoxBuildsAndOpens()
 	{
-		string start = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile", "user_entities.txt"));
-		NewFarm(entities: start.Replace("\"asset\":\"bakery\",\"ID\":5,\"x\":1,\"y\":0,\"z\":3.5,\"state\":\"idle\",\"timer\":\"-1\"",
-			"\"asset\":\"bakery\",\"ID\":5,\"x\":1,\"y\":0,\"z\":3.5,\"state\":\"build\",\"timer\":\"-60\""));
-		EntityFactory bakery = First<EntityFactory>("bakery");
-		Assert.Equal("build", bakery.currentState.name);
-		string shown = Farm.Do("tap bakery", "wait 1", "screen");
+		NewFarm("[{\"type\":\"coin\",\"count\":300}]");
+		Farm.Do("tap shopButton", "wait 1", "tap CraftTab", "wait 1", "drag ShopItem(Clone) 1,4.5", "wait 1");
+		// 300 and the daily bonus's 50, less its price of 200
+		Assert.Equal(150, PlayerItems.itemCount("coin"));
+		EntityFactory processor = First<EntityFactory>("food_processor");
+		Assert.Equal("build", processor.currentState.name);
+		string shown = Farm.Do("tap food_processor", "wait 1", "screen");
 		Assert.Contains("ProgressName: Construction", shown);
 		Assert.Contains("ProgressCost: Free", shown);
 		Farm.Do("key Escape", "wait 61");
-		Assert.Equal("repaired", bakery.currentState.name);
-		Farm.Do("tap bakery", "wait 1");
-		Assert.Equal("idle", bakery.currentState.name);
-		Assert.Contains("ProductionLabel: Bakery", Farm.Do("tap bakery", "wait 1", "screen"));
+		Assert.Equal("repaired", processor.currentState.name);
+		Farm.Do("tap food_processor", "wait 1");
+		Assert.Equal("idle", processor.currentState.name);
+		Assert.Contains("ProductionLabel: Food processor", Farm.Do("tap food_processor", "wait 1", "screen"));
 	}
 
 	// A clicker collectible comes to the farm within a minute; a tap gives its drops and counts it.

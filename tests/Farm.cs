@@ -30,6 +30,13 @@ public static class Farm
 		return folder;
 	}
 
+	// Adds an entity (its saved text) to the entities of a farm made by MakeFarm.
+	public static void AddEntity(string folder, string entity)
+	{
+		string entities = File.ReadAllText(Path.Combine(folder, "user_entities.txt")).TrimEnd();
+		File.WriteAllText(Path.Combine(folder, "user_entities.txt"), entities.Substring(0, entities.Length - 1) + "," + entity + "]");
+	}
+
 	// The same random draws each time, so a test sees the same farm. A new player unless the save
 	// folder of an earlier start is given; a player profile text (user_profile) makes the new farm's
 	// player that one (e.g. past the tutorial).

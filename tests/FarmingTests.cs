@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -20,15 +19,15 @@ public class FarmingTests
 		+ "{\"type\":\"honey\",\"count\":5},{\"type\":\"icon_axe\",\"count\":1},{\"type\":\"icon_shovel\",\"count\":2},{\"type\":\"icon_saw\",\"count\":2},"
 		+ "{\"type\":\"icon_pick\",\"count\":2}]";
 
-	// the starting farm with the starter pack, on a level-5 player past the tutorial; the daily bonus
+	// the starting farm (with the entity given added) and the starter pack, on a level-5 player past the tutorial; the daily bonus
 	// window comes first: its button takes the bonus
 	// (clickers: false keeps clicker collectibles, which come every minute, from catching the taps)
-	static void NewFarm(string items = StarterPack, string entities = null, bool clickers = false)
+	static void NewFarm(string items = StarterPack, string entity = null, bool clickers = false)
 	{
 		string save = Farm.NewSave();
 		string folder = Farm.MakeFarm(save, "local-player", ("profile", "{\"experience\":300,\"level\":5}"), ("items", items));
-		if (entities != null)
-			File.WriteAllText(Path.Combine(folder, "user_entities.txt"), entities);
+		if (entity != null)
+			Farm.AddEntity(folder, entity);
 		Farm.Start(save);
 		Farm.Do("tap GetButton");
 		UIManager.Instance.CloseAllWindows(true);
@@ -344,9 +343,8 @@ public class FarmingTests
 	[Fact]
 	public void FlowerBushYieldsDiesCleared()
 	{
-		string start = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "StartProfile", "user_entities.txt"));
-		NewFarm("[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10}]", start.Substring(0, start.LastIndexOf(']'))
-			+ ",{\"asset\":\"flower_bush\",\"ID\":14,\"x\":3.75,\"y\":0,\"z\":0.75,\"state\":\"flower\",\"timer\":\"-1\"}]");
+		NewFarm("[{\"type\":\"coin\",\"count\":100},{\"type\":\"ruby\",\"count\":10}]",
+			"{\"asset\":\"flower_bush\",\"ID\":14,\"x\":3.75,\"y\":0,\"z\":0.75,\"state\":\"flower\",\"timer\":\"-1\"}");
 		Assert.Contains("window UISeed", Farm.Do("tap flower_bush", "wait 1", "screen"));
 		Farm.Do("drag \"SeedItem(Clone)\" flower_bush", "wait 1");
 		Assert.Equal(1, PlayerItems.itemCount("rose"));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,10 +24,7 @@ public class TradeTests
 		string player = Farm.MakeFarm(save, "local-player", ("profile", "{\"experience\":700,\"level\":7,\"BONUSDAY\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"}"),
 			("items", "[" + items + "]"), ("quests", board), ("festival", "{\"last\":\"" + DateTime.Now.AddDays(-2).ToBinary() + "\"}"));
 		if (entity != null)
-		{
-			string entities = File.ReadAllText(Path.Combine(player, "user_entities.txt")).TrimEnd();
-			File.WriteAllText(Path.Combine(player, "user_entities.txt"), entities.Substring(0, entities.Length - 1) + "," + entity + "]");
-		}
+			Farm.AddEntity(player, entity);
 		Farm.Start(save);
 	}
 

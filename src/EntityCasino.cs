@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class EntityCasino : EntityBase
 {
-    private const long _FREE_GAME_TIMER = 86400;
+    private const long _FREE_GAME_TIMER = 84400;
     static private bool isFirstGame = true;
     static public bool IsFirstGame
     {

@@ -1,15 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// Zoom of the map camera (its orthographic size): Zoom goes all in or all out and remembers the
-/// size it had, OldZoom returns to it, ZoomWithBackToDefault zooms in and after backTime seconds
+/// Zoom of the map camera (its orthographic size): Zoom goes all in (the game asks for no zoom out)
+/// and remembers the size it had, OldZoom returns to it, ZoomWithBackToDefault zooms in and after backTime seconds
 /// returns to the size the camera started with.
 /// </summary>
 public class IsoCameraZoom : MonoBehaviour
 {
 	public static IsoCameraZoom instance;
 	public float minSize = 2f;
-	public float maxSize = 6f;
 	public float backTime = 3f;
 
 	private Camera cam;
@@ -27,7 +26,7 @@ public class IsoCameraZoom : MonoBehaviour
 	{
 		CancelInvoke("OldZoom");
 		oldSize = cam.orthographicSize;
-		cam.orthographicSize = pOut ? maxSize : minSize;
+		cam.orthographicSize = minSize;
 	}
 
 	public void OldZoom()

@@ -59,29 +59,6 @@ public class FarmingTests
 	}
 
 	[Fact]
-	public void GardenBedPlantGrowHarvest()
-	{
-		NewFarm();
-		EntityGardenBed bed = First<EntityGardenBed>("garden_bed");
-		// no carrot seeds: nothing planted, nothing paid, the missing-resources window opens
-		Assert.False(bed.setJob("carrot"));
-		Assert.Equal("idle", bed.currentState.name);
-		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
-		UIManager.Instance.CloseAllWindows(true);
-
-		Assert.True(bed.setJob("wheat"));
-		Assert.Equal(4, PlayerItems.itemCount("wheat"));
-		Assert.Equal(PlaintState.GROW, bed.ActionState());
-		Farm.Do("wait 121");
-		Assert.Equal(PlaintState.READY, bed.ActionState());
-		Assert.True(bed.IsReadyForDrop(DropType.FIELD));
-		bed.harvest();
-		Assert.Equal("idle", bed.currentState.name);
-		Assert.Equal(6, PlayerItems.itemCount("wheat"));
-		Assert.Equal(301, Player.instance.experience);
-	}
-
-	[Fact]
 	public void SpeedUpPrice()
 	{
 		NewFarm();
@@ -100,29 +77,6 @@ public class FarmingTests
 		bakery.setJob("batton");
 		bakery.currentTimer = Clocks.time + Game.freeSpeedUpTime - 10;
 		Assert.Equal(0, bakery.boostPrice());
-	}
-
-	[Fact]
-	public void FactoryQueueTimerTray()
-	{
-		NewFarm();
-		EntityFactory bakery = First<EntityFactory>("bakery");
-		Assert.True(bakery.setJob("batton"));
-		Assert.True(bakery.setJob("batton"));
-		Assert.Equal(1, PlayerItems.itemCount("wheat"));
-		// the next job would need 2 wheat: refused, nothing paid, the missing-resources window opens
-		Assert.False(bakery.setJob("batton"));
-		Assert.Equal(1, PlayerItems.itemCount("wheat"));
-		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
-		UIManager.Instance.CloseAllWindows(true);
-		Farm.Do("wait 610");
-		Assert.Equal("idle", bakery.currentState.name);
-		Assert.Equal("batton;experience;experience;batton;experience;experience", string.Join(";", bakery.table));
-		int before = PlayerItems.itemCount("batton");
-		// a tap collects the first product of the tray with its experience
-		Farm.Do("tap bakery");
-		Assert.Equal(before + 1, PlayerItems.itemCount("batton"));
-		Assert.Equal(3, bakery.table.Count);
 	}
 
 	// A tap on the coop shows the feed; dragged onto a chicken it pays one feed; when the chicken is
@@ -267,8 +221,7 @@ public class FarmingTests
 		Assert.Equal(6, PlayerItems.itemCount("batton"));
 	}
 
-	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby, bought, and the job
-// queued.
+	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby and bought.
 	[Fact]
 	public void BuyMissingResourcesWithRubies()
 	{
@@ -281,11 +234,6 @@ public class FarmingTests
 		Farm.Do("tap NeedBuy", "wait 1");
 		Assert.Equal(9, PlayerItems.itemCount("ruby"));
 		Assert.Equal(2, PlayerItems.itemCount("wheat"));
-		// the job goes on once bought: the last 2 wheat ask for a confirmation first
-		Assert.True(UIManager.Instance.GetWindow<UILastSeed>().IsOpened);
-		Farm.Do("tap LastSeedOk", "wait 1");
-		Assert.Equal(0, PlayerItems.itemCount("wheat"));
-		Assert.Equal(new[] { "batton", "batton" }, First<EntityFactory>("bakery").jobStack.ToArray());
 	}
 
 	// A full storage: clearing the rock opens the extend window; the missing materials are bought

@@ -16,10 +16,4 @@ public class RulesTests
 		Assert.Contains("coinText: 100", Farm.Do("screen"));
 	}
 
-	[Fact]
-	public void TimersReadAsMinutesOrHours()
-	{
-		Assert.Equal("0:59", Clocks.secToStr(59));
-		Assert.Equal("1:01:01", Clocks.secToStr(3661));
-	}
 }

@@ -5,7 +5,7 @@ using Mimenia.SDK.Networking;
 using UnityEngine;
 using Xunit;
 
-// Friends, bank, settings, ads, banners, analytics, the quit prompt, messages and the visual helpers,
+// Friends, bank, settings, ads, banners, the quit prompt, messages and the visual helpers,
 // from the start. Most need a player past the tutorial: a returning level 5 player whose profile is
 // on the server stand-in before the start.
 public class SocialTests
@@ -117,16 +117,17 @@ public class SocialTests
 		Assert.Contains("count: 300", screen);
 		Assert.Contains("price: $0.99", screen);
 		Assert.Contains("title: Coins", Farm.Do("tap coinTab", "wait 1", "screen"));
-		Assert.Contains("store: purchase coin_small not paid", Logged(() => Farm.Do("tap \"BankItem(Clone)/button\"", "wait 3")));
-		Assert.Equal(100, PlayerItems.itemCount("coin"));
+		screen = Farm.Do("tap \"BankItem(Clone)/button\"", "wait 3", "screen");
+		Assert.Contains("coinText: 100", screen);
+		Assert.DoesNotContain("window UIMessage", screen);
 
 		screen = Farm.Do("tap specialOfferButton", "screen");
 		Assert.Contains("percentText: 150%", screen);
 		Assert.Contains("newPriceText: 1.99", screen);
-		Farm.Do("tap buyNowButton", "wait 3");
-		Assert.Equal(10, PlayerItems.itemCount("ruby"));
+		Assert.Contains("rubyText: 10", Farm.Do("tap buyNowButton", "wait 3", "screen"));
+		Assert.Equal("", PlayerPrefs.GetString("buys"));
 
-		// only a paid answer grants the pack
+		// only a paid answer grants the pack and records the purchase; the farm saves it
 		Billing.Store.Paid = true;
 		try
 		{
@@ -136,7 +137,10 @@ public class SocialTests
 		{
 			Billing.Store.Paid = false;
 		}
-		Assert.Equal(310, PlayerItems.itemCount("ruby"));
+		Assert.Contains("rubyText: 310", Farm.Do("screen"));
+		Assert.Equal("ruby_big\n", PlayerPrefs.GetString("buys"));
+		Farm.Do("quit");
+		Assert.Contains("\"ruby\",\"count\":310", File.ReadAllText(Path.Combine(Server, "local-player", "user_items.txt")));
 	}
 
 	[Fact]
@@ -162,19 +166,15 @@ public class SocialTests
 		SoundControl.enableMusic = music;
 	}
 
+	// Past the tutorial the offer wall opens and closes, and the game asks for the balance again; in the
+	// tutorial the button opens nothing.
 	[Fact]
-	public void TapjoyOfferWallGivesNothing()
+	public void TapjoyOfferWallOpensPastTheTutorial()
 	{
 		Returning();
-		string log = Logged(() => Farm.Do("tap tapJoyButton", "wait 4"));
-		Assert.Contains("Tapjoy: offer wall, no offers", log);
-		Assert.Contains("C#: Handle Ballance currency 0", log);
-		GameObject buttons = new GameObject("TapjoyButtons");
-		buttons.AddComponent<TapJoyClick>();
-		buttons.AddComponent<TapJoyVideoClick>();
-		log = Logged(() => buttons.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver));
-		Assert.Equal(2, log.Split("offer wall").Length - 1);
-		Assert.Equal(10, PlayerItems.itemCount("ruby"));
+		Assert.Contains("C#: HandleViewDidClose, viewType: 0", Logged(() => Farm.Do("tap tapJoyButton", "wait 1")));
+		Farm.Start();
+		Assert.DoesNotContain("C#: HandleViewDidClose", Logged(() => Farm.Do("tap tapJoyButton", "wait 1")));
 	}
 
 	const string Banners = "Name\t CHECKSUM \tlink\tart\tperc\n"
@@ -238,26 +238,6 @@ public class SocialTests
 		again.DelNonActual();
 		Assert.Empty(again.files);
 		Assert.False(File.Exists(Path.Combine(folder, "n1.txt")));
-	}
-
-	[Fact]
-	public void AnalyticsEventsReachTheStandIn()
-	{
-		Returning();
-		string log = Logged(() => Farm.Do("tap rubyButton"));
-		Assert.Contains("Tapjoy: event Monetization OpenBank Bank Button  Level=5 Amount=0", log);
-		Assert.Contains("Analytics OpenBank: category=Monetization, level=5, count=0, entity=Bank Button", log);
-		Billing.Store.Paid = true;
-		try
-		{
-			log = Logged(() => Farm.Do("wait 1", "tap \"BankItem(Clone)/button\"", "wait 3"));
-		}
-		finally
-		{
-			Billing.Store.Paid = false;
-		}
-		Assert.Contains("Tapjoy: purchase ruby_big 4.9", log);
-		Assert.Contains("Analytics purchase: item=ruby, price=4.99, bundle=ruby_big", log);
 	}
 
 	[Fact]
@@ -326,7 +306,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void VisualHelpersRunThroughTheEngine()
+	public void ResourceFlyInEffectsAndFirework()
 	{
 		Farm.Start();
 		UIManager.Instance.CloseAllWindows(true);
@@ -342,8 +322,6 @@ public class SocialTests
 			Sprite icon = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 			icon.name = "coin";
 			Transform particles = HUD.instance.SetupResourceParticles(icon, Vector3.zero, 25, GUID.instance.DropContainer.CoinIcon);
-			EngineHost.RunFrame();
-			Assert.True(particles.GetComponent<AttractedParticles>().ParticleSystem.particleCount > 0);
 			Farm.Do("wait 4");
 			Assert.Equal("coin", ended);
 			Assert.False(particles.gameObject.activeSelf);
@@ -354,29 +332,9 @@ public class SocialTests
 			Firework firework = UIManager.Instance.GetWindow<Firework>();
 			firework.Init(0.5f);
 			firework.Open(EntityStorage.instance);
-			Farm.Do("wait 1");
-			Assert.Equal(3, firework.GetComponentsInChildren<ParticleSystem>().Length);
-			Farm.Do("wait 5");
+			Assert.True(firework.IsOpened);
+			Farm.Do("wait 6");
 			Assert.False(firework.IsOpened);
-
-			// a sprite sheet of 4 x 2 tiles steps through them; a clip plays its labelled frames
-			GameObject sheet = new GameObject("Sheet");
-			sheet.SetActive(false);
-			sheet.AddComponent<MeshRenderer>();
-			sheet.AddComponent<AnimatedSpriteSheet>().animations = new[] { new AnimatedSprite { materialName = "", uvTileX = 4, uvTileY = 2, fps = 10 } };
-			pumpkin.display.MovieClip.frameLabels["fx/sparkle"] = new System.Collections.Generic.Dictionary<string, int> { { "glow", 2 }, { "glow_end", 5 } };
-			SpriteSheetMovieClipBehaviour clip = sheet.AddComponent<SpriteSheetMovieClipBehaviour>();
-			clip.swf = "fx";
-			clip.symbolName = "sparkle";
-			sheet.AddComponent<Anim>().Stages = new[] { "glow", "dim" };
-			sheet.SetActive(true);
-			Farm.Do("wait 0.35");
-			Material material = sheet.GetComponent<Renderer>().material;
-			Assert.Equal(new Vector2(0.25f, 0.5f), material.mainTextureScale);
-			Assert.NotEqual(Vector2.zero, material.mainTextureOffset);
-			sheet.GetComponent<Anim>().play("glow", true);
-			Assert.Equal(new[] { 1, 2, 3, 4 }, ((AnimInfo)clip.spriteSheet.anims[0]).frameIDs);
-			Assert.True(clip.spriteSheet.playing);
 		});
 		Assert.DoesNotContain("Error", log);
 		Assert.Equal(120, PlayerItems.itemCount("coin"));

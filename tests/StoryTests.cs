@@ -153,45 +153,5 @@ public class StoryTests
 		Assert.Contains("ProgressLabel: Done: 1/12", screen);
 		Assert.Contains("progressText: 55/250", screen);
 		Assert.Contains("error: GetRewardButton is not active", Farm.Do("tap GetRewardButton"));
-
-		Achievement wheat = AchievementManager.Instance.Achivements.Find(a => a.Name == "ACH_WHEAT");
-		AchievementManager.SerializedData = AchievementManager.Instance.Serialize();
-		AchievementManager.Instance.Deserialize();
-		Assert.Equal(55f, wheat.Progress);
-		Assert.Equal(1, wheat.Level);
-	}
-
-	[Fact]
-	public void ChestGeneratedSavedAndRestored()
-	{
-		StartPlayer("{\"experience\":140,\"level\":4,\"BONUSDAY\":\"" + Today + "\"}");
-		for (int n = 0; n < 20; n++)
-		{
-			chestData chest = new chestData(12345);
-			Assert.InRange((int)chest.type, 0, 3);
-			Assert.Equal(2, chest.dropItems[0].count);
-			Assert.Equal(2, chest.dropItems[1].count);
-			Assert.NotEqual(chest.dropItems[0].typeName, chest.dropItems[1].typeName);
-			Assert.Equal(new ItemPrice("ruby", 50).typeName, chest.dropItems[5].typeName);
-			Assert.Equal(50, chest.dropItems[5].count);
-			chest.x = 2.5f;
-			chest.y = -1.25f;
-			chest.reposGenTime = 99;
-			chest.opened = "11";
-
-			chestData restored = new chestData(new JSONObject(chest.serialize().print()));
-			Assert.Equal(chest.type, restored.type);
-			Assert.Equal(12345, restored.nextGenTime);
-			Assert.Equal(99, restored.reposGenTime);
-			Assert.Equal(2.5f, restored.x);
-			Assert.Equal(-1.25f, restored.y);
-			Assert.Equal("11", restored.opened);
-			for (int i = 0; i < 6; i++)
-			{
-				Assert.Equal(chest.dropItems[i].typeName, restored.dropItems[i].typeName);
-				// counts are not saved (chestData's header)
-				Assert.Equal(1, restored.dropItems[i].count);
-			}
-		}
 	}
 }

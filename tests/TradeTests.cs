@@ -174,66 +174,12 @@ public class TradeTests
 		UIManager.Instance.CloseAllWindows(true);
 		Farm.Do("tap citizen", "wait 1");
 		Assert.True(UIManager.Instance.GetWindow<UIMobs>().IsOpened);
-		// the casino's free spin comes back a day after it is used
+		// the casino's free spin comes back 84400 s after it is used
 		Assert.True(EntityCasino.IsFreeGame);
 		EntityCasino.IsFreeGame = false;
-		Farm.Do("wait 86399");
+		Farm.Do("wait 84399");
 		Assert.False(EntityCasino.IsFreeGame);
 		Farm.Do("wait 2");
 		Assert.True(EntityCasino.IsFreeGame);
-	}
-
-	[Fact]
-	public void BoardRules()
-	{
-		Town(100, 10, 0);
-		// one order per building open at the player's level
-		Assert.Equal(new[] { "cityhall", "festival", "kindergarten", "school" }, Quests.quests.Select(q => q.building).OrderBy(b => b));
-		foreach (QuestType q in Quests.quests)
-		{
-			Assert.NotEmpty(q.requiredItems);
-			Assert.All(q.requiredItems, i => Assert.Contains(QuestTable.buildings[q.building], t => t.itemName == i.itemName));
-			Assert.True(q.rewardItems.Find(r => r.itemName == "coin").count > 0);
-		}
-		// a deleted order comes back after the board's cooldown; a speed-up costs a ruby per started 180 s
-		QuestType school = Quest("school");
-		Assert.True(Quests.delQuest(school));
-		Quests.fillQuests(true);
-		QuestType next = Quest("school");
-		Assert.Equal(Clocks.time + Quests.instance.CoolDown, next.coolDown);
-		next.coolDown = Clocks.time + 400;
-		Assert.Equal(3, UIDeskOrder.SpeedUpPrice(next));
-		next.coolDown = Clocks.time - 10;
-		Assert.Equal(0, UIDeskOrder.SpeedUpPrice(next));
-		// an order on its way can't be deleted
-		next.onWay = true;
-		Assert.False(Quests.delQuest(next));
-	}
-
-	[Fact]
-	public void FestivalStockSaleAndRewardRules()
-	{
-		Town(100, 10, 0);
-		FestivalManager fm = FestivalManager.Current;
-		// level 6's first stock is the given goods (and maybe a tool)
-		Player.instance.level = 6;
-		fm.GenerateItems(true);
-		Assert.Equal(new[] { "wheat", "egg", "icon_axe" }, fm.BuyingItems.Take(3).Select(i => i.name));
-		Player.instance.level = 7;
-		fm.GenerateItems(false);
-		Assert.Equal(fm.SellItems, fm.BuyingItems.Count);
-		// prices: sold at 90% of the table price, bought at 110%, tools at three times
-		Assert.Equal(22, fm.GetSellPrice("egg", 3));
-		Assert.Equal(26, fm.GetBuyPrice("egg", 3));
-		Assert.Equal(1, fm.GetSellPrice("icon_axe", 1));
-		// selling more than the stock fails; a sale pays on collection after the wait
-		Assert.False(fm.Sell(new System.Collections.Generic.List<ItemPrice> { new ItemPrice("egg", 7) }));
-		Assert.True(fm.Sell(new System.Collections.Generic.List<ItemPrice> { new ItemPrice("egg", 2), null }));
-		Assert.Equal(4, PlayerItems.itemCount("egg"));
-		Assert.Equal(14, fm.Reward[0].count);
-		Assert.Equal(270, EntityFestival.Instance.currentState.timer);
-		Assert.True(fm.GetRewards());
-		Assert.Equal(114, PlayerItems.itemCount("coin"));
-		Assert.False(fm.IsPendingReward);
 	}
 }

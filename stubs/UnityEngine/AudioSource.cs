@@ -1,5 +1,4 @@
-// Stand-in for Unity's AudioSource and AudioClip: no sound is made; a source keeps its mute switch
-// and the last clip it was asked to play.
+// Stand-in for Unity's AudioSource and AudioClip: no sound is made; a source keeps its mute switch.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -10,11 +9,8 @@ namespace UnityEngine
 	{
 		public bool mute { get; set; }
 
-		internal AudioClip lastPlayed;
-
 		public void PlayOneShot(AudioClip clip)
 		{
-			lastPlayed = clip;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		public const float FrameTime = 1f / 30f;
+		const float FrameTime = 1f / 30f;
 		// A long wait is run in at most this many frames, in longer steps.
 		const int MaxFramesPerRun = 2000;
 

@@ -1,14 +1,12 @@
-// Stand-in for uniSWF's StaticMovieClipBehaviour: a swf clip held on one frame; Awake shows the
-// frame set in gotoAndStopFrame. Nothing is drawn.
+// Stand-in for uniSWF's StaticMovieClipBehaviour: a swf clip held on the frame set in
+// gotoAndStopFrame; Awake would show that frame. Nothing is drawn.
 using UnityEngine;
 
 public class StaticMovieClipBehaviour : MonoBehaviour
 {
 	public int gotoAndStopFrame = 1;
-	public int currentFrame;
 
 	public void Awake()
 	{
-		currentFrame = gotoAndStopFrame;
 	}
 }

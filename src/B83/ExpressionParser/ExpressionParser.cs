@@ -5,7 +5,7 @@ using System.Globalization;
 namespace B83.ExpressionParser
 {
 	/// <summary>
-	/// Builds the value tree of a formula: + - * / ^, parentheses, unary minus, numbers,
+	/// Builds the value tree of a formula: + * /, parentheses, numbers,
 	/// named parameters and the functions below.
 	/// </summary>
 	public class ExpressionParser
@@ -30,56 +30,27 @@ namespace B83.ExpressionParser
 			return m_Expression;
 		}
 
-		// sum := product ( ('+' | '-') product )*
+		// sum := product ( '+' product )*
 		private IValue ParseSum()
 		{
 			IValue result = ParseProduct();
-			while( Peek() == '+' || Peek() == '-' )
+			while( Peek() == '+' )
 			{
-				bool minus = Next() == '-';
-				IValue right = ParseProduct();
-				result = new OperationSum( result, minus ? Negate( right ) : right );
+				Next();
+				result = new OperationSum( result, ParseProduct() );
 			}
 			return result;
 		}
 
-		// product := unary ( ('*' | '/') unary )*
+		// product := primary ( ('*' | '/') primary )*
 		private IValue ParseProduct()
 		{
-			IValue result = ParseUnary();
+			IValue result = ParsePrimary();
 			while( Peek() == '*' || Peek() == '/' )
 			{
 				bool divide = Next() == '/';
-				IValue right = ParseUnary();
+				IValue right = ParsePrimary();
 				result = new OperationProduct( result, divide ? new OperationPower( right, new Number( -1 ) ) : right );
-			}
-			return result;
-		}
-
-		// unary := ('-' | '+') unary | power
-		private IValue ParseUnary()
-		{
-			if( Peek() == '-' )
-			{
-				Next();
-				return Negate( ParseUnary() );
-			}
-			if( Peek() == '+' )
-			{
-				Next();
-				return ParseUnary();
-			}
-			return ParsePower();
-		}
-
-		// power := primary ( '^' unary )?   (right associative)
-		private IValue ParsePower()
-		{
-			IValue result = ParsePrimary();
-			if( Peek() == '^' )
-			{
-				Next();
-				result = new OperationPower( result, ParseUnary() );
 			}
 			return result;
 		}
@@ -126,11 +97,6 @@ namespace B83.ExpressionParser
 				return parameter;
 			}
 			throw new FormatException( "Unexpected '" + c + "' at " + m_Pos + " in: " + m_Text );
-		}
-
-		private static IValue Negate( IValue aValue )
-		{
-			return new OperationProduct( new Number( -1 ), aValue );
 		}
 
 		// the next non-blank character, '\0' at the end

@@ -3,7 +3,7 @@ using System;
 namespace B83.ExpressionParser
 {
 	/// <summary>
-	/// represents a power operation, the base raised to the exponent.
+	/// represents a power operation, the base raised to the exponent (a division multiplies by the divisor ^ -1).
 	/// </summary>
 	public class OperationPower : IValue
 	{

@@ -23,12 +23,7 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			listeners.Remove(call);
-		}
-
-		// Over a copy, so a listener may add or remove listeners.
+		// Over a copy, so a listener may add listeners or remove them all.
 		public void Invoke()
 		{
 			foreach (UnityAction call in listeners.ToArray())

@@ -254,6 +254,11 @@ public class FarmingTests
 		NewFarm();
 		EntityFactory bakery = First<EntityFactory>("bakery");
 		Assert.Contains("ProductionSlotPrice: 10", Farm.Do("tap bakery", "wait 1", "screen"));
+		// a recipe's hint opens over the menu, and its shade closes it
+		string hint = Farm.Do("tap \"SeedItem(Clone)\"", "wait 1", "screen");
+		Assert.Contains("window UISeed", hint);
+		Assert.Contains("label: Bread", hint);
+		Assert.DoesNotContain("window UIHint", Farm.Do("tap hintShadow", "wait 1", "screen"));
 		Assert.Contains("ProductionSlotPrice: 20", Farm.Do("tap ProductionSlotBuy", "wait 1", "screen"));
 		Assert.Equal(3, bakery.stackSlotAvail);
 		Assert.Equal(0, PlayerItems.itemCount("ruby"));

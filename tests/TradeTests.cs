@@ -42,6 +42,9 @@ public class TradeTests
 		Assert.Contains("window UIDeskOrder", screen);
 		Assert.Contains("_name: Kindergarten", screen);
 		Assert.Contains("count: 6/2", screen);
+		// a tap on the needed eggs hints where they come from
+		Assert.Contains("count: 2 in 10:00", Farm.Do("tap InfoNeed(Clone)", "wait 1", "screen"));
+		Farm.Do("tap hintShadow");
 		Farm.Do("tap send", "wait 1");
 		Assert.Equal(CarStateEnum.GO_FOR_MONEY, GUID.instance.Car.carState);
 		Assert.Equal(4, PlayerItems.itemCount("egg"));

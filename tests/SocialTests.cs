@@ -284,11 +284,14 @@ public class SocialTests
 	public void MessagesYesNoHintsAndSoaringText()
 	{
 		Returning();
+		// after a plot's offer, a message shows no price
+		Farm.Do("tap Terrain1", "wait 1", "tap CloseButton", "wait 1");
 		GUID.instance.message("Hello", "A message");
 		string screen = Farm.Do("screen");
 		Assert.Contains("window UIMessage", screen);
 		Assert.Contains("nameLabel: Hello", screen);
 		Assert.Contains("message: A message", screen);
+		Assert.DoesNotContain("price", screen);
 		Assert.DoesNotContain("window UIMessage", Farm.Do("tap OkButton", "screen"));
 
 		// yes/no: the rate request once a session; no leaves it asked, yes opens the store page

@@ -56,8 +56,13 @@ public class StartTests
 	public void TheSceneExportListsEveryEntityUnderTheEntitiesRoot()
 	{
 		Farm.Start();
-		JSONObject exported = new JSONObject(Scene.instance.SerializeSceneEntities());
-		Assert.Equal(PlayerEntities.getEnteties().Length, exported.list.Count);
-		Assert.Contains(exported.list, e => e.GetField("asset").str == "storage");
+		string exported = Scene.instance.SerializeSceneEntities();
+		int count = PlayerEntities.getEnteties().Length;
+		Assert.Contains(new JSONObject(exported).list, e => e.GetField("asset").str == "storage");
+		// a farm made from the export loads the same entities
+		string save = Farm.NewSave();
+		Farm.MakeFarm(save, "local-player", ("entities", exported));
+		Farm.Start(save);
+		Assert.Equal(count, PlayerEntities.getEnteties().Length);
 	}
 }

@@ -88,8 +88,11 @@ public class JSONObject
 		return (object)o != null;
 	}
 
+	// A null value is left out, as the library leaves it out.
 	public void Add(JSONObject obj)
 	{
+		if (!obj)
+			return;
 		if (type == Type.NULL)
 			type = Type.ARRAY;
 		list.Add(obj);
@@ -97,6 +100,8 @@ public class JSONObject
 
 	public void AddField(string name, JSONObject obj)
 	{
+		if (!obj)
+			return;
 		if (type == Type.NULL)
 			type = Type.OBJECT;
 		keys.Add(name);

@@ -151,6 +151,7 @@ public class SocialTests
 		Assert.Contains("LangENOn: EN", Farm.Do("screen"));
 		Farm.Do("tap LangRU");
 		Assert.Equal(LanguageCode.RU, Language.CurrentLanguage);
+		Assert.Contains("freeSpinLabel: Бесплатное вращение", Farm.Do("screen"));
 		Assert.Contains("title: Рубины", Farm.Do("tap rubyButton", "screen"));
 		Farm.Do("tap closeButton", "tap settingButton", "tap LangEN");
 		Assert.Equal(LanguageCode.EN, Language.CurrentLanguage);

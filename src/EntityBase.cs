@@ -212,10 +212,16 @@ public abstract class EntityBase : MonoBehaviour, iClickable, TentGenerator.ITen
 			OnConfirm(true);
 	}
 
+	/// <summary>The construction box: a hidden tent is built to the building's size in cells, then shown.</summary>
 	public void ShowBox()
 	{
 		foreach (TentGenerator tent in GetComponentsInChildren<TentGenerator>(true))
+		{
+			if (tent.gameObject.activeSelf)
+				continue;
+			tent.Size = mapObject.Gaborites;
 			tent.gameObject.SetActive(true);
+		}
 	}
 
 	/// <summary>A child (animal, fruit) moves with its yard or tree.</summary>

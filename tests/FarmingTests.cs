@@ -118,6 +118,7 @@ public class FarmingTests
 		Farm.Do("wait 610");
 		Assert.Equal("idle", bakery.currentState.name);
 		Assert.Equal("batton;experience;experience;batton;experience;experience", string.Join(";", bakery.table));
+		Assert.Equal("batton", bakery.dropSprites[0].GetComponent<SpriteRenderer>().sprite.name);
 		int before = PlayerItems.itemCount("batton");
 		// a tap collects the first product of the tray with its experience
 		Farm.Do("tap bakery");
@@ -197,6 +198,7 @@ public class FarmingTests
 		Farm.Do("tap MineOk", "wait 1802");
 		Assert.Equal(1, PlayerItems.itemCount("icon_pick"));
 		Assert.True(mine.IsReadyForDrop(DropType.TABLE));
+		Assert.Equal(mine.table[0], mine.dropSprites[0].GetComponent<SpriteRenderer>().sprite.name);
 		Farm.Do("tap mine", "wait 1");
 		Assert.InRange(PlayerItems.itemCount("stone"), 1, 2);
 	}
@@ -376,13 +378,15 @@ public class FarmingTests
 		Assert.Equal(150, PlayerItems.itemCount("coin"));
 		EntityFactory processor = First<EntityFactory>("food_processor");
 		Assert.Equal("build", processor.currentState.name);
+		Assert.NotNull(processor.GetComponentInChildren<TentGenerator>());
 		string shown = Farm.Do("tap food_processor", "wait 1", "screen");
 		Assert.Contains("ProgressName: Construction", shown);
 		Assert.Contains("ProgressCost: Free", shown);
 		Farm.Do("key Escape", "wait 61");
 		Assert.Equal("repaired", processor.currentState.name);
-		Farm.Do("tap food_processor", "wait 1");
+		Farm.Do("tap food_processor", "wait 7");
 		Assert.Equal("idle", processor.currentState.name);
+		Assert.Empty(processor.GetComponentsInChildren<TentGenerator>(true));
 		Assert.Contains("ProductionLabel: Food processor", Farm.Do("tap food_processor", "wait 1", "screen"));
 	}
 

@@ -65,11 +65,12 @@ public class SocialTests
 	public void FriendsListVisitAndGoHome()
 	{
 		Returning();
-		// Anna's farm: a storage and one garden bed; her picture is on the server too. The friends
+		// Anna's farm: a storage, a garden bed and a bakery; her picture is on the server too. The friends
 		// list names her (with the picture's address on this start's server) and Bob, still level 1.
 		Farm.MakeFarm(Farm.Save, "anna", ("profile", "{\"experience\":200,\"level\":6}"));
 		string storage = "{\"asset\":\"storage\",\"ID\":1,\"x\":0.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"}";
-		Write(Path.Combine(Server, "anna", "user_entities.txt"), "[" + storage + ",{\"asset\":\"garden_bed\",\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"}]");
+		Write(Path.Combine(Server, "anna", "user_entities.txt"), "[" + storage + ",{\"asset\":\"garden_bed\",\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"},"
+			+ "{\"asset\":\"bakery\",\"ID\":3,\"x\":1,\"y\":0,\"z\":3.5,\"state\":\"idle\",\"timer\":\"-1\"}]");
 		Write(Path.Combine(Server, "anna", "user_store.txt"), storage);
 		Write(Path.Combine(Server, "anna", "user_sections.txt"), "[{\"sectionNumber\":0,\"entities\":[]}]");
 		Write(Path.Combine(Server, "anna", "user_mobs.txt"), "{\"mobs\":[]}");
@@ -94,6 +95,11 @@ public class SocialTests
 		// on a friend's farm nothing moves, and only buildings showing a help icon take taps
 		Assert.False(PlayerEntities.getEnteties("garden_bed")[0].canMove());
 		Assert.False(PlayerEntities.getEnteties("garden_bed")[0].canClick());
+		// her bakery shows the help icon: a tap helps it once (the first tap on her farm goes, as the
+		// visit button's tap is still marked as a GUI click while the farm loads)
+		Farm.Do("tap bakery", "tap bakery", "wait 1");
+		Assert.Equal(new[] { 3 }, Profile.curFriend.clicked);
+		Assert.False(PlayerEntities.getEnteties("bakery")[0].canClick());
 		Assert.Equal("home", UIMain.Instance.shopButtonImage.sprite.name);
 
 		Farm.Do("tap shopButton", "wait 2");

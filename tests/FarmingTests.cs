@@ -151,6 +151,7 @@ public class FarmingTests
 		Farm.Do("tap MineOk", "wait 1802");
 		Assert.Equal(1, PlayerItems.itemCount("icon_pick"));
 		Assert.True(mine.IsReadyForDrop(DropType.TABLE));
+		Assert.Equal(mine.table[0], mine.dropSprites[0].GetComponent<SpriteRenderer>().sprite.name);
 		Farm.Do("tap mine", "wait 1");
 		Assert.InRange(PlayerItems.itemCount("stone"), 1, 2);
 	}
@@ -208,6 +209,11 @@ public class FarmingTests
 		NewFarm();
 		EntityFactory bakery = First<EntityFactory>("bakery");
 		Assert.Contains("ProductionSlotPrice: 10", Farm.Do("tap bakery", "wait 1", "screen"));
+		// a recipe's hint opens over the menu, and its shade closes it
+		string hint = Farm.Do("tap \"SeedItem(Clone)\"", "wait 1", "screen");
+		Assert.Contains("window UISeed", hint);
+		Assert.Contains("label: Bread", hint);
+		Assert.DoesNotContain("window UIHint", Farm.Do("tap hintShadow", "wait 1", "screen"));
 		Assert.Contains("ProductionSlotPrice: 20", Farm.Do("tap ProductionSlotBuy", "wait 1", "screen"));
 		Assert.Equal(3, bakery.stackSlotAvail);
 		Assert.Equal(0, PlayerItems.itemCount("ruby"));
@@ -217,6 +223,7 @@ public class FarmingTests
 		Assert.Equal(3, PlayerItems.itemCount("wheat"));
 		Farm.Do("tap ProductionSpeedUp", "wait 2", "key Escape", "wait 1");
 		Assert.Equal("idle", bakery.currentState.name);
+		Assert.Equal("batton", bakery.dropSprites[0].GetComponent<SpriteRenderer>().sprite.name);
 		Farm.Do("tap bakery", "wait 1");
 		Assert.Equal(6, PlayerItems.itemCount("batton"));
 	}
@@ -319,13 +326,15 @@ public class FarmingTests
 		Assert.Equal(150, PlayerItems.itemCount("coin"));
 		EntityFactory processor = First<EntityFactory>("food_processor");
 		Assert.Equal("build", processor.currentState.name);
+		Assert.NotNull(processor.GetComponentInChildren<TentGenerator>());
 		string shown = Farm.Do("tap food_processor", "wait 1", "screen");
 		Assert.Contains("ProgressName: Construction", shown);
 		Assert.Contains("ProgressCost: Free", shown);
 		Farm.Do("key Escape", "wait 61");
 		Assert.Equal("repaired", processor.currentState.name);
-		Farm.Do("tap food_processor", "wait 1");
+		Farm.Do("tap food_processor", "wait 7");
 		Assert.Equal("idle", processor.currentState.name);
+		Assert.Empty(processor.GetComponentsInChildren<TentGenerator>(true));
 		Assert.Contains("ProductionLabel: Food processor", Farm.Do("tap food_processor", "wait 1", "screen"));
 	}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's clock: the engine's time (wall clock at start plus game time run), so timers run on
-/// with the game. time is in whole Unix seconds; hours are hours of the day.
+/// with the game. time is in whole Unix seconds; hours are local hours of the day, as DateTime.Now's.
 /// </summary>
 public static class Clocks
 {
@@ -48,7 +48,7 @@ public static class Clocks
 	/// </summary>
 	public static int GetClosestHour(int[] hours)
 	{
-		int now = EngineHost.Now.Hour;
+		int now = EngineHost.Now.ToLocalTime().Hour;
 		int next = -1;
 		int first = -1;
 		foreach (int hour in hours)
@@ -70,7 +70,7 @@ public static class Clocks
 	/// </summary>
 	public static string HourToString(int hour)
 	{
-		DateTime now = EngineHost.Now;
+		DateTime now = EngineHost.Now.ToLocalTime();
 		return secToStr((float)(TrimmedDate(now, hour).AddDays(1) - now).TotalSeconds);
 	}
 }

@@ -107,6 +107,28 @@ public class TradeTests
 	}
 
 	[Fact]
+	public void FestivalRestockCountdownEndsAtALocalRestockHour()
+	{
+		// on a clock three hours ahead of UTC
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Europe/Moscow");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			Town(100, 10, 0);
+			string shown = Farm.Do("tap festival", "wait 1", "screen").Split("timeImport: ")[1].Split('\n')[0];
+			DateTime restock = DateTime.Now.AddSeconds(shown.Split(':').Aggregate(0, (s, part) => s * 60 + int.Parse(part)) + 30);
+			Assert.Equal(0, restock.Minute);
+			Assert.Contains(restock.Hour, FestivalManager.Current.RestockHours);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
+	}
+
+	[Fact]
 	public void FarmVisitorsAskGetPaidAndLeave()
 	{
 		Town(100, 10, 20);

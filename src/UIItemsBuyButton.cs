@@ -39,7 +39,7 @@ public class UIItemsBuyButton : UIItemIC
             else if (PlayerItems.itemCount("ruby") >= needPrice)
             {
                 PlayerItems.RemoveItem("ruby", needPrice, Control.currentTarget, "rubyButton");
-                PlayerItems.AddItem(pName, needCount, EntityStorage.instance.gameObject);
+                PlayerItems.AddItem(pName, helpCount, EntityStorage.instance.gameObject);
                 if (refresh != null) refresh();
                 if (ClickEvent != null) ClickEvent();
                 ClickEvent = null;

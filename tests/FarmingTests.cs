@@ -56,6 +56,16 @@ public class FarmingTests
 		Assert.Equal(0, PlayerItems.itemCount("plank"));
 		// the next step costs two more of each
 		Assert.Equal(new[] { 4, 4, 3 }, EntityStorage.instance.needMaterials.Select(m => m.count).ToArray());
+		// with 3 of the 4 metal, its tile sells the missing one for 20 rubies, and the upgrade takes all four
+		PlayerItems.AddItem("plank", 4);
+		PlayerItems.AddItem("metal", 3);
+		PlayerItems.AddItem("stone", 3);
+		PlayerItems.AddItem("ruby", 20);
+		Farm.Do("tap storage", "wait 1", "tap UIStorage/ExtendButton", "wait 1", "tap ExtendItemBuy", "wait 1");
+		Assert.Equal(10, PlayerItems.itemCount("ruby"));
+		Assert.Equal(4, PlayerItems.itemCount("metal"));
+		Farm.Do("tap ExtendUp", "wait 1");
+		Assert.Equal(0, PlayerItems.itemCount("metal"));
 	}
 
 	[Fact]

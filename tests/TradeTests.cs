@@ -247,7 +247,7 @@ public class TradeTests
 		// prices: sold at 90% of the table price, bought at 110%, tools at three times
 		Assert.Equal(22, fm.GetSellPrice("egg", 3));
 		Assert.Equal(26, fm.GetBuyPrice("egg", 3));
-		Assert.Equal(1, fm.GetSellPrice("icon_axe", 1));
+		Assert.Equal(60, fm.GetBuyPrice("icon_axe", 1));
 		// selling more than the stock fails; a sale pays on collection after the wait
 		Assert.False(fm.Sell(new System.Collections.Generic.List<ItemPrice> { new ItemPrice("egg", 7) }));
 		Assert.True(fm.Sell(new System.Collections.Generic.List<ItemPrice> { new ItemPrice("egg", 2), null }));

@@ -48,6 +48,8 @@ public class TradeTests
 		Farm.Do("wait 61");
 		Assert.Equal(140, PlayerItems.itemCount("coin"));
 		Assert.Equal(709, Player.instance.experience);
+		// one order in twenty also brings a bonus item
+		Assert.Contains(Enumerable.Range(0, 200).Select(i => Quests.getBonusItem(EntityTypes.CAR)), item => item != string.Empty);
 		// the board is refilled: one order per building open at level 7
 		Assert.Equal(new[] { "cityhall", "festival", "kindergarten", "school" }, Quests.quests.Select(q => q.building).OrderBy(b => b));
 
@@ -143,6 +145,8 @@ public class TradeTests
 		Farm.Do("drag mobNeed fermer", "wait 1");
 		Assert.Equal(20 - wish.count, PlayerItems.itemCount(wish.typeName));
 		Assert.Equal(100 + pay, PlayerItems.itemCount("coin"));
+		// one served visitor in twenty also leaves a bonus item
+		Assert.Contains(Enumerable.Range(0, 200).Select(i => Quests.getBonusItem(EntityTypes.MOB)), item => item != string.Empty);
 		Farm.Do("wait 4");
 		Assert.Equal("back", fermer.currentState.name);
 		// the teacher is sent away with nothing

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The game's clock: the engine's time (wall clock at start plus game time run), so timers run on
+/// The game's clock: the engine's time (clock at start plus game time run), so timers run on
 /// with the game. time is in whole Unix seconds; hours are local hours of the day, as DateTime.Now's.
 /// </summary>
 public static class Clocks

@@ -23,10 +23,14 @@ public class StartTests
 		Farm.Start();
 		PlayerItems.AddItem("coin", 25);
 		PlayerItems.RemoveItem("ruby", 3, null, "test");
-		Farm.Do("quit");
+		Farm.Do("wait 3600", "quit");
+		long left = Clocks.time;
 		string screen = Farm.Restart("screen\nquit\n");
 		Assert.Contains("coinText: 125", screen);
 		Assert.Contains("rubyText: 7", screen);
+		// the game's clock goes on from where the last run left it
+		Farm.Start(Farm.Save);
+		Assert.True(Clocks.time > left);
 	}
 
 	const string PastTutorial = "{\"experience\":300,\"level\":5}";

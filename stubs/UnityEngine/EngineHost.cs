@@ -20,10 +20,17 @@ namespace UnityEngine
 		static DateTime clockAtReset = DateTime.UtcNow;
 		internal static int frame;
 
-		// The UTC wall clock at Reset plus the game time run since.
+		// The UTC wall clock at Reset (or, when later, the clock the save folder's last run left) plus the
+		// game time run since.
 		public static DateTime Now
 		{
 			get { return clockAtReset.AddSeconds(Time.now); }
+		}
+
+		// Where the clock is left at the end of each run of frames, in the save folder.
+		static string ClockPath
+		{
+			get { return System.IO.Path.Combine(Application.persistentDataPath, "clock.txt"); }
 		}
 
 		// Every object of the scene, active or not, parents before children (prefab templates excluded).
@@ -217,7 +224,12 @@ namespace UnityEngine
 			Time.now = 0;
 			Time.deltaTime = 0f;
 			frame = 0;
+			long left;
 			clockAtReset = DateTime.UtcNow;
+			if (System.IO.File.Exists(ClockPath) && long.TryParse(System.IO.File.ReadAllText(ClockPath), out left) && left > clockAtReset.Ticks)
+			{
+				clockAtReset = new DateTime(left, DateTimeKind.Utc);
+			}
 		}
 
 		static void MarkDestroyed(Transform t)
@@ -251,6 +263,7 @@ namespace UnityEngine
 			{
 				Frame(seconds / frames);
 			}
+			System.IO.File.WriteAllText(ClockPath, Now.Ticks.ToString());
 		}
 
 		static void Frame(float deltaTime)

@@ -1,6 +1,7 @@
 // The start's commands, one a line (DESIGN.md "The start"), for the start program and the tests:
 //   tap NAME, hold NAME, drag NAME TARGET (a NAME, or X,Z on the ground), wait SECONDS, screen,
-//   key KEY (a key pressed for a frame, e.g. key Escape), quit.
+//   key KEY (a key pressed for a frame, e.g. key Escape), pause (the app sent to the background and
+//   back), quit.
 // NAME is an object's name or the end of its path ("Parent/Child"), in double quotes if it has spaces;
 // active objects are found first; NAME#2 is the second active one of that name (e.g. list tiles).
 // A world object is pressed with the mouse at its screen point, so the game's own input code sees it;
@@ -51,6 +52,13 @@ public static class Commands
 			EngineHost.RunFrame();
 			EngineHost.SetKey(key, false);
 			EngineHost.RunFrame();
+		}
+		else if (command == "pause" && words.Count == 1)
+		{
+			EngineHost.Pause(true);
+			EngineHost.Run(1f);
+			EngineHost.Pause(false);
+			EngineHost.Run(1f);
 		}
 		else if ((command == "tap" || command == "hold") && words.Count == 2 || command == "drag" && words.Count == 3)
 		{

@@ -33,6 +33,16 @@ public class StartTests
 		Assert.True(Clocks.time > left);
 	}
 
+	[Fact]
+	public void PauseSavesTheFarm()
+	{
+		Farm.Start();
+		PlayerItems.AddItem("coin", 25);
+		Farm.Do("pause");
+		Farm.Start(Farm.Save);
+		Assert.Contains("coinText: 125", Farm.Do("screen"));
+	}
+
 	const string PastTutorial = "{\"experience\":300,\"level\":5}";
 
 	[Fact]

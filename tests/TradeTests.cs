@@ -51,6 +51,8 @@ public class TradeTests
 		Farm.Do("wait 61");
 		Assert.Equal(140, PlayerItems.itemCount("coin"));
 		Assert.Equal(709, Player.instance.experience);
+		// one order in twenty also brings a bonus item
+		Assert.Contains(Enumerable.Range(0, 200).Select(i => Quests.getBonusItem(EntityTypes.CAR)), item => item != string.Empty);
 		// the board is refilled: one order per building open at level 7
 		Assert.Equal(new[] { "cityhall", "festival", "kindergarten", "school" }, Quests.quests.Select(q => q.building).OrderBy(b => b));
 
@@ -102,11 +104,35 @@ public class TradeTests
 		int had = PlayerItems.itemCount(offer.name);
 		Farm.Do("tap festival", "wait 1", "tap offer0", "wait 1");
 		Assert.True(offer.IsBought);
+		// a tool is bought at three times the table price (20 coins)
+		Assert.Equal(60, FestivalManager.Current.GetBuyPrice("icon_axe", 1));
 		Assert.Equal(1022 - price, PlayerItems.itemCount("coin"));
 		Assert.Equal(had + offer.Count, PlayerItems.itemCount(offer.name));
 		Farm.Do("tap reRollItems", "wait 1");
 		Assert.Equal(5, PlayerItems.itemCount("ruby"));
 		Assert.DoesNotContain(offer, FestivalManager.Current.BuyingItems);
+	}
+
+	[Fact]
+	public void FestivalRestockCountdownEndsAtALocalRestockHour()
+	{
+		// on a clock three hours ahead of UTC
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Europe/Moscow");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			Town(100, 10, 0);
+			string shown = Farm.Do("tap festival", "wait 1", "screen").Split("timeImport: ")[1].Split('\n')[0];
+			DateTime restock = DateTime.Now.AddSeconds(shown.Split(':').Aggregate(0, (s, part) => s * 60 + int.Parse(part)) + 30);
+			Assert.Equal(0, restock.Minute);
+			Assert.Contains(restock.Hour, FestivalManager.Current.RestockHours);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 
 	[Fact]
@@ -124,6 +150,8 @@ public class TradeTests
 		Farm.Do("drag mobNeed fermer", "wait 1");
 		Assert.Equal(20 - wish.count, PlayerItems.itemCount(wish.typeName));
 		Assert.Equal(100 + pay, PlayerItems.itemCount("coin"));
+		// one served visitor in twenty also leaves a bonus item
+		Assert.Contains(Enumerable.Range(0, 200).Select(i => Quests.getBonusItem(EntityTypes.MOB)), item => item != string.Empty);
 		Farm.Do("wait 4");
 		Assert.Equal("back", fermer.currentState.name);
 		// the teacher is sent away with nothing

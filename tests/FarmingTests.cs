@@ -176,7 +176,7 @@ public class FarmingTests
 	}
 
 	// The broken mine: its repair window asks 50 coins and a plank (bought for a ruby); the repair
-	// shows its progress; then mining costs 20 coins and a pick, and taps collect the ore.
+	// shows its progress; then mining costs 20 coins and a pick, shows its progress, and taps collect the ore.
 	[Fact]
 	public void MineRepairStartCollect()
 	{
@@ -194,7 +194,8 @@ public class FarmingTests
 		Farm.Do("key Escape", "wait 600");
 		Assert.Equal("idle", mine.currentState.name);
 		Assert.Contains("MineTime: 30:00", Farm.Do("tap mine", "wait 1", "screen"));
-		Farm.Do("tap MineOk", "wait 1802");
+		Assert.Contains("ProgressName: Mine", Farm.Do("tap MineOk", "wait 1", "tap mine", "wait 1", "screen"));
+		Farm.Do("key Escape", "wait 1800");
 		Assert.Equal(1, PlayerItems.itemCount("icon_pick"));
 		Assert.True(mine.IsReadyForDrop(DropType.TABLE));
 		Farm.Do("tap mine", "wait 1");

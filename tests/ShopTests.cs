@@ -198,6 +198,9 @@ public class ShopTests
 		Farm.Do("tap OkButton", "wait 1");
 		Assert.Equal(100, PlayerItems.itemCount("coin"));
 		Assert.True(TheMap.instance.enTerrs[1]);
+		// a bought plot no longer offers itself for sale
+		Farm.Do("tap Terrain1", "wait 1");
+		Assert.False(UIManager.Instance.GetWindow<UIMessage>().IsOpened);
 		// the fence goes round both plots, the sale sign moves to the next plot
 		Assert.Equal(new[] { "Wall0W", "Wall0S", "Wall1S", "Wall2W", "Wall3S", "Wall4S" }, TheMap.instance.fence.GetComponentsInChildren<Wall>().Select(w => w.name).ToArray());
 		Assert.Equal("SaleTab2", TheMap.actualTab.name);

@@ -39,6 +39,21 @@ public class MapObject : MonoBehaviour
 		get { return TheMap.free(cell ?? pos, this); }
 	}
 
+	/// <summary>Does another object hold one of the cells the object was last snapped to (closed land holds none).</summary>
+	private bool Taken
+	{
+		get
+		{
+			for (int i = 0; i < Gaborites.x; i++)
+				for (int j = 0; j < Gaborites.y; j++)
+				{
+					MapObject other = TheMap.getObjectAtCell(new Point(cell.X + i, cell.Y + j));
+					if (other != null && other != this) return true;
+				}
+			return false;
+		}
+	}
+
 	/// <summary>Snaps the object to the cells under pPoint, rounded to pStep cells.</summary>
 	public void Normalize(Vector3 pPoint, int pStep)
 	{
@@ -49,12 +64,12 @@ public class MapObject : MonoBehaviour
 		transform.position = new Vector3(world.x, transform.position.y, world.z);
 	}
 
-	/// <summary>Aligns the object to the grid, moves it off taken cells if it may, and takes its cells.</summary>
+	/// <summary>Aligns the object to the grid, moves it off cells another object holds if it may, and takes its cells.</summary>
 	public void normalize()
 	{
 		if (TheMap.instance == null) return;
 		Normalize(transform.position, 1);
-		if (canUse && !CanLeaveThere)
+		if (canUse && Taken)
 			Normalize(TheMap.FindFreePlace(TheMap.MapToWorld(cell), (int)Gaborites.x, (int)Gaborites.y) + half, 1);
 		if (placed != null) TheMap.unUse(this);
 		placed = cell;

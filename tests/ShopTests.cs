@@ -10,8 +10,8 @@ using Xunit;
 public class ShopTests
 {
 	// The starting farm with these coins and experience; the bakery's tray may hold products (and
-	// then the first bed grows wheat for another 100 s).
-	static void MakeFarm(int coins, int experience = 250, string tray = null)
+	// then the first bed grows wheat for another 100 s), and the entity given.
+	static void MakeFarm(int coins, int experience = 250, string tray = null, string entity = null)
 	{
 		string save = Farm.NewSave();
 		string folder = Farm.MakeFarm(save, "local-player",
@@ -23,6 +23,8 @@ public class ShopTests
 			File.WriteAllText(entities, File.ReadAllText(entities).Replace("\"slotAvail\":2", "\"slotAvail\":2,\"table\":\"" + tray + "\"")
 				.Replace("\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"idle\"", "\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"wheat\",\"timer\":\"-100\""));
 		}
+		if (entity != null)
+			Farm.AddEntity(folder, entity);
 		Farm.Start(save);
 		UIManager.Instance.CloseAllWindows(true);
 	}
@@ -186,14 +188,16 @@ public class ShopTests
 	[Fact]
 	public void BuyLand()
 	{
-		MakeFarm(600);
+		// an old tree on the plot for 500 coins
+		MakeFarm(600, entity: "{\"asset\":\"tree_old\",\"ID\":14,\"x\":6.25,\"y\":0,\"z\":1.25,\"state\":\"idle\",\"timer\":\"-1\"}");
 		Assert.Equal(new[] { "Wall0W", "Wall0S", "Wall1W", "Wall3S" }, TheMap.instance.fence.GetComponentsInChildren<Wall>().Select(w => w.name).ToArray());
 		// the plot for 1000 coins: not enough, the missing-resources window instead
 		Farm.Do("tap Terrain2", "wait 1", "tap OkButton", "wait 1");
 		Assert.True(UIManager.Instance.GetWindow<UINeedResources>().IsOpened);
 		Assert.False(TheMap.instance.enTerrs[2]);
 		Farm.Do("tap NeedClose", "wait 1");
-		string screen = Farm.Do("tap Terrain1", "wait 1", "screen");
+		// a tap on the tree there offers the plot
+		string screen = Farm.Do("tap tree_old", "wait 1", "screen");
 		Assert.Contains("window UIMessage\n  nameLabel: Expand your farm\n  message: Buy this plot of land to grow your farm?\n  price: 500", screen.Replace("\r", ""));
 		Farm.Do("tap OkButton", "wait 1");
 		Assert.Equal(100, PlayerItems.itemCount("coin"));

@@ -3,8 +3,8 @@
 //   key KEY (a key pressed for a frame, e.g. key Escape), quit.
 // NAME is an object's name or the end of its path ("Parent/Child"), in double quotes if it has spaces;
 // active objects are found first; NAME#2 is the second active one of that name (e.g. list tiles).
-// A world object is pressed with the mouse at its screen point, so the game's own input code sees it;
-// a UI object (one with a RectTransform) gets the pointer and drag handlers and Button.onClick, as
+// An object is pressed with the mouse at its screen point, so the game's own input code sees it;
+// a UI object (one with a RectTransform) also gets the pointer and drag handlers and Button.onClick, as
 // Unity's event system would call them. `hold` keeps the button down until the next command that
 // presses (or `drag`, which drags from there).
 using System;
@@ -168,10 +168,11 @@ public static class Commands
 			return;
 		}
 		PointerEventData data = Pointer(go, point);
-		EngineHost.SetMouse(point, false);
+		EngineHost.SetMouse(point, true);
 		Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		EngineHost.RunFrame();
+		EngineHost.SetMouse(point, false);
 		Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));

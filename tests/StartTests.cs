@@ -40,6 +40,8 @@ public class StartTests
 		Assert.Contains("window UIStorage", Farm.Do("tap storage", "screen"));
 		Farm.Do("tap WindowBackground");
 		Assert.False(UIManager.Instance.AnyWindowsOpened());
+		// a HUD button that opens nothing (the offer wall finds no offers) does not take the next map tap
+		Assert.Contains("window UIStorage", Farm.Do("tap TapJoyOffers", "tap storage", "screen"));
 	}
 
 	[Fact]

@@ -91,7 +91,7 @@ public class EntityWharf : EntityBase
                 for (int i = mobs.Length - 1; i >= 0; --i)
                     if (!TaskDone(i))
                     {
-                        result.AddField("t" + i, tourist(i).GetStateByName("wait").requiredItems[0].serialize());
+                        result.AddField("t" + i, tourist(i).GetStateByName("wait").serialize());
                         result.AddField("mob_state" + i, ((byte)mobs[i].state).ToString());
                     }            
             }
@@ -123,9 +123,7 @@ public class EntityWharf : EntityBase
                 
                 if (data.HasField(requiement))
                 {
-                    EntityStateType tourState = tourist(i).GetStateByName("wait");
-                    tourState.requiredItems = new ItemPrice[1];
-                    tourState.requiredItems[0] = new ItemPrice(data.GetField(requiement));
+                    tourist(i).GetStateByName("wait").unserialize(data.GetField(requiement));
                     
                     string requiredMobState = "mob_state" + i;
                     if (data.HasField(requiredMobState) && !string.IsNullOrEmpty(data.GetField(requiredMobState).str))

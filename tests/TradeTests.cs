@@ -161,6 +161,21 @@ public class TradeTests
 		Assert.Equal(1, PlayerItems.itemCount("icon_saw"));
 	}
 
+	// Saved while the ship comes in (Escape saves, as quit does) and while the tourists wait: the next run
+	// restores a tourist's wish with its pay.
+	[Fact]
+	public void WharfSavedAsTheShipArrivesAndWithTouristsWaiting()
+	{
+		Town(100, 20, 20);
+		Farm.Do("tap wharf", "wait 1", "tap boostButton", "wait 10", "key Escape", "wait 1");
+		Assert.Contains("\"asset\":\"wharf\",\"nextArrive\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Farm.Save, "server", "local-player", "user_sections.txt")));
+		Farm.Do("key Escape", "wait 30", "quit");
+		string screen = Farm.Restart("wait 30\ntap tourist1\nwait 1\nscreen\ndrag mobNeed tourist1\nwait 1\nscreen\nquit\n");
+		int reward = int.Parse(screen.Split("reward: ")[1].Split('\n')[0].Trim());
+		Assert.True(reward > 0);
+		Assert.Contains("coinText: " + (100 + reward), screen);
+	}
+
 	[Fact]
 	public void SmallBuildings()
 	{

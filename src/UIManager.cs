@@ -15,10 +15,12 @@ public class UIManager : MonoBehaviour
 	public Canvas canvas;
 
 	private List<WindowBase> opened = new List<WindowBase>();
+	private List<WindowBase> woken = new List<WindowBase>();
 
 	/// <summary>
-	/// The windows are saved in the scene as woken objects (callers reach UIShop.instance and the
-	/// like before they first open): each closed one wakes and is put away again.
+	/// The windows are saved in the scene as active objects (callers reach UIShop.instance, UIBank.instance
+	/// and the like before they first open): each closed one wakes, has its Start before the first
+	/// frame, and is then put away.
 	/// </summary>
 	void Awake()
 	{
@@ -28,6 +30,18 @@ public class UIManager : MonoBehaviour
 			if (!window.gameObject.activeSelf)
 			{
 				window.gameObject.SetActive(true);
+				woken.Add(window);
+			}
+		}
+	}
+
+	System.Collections.IEnumerator Start()
+	{
+		yield return null;
+		foreach (WindowBase window in woken)
+		{
+			if (!window.IsOpened)
+			{
 				window.gameObject.SetActive(false);
 			}
 		}

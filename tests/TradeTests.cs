@@ -97,6 +97,13 @@ public class TradeTests
 		FestivalManager.ItemFlagged offer = FestivalManager.Current.BuyingItems[0];
 		int price = FestivalManager.Current.GetBuyPrice(offer.name, offer.Count);
 		int had = PlayerItems.itemCount(offer.name);
+		// with too few coins the bank opens instead
+		PlayerItems.RemoveItem("coin", 1022, null, "test");
+		Farm.Do("tap festival", "wait 1", "tap offer0", "wait 1");
+		Assert.True(UIManager.Instance.GetWindow<UIBank>().IsOpened);
+		Assert.False(offer.IsBought);
+		PlayerItems.AddItem("coin", 1022);
+		UIManager.Instance.CloseAllWindows(true);
 		Farm.Do("tap festival", "wait 1", "tap offer0", "wait 1");
 		Assert.True(offer.IsBought);
 		Assert.Equal(1022 - price, PlayerItems.itemCount("coin"));

@@ -102,6 +102,13 @@ public class TradeTests
 		FestivalManager.ItemFlagged offer = FestivalManager.Current.BuyingItems[0];
 		int price = FestivalManager.Current.GetBuyPrice(offer.name, offer.Count);
 		int had = PlayerItems.itemCount(offer.name);
+		// with too few coins the bank opens instead
+		PlayerItems.RemoveItem("coin", 1022, null, "test");
+		Farm.Do("tap festival", "wait 1", "tap offer0", "wait 1");
+		Assert.True(UIManager.Instance.GetWindow<UIBank>().IsOpened);
+		Assert.False(offer.IsBought);
+		PlayerItems.AddItem("coin", 1022);
+		UIManager.Instance.CloseAllWindows(true);
 		Farm.Do("tap festival", "wait 1", "tap offer0", "wait 1");
 		Assert.True(offer.IsBought);
 		// a tool is bought at three times the table price (20 coins)
@@ -190,6 +197,21 @@ public class TradeTests
 		Farm.Do("tap takeButton", "wait 1");
 		Assert.Equal(1, PlayerItems.itemCount("metal"));
 		Assert.Equal(1, PlayerItems.itemCount("icon_saw"));
+	}
+
+	// Saved while the ship comes in (Escape saves, as quit does) and while the tourists wait: the next run
+	// restores a tourist's wish with its pay.
+	[Fact]
+	public void WharfSavedAsTheShipArrivesAndWithTouristsWaiting()
+	{
+		Town(100, 20, 20);
+		Farm.Do("tap wharf", "wait 1", "tap boostButton", "wait 10", "key Escape", "wait 1");
+		Assert.Contains("\"asset\":\"wharf\",\"nextArrive\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Farm.Save, "server", "local-player", "user_sections.txt")));
+		Farm.Do("key Escape", "wait 30", "quit");
+		string screen = Farm.Restart("wait 30\ntap tourist1\nwait 1\nscreen\ndrag mobNeed tourist1\nwait 1\nscreen\nquit\n");
+		int reward = int.Parse(screen.Split("reward: ")[1].Split('\n')[0].Trim());
+		Assert.True(reward > 0);
+		Assert.Contains("coinText: " + (100 + reward), screen);
 	}
 
 	[Fact]

@@ -211,6 +211,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			Camera.all.Clear();
 			Collider.all.Clear();
+			Animation.playing.Clear();
 			WWW.running.Clear();
 			PlayerPrefs.Forget();
 			Input.Clear();
@@ -284,6 +285,7 @@ namespace UnityEngine
 			}
 			SendToRunning("Update");
 			ResumeCoroutines(false);
+			Animation.Advance(deltaTime);
 			SendToRunning("LateUpdate");
 			ResumeCoroutines(true);
 			Predicate<KeyValuePair<Object, double>> isDue = d => d.Value <= Time.now + 1E-06;
@@ -384,6 +386,10 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.components.ToArray())
 			{
+				if (c is Animation && nowActive && go.activeInHierarchy)
+				{
+					((Animation)c).Activated();
+				}
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.destroyed || go.activeInHierarchy != nowActive)
 				{

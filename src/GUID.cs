@@ -69,6 +69,7 @@ public class GUID : MonoBehaviour
 		}
 		pQuest.onWay = true;
 		Car.setQuest(pQuest, CarStateEnum.GO_FOR_MONEY);
+		Traning.changeState(EnableAction.CAR_SEND);
 	}
 
 	public void ShowInviteFriends()

@@ -1,6 +1,7 @@
 /// <summary>
 /// Tutorial steps. The order is the saved Player.tutstep number: Traning.Resume groups steps by
-/// it, and the OK button and the level-up window move to the next number.
+/// it, and the OK button and the level-up window move to the next number. NONE, the tutorial's
+/// end, is below them all: no step is saved for it.
 /// </summary>
 public enum TranStateNums
 {
@@ -53,5 +54,5 @@ public enum TranStateNums
 	PET_FAIL,
 	FEED_FAIL,
 	TRANLOAD,
-	NONE
+	NONE = -1
 }

@@ -96,6 +96,44 @@ public class StoryTests
 		screen = Farm.Do("tap garden_bed", "screen");
 		Assert.Contains("UItext: Drag the sickle over the ripe beds to harvest them.", screen);
 		Assert.Equal((int)TranStateNums.HARVEST_2, Player.instance.tutstep);
+
+		// harvest, sow, bake
+		Assert.Contains("UItext: Drag the seeds onto the empty beds.", Farm.Do("drag \"SeedItem(Clone)\" garden_bed", "wait 1", "screen"));
+		Assert.Contains("UItext: The bakery is baking bread. Tap the bakery.", Farm.Do("drag \"SeedItem(Clone)\" garden_bed", "wait 1", "screen"));
+		Assert.Contains("UItext: Baking takes time. Tap the button to speed it up.", Farm.Do("tap bakery", "wait 1", "screen"));
+		Assert.Contains("UItext: Drag the recipe into the queue to bake more bread.", Farm.Do("tap ProductionSpeedUp", "wait 1", "screen"));
+		Assert.Contains("levelName: Level 2!", Farm.Do("drag \"SeedItem(Clone)\" bakery", "wait 1", "screen"));
+
+		// a visitor takes the bread; the smile's clip ends with its event, and the tutorial goes on
+		Assert.Contains("UItext: Look, a visitor! Let's see what they need.", Farm.Do("tap closeButton", "wait 3", "screen"));
+		Assert.Contains("UItext: Tap the visitor to see the request.", Farm.Do("wait 30", "screen"));
+		Assert.Contains("UItext: The visitor would like some bread. Give it.", Farm.Do("tap teacher", "wait 1", "screen"));
+		Assert.Contains("UItext: Thank you! Your bread is delicious!", Farm.Do("drag mobNeed teacher", "wait 1", "screen"));
+		Assert.Contains("UItext: The chickens have laid eggs. Tap the coop.", Farm.Do("wait 2", "screen"));
+
+		// eggs, a chicken bought (the shop's opening clip ends on the animals page), feed
+		Farm.Do("tap coop", "wait 1");
+		Assert.Contains("UItext: Let's buy one more chicken. Open the shop.", Farm.Do("drag \"SeedItem(Clone)\" chicken", "wait 1", "screen"));
+		Assert.Contains("UItext: Drag the chicken into the coop.", Farm.Do("tap shopButton", "wait 1", "screen"));
+		Assert.Contains("UItext: The chickens are hungry. Tap the coop.", Farm.Do("drag ShopItem(Clone) coop", "wait 1", "screen"));
+		Farm.Do("tap coop", "wait 1");
+		Assert.Contains("levelName: Level 3!", Farm.Do("drag \"SeedItem(Clone)\" chicken", "wait 1", "screen"));
+
+		// an order sent with the truck, then a food processor built and opened
+		Assert.Contains("UItext: Tap the order board to see the orders.", Farm.Do("tap closeButton", "wait 3", "screen"));
+		Assert.Contains("UItext: You have everything. Tap the button to send the truck.", Farm.Do("tap Desk", "wait 1", "screen"));
+		Assert.Contains("UItext: Let's build a food processor. Open the shop.", Farm.Do("tap send", "wait 1", "screen"));
+		Assert.Contains("UItext: Drag the food processor to the marked place.", Farm.Do("tap shopButton", "wait 1", "screen"));
+		Farm.Do("drag ShopItem(Clone) 1,4.5", "wait 1", "tap NeedBuy", "wait 1");
+		Assert.Contains("UItext: Your farm is ready to grow. Have fun!", Farm.Do("tap food_processor", "wait 1", "screen"));
+		Assert.Contains("levelName: Level 4!", Farm.Do("tap TraningNext", "wait 1", "screen"));
+		Farm.Do("tap closeButton", "wait 3", "quit");
+		Assert.False(Traning.Active);
+
+		// the next start neither replays it nor gives its experience again
+		screen = Farm.Restart("wait 2\nscreen\nquit\n");
+		Assert.DoesNotContain("UITraning", screen);
+		Assert.Contains("expLabel: 0 / 120", screen);
 	}
 
 	[Fact]

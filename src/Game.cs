@@ -52,6 +52,10 @@ public class Game : MonoBehaviour
 			{
 				Traning.Resume();
 			}
+			else
+			{
+				GUID.instance.facedQList.init();
+			}
 			GUID.instance.showDailyBonusWindow();
 		}
 		if (gameLoaded != null)

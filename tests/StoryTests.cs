@@ -32,6 +32,9 @@ public class StoryTests
 		Assert.Equal("first_harvest", StoryList.pendingQuest.name);
 		Farm.Do("tap QuestsNotification", "wait 5");
 		StoryQuest quest = Assert.Single(StoryList.actives);
+		// the next start lists it too
+		Farm.Do("quit");
+		Assert.Contains("titleText: James's request", Farm.Restart("wait 3\ntap QuestFace(Clone)\nwait 1\nscreen\nquit\n"));
 		string screen = Farm.Do("tap QuestFace(Clone)", "wait 1", "screen");
 		Assert.Contains("window UIQuests", screen);
 		Assert.Contains("titleText: James's request", screen);

@@ -176,6 +176,19 @@ public class FarmMobs : MonoBehaviour
         return null;
     }
 
+    /// <summary>
+    /// The visitors' states by name, as numbers (the profile's "mobs" text).
+    /// </summary>
+    public static string Serialize()
+    {
+        JSONObject result = new JSONObject(JSONObject.Type.OBJECT);
+        foreach (MobItem item in instance.mobs)
+        {
+            result.AddField(item.name, (byte)item.state);
+        }
+        return result.print();
+    }
+
     static string _serialized = string.Empty;
     public static string Serialized
     {

@@ -61,7 +61,7 @@ public class Profile
 		data["festival"] = FestivalManager.Current.Serialize();
 		data["home"] = EntityHome.Instance != null ? EntityHome.Instance.Serialize().print() : EntityHome.SerializedData;
 		data["lang"] = Language.CurrentLanguage.ToString();
-		data["mobs"] = FarmMobs.Serialized;
+		data["mobs"] = FarmMobs.Serialize();
 		data["cq"] = ClickerQuest.Serialize();
 
 		var form = new WWWForm();

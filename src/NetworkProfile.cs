@@ -233,12 +233,14 @@ public class NetworkProfile : MonoBehaviour
 				}
 				else
 				{
+					Game.Show = true;
 					GUID.instance.message(Language.GetValue("INTERNET"), Language.GetValue("NOT_CONNECTED") + " ...", string.Empty, string.Empty);
 				}
 				loading = false;
 			}
 			else
 			{
+				Game.Show = true;
 				GUID.instance.message(Language.GetValue("INTERNET"), Language.GetValue("NOT_CONNECTED") + " ...", string.Empty, string.Empty);
 				loading = false;
 			}

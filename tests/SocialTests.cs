@@ -72,7 +72,16 @@ public class SocialTests
 		Write(Path.Combine(Server, "anna", "user_entities.txt"), "[" + storage + ",{\"asset\":\"garden_bed\",\"ID\":2,\"x\":1.75,\"y\":0,\"z\":0.75,\"state\":\"idle\",\"timer\":\"-1\"}]");
 		Write(Path.Combine(Server, "anna", "user_store.txt"), storage);
 		Write(Path.Combine(Server, "anna", "user_sections.txt"), "[{\"sectionNumber\":0,\"entities\":[]}]");
-		Write(Path.Combine(Server, "anna", "user_mobs.txt"), "{\"mobs\":[]}");
+		// her farm as the game saves it: a start of hers
+		Environment.SetEnvironmentVariable("FARM_USER_ID", "anna");
+		try
+		{
+			Farm.Restart("wait 2\nquit\n");
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("FARM_USER_ID", null);
+		}
 		File.WriteAllBytes(Path.Combine(Server, "anna", "face.png"), Png);
 		Write(Path.Combine(Server, "local-player", "user_Friends.txt"), "{\"stage\":1,\"list\":[{\"id\":\"anna\",\"name\":\"Anna Smith\",\"level\":6,\"picture\":\"" + ServerConfig.uServer + "files/anna/face.png\"},{\"id\":\"bob\",\"name\":\"Bob\",\"level\":1}]}");
 		// the own farm loaded again, with its friends list
@@ -106,6 +115,9 @@ public class SocialTests
 		NetworkProfile.Load(new Friend("ghost"));
 		Assert.Contains("window UIMessage", Farm.Do("wait 2", "screen"));
 		Assert.True(Profile.MyFarm);
+		// where keys and taps work again
+		Assert.DoesNotContain("window UIMessage", Farm.Do("key Escape", "wait 1", "screen"));
+		Assert.Contains("window UISeed", Farm.Do("tap garden_bed", "wait 1", "screen"));
 	}
 
 	[Fact]

@@ -63,12 +63,8 @@ namespace UnityEngine
 
 		public bool Play(string animation)
 		{
-			current = this[animation];
+			CrossFade(animation, 0f);
 			current.time = 0f;
-			if (!playing.Contains(this))
-			{
-				playing.Add(this);
-			}
 			return true;
 		}
 

@@ -95,12 +95,12 @@ public class UILoadGoods : WindowBase
         }
         else
         { 
-            _currentCount = _currentMax <= 0 ? 0 : 1 ;
             itemInStorageText.text = (PlayerItems.itemCount(myItem) - inFestShop).ToString();
             if (_currentMax > (PlayerItems.itemCount(myItem) - inFestShop))
             {
                 _currentMax = (PlayerItems.itemCount(myItem) - inFestShop);
             }
+            _currentCount = _currentMax <= 0 ? 0 : 1 ;
             SetProgress();
         }
     }

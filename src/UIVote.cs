@@ -36,6 +36,8 @@ public class UIVote : WindowBase
 
     public override void OnClose()
     {
+        this.okButton.onClick.RemoveAllListeners();
+        this.noButton.onClick.RemoveAllListeners();
         Control.Enable();
         base.OnClose();
     }

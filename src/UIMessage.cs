@@ -63,7 +63,7 @@ public class UIMessage : WindowBase {
 	    ActInfo = false;
         link = pLink;
 
-        OkButton.onClick.AddListener(delegate { Close(); });
+        OkButton.onClick.AddListener(DoIt);
 
 		Open();
 	}	

@@ -46,7 +46,7 @@ public class HUD : MonoBehaviour
         // parent.
         _c = transform.parent.GetComponentInChildren<Camera>();
     }
-    void Destroy()
+    void OnDestroy()
     {
         instance = null;
     }

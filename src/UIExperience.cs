@@ -42,6 +42,11 @@ public class UIExpBar : MonoBehaviour
         OnExperienceChange();
     }
 
+    private void OnDestroy()
+    {
+        Player.ExperienceChangeEvent -= OnExperienceChange;
+    }
+
     private void OnExperienceChange()
     {
         progress = PlayerExperience.GetProgress(Player.instance.experience);

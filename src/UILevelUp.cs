@@ -72,7 +72,7 @@ public class UILevelUp : WindowBase
         ItemPrice[] bonuse = PlayerExperience.getBonus(Player.instance.level);
 
         coinBonus.text = "0";
-        rubyBonus.text = "0";
+        rubyBonus.text = WrapperBase.instance.connectionValid() ? "+1" : "0";
 
         foreach (ItemPrice b in bonuse)
         {

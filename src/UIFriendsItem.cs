@@ -59,7 +59,7 @@ public class UIFriendsItem : UIItems {
             if (!string.IsNullOrEmpty(friend.picture))
                 StartCoroutine(picLoader(friend.picture));
             else
-                StartCoroutine(picLoader("https://graph.facebook.com/" + friend.FBid + "/picture?redirect=false&access_token=" + AccessToken.CurrentAccessToken));
+                StartCoroutine(picLoader("https://graph.facebook.com/" + friend.FBid + "/picture?redirect=false&access_token=" + AccessToken.CurrentAccessToken.TokenString));
         }
         else
         {

@@ -33,7 +33,7 @@ public class UITraning : WindowBase
                 List<Vector3> vector3List = new List<Vector3>();
                 vector3List.Add(TArrow.WorldToScreenCoord(GUID.instance.traningWindow.Button.transform.position));
                 TArrow.PlayAnim(vector3List, TAroowPos.right);
-                this.StopAllCoroutines();
+                yield break;
             }
             yield return null;
         }

@@ -29,6 +29,8 @@ public class UIMobs : WindowBase {
     List<GameObject> allMobs = new List<GameObject>();
 
     List<SituationView> pView = new List<SituationView>();
+
+    Coroutine animRoutine;
 	
 	protected override void Awake()
 	{
@@ -163,7 +165,8 @@ public class UIMobs : WindowBase {
 			anim.enabled = true;
 		}
 		
-		StopAllCoroutines();
+		if (animRoutine != null)
+			StopCoroutine(animRoutine);
 
 	    pView.Clear();
         SituationView[] views = comp.GetStateByName("wait").situations;
@@ -182,7 +185,7 @@ public class UIMobs : WindowBase {
 
         if (pView.Count > 0)
         {
-            StartCoroutine(PlayAnim(comp));
+            animRoutine = StartCoroutine(PlayAnim(comp));
         }
 	}
 	

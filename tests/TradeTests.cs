@@ -189,7 +189,10 @@ public class TradeTests
 		{
 			Assert.Equal(MobState.Wait, tourist.state);
 			coins += tourist.mob.currentState.dropItems[0].maxCount;
-			Assert.Contains("timeName: Leaves in:", Farm.Do("tap " + tourist.name, "wait 1", "screen"));
+			string label = Farm.Do("tap " + tourist.name, "wait 1", "screen");
+			Assert.Contains("timeName: Leaves in:", label);
+			// the time left counts down while the window is open
+			Assert.DoesNotContain("timeLabel: " + label.Split("timeLabel: ")[1].Split('\n')[0], Farm.Do("wait 2", "screen"));
 			Farm.Do("drag mobNeed " + tourist.name, "wait 1");
 		}
 		Assert.Equal(coins, PlayerItems.itemCount("coin"));

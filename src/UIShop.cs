@@ -18,6 +18,7 @@ public class UIShop : WindowBase
 
     public static bool buy = false;
     private ShopType lastEntity;
+    private Coroutine loading;
 
     /// <summary>
     /// Действия после открытия магаза
@@ -148,7 +149,9 @@ public class UIShop : WindowBase
         ResetTabs();
         var types = ShopTable.getTypes(EntityBase.calcStat(), pName);
        
-        StartCoroutine(loadItems(types));
+        if (loading != null)
+            StopCoroutine(loading);
+        loading = StartCoroutine(loadItems(types));
         if (isOpen)
         {
             Traning.changeState(EnableAction.SHOP_PAGE_SWITCH, gameObject);

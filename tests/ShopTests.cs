@@ -143,6 +143,10 @@ public class ShopTests
 		screen = Farm.Do("tap AnimalTab", "wait 1", "screen");
 		Assert.Contains("nameLabel: Cow\n  discriptionLabel: Requires: Cowshed", screen.Replace("\r", ""));
 		Assert.Contains("nameLabel: Chicken coop\n  discriptionLabel: Requires level 5", screen.Replace("\r", ""));
+		// a page switched to while the last one still loads shows only its own items
+		UIShop.instance.changePage("ANIMAL");
+		screen = Farm.Do("tap DecorTab", "wait 1", "screen");
+		Assert.Single(screen.Split("nameLabel:").Skip(1));
 		// drag a bed out of the shop onto free ground: placed and paid
 		Farm.Do("tap FarmTab", "wait 1", "drag ShopItem(Clone) Ground", "wait 1");
 		Assert.Equal(4, PlayerEntities.getEnteties("garden_bed").Length);

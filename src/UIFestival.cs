@@ -40,7 +40,7 @@ public class UIFestival : WindowBase
 	/// One entry per export slot by position, with null meaning empty. The array survives closing
 	/// and is reset only after a successful sale.
 	/// </summary>
-	private ItemPrice[] exportItemArray = new ItemPrice[4];
+	internal ItemPrice[] exportItemArray = new ItemPrice[4];
 
 	/// <summary>
 	/// This is a fresh copy of the array, null entries included, so slot positions are kept.

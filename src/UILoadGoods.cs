@@ -84,7 +84,7 @@ public class UILoadGoods : WindowBase
         var inFestShop = UIFestival.Instance.ItemInListCount(myItem);
         if (reset)
         {
-            _currentCount = inFestShop;
+            _currentCount = UIFestival.Instance.exportItemArray[_aborigeneBox].count;
             inFestShop -= _currentCount;
             itemInStorageText.text = (PlayerItems.itemCount(myItem) - inFestShop).ToString();
             if (_currentMax > (PlayerItems.itemCount(myItem) - inFestShop))

@@ -118,6 +118,11 @@ public class TradeTests
 		Farm.Do("tap reRollItems", "wait 1");
 		Assert.Equal(5, PlayerItems.itemCount("ruby"));
 		Assert.DoesNotContain(offer, FestivalManager.Current.BuyingItems);
+
+		// an egg in each of two slots: a loaded slot opens with its own egg, and the other slot's is not free
+		foreach (string slot in new[] { "slot0", "slot1" })
+			Farm.Do("tap " + slot, "wait 1", "tap ItemStorage(Clone)", "wait 1", "tap UILoadGoods/sendOrder", "wait 1");
+		Assert.Contains("itemForLoadText: 1/2", Farm.Do("tap slot0", "wait 1", "screen"));
 	}
 
 	[Fact]

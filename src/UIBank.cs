@@ -33,6 +33,7 @@ public class UIBank : WindowBase
 
     private UIBankTab rubyTab;
     private UIBankTab coinTab;
+    private Coroutine loading;
 
     private void Start()
     {
@@ -67,7 +68,9 @@ public class UIBank : WindowBase
     public void Init()
     {
         title.text = Language.GetValue("BANK_" + currentItem.ToUpper(), string.Empty);
-        StartCoroutine(loadItems());
+        if (loading != null)
+            StopCoroutine(loading);
+        loading = StartCoroutine(loadItems());
         TabChange(currentItem == "coin");
     }
 

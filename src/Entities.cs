@@ -169,7 +169,7 @@ public class Entities : MonoBehaviour
 		// on every call.
 		for (i = instance.prefabs.Length - 1; i >= 0; --i)
 		{
-			if (instance.prefabs[i].name == prefabName)
+			if (instance.prefabs[i] != null && instance.prefabs[i].name == prefabName)
 			{
 				prefNames.Add(prefabName, i);
 				return instance.prefabs[i];
@@ -355,7 +355,8 @@ public class Entities : MonoBehaviour
 		{
 			// The event fires before DestroyImmediate, so the object still exists while handlers
 			// receive its name.
-			ItemDeletedEvent.Invoke(destroyEntity.name);
+			if (ItemDeletedEvent != null)
+				ItemDeletedEvent.Invoke(destroyEntity.name);
 			DestroyImmediate(destroyEntity);
 		}
 	}

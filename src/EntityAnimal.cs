@@ -89,7 +89,7 @@ public class EntityAnimal : EntityBase
                     if (e.serialized != null
                         && e.serialized.HasField("ID")
                         && e.serialized.GetField("ID").type == JSONObject.Type.NUMBER
-                        && e.serialized.GetField("ID").str == serialized.GetField("PARENT_ID").str)
+                        && e.serialized.GetField("ID").n == serialized.GetField("PARENT_ID").n)
                     {
                         parentID = e.ID;
                         myBuildingObject = e;
@@ -366,7 +366,7 @@ public class EntityAnimal : EntityBase
             {
                 if (Random.Range(0, 100) < drop.chance)
                 {
-                    int dropCount = Random.Range(drop.minCount, drop.maxCount); ;
+                    int dropCount = Random.Range(drop.minCount, drop.maxCount + 1); ;
                     dropItem(drop.itemType, dropCount, "Harvest");
                 }
             }

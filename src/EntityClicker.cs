@@ -139,7 +139,7 @@ public class EntityClicker : EntityBase
             {
                 if (Random.Range(0, 100) < item.chance)
                 {
-                    int value = Random.Range(item.minCount, item.maxCount);
+                    int value = Random.Range(item.minCount, item.maxCount + 1);
                     dropItem(item.itemType, value, "Harvest");
                 }
             }
@@ -426,7 +426,7 @@ public class EntityClicker : EntityBase
             }
             if(v < item.chance)  
             {
-                int value = Random.Range(item.minCount, item.maxCount);
+                int value = Random.Range(item.minCount, item.maxCount + 1);
                 float fullPart = (float)PlayerItems.TotalCount / (float)EntityStorage.capacity;
                 if(item.itemType == "experience" || fullPart < 0.9) 
                 { 

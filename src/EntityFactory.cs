@@ -95,6 +95,8 @@ public class EntityFactory : EntityBase
             stackSlotAvail = stackSlotBase;
         }
 
+        table.Clear();
+        jobStack.Clear();
         if (data.HasField("table"))
         {
             string[] tableNames = data.GetField("table").str.Split(new char[] { ';' });
@@ -424,7 +426,7 @@ public class EntityFactory : EntityBase
             {
                 if (Random.Range(0, 100) < item.chance)
                 {
-                    int count = Random.Range(item.minCount, item.maxCount);
+                    int count = Random.Range(item.minCount, item.maxCount + 1);
                     for (int i = 0; i < count; i++)
                     {
                         table.Add(item.itemType);

@@ -135,7 +135,7 @@ public class EntityFlowerBush : EntityBase
 		{
 			if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 			{
-				int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount);
+				int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount + 1);
 				dropItem(entityDropItem.itemType, count, "Harvest");
 				currentState.droppedCount++;
 			}
@@ -158,7 +158,7 @@ public class EntityFlowerBush : EntityBase
 			{
 				if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 				{
-					int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount);
+					int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount + 1);
 					dropItem(entityDropItem.itemType, count, "Harvest");
 				}
 			}

@@ -213,7 +213,7 @@ public class EntityFruit : EntityBase
 		Traning.changeState(EnableAction.ENTITY_TIMER_END, base.gameObject);
 		currentTimer = -1L;
 		nextPercent = -1f;
-		if (currentState.dropItems == null || currentState.dropItems.Length < 1)
+		if (currentState == null || currentState.dropItems == null || currentState.dropItems.Length < 1)
 		{
 			if (currentState != null && currentState.nextState != null && currentState.nextState != string.Empty)
 			{
@@ -541,7 +541,7 @@ public class EntityFruit : EntityBase
 			{
 				if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 				{
-					int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount);
+					int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount + 1);
 					dropItem(entityDropItem.itemType, count, "Harvest");
 				}
 			}

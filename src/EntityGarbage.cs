@@ -147,7 +147,7 @@ public class EntityGarbage : EntityBase
 				{
 					if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 					{
-						int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount);
+						int count = UnityEngine.Random.Range(entityDropItem.minCount, entityDropItem.maxCount + 1);
 						dropItem(entityDropItem.itemType, count, "Harvest");
 					}
 				}

@@ -233,7 +233,7 @@ public class EntityGardenBed : EntityBase
 			{
 				if(Random.Range(0,100) < ed.chance)
 				{
-					int dropCount = UnityEngine.Random.Range(ed.minCount, ed.maxCount);
+					int dropCount = UnityEngine.Random.Range(ed.minCount, ed.maxCount + 1);
 					dropItem(ed.itemType, dropCount, "Harvest");
                 }
 			}

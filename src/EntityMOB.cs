@@ -12,7 +12,7 @@ public class EntityMOB : EntityMOBBase {
         if (canAsk != null && canAsk.Count > 0) {
             foreach (EntityStateType state in states) {
                 if (state.plaintState != PlaintState.EMPTY || canAsk.Count <= 0) continue;
-                int rnd = UnityEngine.Random.Range(0, canAsk.Count - 1);
+                int rnd = UnityEngine.Random.Range(0, canAsk.Count);
                 state.requiredItems = new ItemPrice[1];
                 state.requiredItems[0] = new ItemPrice(canAsk[rnd], UnityEngine.Random.Range(1, 4));
                 canAsk.Remove(canAsk[rnd]);

@@ -232,7 +232,7 @@ public abstract class EntityMOBBase : EntityBase
     private void Drop() {
         foreach(EntityDropItem drop in currentState.dropItems) {
 			if(Random.Range(0, 100) < drop.chance) {
-				int count = Random.Range(drop.minCount, drop.maxCount);
+				int count = Random.Range(drop.minCount, drop.maxCount + 1);
 
 				dropItem(drop.itemType, count, "Harvest");
 			}

@@ -471,7 +471,7 @@ public class EntityMine : EntityBase
 		{
 			if(Random.Range(0,100) < ed.chance)
 			{
-				int count = UnityEngine.Random.Range(ed.minCount, ed.maxCount);
+				int count = UnityEngine.Random.Range(ed.minCount, ed.maxCount + 1);
 
 				for(int i = 0; i < count; i++)
 				{

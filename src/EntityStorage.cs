@@ -169,7 +169,7 @@ public class EntityStorage : EntityBase
 		if(data.HasField("capacity"))
 		{
 			capacity = (int)data.GetField("capacity").n;
-			if(PlayerItems.TotalCount > nextCapacity)
+			if(Profile.MyFarm && PlayerItems.TotalCount > nextCapacity)
 				while(PlayerItems.TotalCount > capacity)
 					capacity += stepCapacity;
 		}

@@ -69,7 +69,7 @@ public class EntityTourist : EntityMOBBase
             {
                 if (t.plaintState == StatePlain.Wish)
                 {
-                    int cnt = UnityEngine.Random.Range(0, canAsk.Count - 1);
+                    int cnt = UnityEngine.Random.Range(0, canAsk.Count);
                     t.requiredItems = new ItemPrice[1];
                     t.requiredItems[0] = new ItemPrice(canAsk[cnt], UnityEngine.Random.Range(4, 7));
 

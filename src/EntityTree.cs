@@ -54,7 +54,7 @@ public class EntityTree : EntityBase
 				{
 					if(Random.Range(0, 100) < drops.chance)
 					{
-						int count = Random.Range(drops.minCount, drops.maxCount);
+						int count = Random.Range(drops.minCount, drops.maxCount + 1);
 						dropItem(drops.itemType, count, "Harvest");
 					}
 				}
@@ -175,12 +175,10 @@ public class EntityTree : EntityBase
 		
 		if(places != null)
 		{
-			for(int num = Random.Range(0, places.Length - 1), first = -1; num != first; first++)
+			for(int num = Random.Range(0, places.Length - 1), first = -1; num != first; first = (first + 1) % places.Length)
 			{
 				if(first == -1)
 					first = num;
-				if(first >= places.Length)
-					first = 0;
 				placed = places[first];
 				if(placed.IsEnabled)
 				{
@@ -377,6 +375,8 @@ public class EntityTree : EntityBase
 		if(items.Count > 0)
 		{
 			EntityFruit entity = getNearest();
+			if(entity == null)
+				return;
 			Control.instance.ChangeCurrentTarget(entity.gameObject);
 			entity.ShowMenu();
 		}

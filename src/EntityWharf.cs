@@ -331,6 +331,7 @@ public class EntityWharf : EntityBase
                 else
                 {
                     wharfState = WharfState.WAITING;
+                    isUserNotifiedAdoutShipDeparture = false;
                     
                     nextArrivalTime = nextEscapeTime + SHIP_ARRIVAL_TIMER;
 

@@ -141,6 +141,8 @@ public class EntityYard : EntityBase
         if (items.Count > 0)
         {
             var nearest = getNearest();
+            if (nearest == null)
+                return;
             Control.instance.ChangeCurrentTarget(nearest.gameObject);
             nearest.ShowMenu();
             nearest.OnClick();

@@ -57,7 +57,7 @@ public class PlayerEntities : MonoBehaviour
     }
     public static EntityBase[] getEnteties(string pName = "", string pState = "", int pTerrID = -1, float pX = 0f, float pZ = 0f, bool first = false, bool skipNotBought = false, EntityTypes entityType = EntityTypes.NONE)
     {
-        if (pName == string.Empty && pState == string.Empty && entityType == EntityTypes.NONE) return instance.gameObject.GetComponentsInChildren<EntityBase>(true);
+        if (pName == string.Empty && pState == string.Empty && entityType == EntityTypes.NONE && pTerrID == -1 && !first && !skipNotBought) return instance.gameObject.GetComponentsInChildren<EntityBase>(true);
         System.Collections.Generic.List<EntityBase> list = new System.Collections.Generic.List<EntityBase>();
         EntityBase item;
         EntityBase[] items = getEnteties();

@@ -90,7 +90,7 @@ public class FarmingTests
 	}
 
 	// A tap on the coop shows the feed; dragged onto a chicken it pays one feed; when the chicken is
-	// done, the basket dragged onto it collects the egg.
+	// done, the basket dragged onto it collects the eggs: 1 or 2, here the most.
 	[Fact]
 	public void ChickenFeedCollect()
 	{
@@ -103,7 +103,7 @@ public class FarmingTests
 		Farm.Do("wait 605");
 		Assert.True(chicken.IsReadyForDrop(DropType.FIELD));
 		Farm.Do("tap coop", "wait 1", "drag \"SeedItem(Clone)\" chicken", "wait 1");
-		Assert.InRange(PlayerItems.itemCount("egg"), 7, 7);
+		Assert.Equal(8, PlayerItems.itemCount("egg"));
 		Assert.Equal("hungry", chicken.currentState.name);
 	}
 
@@ -131,10 +131,10 @@ public class FarmingTests
 	public void GarbageClearedWithTool()
 	{
 		NewFarm();
-		// a tap on the rock shows the pick; dragged onto the rock it clears it
+		// a tap on the rock shows the pick; dragged onto the rock it clears it: 1 to 3 stones, here the most
 		Farm.Do("tap rock", "wait 1", "drag \"SeedItem(Clone)\" rock", "wait 1");
 		Assert.Equal(1, PlayerItems.itemCount("icon_pick"));
-		Assert.InRange(PlayerItems.itemCount("stone"), 1, 2);
+		Assert.Equal(3, PlayerItems.itemCount("stone"));
 		Farm.Do("wait 5");
 		Assert.Null(PlayerEntities.getEnteties("rock"));
 	}
@@ -172,18 +172,18 @@ public class FarmingTests
 	{
 		NewFarm();
 		Assert.All(PlayerEntities.getEnteties("apple_fruit"), f => Assert.Equal(PlaintState.READY, f.ActionState()));
-		// a tap on a fruit shows the basket; dragged onto the fruit it picks it
+		// a tap on a fruit shows the basket; dragged onto the fruit it picks it: 1 or 2 apples, here the most
 		Farm.Do("tap apple_fruit", "wait 1", "drag \"SeedItem(Clone)\" apple_fruit", "wait 1");
-		Assert.Equal(1, PlayerItems.itemCount("apple"));
+		Assert.Equal(2, PlayerItems.itemCount("apple"));
 		// the tree can drop 6 fruits: a new one grows in the picked one's place
 		Farm.Do("wait 2");
 		EntityBase[] fruits = PlayerEntities.getEnteties("apple_fruit");
 		Assert.Equal(3, fruits.Length);
 		Assert.Equal(1, fruits.Count(f => f.ActionState() == PlaintState.GROW));
-		// the other two, then the three grown again: the sixth spends the tree, which dies; the axe clears it
+		// the other two, then the three grown again (9 apples in all): the sixth spends the tree, which dies; the axe clears it
 		string pick = "tap apple_fruit\nwait 1\ndrag \"SeedItem(Clone)\" apple_fruit\nwait 1\n";
 		Farm.Do((pick + pick + "wait 901\n" + pick + pick + pick + "wait 3").Split('\n'));
-		Assert.Equal(6, PlayerItems.itemCount("apple"));
+		Assert.Equal(9, PlayerItems.itemCount("apple"));
 		Assert.Equal("dead", First<EntityTree>("tree_apple").currentState.name);
 		Farm.Do("tap tree_apple", "wait 1", "drag \"SeedItem(Clone)\" tree_apple", "wait 5");
 		Assert.Null(PlayerEntities.getEnteties("tree_apple"));

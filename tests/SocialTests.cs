@@ -97,6 +97,9 @@ public class SocialTests
 		// invite: the signed-in player gets the sign-in stand-in's app request
 		Assert.Contains("FB: app request Invite friends", Logged(() => Farm.Do("tap addButton")));
 
+		// her store as an older start saved it, with its capacity, and own goods past the storage's next step
+		Write(Path.Combine(Server, "anna", "user_store.txt"), storage.Replace("}", ",\"capacity\":75}"));
+		PlayerItems.AddItem("egg", 120);
 		Farm.Do("tap \"FriendItem(Clone)/visitButton\"", "wait 2");
 		Assert.False(Profile.MyFarm);
 		Assert.Equal("anna", Profile.curFriend.FBid);

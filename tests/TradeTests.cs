@@ -197,6 +197,10 @@ public class TradeTests
 		Farm.Do("tap takeButton", "wait 1");
 		Assert.Equal(1, PlayerItems.itemCount("metal"));
 		Assert.Equal(1, PlayerItems.itemCount("icon_saw"));
+		// half an hour before the next ship leaves a message says so, and so again for the one after
+		Assert.Contains("The ship leaves soon!", Farm.Do("wait 42000", "screen"));
+		UIManager.Instance.CloseAllWindows(true);
+		Assert.Contains("The ship leaves soon!", Farm.Do("wait 43000", "screen"));
 	}
 
 	// Saved while the ship comes in (Escape saves, as quit does) and while the tourists wait: the next run

@@ -204,8 +204,8 @@ public class StatePlayerAnim : StatePlayer
         state = AnimationFile();
         
         doPlay(pName);
-        while (string.IsNullOrEmpty(state) || 
-            state == AnimationFile() && loops > 0f)
+        while ((string.IsNullOrEmpty(state) || 
+            state == AnimationFile()) && loops > 0f)
         {
             loops -= UnityEngine.Time.deltaTime;
             yield return null;
@@ -250,8 +250,8 @@ public class StatePlayerAnim : StatePlayer
         state = AnimationFile();
         
         doPlay(pName);
-        while (string.IsNullOrEmpty(state) ||
-            state == AnimationFile() && loops > 0f)
+        while ((string.IsNullOrEmpty(state) ||
+            state == AnimationFile()) && loops > 0f)
         {
             loops -= UnityEngine.Time.deltaTime;
             yield return null;

@@ -94,7 +94,7 @@ public class Control : MonoBehaviour
 		}
 
 		// Quit game
-		if (Input.GetKey(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			if (anyWindowOpened(false) && !Traning.Active)
 			{

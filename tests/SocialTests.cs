@@ -49,10 +49,11 @@ public class SocialTests
 		return log.ToString();
 	}
 
-	// The Escape key for a frame, as the engine stand-in takes keys (the start has no key command).
+	// The Escape key pressed as a player presses it, held for a few frames.
 	static void Escape()
 	{
 		EngineHost.SetKey(KeyCode.Escape, true);
+		EngineHost.RunFrame();
 		EngineHost.RunFrame();
 		EngineHost.SetKey(KeyCode.Escape, false);
 		EngineHost.Run(0.5f);

@@ -34,7 +34,7 @@ public class TheMap : MonoBehaviour {
         clear();
     }
 	static public void clear() {
-		for(int i = 0; i < objects.Count; i++)
+		for(int i = 0; i <= last_id; i++)
 			if(objects.ContainsKey(i) && objects[i] != null)
 				objects[i].mapID = -1;
 		objects.Clear();

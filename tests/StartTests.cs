@@ -56,6 +56,9 @@ public class StartTests
 		Assert.False(UIManager.Instance.AnyWindowsOpened());
 		// a HUD button that opens nothing (the offer wall finds no offers) does not take the next map tap
 		Assert.Contains("window UIStorage", Farm.Do("tap TapJoyOffers", "tap storage", "screen"));
+		// the map gives each building at its cells, the scene's home too after the profile's load
+		GameObject home = Commands.Find("home", System.Console.Out);
+		Assert.Same(home, TheMap.GetObjectAtPoint(home.GetComponent<MapObject>().ObjectWorldCenter));
 	}
 
 	[Fact]

@@ -333,7 +333,8 @@ public class TentGenerator : MonoBehaviour
 		if (Trans != null)
 			DestroyImmediate(Trans.gameObject);
 
-		Trans = transform;
+		Trans = new GameObject("parts").transform;
+		Trans.SetParent(transform, false);
 		Trans.localPosition = Vector3.zero;
 		Parts = new List<Transform>();
 
@@ -422,7 +423,7 @@ public class TentGenerator : MonoBehaviour
 		Transform Tr = MakePart(_image, 0.5f + _x, 0);
 
 		Tr.localPosition = new Vector3(
-			-0.2f * (float)System.Math.Ceiling(size.y / 4) + 0.05f * size.x + 0.5f,
+			-0.2f * (float)System.Math.Ceiling(size.y / 4) + 0.05f * size.y + 0.5f,
 			0,
 			0
 		);

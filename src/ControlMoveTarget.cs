@@ -34,7 +34,7 @@ public class ControlMoveTarget : MonoBehaviour
 
 	public static bool amIMoving(GameObject toTest)
 	{
-		return target != null && target.GetInstanceID() == toTest.GetInstanceID();
+		return target != null && target.gameObject.GetInstanceID() == toTest.GetInstanceID();
 	}
 
 	public static bool Enable(bool pIsNew = false)
@@ -252,7 +252,8 @@ public class ControlMoveTarget : MonoBehaviour
 								collided(false);
 							}
 						}
-						return;
+						if (target.myBuildingObject == tmpItem)
+							return;
 					}
 				}
 			}

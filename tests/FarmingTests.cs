@@ -108,12 +108,16 @@ public class FarmingTests
 	}
 
 	// The coop holds 3: a third chicken from the shop moves in, a fourth asks for a place, bought
-	// with rubies, and moves in; the place is saved.
+	// with rubies, and moves in; the place is saved. Dropped on the cowshed beside the coop, a chicken
+	// does not move in.
 	[Fact]
 	public void FullYardRoomBoughtWithRubies()
 	{
-		NewFarm();
+		NewFarm(entity: "{\"asset\":\"cowshed\",\"ID\":14,\"x\":3.5,\"y\":0,\"z\":3.5,\"timer\":\"-1\"}");
 		EntityYard coop = First<EntityYard>("coop");
+		Farm.Do("tap shopButton", "tap AnimalTab", "drag ShopItem(Clone)#2 cowshed", "wait 1");
+		Assert.Equal(2, coop.items.Count);
+		Farm.Do("tap CancelButton", "wait 1");
 		Farm.Do("tap shopButton", "tap AnimalTab", "drag ShopItem(Clone)#2 coop", "wait 1");
 		Assert.Equal(3, coop.items.Count);
 		string offer = Farm.Do("tap shopButton", "tap AnimalTab", "drag ShopItem(Clone)#2 coop", "wait 1", "screen");

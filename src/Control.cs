@@ -591,7 +591,7 @@ public class Control : MonoBehaviour
 		yield return null;
 		IsoCameraMove.SetTarget(obj, false, false);
 		instance.ChangeCurrentTarget(obj);
-		iClickable clc = obj.GetComponent<MonoBehaviour>() as iClickable;
+		iClickable clc = obj.GetComponent<iClickable>();
 		if (clc != null)
 		{
 			clc.ShowMenu();

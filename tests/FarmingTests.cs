@@ -214,6 +214,9 @@ public class FarmingTests
 		Farm.Do("tap garden_bed", "wait 1", "drag \"SeedItem(Clone)\" garden_bed", "wait 1");
 		Assert.Equal("idle", bed.currentState.name);
 		Assert.Equal(6, PlayerItems.itemCount("wheat"));
+		// with two beds growing, the speed-up of one shows the other's progress
+		Farm.Do("tap garden_bed", "wait 1", "drag \"SeedItem(Clone)\" garden_bed", "wait 1", "tap garden_bed#2", "wait 1", "drag \"SeedItem(Clone)\" garden_bed#2", "wait 1");
+		Assert.Contains("window UIProgress", Farm.Do("tap garden_bed", "wait 1", "tap ProgressSpeedUp", "wait 2", "screen"));
 	}
 
 	// The bakery's menu: an extra slot bought for rubies, a recipe dragged onto the bakery, its free

@@ -71,6 +71,8 @@ public class AnimatedSpriteSheet : MonoBehaviour
 
 	void Update ()
 	{
+		if (currentAnimation == null)
+			return;
 		// The index only detects a new frame and the tile shown comes from the cursor, so skipped
 		// frames still advance just one tile.
 		int index = (int)(Time.timeSinceLevelLoad * currentAnimation.fps) % (currentAnimation.uvTileX * currentAnimation.uvTileY);

@@ -24,7 +24,8 @@ public class Sprites : MonoBehaviour
 			var finalList = new List<string>();
 			// Names come out in array order, and duplicates are kept.
 			foreach (var sprite in _instance.spritesArray)
-				finalList.Add(sprite.name);
+				if (sprite != null)
+					finalList.Add(sprite.name);
 			return finalList;
 		}
 	}

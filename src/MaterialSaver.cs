@@ -14,8 +14,8 @@ public class MaterialSaver : MonoBehaviour
 
     private void Awake()
     {
-        mesh.materials[0] = new Material(shade);
-        mesh.materials[0].mainTexture = tex;
-        mesh.materials[0].shader = shade;
+        mesh.material = new Material(shade);
+        mesh.material.mainTexture = tex;
+        mesh.material.shader = shade;
     }
 }

@@ -31,12 +31,12 @@ public class DropSprite : MonoBehaviour
 		if (swRend) swRend.sprite = Sprites.GetSpriteByName(pName);
 		transform.localPosition = _initPosition;
 		transform.localScale = _initScale;
-		StartCoroutine(AnimPulse());
+		StartCoroutine("AnimPulse");
 	}
 
 	private void OnDisable()
 	{
-		StopCoroutine(AnimPulse());
+		StopCoroutine("AnimPulse");
 	}
 
 	private IEnumerator AnimPulse()

@@ -44,14 +44,14 @@ public static class SpriteTools
 		float _ratio = 1.0f;
 		
 		// Tightly packed sprites have no meaningful textureRect, so their aspect comes from the UV
-		// bounds.
+		// bounds in texture pixels.
 		if(!_spriteIndex.packed || _spriteIndex.packingMode == SpritePackingMode.Rectangle)
 		{
 			_ratio = _spriteIndex.textureRect.width / _spriteIndex.textureRect.height;
 		}
 		else
 		{
-			_ratio = _uv.width / _uv.height;
+			_ratio = (_uv.width * _tex.width) / (_uv.height * _tex.height);
 		}
 		
 		Rect _posRect = new Rect(_rect);

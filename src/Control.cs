@@ -94,7 +94,7 @@ public class Control : MonoBehaviour
 		}
 
 		// Quit game
-		if (Input.GetKey(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			if (anyWindowOpened(false) && !Traning.Active)
 			{
@@ -591,7 +591,7 @@ public class Control : MonoBehaviour
 		yield return null;
 		IsoCameraMove.SetTarget(obj, false, false);
 		instance.ChangeCurrentTarget(obj);
-		iClickable clc = obj.GetComponent<MonoBehaviour>() as iClickable;
+		iClickable clc = obj.GetComponent<iClickable>();
 		if (clc != null)
 		{
 			clc.ShowMenu();

@@ -21,6 +21,7 @@ public class UILastSeed : WindowBase
         type = pEntity == null;
         acceptAction = null;
 
+        seeds.Clear();
         for(int i=0; i<names.Count;i++)
         {
             (seeds.getElement(i) as UIItemsSprite).Init (Sprites.GetSpriteByName(names[i]));

@@ -225,8 +225,8 @@ public class UISeed : WindowBase
         {
             if (_entity.WhoAmI == EntityTypes.FACTORY)
             {
-                float angle = Vector3.Angle(startPosition, Input.mousePosition);
-                if (angle > 5)
+                float distance = Vector3.Distance(startPosition, Input.mousePosition);
+                if (distance > 5)
                 {
                     Control.instance.leaveMenu();
 

@@ -102,7 +102,7 @@ public class UISeedItem : UIItemDrag, IPointerClickHandler
         LevelText.enabled = !avaliable;
         if (avaliable)
         {
-            CounText.text = PlayerItems.itemCount(_state.icon).ToString();
+            CounText.text = PlayerItems.itemCount(SowName).ToString();
         }
     }
 
@@ -208,6 +208,7 @@ public class UISeedItem : UIItemDrag, IPointerClickHandler
     private void OnHintClose()
     {
         IconScale = false;
+        Hint = false;
         UIHint.onClose -= OnHintClose;
     }
 }

@@ -213,7 +213,8 @@ public class FarmingTests
 	}
 
 	// The bakery's menu: an extra slot bought for rubies, a recipe dragged onto the bakery, its free
-	// speed-up, and a tap on the bakery collects the tray.
+	// speed-up, and a tap on the bakery collects the tray. A drag straight away from the screen's
+	// corner queues a recipe too, and leaves another recipe's hint open.
 	[Fact]
 	public void FactoryMenuSlotBoostTray()
 	{
@@ -237,6 +238,13 @@ public class FarmingTests
 		Assert.Equal("batton", bakery.dropSprites[0].GetComponent<SpriteRenderer>().sprite.name);
 		Farm.Do("tap bakery", "wait 1");
 		Assert.Equal(6, PlayerItems.itemCount("batton"));
+		Farm.Do("tap bakery", "wait 1", "tap \"SeedItem(Clone)#2\"", "wait 1");
+		Vector2 from = RectTransformUtility.WorldToScreenPoint(UIManager.Instance.canvas.worldCamera, Commands.Find("SeedItem(Clone)", System.Console.Out).transform.position);
+		Ray ray = Camera.main.ScreenPointToRay(new Vector3(from.x * 2, from.y * 2, 0));
+		Vector3 to = ray.origin - ray.direction * (ray.origin.y / ray.direction.y);
+		Farm.Do(System.FormattableString.Invariant($"drag \"SeedItem(Clone)\" {to.x},{to.z}"), "wait 1");
+		Assert.Equal(1, PlayerItems.itemCount("wheat"));
+		Assert.True(UIManager.Instance.GetWindow<UIHint>().IsOpened);
 	}
 
 	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby and bought.
@@ -272,14 +280,20 @@ public class FarmingTests
 		Assert.Equal(100, EntityStorage.capacity);
 	}
 
-	// The last 2 wheat into the bakery: a warning first; "no" keeps them, "ok" uses them.
+	// The last 2 wheat into the bakery: a warning first, with an icon for each seed (after one for the
+	// last corn and carrot into a food processor); "no" keeps them, "ok" uses them.
 	[Fact]
 	public void LastSeedWarning()
 	{
-		NewFarm(StarterPack.Replace("\"wheat\",\"count\":5", "\"wheat\",\"count\":2"));
+		NewFarm(StarterPack.Replace("\"wheat\",\"count\":5", "\"wheat\",\"count\":2").Replace("\"corn\",\"count\":4", "\"corn\",\"count\":2},{\"type\":\"carrot\",\"count\":1"),
+			"{\"asset\":\"food_processor\",\"ID\":14,\"x\":1,\"y\":0,\"z\":4.5,\"state\":\"idle\",\"timer\":\"-1\",\"slotAvail\":2}");
+		UILastSeed warning = UIManager.Instance.GetWindow<UILastSeed>();
+		Farm.Do("tap food_processor", "wait 1", "drag \"SeedItem(Clone)#2\" food_processor", "wait 1");
+		Assert.Equal(2, warning.seeds.entries.Count(e => e.gameObject.activeSelf));
 		EntityFactory bakery = First<EntityFactory>("bakery");
-		Farm.Do("tap bakery", "wait 1", "drag \"SeedItem(Clone)\" bakery", "wait 1");
-		Assert.True(UIManager.Instance.GetWindow<UILastSeed>().IsOpened);
+		Farm.Do("tap LastSeedNo", "wait 1", "tap bakery", "wait 1", "drag \"SeedItem(Clone)\" bakery", "wait 1");
+		Assert.True(warning.IsOpened);
+		Assert.Equal(1, warning.seeds.entries.Count(e => e.gameObject.activeSelf));
 		Farm.Do("tap LastSeedNo", "wait 1");
 		Assert.False(UIManager.Instance.GetWindow<UILastSeed>().IsOpened);
 		Assert.Equal(2, PlayerItems.itemCount("wheat"));

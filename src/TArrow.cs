@@ -66,6 +66,7 @@ public class TArrow : MonoBehaviour {
 
             if (pos == TAroowPos.top) {
                 SetCursor(CURSOR_ARROW_DOWN);
+                instance.transform.localPosition = coords[0];
 
                 instance.transform.localScale = new Vector3(1.05f, 0.9f, 1f);
 

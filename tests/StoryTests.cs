@@ -87,6 +87,10 @@ public class StoryTests
 		screen = Farm.Do("tap TraningNext", "screen");
 		Assert.Contains("UItext: The wheat is ripe. Tap a garden bed.", screen);
 		Assert.Equal((int)TranStateNums.HARVEST_1, Player.instance.tutstep);
+		// the arrow bobs over the ripe bed the camera went to
+		Farm.Do("wait 0.2");
+		Vector3 arrow = Commands.Find("TArrow", Console.Out).transform.localPosition;
+		Assert.Contains(PlayerEntities.getEnteties("garden_bed"), bed => TArrow.WorldToScreenCoord(bed.transform.position).x == arrow.x);
 
 		// outside the step: the OK button is gone, other buildings and windows are refused
 		Assert.Contains("error: TraningNext is not active", Farm.Do("tap TraningNext"));

@@ -226,6 +226,11 @@ public class SocialTests
 		Assert.Equal(4, quit.bannerButton.image.texture.width);
 		Assert.Contains("OpenURL http://example.test/spring", Logged(() => Farm.Do("tap QuitBanner/button", "wait 1")));
 		Assert.Contains("5|b1^", File.ReadAllText(Path.Combine(Server, "banner-events.txt")));
+		// a banner that comes while the window is open takes its place
+		Write(Path.Combine(Server, "banners.txt"), Banners.Replace("spring.png\t100", "spring.png\t0") + "summer\tb4\thttp://example.test/summer\t?art=spring.png\t100\n");
+		Farm.Do("tap UIQuitGame/CloseButton");
+		Escape();
+		Assert.Contains("OpenURL http://example.test/summer", Logged(() => Farm.Do("wait 12", "tap QuitBanner/button", "wait 1")));
 		Farm.Do("tap QuitButton");
 		Assert.True(EngineHost.QuitRequested);
 	}

@@ -17,6 +17,7 @@ namespace Mimenia.SDK.BannerRouter
         public override void OnOpen()
         {
             base.OnOpen();
+            BannerRouter.Updated += UpdateBanners;
             UpdateBanners(true);
             if (banners == null || myFile == null)
             {

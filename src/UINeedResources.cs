@@ -19,6 +19,7 @@ public class UINeedResources : WindowBase
     System.Action onBuyAction;
 
     int price;
+    Vector2 cellSize;
 
     bool addItems = true;
     bool isBuying = false;
@@ -62,6 +63,8 @@ public class UINeedResources : WindowBase
 
     void SetCellSize(int count)
     {
+        if (cellSize.Equals(Vector2.zero)) cellSize = Grid.cellSize;
+        Grid.cellSize = cellSize;
         if (count > 4)
         {
             var width = 440f / count;
@@ -184,6 +187,7 @@ public class UINeedResources : WindowBase
 
         int val = ent.shopItem.priceVal - PlayerItems.itemCount("coin");
         myItems.Add("coin", val);
+        SetCellSize(1);
         ((UIItemIC)ItemsList
            .getElement(0, true))
            .Init(Sprites.GetSpriteByName(ent.name),

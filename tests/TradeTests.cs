@@ -9,8 +9,9 @@ public class TradeTests
 {
 	const string Goods = "egg,wheat,corn,carrot,cabbage,beet,potato,pumpkin,milk,honey,batton,honey_cake,apple";
 
-	// The order board: the kindergarten asks for carrots (none in stock), the school for eggs.
-	const string Board = "[{\"name\":\"kindergarten\",\"building\":\"kindergarten\",\"onway\":false,\"required\":[{\"name\":\"carrot\",\"count\":3}],\"reward\":[{\"name\":\"experience\",\"count\":8},{\"name\":\"coin\",\"count\":30}]},"
+	// The order board: the kindergarten asks for carrots and four more goods (none in stock), the school for eggs.
+	const string Board = "[{\"name\":\"kindergarten\",\"building\":\"kindergarten\",\"onway\":false,\"required\":[{\"name\":\"carrot\",\"count\":3},"
+		+ "{\"name\":\"cabbage\",\"count\":1},{\"name\":\"beet\",\"count\":1},{\"name\":\"potato\",\"count\":1},{\"name\":\"pumpkin\",\"count\":1}],\"reward\":[{\"name\":\"experience\",\"count\":8},{\"name\":\"coin\",\"count\":30}]},"
 		+ "{\"name\":\"school\",\"building\":\"school\",\"onway\":false,\"required\":[{\"name\":\"egg\",\"count\":2}],\"reward\":[{\"name\":\"experience\",\"count\":9},{\"name\":\"coin\",\"count\":40}]}]";
 
 	// Starts a farm whose player is at level 7 with the coins and rubies given, that many of each good
@@ -37,6 +38,7 @@ public class TradeTests
 	public void DeliveryOrdersSendDeleteAndSpeedUp()
 	{
 		Town(100, 10, 0, Board);
+		Vector2 cell = UIManager.Instance.GetWindow<UINeedResources>().Grid.cellSize;
 		// the desk opens the board; the school's order, which the stock covers, is selected
 		string screen = Farm.Do("tap Desk", "wait 1", "screen");
 		Assert.Contains("window UIDeskOrder", screen);
@@ -72,6 +74,9 @@ public class TradeTests
 		Farm.Do("tap speedUpButton", "wait 1");
 		Assert.Equal(9, PlayerItems.itemCount("ruby"));
 		Assert.True(next.coolDown < Clocks.time);
+		// its three missing goods are offered in cells of the usual size, no longer shrunk for five
+		Farm.Do("tap send", "wait 1");
+		Assert.Equal(cell, UIManager.Instance.GetWindow<UINeedResources>().Grid.cellSize);
 	}
 
 	[Fact]

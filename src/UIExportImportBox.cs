@@ -59,6 +59,7 @@ public class ExportFestivaleBox : UIItems, IPointerClickHandler
 		itemIcon.enabled = true;
 		itemIcon.sprite = Sprites.GetSpriteByName(item.typeName);
 		boxIcon.sprite = boxSprite[0];
+		okIcon.enabled = false;
 		itemCountText.enabled = true;
 		itemCountText.text = "x" + item.count;
 		_myItem = item;

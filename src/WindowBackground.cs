@@ -56,10 +56,11 @@ public class WindowBackground : MonoBehaviour, IPointerDownHandler
         backImage.color = black ? shadow : transparent;
         Control.Disable();
 
-        // Moves under the window's parent one sibling before it, so it draws just behind the
-        // window; e.g. a window at index 3 puts the backdrop at 2.
+        // Moves under the window's parent, after it and then into its place, so it draws just
+        // behind the window; e.g. a window at index 3 puts the backdrop at 3 and the window at 4.
         Instance.transform.SetParent(windowTransform.parent);
-        Instance.transform.SetSiblingIndex(windowTransform.GetSiblingIndex() - 1);
+        Instance.transform.SetAsLastSibling();
+        Instance.transform.SetSiblingIndex(windowTransform.GetSiblingIndex());
     }
 
     public static void Show(bool show, WindowBase window)

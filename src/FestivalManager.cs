@@ -330,15 +330,19 @@ public class FestivalManager : MonoBehaviour
 
     public bool GetRewards()
     {
-        foreach (var reward in Reward)
+        foreach (var reward in Reward.ToArray())
         {
             if (EntityStorage.instance.canAccommodate(reward.typeName, reward.count))
             {
                 PlayerItems.AddItem(reward.typeName, reward.count, gameObject, false, false);
+                Reward.Remove(reward);
             }
         }
 
-        Reward.Clear();
+        if (Reward.Count > 0)
+        {
+            return false;
+        }
 
         UIManager.Instance.GetWindow<Firework>().Init(1.5f);
         UIManager.Instance.GetWindow<Firework>().Open(EntityFestival.Instance);
@@ -518,7 +522,7 @@ public class FestivalManager : MonoBehaviour
         JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
         if (NextAvailable > DateTime.Now)
         {
-            json.AddField("t", (float) NextAvailable.ToBinary());
+            json.AddField("t", NextAvailable.ToBinary().ToString());
         }
 
         JSONObject itemsJSON;
@@ -575,7 +579,7 @@ public class FestivalManager : MonoBehaviour
             routine = null;
         }
 
-        NextAvailable = json == null || !json.HasField("t") ? DateTime.Now : DateTime.FromBinary((long) json.GetField("t").n);
+        NextAvailable = json == null || !json.HasField("t") ? DateTime.Now : DateTime.FromBinary(json.GetField("t").str.Cast<long>((long) json.GetField("t").n));
 
         //festival not available at first!!!
         if (Player.instance.level < Level)
@@ -656,7 +660,7 @@ public class FestivalManager : MonoBehaviour
     {
         try
         {
-            TimeSpan passsedTime = DateTime.Now - new DateTime(LastSave.Year, LastSave.Month, (LastSave.Hour < hour ? LastSave.Day - 1 : LastSave.Day), hour, 0, 0);
+            TimeSpan passsedTime = DateTime.Now - LastSave.Date.AddDays(LastSave.Hour < hour ? -1 : 0).AddHours(hour);
             float passsedDay = (float) passsedTime.TotalDays;
             return passsedDay >= 1;
         }

@@ -118,6 +118,13 @@ public class TradeTests
 		Farm.Do("tap reRollItems", "wait 1");
 		Assert.Equal(5, PlayerItems.itemCount("ruby"));
 		Assert.DoesNotContain(offer, FestivalManager.Current.BuyingItems);
+
+		// a reward the storage can't hold stays with the trader, to be taken later
+		FestivalManager.Current.AddReward(new[] { new EntityDropItem("wheat", 500) });
+		UIManager.Instance.CloseAllWindows(true);
+		Farm.Do("tap festival", "wait 1");
+		Assert.Equal(0, PlayerItems.itemCount("wheat"));
+		Assert.True(FestivalManager.Current.IsPendingReward);
 	}
 
 	[Fact]

@@ -108,6 +108,11 @@ public class NetworkProfile : MonoBehaviour
 					break;
 				}
 			}
+			else
+			{
+				GUID.instance.message(Language.GetValue("INTERNET"), Language.GetValue("NOT_CONNECTED"), string.Empty, string.Empty);
+				loaded = false;
+			}
 			if (loaded)
 			{
 				Profile.gameVersion = "0";

@@ -124,6 +124,17 @@ public class SocialTests
 		// where keys and taps work again
 		Assert.DoesNotContain("window UIMessage", Farm.Do("key Escape", "wait 1", "screen"));
 		Assert.Contains("window UISeed", Farm.Do("tap garden_bed", "wait 1", "screen"));
+
+		// the own profile's server can't be reached: the player is told, and a later load goes through
+		string server = ServerConfig.uServer;
+		ServerConfig.uServer = "http://127.0.0.1:1/";
+		Profile.instance.goHome();
+		Assert.Contains("window UIMessage", Farm.Do("wait 2", "screen"));
+		ServerConfig.uServer = server;
+		Profile.instance.goHome();
+		Farm.Do("wait 2");
+		Assert.False(NetworkProfile.loading);
+		Assert.Equal(3, PlayerEntities.getEnteties("garden_bed").Length);
 	}
 
 	[Fact]

@@ -134,7 +134,7 @@ public class QuestType
         onWay = data.GetField("onway").b;
         if (data.GetField("coolDown") != null) ///inited by serialize
         {
-            coolDown = (long)data.GetField("coolDown").n;
+            coolDown = data.GetField("coolDown").str.Cast<long>((long)data.GetField("coolDown").n);
         }
 
         requiredItems.Clear();
@@ -204,7 +204,7 @@ public class QuestType
         json.AddField("name", name);
         json.AddField("building", building);
         json.AddField("onway", onWay);
-        json.AddField("coolDown", (float)coolDown);
+        json.AddField("coolDown", coolDown.ToString());
 
         JSONObject required = new JSONObject(JSONObject.Type.ARRAY);
         foreach (QuestItem requiredItem in requiredItems)

@@ -66,6 +66,15 @@ public class TradeTests
 		Farm.Do("tap Desk", "wait 1", "tap sticker0/button", "tap delete", "wait 1");
 		QuestType next = Quest("kindergarten");
 		Assert.True(next.coolDown > Clocks.time);
+		// saved and loaded again, the cooldown ends at the same second
+		long coolDown = next.coolDown;
+		Farm.Do("pause");
+		Profile.instance.goHome();
+		Farm.Do("wait 2");
+		UIManager.Instance.CloseAllWindows(true);
+		Farm.Do("tap Desk", "wait 1");
+		next = Quest("kindergarten");
+		Assert.Equal(coolDown, next.coolDown);
 		Assert.Equal(3, Quests.quests.IndexOf(next));
 		screen = Farm.Do("tap sticker3/button", "wait 1", "screen");
 		Assert.Contains("price: 1", screen);

@@ -112,11 +112,11 @@ public class chestData
 
 		if (data.HasField("x"))
 		{
-			x = float.Parse(data["x"].str);
+			x = data["x"].n;
 		}
 		if (data.HasField("y"))
 		{
-			y = float.Parse(data["y"].str);
+			y = data["y"].n;
 		}
 
 		if (data.HasField("repos"))

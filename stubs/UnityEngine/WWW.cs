@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		internal static readonly List<WWW> running = new List<WWW>();
@@ -62,6 +62,12 @@ namespace UnityEngine
 				www.request.Wait();
 			}
 			running.Clear();
+		}
+
+		// Lets the request go (Unity frees its native request); what was read from it stays with the caller.
+		public void Dispose()
+		{
+			body = new byte[0];
 		}
 
 		public bool isDone { get { return finished; } }

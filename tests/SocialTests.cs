@@ -248,7 +248,6 @@ public class SocialTests
 		string folder = Path.Combine(Farm.Save, "Loaded", "cache");
 		FileLoader loader = new FileLoader("cache", GUID.instance, ServerConfig.uServer);
 		LoadedFile notes = loader.getFile("notes", FileType.SETTINGS);
-		notes.name = "notes";
 		notes.check = "n1";
 		notes.asString = "hello";
 		Assert.Same(notes, loader.getFile("notes", FileType.SETTINGS));
@@ -268,6 +267,18 @@ public class SocialTests
 		again.DelNonActual();
 		Assert.Empty(again.files);
 		Assert.False(File.Exists(Path.Combine(folder, "n1.txt")));
+
+		// a file not here yet is downloaded, and the loader is done only once it is here
+		Write(Path.Combine(Server, "local-player", "note.txt"), "downloaded");
+		FileLoader web = new FileLoader("web", GUID.instance, ServerConfig.uServer + "files/local-player/");
+		LoadedFile note = web.getFile("note", FileType.SETTINGS);
+		note.check = "w1";
+		bool? done = null;
+		web.UpdateFiles(loaded => done = loaded);
+		Assert.False(done);
+		Farm.Do("wait 3");
+		Assert.True(done);
+		Assert.Equal("downloaded", note.asString);
 	}
 
 	[Fact]

@@ -45,7 +45,7 @@ namespace Mimenia.SDK.Networking
 				}
 			}
 
-			LoadedFile _new = LoadedFile.Create(string.Empty, basePath, pType);
+			LoadedFile _new = LoadedFile.Create(pName, basePath, pType);
 			files.Add(_new);
 			changed = true;
 
@@ -82,6 +82,7 @@ namespace Mimenia.SDK.Networking
                 }
             }
 
+            bool done = needUpdate == null || needUpdate.Count < 1;
             if (needUpdate != null && needUpdate.Count > 0)
             {
                 WhenLoaded(true);
@@ -89,7 +90,7 @@ namespace Mimenia.SDK.Networking
 
             if (_isDone != null)
             {
-                _isDone(needUpdate == null || needUpdate.Count < 1);
+                _isDone(done);
 			}
         }
 
@@ -164,6 +165,7 @@ namespace Mimenia.SDK.Networking
                 }
                 if(loaded != null) loaded(true);
             }
+            www.Dispose();
 		}
 
         public void Actualize(bool pActual)

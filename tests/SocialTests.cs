@@ -220,6 +220,8 @@ public class SocialTests
 		{
 			Returning(Banners);
 			File.WriteAllBytes(Path.Combine(Server, "spring.png"), Png);
+			// a second router goes at once and leaves the first one's pending send alone
+			new GameObject("BannerRouter").AddComponent<BannerRouter>();
 			Farm.Do("wait 12");
 		});
 		// the first start's event reached the banner server stand-in, and one banner of four was good

@@ -54,7 +54,7 @@ public class BannerRouter : MonoBehaviour {
 
         void OnDisable()
         {
-            SetEvent(RouterEvent.NONE);
+            if (instance == this) SetEvent(RouterEvent.NONE);
         }
 
 		private static Dictionary<RouterEvent, string> _events = new Dictionary<RouterEvent,string>();

@@ -154,16 +154,16 @@ public class PlayerItems : MonoBehaviour
 		{
 			return false;
 		}
-		if (pName == "ruby")
-		{
-			Statistics.TrackEvent("Monetization", "SpentRuby", !(obj == null) ? obj.name : " ", rate);
-		}
 		if (instance.items.ContainsKey(pName))
 		{
 			var rate2 = instance.items[pName].count;
 			if (rate2 < rate)
 			{
 				return false;
+			}
+			if (pName == "ruby")
+			{
+				Statistics.TrackEvent("Monetization", "SpentRuby", !(obj == null) ? obj.name : " ", rate);
 			}
 			if (rate2 == rate)
 			{

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -237,6 +238,14 @@ public class FarmingTests
 		Assert.Equal("batton", bakery.dropSprites[0].GetComponent<SpriteRenderer>().sprite.name);
 		Farm.Do("tap bakery", "wait 1");
 		Assert.Equal(6, PlayerItems.itemCount("batton"));
+		// with no rubies no slot is bought, and no ruby spending is reported
+		TextWriter error = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		Farm.Do("tap bakery", "wait 1", "tap ProductionSlotBuy", "wait 1");
+		Console.SetError(error);
+		Assert.Equal(3, bakery.stackSlotAvail);
+		Assert.DoesNotContain("SpentRuby", log.ToString());
 	}
 
 	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby and bought.

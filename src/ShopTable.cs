@@ -203,8 +203,8 @@ public class ShopType
     }
 
     /// <summary>
-    /// Keys missing from p, or a null p, count as 0. Checking stops at the first failed condition,
-    /// so when several fail, the reason returned depends on the dictionary's enumeration order.
+    /// Keys missing from p, or a null p, count as 0. The first failed condition is returned, so
+    /// when several fail, the reason returned depends on the dictionary's enumeration order.
     /// Example: LEVEL (3,9999) with p LEVEL=2 gives NEEDLEVEL with count 3; BARN (0,2) with BARN=3
     /// gives MAXCOUNT with count 2.
     /// </summary>
@@ -219,13 +219,13 @@ public class ShopType
 
             if (name.ToUpper().Trim() == cond)
             {
-                // For the item's own count key, a range of 0-2 sets maxCount to 3. This happens
-                // only if the key is reached before a failed condition ends the loop.
+                // For the item's own count key, a range of 0-2 sets maxCount to 3, whatever
+                // condition failed before it.
                 maxCount = (int)myConditions[cond].y + 1;
                 count = val;
             }
 
-            if ((val < myConditions[cond].x) || (val > myConditions[cond].y))
+            if (res == null && ((val < myConditions[cond].x) || (val > myConditions[cond].y)))
             {
                 res = new disableType();
                 if (cond == "LEVEL")
@@ -245,7 +245,6 @@ public class ShopType
                         res.name = cond;
                         res.count = Mathf.RoundToInt(myConditions[cond].x);
                     }
-                break;
             }
         }
         return res;

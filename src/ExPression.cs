@@ -80,8 +80,9 @@ public class Expression
 			return exp.Value;
 
 		}
-		catch
+		catch (Exception ex)
 		{
+			Debug.LogError("Expression [" + Formula + "]: " + ex.Message);
 			return 0d;
 		}
 	}

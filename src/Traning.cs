@@ -243,7 +243,7 @@ public class Traning
 					TArrow.visible = false;
 					PlayerItems.AddItem("experience", PlayerExperience.tillLevelUp, null, false, true);
 					state = TranStateNums.NONE;
-					break;
+					return;
 				
 				case TranStateNums.HARVEST_1:
 					nedded = 0;

@@ -86,7 +86,7 @@ public class Quests : MonoBehaviour
 		int random = UnityEngine.Random.Range(0, weightSum);
 		foreach(ItemWeight item in weightList) {
 			random -= item.weight;
-			if (random <= 0) { 
+			if (random < 0) { 
 				return item;
 			}
 		}
@@ -166,7 +166,7 @@ public class Quests : MonoBehaviour
 
 		while (avail.Count > quests.Count) {
 			if (quests.Count > 7) break;
-			int idx = UnityEngine.Random.Range(0, avail.Count - 1);
+			int idx = UnityEngine.Random.Range(0, avail.Count);
 			string bld = avail[idx];
 			avail.RemoveAt(idx);
 			QuestType qt = makeNewQuest(bld);
@@ -398,7 +398,7 @@ public class Quests : MonoBehaviour
 				} else if (curr.craftType != CraftComplexetyType.None && curr.craftState.PlayerLevel == Player.instance.level) {
 					cox += Quests.instance.newRecepieBonus;
 				}
-				curr.weight = 1 + (int)(1000.0f / curr.craftComplexity);
+				curr.weight = 1 + (int)(1000.0f * cox / curr.craftComplexity);
 			}
 		} else if (questType == QuestComplexity.Challenge) {
 			foreach(ItemQuestWeight curr in weightState.Values) {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -53,6 +54,9 @@ public class TradeTests
 		Assert.Equal(709, Player.instance.experience);
 		// one order in twenty also brings a bonus item
 		Assert.Contains(Enumerable.Range(0, 200).Select(i => Quests.getBonusItem(EntityTypes.CAR)), item => item != string.Empty);
+		// a weighted pick reaches the last item too: of two of weight one, each comes up
+		List<ItemWeight> two = new List<ItemWeight> { new ItemWeight { itemName = "stone", weight = 1 }, new ItemWeight { itemName = "metal", weight = 1 } };
+		Assert.Contains(Enumerable.Range(0, 20).Select(i => Quests.itemWeightRandom(two).itemName), item => item == "metal");
 		// the board is refilled: one order per building open at level 7
 		Assert.Equal(new[] { "cityhall", "festival", "kindergarten", "school" }, Quests.quests.Select(q => q.building).OrderBy(b => b));
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -252,6 +253,14 @@ public class FarmingTests
 		Farm.Do(System.FormattableString.Invariant($"drag \"SeedItem(Clone)\" {to.x},{to.z}"), "wait 1");
 		Assert.Equal(1, PlayerItems.itemCount("wheat"));
 		Assert.True(UIManager.Instance.GetWindow<UIHint>().IsOpened);
+		// with no rubies no slot is bought, and no ruby spending is reported
+		TextWriter error = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		Farm.Do("tap bakery", "wait 1", "tap ProductionSlotBuy", "wait 1");
+		Console.SetError(error);
+		Assert.Equal(3, bakery.stackSlotAvail);
+		Assert.DoesNotContain("SpentRuby", log.ToString());
 	}
 
 	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby and bought.

@@ -128,6 +128,17 @@ public class SocialTests
 		// where keys and taps work again
 		Assert.DoesNotContain("window UIMessage", Farm.Do("key Escape", "wait 1", "screen"));
 		Assert.Contains("window UISeed", Farm.Do("tap garden_bed", "wait 1", "screen"));
+
+		// the own profile's server can't be reached: the player is told, and a later load goes through
+		string server = ServerConfig.uServer;
+		ServerConfig.uServer = "http://127.0.0.1:1/";
+		Profile.instance.goHome();
+		Assert.Contains("window UIMessage", Farm.Do("wait 2", "screen"));
+		ServerConfig.uServer = server;
+		Profile.instance.goHome();
+		Farm.Do("wait 2");
+		Assert.False(NetworkProfile.loading);
+		Assert.Equal(3, PlayerEntities.getEnteties("garden_bed").Length);
 	}
 
 	[Fact]
@@ -213,6 +224,8 @@ public class SocialTests
 		{
 			Returning(Banners);
 			File.WriteAllBytes(Path.Combine(Server, "spring.png"), Png);
+			// a second router goes at once and leaves the first one's pending send alone
+			new GameObject("BannerRouter").AddComponent<BannerRouter>();
 			Farm.Do("wait 12");
 		});
 		// the first start's event reached the banner server stand-in, and one banner of four was good
@@ -246,7 +259,6 @@ public class SocialTests
 		string folder = Path.Combine(Farm.Save, "Loaded", "cache");
 		FileLoader loader = new FileLoader("cache", GUID.instance, ServerConfig.uServer);
 		LoadedFile notes = loader.getFile("notes", FileType.SETTINGS);
-		notes.name = "notes";
 		notes.check = "n1";
 		notes.asString = "hello";
 		Assert.Same(notes, loader.getFile("notes", FileType.SETTINGS));
@@ -266,6 +278,18 @@ public class SocialTests
 		again.DelNonActual();
 		Assert.Empty(again.files);
 		Assert.False(File.Exists(Path.Combine(folder, "n1.txt")));
+
+		// a file not here yet is downloaded, and the loader is done only once it is here
+		Write(Path.Combine(Server, "local-player", "note.txt"), "downloaded");
+		FileLoader web = new FileLoader("web", GUID.instance, ServerConfig.uServer + "files/local-player/");
+		LoadedFile note = web.getFile("note", FileType.SETTINGS);
+		note.check = "w1";
+		bool? done = null;
+		web.UpdateFiles(loaded => done = loaded);
+		Assert.False(done);
+		Farm.Do("wait 3");
+		Assert.True(done);
+		Assert.Equal("downloaded", note.asString);
 	}
 
 	[Fact]

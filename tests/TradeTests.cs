@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,9 @@ public class TradeTests
 		Assert.Equal(709, Player.instance.experience);
 		// one order in twenty also brings a bonus item
 		Assert.Contains(Enumerable.Range(0, 200).Select(i => Quests.getBonusItem(EntityTypes.CAR)), item => item != string.Empty);
+		// a weighted pick reaches the last item too: of two of weight one, each comes up
+		List<ItemWeight> two = new List<ItemWeight> { new ItemWeight { itemName = "stone", weight = 1 }, new ItemWeight { itemName = "metal", weight = 1 } };
+		Assert.Contains(Enumerable.Range(0, 20).Select(i => Quests.itemWeightRandom(two).itemName), item => item == "metal");
 		// the board is refilled: one order per building open at level 7
 		Assert.Equal(new[] { "cityhall", "festival", "kindergarten", "school" }, Quests.quests.Select(q => q.building).OrderBy(b => b));
 
@@ -68,6 +72,15 @@ public class TradeTests
 		Farm.Do("tap Desk", "wait 1", "tap sticker0/button", "tap delete", "wait 1");
 		QuestType next = Quest("kindergarten");
 		Assert.True(next.coolDown > Clocks.time);
+		// saved and loaded again, the cooldown ends at the same second
+		long coolDown = next.coolDown;
+		Farm.Do("pause");
+		Profile.instance.goHome();
+		Farm.Do("wait 2");
+		UIManager.Instance.CloseAllWindows(true);
+		Farm.Do("tap Desk", "wait 1");
+		next = Quest("kindergarten");
+		Assert.Equal(coolDown, next.coolDown);
 		Assert.Equal(3, Quests.quests.IndexOf(next));
 		screen = Farm.Do("tap sticker3/button", "wait 1", "screen");
 		Assert.Contains("price: 1", screen);
@@ -128,6 +141,13 @@ public class TradeTests
 		foreach (string slot in new[] { "slot0", "slot1" })
 			Farm.Do("tap " + slot, "wait 1", "tap ItemStorage(Clone)", "wait 1", "tap UILoadGoods/sendOrder", "wait 1");
 		Assert.Contains("itemForLoadText: 1/2", Farm.Do("tap slot0", "wait 1", "screen"));
+
+		// a reward the storage can't hold stays with the trader, to be taken later
+		FestivalManager.Current.AddReward(new[] { new EntityDropItem("wheat", 500) });
+		UIManager.Instance.CloseAllWindows(true);
+		Farm.Do("tap festival", "wait 1");
+		Assert.Equal(0, PlayerItems.itemCount("wheat"));
+		Assert.True(FestivalManager.Current.IsPendingReward);
 	}
 
 	[Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 public class ExpressionTests
@@ -9,17 +7,6 @@ public class ExpressionTests
 	[Fact]
 	public void AFormulaThatDoesNotParseEvaluatesToZero()
 	{
-		TextWriter error = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		try
-		{
-			Assert.Equal(0d, new Expression("2*(3").Evaluate());
-		}
-		finally
-		{
-			Console.SetError(error);
-		}
-		Assert.Contains("Expression [2*(3]", log.ToString());
+		Assert.Contains("Expression [2*(3]", Farm.Logged(() => Assert.Equal(0d, new Expression("2*(3").Evaluate())));
 	}
 }

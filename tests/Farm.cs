@@ -68,6 +68,25 @@ public static class Farm
 		}
 	}
 
+	// The log lines (standard error) and printed lines (standard output) while the action runs.
+	public static string Logged(Action action)
+	{
+		TextWriter error = Console.Error, output = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetError(error);
+			Console.SetOut(output);
+		}
+		return log.ToString();
+	}
+
 	public static string Do(params string[] lines)
 	{
 		StringWriter output = new StringWriter();

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -254,13 +253,9 @@ public class FarmingTests
 		Assert.Equal(1, PlayerItems.itemCount("wheat"));
 		Assert.True(UIManager.Instance.GetWindow<UIHint>().IsOpened);
 		// with no rubies no slot is bought, and no ruby spending is reported
-		TextWriter error = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		Farm.Do("tap bakery", "wait 1", "tap ProductionSlotBuy", "wait 1");
-		Console.SetError(error);
+		string log = Farm.Logged(() => Farm.Do("tap bakery", "wait 1", "tap ProductionSlotBuy", "wait 1"));
 		Assert.Equal(3, bakery.stackSlotAvail);
-		Assert.DoesNotContain("SpentRuby", log.ToString());
+		Assert.DoesNotContain("SpentRuby", log);
 	}
 
 	// A third batton job with 1 wheat left: the missing wheat is offered for a ruby and bought.

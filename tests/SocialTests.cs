@@ -30,25 +30,6 @@ public class SocialTests
 		Farm.Start(save);
 	}
 
-	// The log lines (standard error) and printed lines (standard output) of the commands.
-	static string Logged(Action action)
-	{
-		TextWriter error = Console.Error, output = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		Console.SetOut(log);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetError(error);
-			Console.SetOut(output);
-		}
-		return log.ToString();
-	}
-
 	// The Escape key pressed as a player presses it, held for a few frames.
 	static void Escape()
 	{
@@ -96,7 +77,7 @@ public class SocialTests
 		Assert.DoesNotContain("Bob", screen);
 		Assert.Equal(4, Commands.Find("FriendItem(Clone)/face", Console.Out).GetComponent<UnityEngine.UI.RawImage>().texture.width);
 		// invite: the signed-in player gets the sign-in stand-in's app request
-		Assert.Contains("FB: app request Invite friends", Logged(() => Farm.Do("tap addButton")));
+		Assert.Contains("FB: app request Invite friends", Farm.Logged(() => Farm.Do("tap addButton")));
 
 		// her store as an older start saved it, with its capacity, and own goods past the storage's next step
 		Write(Path.Combine(Server, "anna", "user_store.txt"), storage.Replace("}", ",\"capacity\":75}"));
@@ -193,7 +174,7 @@ public class SocialTests
 		Farm.Do("tap closeButton", "tap settingButton", "tap LangEN");
 		Assert.Equal(LanguageCode.EN, Language.CurrentLanguage);
 		// signing in again reloads the own farm
-		Assert.Contains("FB: logged in as local-player", Logged(() => Farm.Do("tap facebookButton", "wait 2")));
+		Assert.Contains("FB: logged in as local-player", Farm.Logged(() => Farm.Do("tap facebookButton", "wait 2")));
 		Assert.Equal("local-player", WrapperBase.myAcc.FBid);
 		Assert.False(UIManager.Instance.GetWindow<UISettings>().IsOpened);
 		SoundControl.instance.enableSounds = sounds;
@@ -206,9 +187,9 @@ public class SocialTests
 	public void TapjoyOfferWallOpensPastTheTutorial()
 	{
 		Returning();
-		Assert.Contains("C#: HandleViewDidClose, viewType: 0", Logged(() => Farm.Do("tap tapJoyButton", "wait 1")));
+		Assert.Contains("C#: HandleViewDidClose, viewType: 0", Farm.Logged(() => Farm.Do("tap tapJoyButton", "wait 1")));
 		Farm.Start();
-		Assert.DoesNotContain("C#: HandleViewDidClose", Logged(() => Farm.Do("tap tapJoyButton", "wait 1")));
+		Assert.DoesNotContain("C#: HandleViewDidClose", Farm.Logged(() => Farm.Do("tap tapJoyButton", "wait 1")));
 	}
 
 	const string Banners = "Name\t CHECKSUM \tlink\tart\tperc\n"
@@ -220,7 +201,7 @@ public class SocialTests
 	[Fact]
 	public void BannerRouterLoadsBannersAndQuitWindowShowsThem()
 	{
-		string log = Logged(() =>
+		string log = Farm.Logged(() =>
 		{
 			Returning(Banners);
 			File.WriteAllBytes(Path.Combine(Server, "spring.png"), Png);
@@ -241,13 +222,13 @@ public class SocialTests
 		UIQuitGame quit = UIManager.Instance.GetWindow<UIQuitGame>();
 		Assert.True(quit.IsOpened);
 		Assert.Equal(4, quit.bannerButton.image.texture.width);
-		Assert.Contains("OpenURL http://example.test/spring", Logged(() => Farm.Do("tap QuitBanner/button", "wait 1")));
+		Assert.Contains("OpenURL http://example.test/spring", Farm.Logged(() => Farm.Do("tap QuitBanner/button", "wait 1")));
 		Assert.Contains("5|b1^", File.ReadAllText(Path.Combine(Server, "banner-events.txt")));
 		// a banner that comes while the window is open takes its place
 		Write(Path.Combine(Server, "banners.txt"), Banners.Replace("spring.png\t100", "spring.png\t0") + "summer\tb4\thttp://example.test/summer\t?art=spring.png\t100\n");
 		Farm.Do("tap UIQuitGame/CloseButton");
 		Escape();
-		Assert.Contains("OpenURL http://example.test/summer", Logged(() => Farm.Do("wait 12", "tap QuitBanner/button", "wait 1")));
+		Assert.Contains("OpenURL http://example.test/summer", Farm.Logged(() => Farm.Do("wait 12", "tap QuitBanner/button", "wait 1")));
 		Farm.Do("tap QuitButton");
 		Assert.True(EngineHost.QuitRequested);
 	}
@@ -335,7 +316,7 @@ public class SocialTests
 		GUID.instance.showRateWindow();
 		Assert.False(UIManager.Instance.GetWindow<UIVote>().IsOpened);
 		UIManager.Instance.GetWindow<UIVote>().init("Rate?", Player.instance.DoRate);
-		Assert.Contains("OpenURL market://details?id=", Logged(() => Farm.Do("tap okButton")));
+		Assert.Contains("OpenURL market://details?id=", Farm.Logged(() => Farm.Do("tap okButton")));
 		Assert.False(Player.needLike);
 
 		// the hint of an item: how many the player has, and where it is made
@@ -365,7 +346,7 @@ public class SocialTests
 	{
 		Farm.Start();
 		UIManager.Instance.CloseAllWindows(true);
-		string log = Logged(() =>
+		string log = Farm.Logged(() =>
 		{
 			// gains and spending go through the drop container (no art here: no icon, nothing flies)
 			PlayerItems.AddItem("coin", 25, EntityStorage.instance.gameObject);

@@ -16,20 +16,20 @@ public class PlayerItems : MonoBehaviour
 	public static PlayerItems instance;
 	public static int TotalCount;
 	private Dictionary<string, counter> items = new Dictionary<string, counter>();
-	private static PlayerItemsHandler ki;
-	private static ItemUpdatedHandler kj;
+	private static PlayerItemsHandler itemsUpdated;
+	private static ItemUpdatedHandler itemUpdatedExtended;
 
 	public static event PlayerItemsHandler ItemsUpdatedEvent
 	{
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add
 		{
-			ki += value;
+			itemsUpdated += value;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		remove
 		{
-			ki -= value;
+			itemsUpdated -= value;
 		}
 	}
 
@@ -38,12 +38,12 @@ public class PlayerItems : MonoBehaviour
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add
 		{
-			kj += value;
+			itemUpdatedExtended += value;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		remove
 		{
-			kj -= value;
+			itemUpdatedExtended -= value;
 		}
 	}
 
@@ -54,7 +54,7 @@ public class PlayerItems : MonoBehaviour
 
 	public static void callEvent()
 	{
-		ki();
+		itemsUpdated();
 	}
 
 	public static void OnItemsUpdate(string pName, int pCount, GameObject pObject, bool free = false)
@@ -64,10 +64,10 @@ public class PlayerItems : MonoBehaviour
 		{
 			GUID.instance.DropContainer.DropItem(pName, (!pObject) ? Control.currentTarget : pObject, pCount);
 		}
-		ki();
+		itemsUpdated();
 		if (!string.IsNullOrEmpty(pName) && !free && pObject != null)
 		{
-			kj(pName, pCount, pObject);
+			itemUpdatedExtended(pName, pCount, pObject);
 		}
 	}
 
@@ -148,7 +148,7 @@ public class PlayerItems : MonoBehaviour
 		}
 	}
 
-	public static bool RemoveItem(string pName, int rate, GameObject obj, string pStatisticTag)
+	public static bool RemoveItem(string pName, int count, GameObject obj, string pStatisticTag)
 	{
 		if (pName == null || pName == string.Empty)
 		{
@@ -156,24 +156,24 @@ public class PlayerItems : MonoBehaviour
 		}
 		if (instance.items.ContainsKey(pName))
 		{
-			var rate2 = instance.items[pName].count;
-			if (rate2 < rate)
+			var have = instance.items[pName].count;
+			if (have < count)
 			{
 				return false;
 			}
 			if (pName == "ruby")
 			{
-				Statistics.TrackEvent("Monetization", "SpentRuby", !(obj == null) ? obj.name : " ", rate);
+				Statistics.TrackEvent("Monetization", "SpentRuby", !(obj == null) ? obj.name : " ", count);
 			}
-			if (rate2 == rate)
+			if (have == count)
 			{
 				instance.items.Remove(pName);
 			}
 			else
 			{
-				instance.items[pName].count = rate2 - rate;
+				instance.items[pName].count = have - count;
 			}
-			OnItemsUpdate(pName, -rate, obj);
+			OnItemsUpdate(pName, -count, obj);
 			if (pName == "coin")
 			{
 				SoundControl.instance.PlaySound(SoundControl.instance.coinSound);
@@ -203,8 +203,8 @@ public class PlayerItems : MonoBehaviour
 		}
 		else
 		{
-			var jSONObject = new JSONObject(instance.serializedItems);
-			var list = jSONObject.list;
+			var json = new JSONObject(instance.serializedItems);
+			var list = json.list;
 			foreach (var item in list)
 			{
 				if (item.HasField("type"))
@@ -226,45 +226,45 @@ public class PlayerItems : MonoBehaviour
 
 	public static string Serialize()
 	{
-		var jSONObject = new JSONObject(JSONObject.Type.ARRAY);
+		var json = new JSONObject(JSONObject.Type.ARRAY);
 		var enumerator = instance.items.GetEnumerator();
 		try
 		{
 			while (enumerator.MoveNext())
 			{
 				var current = enumerator.Current;
-				var jSONObject2 = new JSONObject(JSONObject.Type.OBJECT);
-				jSONObject2.AddField("type", current.Key);
-				jSONObject2.AddField("count", current.Value.count);
-				jSONObject.Add(jSONObject2);
+				var entry = new JSONObject(JSONObject.Type.OBJECT);
+				entry.AddField("type", current.Key);
+				entry.AddField("count", current.Value.count);
+				json.Add(entry);
 			}
 		}
 		finally
 		{
 			enumerator.Dispose();
 		}
-		instance.serializedItems = jSONObject.print();
+		instance.serializedItems = json.print();
 		return instance.serializedItems;
 	}
 
 	public string[] itemsKeys()
 	{
-		var array = new string[items.Count];
-		var num = 0;
+		var keys = new string[items.Count];
+		var index = 0;
 		var enumerator = items.GetEnumerator();
 		try
 		{
 			while (enumerator.MoveNext())
 			{
 				var current = enumerator.Current;
-				array[num++] = current.Key;
+				keys[index++] = current.Key;
 			}
 		}
 		finally
 		{
 			enumerator.Dispose();
 		}
-		return array;
+		return keys;
 	}
 
 	public static void SetItemCount(string pName, int pCount)
@@ -290,8 +290,7 @@ public class PlayerItems : MonoBehaviour
 
 	public static bool Enought(ItemPrice[] items)
 	{
-		var array = items;
-		foreach (var itemPrice in array)
+		foreach (var itemPrice in items)
 		{
 			if (itemCount(itemPrice.typeName) < itemPrice.count)
 			{
@@ -303,8 +302,7 @@ public class PlayerItems : MonoBehaviour
 
 	public static void pay(ItemPrice[] items, GameObject go)
 	{
-		var array = items;
-		foreach (var itemPrice in array)
+		foreach (var itemPrice in items)
 		{
 			RemoveItem(itemPrice.typeName, itemPrice.count, go, "pay");
 		}
@@ -312,7 +310,7 @@ public class PlayerItems : MonoBehaviour
 
 	private static int totalCount()
 	{
-		var num = 0;
+		var total = 0;
 		var enumerator = instance.items.GetEnumerator();
 		try
 		{
@@ -320,11 +318,11 @@ public class PlayerItems : MonoBehaviour
 			{
 				var current = enumerator.Current;
 				var itemType = Items.GetItemType(current.Key);
-				if (itemType != null && itemType.category != 0)
+				if (itemType != null && itemType.category != ItemCategory.COIN)
 				{
 					if (itemType.category != ItemCategory.TOOL)
 					{
-						num += current.Value.count;
+						total += current.Value.count;
 					}
 				}
 				else if (itemType == null)
@@ -337,6 +335,6 @@ public class PlayerItems : MonoBehaviour
 		{
 			enumerator.Dispose();
 		}
-		return num;
+		return total;
 	}
 }

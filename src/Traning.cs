@@ -8,7 +8,7 @@ public class Traning
 	public static GameObject targetObject;
 	static private bool active = false;
 	private static int callCounter = 0;
-	private static int callNedded = 0;
+	private static int callNeeded = 0;
 	private static TranStateNums loadState;
 	
 	static EntityBase targetEs;
@@ -29,8 +29,7 @@ public class Traning
 
 	public static bool IsEnabled(EnableAction pAction, string pName = "")
 	{
-		bool res = isEnabled(pAction, pName);
-		return res;
+		return isEnabled(pAction, pName);
 	}
 
 	private static bool isEnabled(EnableAction pAction, string pName = "")
@@ -61,19 +60,19 @@ public class Traning
 		
 		GUID.instance.traningWindow.faceInit("granny");
 		
-		if ((int)s < 4 || s == TranStateNums.HARVEST_FAIL)
+		if (s < TranStateNums.PLANTSEED_1 || s == TranStateNums.HARVEST_FAIL)
 		{
 			loadState = TranStateNums.HELLO;
 		}
-		else if ((int)s < 7 || s == TranStateNums.PLANTSEED_FAIL)
+		else if (s < TranStateNums.BAKE_1A || s == TranStateNums.PLANTSEED_FAIL)
 		{
 			loadState = TranStateNums.PLANTSEED_1;
 		}
-		else if ((int)s < 14)
+		else if (s < TranStateNums.LEVELUP_1)
 		{
 			loadState = TranStateNums.BAKE_1A;
 		}
-		else if ((int)s < 18)
+		else if (s < TranStateNums.MOB_4)
 		{
 			if (Player.instance.level == 1)
 			{
@@ -85,27 +84,27 @@ public class Traning
 			}
 			
 		}
-		else if ((int)s < 20)
+		else if (s < TranStateNums.PET_1)
 		{
 			loadState = TranStateNums.MOB_2;
 		}
-		else if ((int)s < 23 || s == TranStateNums.PET_FAIL)
+		else if (s < TranStateNums.PETBUY_1 || s == TranStateNums.PET_FAIL)
 		{
 			loadState = TranStateNums.PET_1;
 		}
-		else if ((int)s < 27)
+		else if (s < TranStateNums.FEED_1)
 		{
 			loadState = TranStateNums.PETBUY_1;
 		}
-		else if ((int)s < 30 || s == TranStateNums.FEED_FAIL)
+		else if (s < TranStateNums.LEVELUP_2 || s == TranStateNums.FEED_FAIL)
 		{
 			loadState = TranStateNums.FEED_1;
 		}
-		else if ((int)s < 38)
+		else if (s < TranStateNums.BOOST_1)
 		{
 			loadState = TranStateNums.BUILD_1;
 		}
-		else if ((int)s < 42)
+		else if (s < TranStateNums.END_FIRST_TRANING)
 		{
 			EntityFactory[] factories = PlayerEntities.instance.GetComponentsInChildren<EntityFactory>();
 			bool isRep = false;
@@ -187,7 +186,7 @@ public class Traning
 
 			GUID.instance.traningWindow.UItext.text = Language.GetValue(mCurState.ToString());
 			
-			int nedded;
+			int needed;
 
 			bool cals = true;
 			
@@ -246,15 +245,15 @@ public class Traning
 					return;
 				
 				case TranStateNums.HARVEST_1:
-					nedded = 0;
-					foreach (EntityGardenBed factory in PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.GARDENBED, string.Empty))
+					needed = 0;
+					foreach (EntityGardenBed bed in PlayerEntities.GetEntities<EntityGardenBed>(EntityTypes.GARDENBED, string.Empty))
 					{
-						if (factory.currentState.plaintState == PlaintState.SOW)
+						if (bed.currentState.plaintState == PlaintState.SOW)
 						{
-							if (factory.currentTimer < 1)
+							if (bed.currentTimer < 1)
 							{	
-								targetObject = factory.gameObject;
-								nedded++;
+								targetObject = bed.gameObject;
+								needed++;
 							}
 						}				
 					}
@@ -268,15 +267,15 @@ public class Traning
 					
 					GUID.instance.traningWindow.SetButtonActive(false);
 					callCounter = 0;
-					callNedded = nedded;
+					callNeeded = needed;
 					
 					break;
 				
 				case TranStateNums.HARVEST_2 :
 					
 					arrows.Clear();
-					foreach (EntityGardenBed factory in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
-						arrows.Add(TArrow.WorldToScreenCoord(factory.gameObject.transform.position));
+					foreach (EntityGardenBed bed in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
+						arrows.Add(TArrow.WorldToScreenCoord(bed.gameObject.transform.position));
 					
 					arrows.Add(TArrow.GetSeedCoord(1, 1));
 					arrows.Reverse();
@@ -302,16 +301,16 @@ public class Traning
 					TArrow.StopAllAnims();
 					Control.instance.closeAllInterfaces();
 					
-					foreach (EntityGardenBed factory in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
+					foreach (EntityGardenBed bed in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
 					{
-						if (factory.currentState.plaintState == PlaintState.SOW)
+						if (bed.currentState.plaintState == PlaintState.SOW)
 						{
-							arrows.Add(TArrow.WorldToScreenCoord(factory.gameObject.transform.position));
+							arrows.Add(TArrow.WorldToScreenCoord(bed.gameObject.transform.position));
 
 							if (cals)
 							{
-								Control.instance.ChangeCurrentTarget(factory.gameObject);
-								factory.ShowMenu();
+								Control.instance.ChangeCurrentTarget(bed.gameObject);
+								bed.ShowMenu();
 								cals = false;
 							}
 						}
@@ -324,13 +323,13 @@ public class Traning
 					break;	
 
 				case TranStateNums.PLANTSEED_1 :
-					nedded = 0;
-					foreach (EntityGardenBed factory in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
+					needed = 0;
+					foreach (EntityGardenBed bed in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
 					{
-						if (factory.currentState.plaintState != PlaintState.SOW)
+						if (bed.currentState.plaintState != PlaintState.SOW)
 						{
-							targetObject = factory.gameObject;
-							nedded++;
+							targetObject = bed.gameObject;
+							needed++;
 						}
 					}
 
@@ -347,12 +346,12 @@ public class Traning
 					GUID.instance.traningWindow.SetButtonActive(false);
 					
 					callCounter = 0;
-					callNedded = nedded;
+					callNeeded = needed;
 					break;	
 									
 				case TranStateNums.PLANTSEED_2 :
-					foreach (EntityGardenBed factory in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
-						arrows.Add(TArrow.WorldToScreenCoord(factory.gameObject.transform.position));
+					foreach (EntityGardenBed bed in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
+						arrows.Add(TArrow.WorldToScreenCoord(bed.gameObject.transform.position));
 					
 					arrows.Add(TArrow.GetSeedCoord(3, 1));
 					arrows.Reverse();
@@ -378,16 +377,16 @@ public class Traning
 					TArrow.StopAllAnims();
 					Control.instance.closeAllInterfaces();
 					
-					foreach (EntityGardenBed factory in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
+					foreach (EntityGardenBed bed in PlayerEntities.instance.GetComponentsInChildren<EntityGardenBed>())
 					{
-						if (factory.currentState.plaintState != PlaintState.SOW)
+						if (bed.currentState.plaintState != PlaintState.SOW)
 						{
-							arrows.Add(TArrow.WorldToScreenCoord(factory.gameObject.transform.position));
+							arrows.Add(TArrow.WorldToScreenCoord(bed.gameObject.transform.position));
 							
 							if (cals)
 							{
-								Control.instance.ChangeCurrentTarget(factory.gameObject);
-								factory.ShowMenu();
+								Control.instance.ChangeCurrentTarget(bed.gameObject);
+								bed.ShowMenu();
 								cals = false;
 							}
 						}
@@ -552,12 +551,12 @@ public class Traning
 				case TranStateNums.PET_1:
 					GUID.instance.traningWindow.faceInit("granny");
 					
-					nedded = 0;
-					foreach (EntityAnimal factory in PlayerEntities.instance.GetComponentsInChildren<EntityAnimal>())
+					needed = 0;
+					foreach (EntityAnimal animal in PlayerEntities.instance.GetComponentsInChildren<EntityAnimal>())
 					{
-						if (factory.currentState.plaintState == PlaintState.READY)
+						if (animal.currentState.plaintState == PlaintState.READY)
 						{
-							nedded++;
+							needed++;
 						}				
 					}
 					
@@ -572,7 +571,7 @@ public class Traning
 					GUID.instance.traningWindow.faceInit("granny");
 					GUID.instance.traningWindow.SetButtonActive(false);
 					callCounter = 0;
-					callNedded = nedded;
+					callNeeded = needed;
 					break;	
 				
 				case TranStateNums.PET_2 :
@@ -586,7 +585,7 @@ public class Traning
 						}
 					}
 					
-					if (callNedded < 2)
+					if (callNeeded < 2)
 						arrows.Add(TArrow.GetSeedCoord(2, 2));
 					else
 						arrows.Add(TArrow.GetSeedCoord(1, 1));
@@ -618,7 +617,7 @@ public class Traning
 						}
 					}
 					
-					if (callNedded < 2)
+					if (callNeeded < 2)
 						arrows.Add(TArrow.GetSeedCoord(2, 2));
 					else
 						arrows.Add(TArrow.GetSeedCoord(1, 1));
@@ -678,9 +677,9 @@ public class Traning
 					}
 					
 					
-					EntityYard e = PlayerEntities.GetEntities<EntityYard>(EntityTypes.YARD, "coop")[0];
+					EntityYard coop = PlayerEntities.GetEntities<EntityYard>(EntityTypes.YARD, "coop")[0];
 					
-					arrows.Add(TArrow.WorldToScreenCoord(e.gameObject.transform.position) + new Vector3(0, 100, 0));
+					arrows.Add(TArrow.WorldToScreenCoord(coop.gameObject.transform.position) + new Vector3(0, 100, 0));
 					
 					TArrow.PlayAnim(arrows, TAroowPos.top);
 					
@@ -699,12 +698,12 @@ public class Traning
 				
 				
 				case TranStateNums.FEED_1 :
-					nedded = 0;
+					needed = 0;
 					foreach (EntityAnimal animal in PlayerEntities.instance.GetComponentsInChildren<EntityAnimal>())
 					{
 						if (animal.currentState.plaintState == PlaintState.FREE || animal.currentState.plaintState == PlaintState.UNACTIVE)
 						{
-							nedded++;
+							needed++;
 						}				
 					}
 					
@@ -722,7 +721,7 @@ public class Traning
 					GUID.instance.traningWindow.SetButtonActive(false);
 					
 					callCounter = 0;
-					callNedded = nedded;
+					callNeeded = needed;
 					break;	
 				
 				
@@ -912,8 +911,8 @@ public class Traning
 						}
 					}
 					
-					Vector3 data = Entities.GetEntityPrefab("food_processor").GetComponent<MapObject>().Gaborites;
-					UITraning.ShowPlace(new UnityEngine.Vector2(0.12f, 2.91f), new UnityEngine.Vector2(data.x, data.y));
+					Vector3 size = Entities.GetEntityPrefab("food_processor").GetComponent<MapObject>().Gaborites;
+					UITraning.ShowPlace(new UnityEngine.Vector2(0.12f, 2.91f), new UnityEngine.Vector2(size.x, size.y));
 					arrows.Add(new Vector3(0, -50, 0));
 					TArrow.PlayAnim(arrows, TAroowPos.top);
 					
@@ -1034,7 +1033,7 @@ public class Traning
 				}
 				else if (state == TranStateNums.FEED_2 || state == TranStateNums.FEED_FAIL)
 				{
-					if (callNedded == 0 || (++callCounter >= callNedded)) state = TranStateNums.FEED_3;
+					if (callNeeded == 0 || (++callCounter >= callNeeded)) state = TranStateNums.FEED_3;
 				}
 				break;
 			
@@ -1045,7 +1044,7 @@ public class Traning
 				}
 				else if (state == TranStateNums.PET_2 || state == TranStateNums.PET_FAIL)
 				{
-					if (callNedded == 0 || (++callCounter >= callNedded)) state = TranStateNums.PET_3;
+					if (callNeeded == 0 || (++callCounter >= callNeeded)) state = TranStateNums.PET_3;
 				}
 				break;
 			

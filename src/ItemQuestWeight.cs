@@ -185,17 +185,17 @@ public class QuestType
 
     public bool checkDone()
     {
-        bool pIsDone = true;
+        bool allDone = true;
         foreach (QuestItem item in requiredItems)
         {
             item.haveCount = PlayerItems.itemCount(item.itemName);
             if (item.count > item.haveCount)
             {
-                pIsDone = false;
+                allDone = false;
             }
         }
-        isDone = pIsDone;
-        return pIsDone;
+        isDone = allDone;
+        return allDone;
     }
 
     public JSONObject serialize(bool rebuild = false)

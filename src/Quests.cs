@@ -94,19 +94,19 @@ public class Quests : MonoBehaviour
 	}
 	
 	public static List<ItemQuestType> randomQuestItems(List<ItemQuestType> candidates, int count) {
-		List<ItemQuestType> ql = new List<ItemQuestType>();
-		List<ItemWeight> wl = new List<ItemWeight>();
+		List<ItemQuestType> chosen = new List<ItemQuestType>();
+		List<ItemWeight> weights = new List<ItemWeight>();
 		
 		foreach(ItemQuestType curr in candidates) {
-			wl.Add(weightState[curr.itemName]);
+			weights.Add(weightState[curr.itemName]);
 		}
 		
-		while (wl.Count > 0 && ql.Count < count) {
-			ItemWeight weight = itemWeightRandom(wl);
-			ql.Add(candidates.Find(delegate (ItemQuestType c) { return (c.itemName == weight.itemName); }));
-			wl.Remove(weight);
+		while (weights.Count > 0 && chosen.Count < count) {
+			ItemWeight weight = itemWeightRandom(weights);
+			chosen.Add(candidates.Find(delegate (ItemQuestType c) { return (c.itemName == weight.itemName); }));
+			weights.Remove(weight);
 		}
-		return ql;
+		return chosen;
 	}
 	
 	public static string getBonusItem(EntityTypes type) 
@@ -193,17 +193,17 @@ public class Quests : MonoBehaviour
 	}
 
 	private static List<ItemQuestType> BuildingAvailQuests(string pName) {
-		List<ItemQuestType> comm = null;
+		List<ItemQuestType> buildingItems = null;
 		List<ItemQuestType> ret = new List<ItemQuestType>();
 		string avl = String.Join(",", Entities.canMake(999));
 
 		if (QuestTable.buildings.ContainsKey(pName)) {
-			comm = QuestTable.buildings[pName];
+			buildingItems = QuestTable.buildings[pName];
 		} else {
 			return ret;
 		}
-		if (comm != null) {
-			foreach(ItemQuestType qt in comm) {
+		if (buildingItems != null) {
+			foreach(ItemQuestType qt in buildingItems) {
 				if (0 <= System.Array.IndexOf(Entities.canMake(999), qt.itemName)) {
 					ret.Add(qt);
 				}
@@ -213,8 +213,8 @@ public class Quests : MonoBehaviour
 	}
 	
 	public static QuestType makeNewQuest(string pBld) {
-		List<ItemQuestType> comm = BuildingAvailQuests(pBld);
-		if (comm.Count < 1) {
+		List<ItemQuestType> available = BuildingAvailQuests(pBld);
+		if (available.Count < 1) {
 			return null; // клиент нечего просит
 		}
 		QuestComplexity complexity;
@@ -264,34 +264,34 @@ public class Quests : MonoBehaviour
 		}
 		float goal = Mathf.Max(25f + Mathf.Sqrt((1.5f + 0.5f*qcnt) * Player.instance.level) * (Player.instance.level - 5) * 25f, 50f);
 		
-		List<ItemQuestType> rl = new List<ItemQuestType>();
+		List<ItemQuestType> picked = new List<ItemQuestType>();
 		if (complexity == QuestComplexity.Tutorial) {
-			tryFill(comm, rl, goal, qcnt, complexity);
+			tryFill(available, picked, goal, qcnt, complexity);
 		}
-		if (complexity == QuestComplexity.Easy || (complexity == QuestComplexity.Tutorial && rl.Count < qcnt)) {
-			tryFill(comm, rl, goal, qcnt, QuestComplexity.Easy);
+		if (complexity == QuestComplexity.Easy || (complexity == QuestComplexity.Tutorial && picked.Count < qcnt)) {
+			tryFill(available, picked, goal, qcnt, QuestComplexity.Easy);
 		}
 		if (complexity == QuestComplexity.Challenge) {
-			tryFill(comm, rl, goal, qcnt, complexity);
+			tryFill(available, picked, goal, qcnt, complexity);
 		}
-		while (comm.Count > 0 && rl.Count < qcnt) {
-			int idx = UnityEngine.Random.Range(0, comm.Count);
-			rl.Add(comm[idx]);
-			comm.RemoveAt(idx);
+		while (available.Count > 0 && picked.Count < qcnt) {
+			int idx = UnityEngine.Random.Range(0, available.Count);
+			picked.Add(available[idx]);
+			available.RemoveAt(idx);
 		}
 		
 		QuestType nq = new QuestType(pBld, pBld);
 		int exp = 0, coin = 0;
 		
-		float accomlexity = 0.0f;
+		float totalComplexity = 0.0f;
 
-		foreach(ItemQuestType curr in rl) {
-			accomlexity += weightState[curr.itemName].craftComplexity;
+		foreach(ItemQuestType curr in picked) {
+			totalComplexity += weightState[curr.itemName].craftComplexity;
 		}
-		foreach(ItemQuestType curr in rl) {
+		foreach(ItemQuestType curr in picked) {
 			ItemQuestWeight qw = weightState[curr.itemName];
 			int own = PlayerItems.itemCount(curr.itemName);
-			float avg = goal * UnityEngine.Random.Range(0.85f, 1.05f) * Mathf.Sqrt(qw.craftComplexity / accomlexity);
+			float avg = goal * UnityEngine.Random.Range(0.85f, 1.05f) * Mathf.Sqrt(qw.craftComplexity / totalComplexity);
 			int count = ItemComplexityCount(qw, avg);
 			if (complexity == QuestComplexity.Tutorial) {
 				count = Mathf.Max(1, Mathf.Min(count, qw.craftType == CraftComplexetyType.Plant ? own - 4 : own));
@@ -392,33 +392,33 @@ public class Quests : MonoBehaviour
 		
 		if (questType == QuestComplexity.Tutorial || questType == QuestComplexity.Easy) {
 			foreach(ItemQuestWeight curr in weightState.Values) {
-				float cox = 1f;
+				float factor = 1f;
 				if (ShopTable.isNewBuilding(curr.craftEntity)) {
-					cox += Quests.instance.newBuildingBonus;
+					factor += Quests.instance.newBuildingBonus;
 				} else if (curr.craftType != CraftComplexetyType.None && curr.craftState.PlayerLevel == Player.instance.level) {
-					cox += Quests.instance.newRecepieBonus;
+					factor += Quests.instance.newRecepieBonus;
 				}
-				curr.weight = 1 + (int)(1000.0f * cox / curr.craftComplexity);
+				curr.weight = 1 + (int)(1000.0f * factor / curr.craftComplexity);
 			}
 		} else if (questType == QuestComplexity.Challenge) {
 			foreach(ItemQuestWeight curr in weightState.Values) {
-				float cox = 1f;
+				float factor = 1f;
 				if (ShopTable.isNewBuilding(curr.craftEntity)) {
-					cox += Quests.instance.newBuildingBonus * 1.5f;
+					factor += Quests.instance.newBuildingBonus * 1.5f;
 				} else if (curr.craftType != CraftComplexetyType.None && curr.craftState.PlayerLevel == Player.instance.level) {
-					cox += Quests.instance.newRecepieBonus * 1.5f;
+					factor += Quests.instance.newRecepieBonus * 1.5f;
 				}
-				curr.weight = 1 + (int)(curr.craftComplexity * cox);
+				curr.weight = 1 + (int)(curr.craftComplexity * factor);
 			}
 		} else {
 			foreach(ItemQuestWeight curr in weightState.Values) {
-				float cox = 1f;
+				float factor = 1f;
 				if (ShopTable.isNewBuilding(curr.craftEntity)) {
-					cox += Quests.instance.newBuildingBonus;
+					factor += Quests.instance.newBuildingBonus;
 				} else if (curr.craftType != CraftComplexetyType.None && curr.craftState.PlayerLevel == Player.instance.level) {
-					cox += Quests.instance.newRecepieBonus;
+					factor += Quests.instance.newRecepieBonus;
 				}
-				curr.weight = 5 + (int)(curr.craftComplexity * cox / 5);
+				curr.weight = 5 + (int)(curr.craftComplexity * factor / 5);
 			}
 		}
 	}
@@ -540,12 +540,12 @@ public class Quests : MonoBehaviour
 		if (pQuest == null) {
 			return 10; // квеста для данного здания нет
 		}
-		int multy = 0;
+		int coins = 0;
 		if (pQuest.rewardItems != null) {
 			foreach(QuestItem curr in pQuest.rewardItems) {
 				if (curr.itemName == "coin") 
 				{
-					multy += curr.count;
+					coins += curr.count;
 				}
 				PlayerItems.AddItem(curr.itemName, curr.count, obj);
 			}
@@ -562,7 +562,7 @@ public class Quests : MonoBehaviour
 		
 		QuestDoneEvent(obj);
 		
-		return multy;
+		return coins;
 	}
 	
 	public static void Unserialize() 

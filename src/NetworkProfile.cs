@@ -40,14 +40,14 @@ public class NetworkProfile : MonoBehaviour
 			profURI = string.Empty;
 		}
 		else{
-			var array = www.text.Split('\r');
-			profURI = array[0];
+			var lines = www.text.Split('\r');
+			profURI = lines[0];
 			if (profURI.Length > 0 && profURI[profURI.Length -1] != '/') {
 				profURI += '/';
 			}
-			if (array.Length > 1)
+			if (lines.Length > 1)
 			{
-				serverMess = array[1];
+				serverMess = lines[1];
 			}
 		}
 		uriloaded = true;
@@ -73,33 +73,33 @@ public class NetworkProfile : MonoBehaviour
 		var cntFail = 0;
 		loading = true;
 		var loaded = true;
-		WWW ewww = null;
+		WWW www = null;
 		if (Onliner.isOnline)
 		{
 			yield return StartCoroutine(loadProfileURI(fbid, true));
 			vURI = profURI;
 			data.Clear();
 			if(!string.IsNullOrEmpty (vURI))
-			foreach (var d in Profile.keys)
+			foreach (var key in Profile.keys)
 			{
-				ewww = new WWW(fname(vURI,d));
-				while(!ewww.isDone && string.IsNullOrEmpty(ewww.error))
+				www = new WWW(fname(vURI,key));
+				while(!www.isDone && string.IsNullOrEmpty(www.error))
 				{
 					yield return null;
 				}
-				if (ewww == null || ewww.error != null || string.IsNullOrEmpty(ewww.text))
+				if (www == null || www.error != null || string.IsNullOrEmpty(www.text))
 				{
 					cntFail++;
-					Debug.Log(d + " not found");
-					data.Add(d, string.Empty);
+					Debug.Log(key + " not found");
+					data.Add(key, string.Empty);
 				}
 				else
 				{
-					data.Add(d, ewww.text);
+					data.Add(key, www.text);
 				}
-				if (ewww.text == string.Empty)
+				if (www.text == string.Empty)
 				{
-					Debug.Log(d + " empty");
+					Debug.Log(key + " empty");
 				}
 				if (cntFail > 10)
 				{
@@ -180,7 +180,7 @@ public class NetworkProfile : MonoBehaviour
 			Profile.instance.SaveNow(true, false);
 			loading = true;
 			var loaded = true;
-			WWW ewww = null;
+			WWW www = null;
 			if (Onliner.isOnline)
 			{
 				data.Clear();
@@ -193,24 +193,24 @@ public class NetworkProfile : MonoBehaviour
 				
 				if(!string.IsNullOrEmpty (vURI))
 
-				foreach (var d in keys)
+				foreach (var key in keys)
 				{
-					var addr = fname(vURI,d);
-					ewww = new WWW(addr);
-					yield return ewww;
-					while(!ewww.isDone && string.IsNullOrEmpty(ewww.error))
+					var addr = fname(vURI,key);
+					www = new WWW(addr);
+					yield return www;
+					while(!www.isDone && string.IsNullOrEmpty(www.error))
 					{
 						yield return null;
 					}
-					if (ewww == null || string.IsNullOrEmpty(ewww.text) || ewww.text.Length < 10)
+					if (www == null || string.IsNullOrEmpty(www.text) || www.text.Length < 10)
 					{
-						Game.Log(d + " empty error:" + ewww.error + " by address [" + addr + "]");
+						Game.Log(key + " empty error:" + www.error + " by address [" + addr + "]");
 						GUID.instance.message(Language.GetValue("INTERNET"), Language.GetValue("NOT_CONNECTED") + " ..", string.Empty, string.Empty);
 						loaded = false;
 						break;
 					}
 					else
-						data.Add(d, ewww.text);
+						data.Add(key, www.text);
 				} else {
 					loaded = false;
 				}

@@ -160,19 +160,19 @@ public class Player : MonoBehaviour {
 
     public static string Serialize() {
 		version++;
-        JSONObject gs=new JSONObject(JSONObject.Type.OBJECT);
-        gs.AddField("experience",instance.experience);
-        gs.AddField("level",instance.level);
-		gs.AddField("BONUSDAY",lastBonusDay);
+        JSONObject json=new JSONObject(JSONObject.Type.OBJECT);
+        json.AddField("experience",instance.experience);
+        json.AddField("level",instance.level);
+		json.AddField("BONUSDAY",lastBonusDay);
 
-		gs.AddField("BONUSDAYNO",BonusDayNo);
+		json.AddField("BONUSDAYNO",BonusDayNo);
 
-        gs.AddField("qgennum", instance.questGenNum);
-        if(instance.tutstep>0) gs.AddField("tutstep",instance.tutstep);
+        json.AddField("qgennum", instance.questGenNum);
+        if(instance.tutstep>0) json.AddField("tutstep",instance.tutstep);
         
-        gs.AddField("version",version);
-        if (needLike) gs.AddField("needLike", 1);
-        instance.serializedProfile = gs.print();
+        json.AddField("version",version);
+        if (needLike) json.AddField("needLike", 1);
+        instance.serializedProfile = json.print();
         return instance.serializedProfile;
     }
 

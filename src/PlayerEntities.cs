@@ -12,7 +12,7 @@ public class PlayerEntities : MonoBehaviour
     }
     public static EntityBase AddEntity(MonoBehaviour sender, JSONObject entityData)
     {
-        EntityBase newE = Entities.LoadEntity(entityData, false) as EntityBase;
+        EntityBase newE = Entities.LoadEntity(entityData, false);
         if (sender) sender.SendMessage("OnAddEntity", newE, SendMessageOptions.DontRequireReceiver);
         return newE;
     }
@@ -107,7 +107,7 @@ public class PlayerEntities : MonoBehaviour
         EntityBase item;
         foreach (T it in items)
         {
-            item = it as EntityBase;
+            item = it;
             if (item.ID == pID) return item as T;
         }
         return null;
@@ -125,7 +125,7 @@ public class PlayerEntities : MonoBehaviour
         System.Collections.Generic.List<T> list = new System.Collections.Generic.List<T>();
         foreach (T it in items)
         {
-            item = it as EntityBase;
+            item = it;
             if (item.WhoAmI == pType)
             {
                 if (string.IsNullOrEmpty(pName) || pName == item.name) list.Add(item as T);

@@ -23,18 +23,18 @@ public class PlayerExperience : MonoBehaviour {
     }
 
     public static int GetLevel(int experience) {
-        int e = 0;
+        int level = 0;
         for (int i = 0; i < instance.types.Length; i++) {
             if (instance.types[i].experience > experience ||
                 i == instance.types.Length - 1) {
-                e = i; maxExp = instance.types[i].experience;
+                level = i; maxExp = instance.types[i].experience;
                 if (i > 0) minExp = instance.types[i - 1].experience; else minExp = 0;
                 break;
             }
         }
-        if (e >= instance.types.Length) e = instance.types.Length - 1;
-        if (e == 0) e = 1;
-        return e;
+        if (level >= instance.types.Length) level = instance.types.Length - 1;
+        if (level == 0) level = 1;
+        return level;
     }
     public static ItemPrice[] getBonus(int pLevel)
     {
@@ -47,14 +47,14 @@ public class PlayerExperience : MonoBehaviour {
         if (Player.instance == null || instance == null) return string.Empty;
         if (Player.instance.level < instance.types.Length - 1)
         {
-            int z = exp - minExp;
-            return z.ToString() + " / " + (maxExp - minExp).ToString();
+            int gained = exp - minExp;
+            return gained.ToString() + " / " + (maxExp - minExp).ToString();
         }
         else
             return "Max";
     }
     public static float GetProgress(int experience) {
-        return (float)((float)(experience - minExp) / (float)(maxExp - minExp) * 100);
+        return (float)(experience - minExp) / (maxExp - minExp) * 100;
     }
     public static int tillLevelUp
     {

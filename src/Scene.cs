@@ -19,7 +19,7 @@ public class Scene : MonoBehaviour
 		JSONObject result = new JSONObject (JSONObject.Type.ARRAY);
 		GameObject[] objects = UnityEngine.Object.FindObjectsOfType (typeof(GameObject)) as GameObject[];
 
-		GameObject Entities = null;
+		GameObject root = null;
 		foreach (GameObject g in objects) {
 			if (!g.transform.parent) {
 				if (g.name.Contains ("Test"))
@@ -27,12 +27,12 @@ public class Scene : MonoBehaviour
 
 				// If several roots share this name, the last one found is used.
 				if (g.name == "Entities")
-					Entities = g;
+					root = g;
 			}
 		}
 
-		if (Entities) {
-			EntityBase[] entities = Entities.transform.GetComponentsInChildren<EntityBase> ();
+		if (root) {
+			EntityBase[] entities = root.transform.GetComponentsInChildren<EntityBase> ();
 
 			foreach (EntityBase entity in entities)
 				result.Add (entity.Serialize ());

@@ -25,7 +25,7 @@ public class BannerRouter : MonoBehaviour {
             {
 				instance = this;
 
-				serverAddress = BannerRouterConfig.serverURL+Game.platform.ToString()+"/"+CurrentBundle.identifier+"/index2.php";
+				serverAddress = BannerRouterConfig.serverURL+Game.platform+"/"+CurrentBundle.identifier+"/index2.php";
                 files = new FileLoader(BannerRouterConfig.folderName, this, serverAddress);
             }
             else
@@ -112,7 +112,7 @@ public class BannerRouter : MonoBehaviour {
 
 		public static Action<bool> Updated;
 
-        private void prepareFiled(string[] columns, string[] data)
+        private void prepareFile(string[] columns, string[] data)
         {
             string _name = string.Empty;
             string _checksum = string.Empty;
@@ -215,7 +215,7 @@ public class BannerRouter : MonoBehaviour {
                 }
                 else
                 {
-                    prepareFiled(columnnames, columns);
+                    prepareFile(columnnames, columns);
                 }
             }
 
@@ -293,7 +293,7 @@ public class BannerRouter : MonoBehaviour {
 			_form.AddField("udid", SystemInfo.deviceUniqueIdentifier);
 			_form.AddField("event", StringEvents);
 			_form.AddField("lang", Language.CurrentLanguage.ToString().ToLower());
-			_form.AddField("ver", CurrentBundle.version.ToString());
+			_form.AddField("ver", CurrentBundle.version);
 			 
 			return new WWW(serverAddress, _form);
 		}

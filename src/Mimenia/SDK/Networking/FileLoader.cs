@@ -45,18 +45,18 @@ namespace Mimenia.SDK.Networking
 				}
 			}
 
-			LoadedFile _new = LoadedFile.Create(pName, basePath, pType);
-			files.Add(_new);
+			LoadedFile created = LoadedFile.Create(pName, basePath, pType);
+			files.Add(created);
 			changed = true;
 
-			return _new;
+			return created;
 		}
 
         private void addFile(JSONObject data)
 		{
-            LoadedFile _new = LoadedFile.Create(string.Empty, basePath, FileType.NONE);
-            _new.Deserialize(data);
-            files.Add(_new);
+            LoadedFile created = LoadedFile.Create(string.Empty, basePath, FileType.NONE);
+            created.Deserialize(data);
+            files.Add(created);
             changed = true;
         }
 
@@ -119,25 +119,25 @@ namespace Mimenia.SDK.Networking
 		{
             float loadingTime = 0.0f;
 
-            string pURL = pFile.url;
-            if(string.IsNullOrEmpty(pURL))
+            string url = pFile.url;
+            if(string.IsNullOrEmpty(url))
             {
-                pURL = serverURL + pFile.fileName;
+                url = serverURL + pFile.fileName;
             }
-            else if(!pURL.Contains("http"))
+            else if(!url.Contains("http"))
             {
-                pURL = serverURL + pURL;
+                url = serverURL + url;
             }
 
-            if (pURL.Contains("?"))
+            if (url.Contains("?"))
             {
-                pURL += "&rand=" + System.DateTime.Now.Ticks;
+                url += "&rand=" + System.DateTime.Now.Ticks;
             }
             else
             {
-                pURL += "?rand=" + System.DateTime.Now.Ticks;
+                url += "?rand=" + System.DateTime.Now.Ticks;
             }
-			WWW www = new WWW (pURL);
+			WWW www = new WWW (url);
 			yield return www;
 
             while (!www.isDone && loadingTime < ServerConfig.LOADING_TIMEOUT && string.IsNullOrEmpty(www.error))

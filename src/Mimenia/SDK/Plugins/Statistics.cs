@@ -13,7 +13,7 @@ namespace Mimenia.SDK.Plugins
 		{
 			float _price = 0.0f;
 			float.TryParse( pGood.price, out _price);
-            Tapjoy.TrackPurchase(pGood.tag, "USD", (double)(_price), null);
+            Tapjoy.TrackPurchase(pGood.tag, "USD", _price, null);
             Analytics.CustomEvent("purchase", new Dictionary<string, object> { 
 				{ "item" , pGood.item }, 
 				{ "price" , pGood.price }, 
@@ -31,8 +31,8 @@ namespace Mimenia.SDK.Plugins
             }
 
             Tapjoy.TrackEvent(pCategory, pEvent, pEntity, string.Empty,
-                           "Level", (long)Player.instance.level,
-                           "Amount", (long)pAmount,
+                           "Level", Player.instance.level,
+                           "Amount", pAmount,
                            null, 0L);
 
 			Analytics.CustomEvent(pEvent, 

@@ -647,8 +647,8 @@ public class FestivalManager : MonoBehaviour
     {
         try
         {
-            TimeSpan passsedTime = Clocks.TrimmedDate(DateTime.Now, hour) - Clocks.TrimmedDate(LastSaveUpdated, hour);
-            return passsedTime.TotalDays >= 1;
+            TimeSpan passedTime = Clocks.TrimmedDate(DateTime.Now, hour) - Clocks.TrimmedDate(LastSaveUpdated, hour);
+            return passedTime.TotalDays >= 1;
         }
         catch (Exception)
         {
@@ -660,9 +660,9 @@ public class FestivalManager : MonoBehaviour
     {
         try
         {
-            TimeSpan passsedTime = DateTime.Now - LastSave.Date.AddDays(LastSave.Hour < hour ? -1 : 0).AddHours(hour);
-            float passsedDay = (float) passsedTime.TotalDays;
-            return passsedDay >= 1;
+            TimeSpan passedTime = DateTime.Now - LastSave.Date.AddDays(LastSave.Hour < hour ? -1 : 0).AddHours(hour);
+            float passedDays = (float) passedTime.TotalDays;
+            return passedDays >= 1;
         }
         catch (Exception)
         {

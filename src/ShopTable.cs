@@ -103,13 +103,13 @@ public class ShopType
         {
             if (conditions[i].Trim() != string.Empty)
             {
-                string[] json = conditions[i].Trim().Split(':');
+                string[] parts = conditions[i].Trim().Split(':');
 
-                if (json.Length == 2)
+                if (parts.Length == 2)
                 {
-                    string param = json[0].Trim().ToLower();
+                    string param = parts[0].Trim().ToLower();
 
-                    string range = json[1].Trim().ToLower();
+                    string range = parts[1].Trim().ToLower();
 
                     int left = 0, right = 0;
                     parceRange(range, out left, out right);
@@ -421,9 +421,9 @@ public class ShopTable : TableBase
         Table sTypeTable = Tables.GetTable("shop");
         shopTypes.Clear();
         Hashtable index = new Hashtable();
-        foreach (string vals in sTypeTable.lines)
+        foreach (string line in sTypeTable.lines)
         {
-            string[] values = vals.Split('\t');
+            string[] values = line.Split('\t');
             string name = values[0];
             if (name == string.Empty)
                 continue;

@@ -108,7 +108,7 @@ public class StoryItem
 		if (progress < 0 || progress >= this.count) {
 			return -1;
 		} else {
-			return Mathf.CeilToInt (3 * (1 - progress / (float)count));
+			return Mathf.CeilToInt (3 * (1 - progress / count));
 		}
 	}
 
@@ -148,30 +148,30 @@ public class StoryItem
 				IsoCameraMove.SetTarget (produceClicker.gameObject);
 				IsoCameraZoom.instance.ZoomWithBackToDefault ();
 			} else {
-				EntityBase I = Entities.getWaysToMake (this.name).First ();
-				if (I != null) {
-					EntityBase[] buildings = PlayerEntities.getEnteties (I.name, string.Empty, -1, 0f, 0f, false, false);
+				EntityBase maker = Entities.getWaysToMake (this.name).First ();
+				if (maker != null) {
+					EntityBase[] buildings = PlayerEntities.getEnteties (maker.name, string.Empty, -1, 0f, 0f, false, false);
 					if (buildings != null && buildings.Length > 0) {
 						IsoCameraMove.SetTarget (buildings.First ().gameObject);
 						IsoCameraZoom.instance.ZoomWithBackToDefault ();
 					} else {
-						UIShop.instance.OpenForEntity (I.name);
+						UIShop.instance.OpenForEntity (maker.name);
 					}
 				} else {
 					// The last hidden object with the setting's sprite wins, and a new one is
 					// generated only while the item is unfinished; the break leaves the settings
 					// loop once the camera has a target.
-					foreach (FlowersProcessor.flowerSetting O in FlowersProcessor.instance.flowerSettings) {
-						if (O.itemName == this.name) {
+					foreach (FlowersProcessor.flowerSetting setting in FlowersProcessor.instance.flowerSettings) {
+						if (setting.itemName == this.name) {
 							hiddenGameObject flower = null;
-							foreach (hiddenGameObject H in FlowersProcessor.HObjects) {
+							foreach (hiddenGameObject hidden in FlowersProcessor.HObjects) {
 
-								if (H.spriteName == O.name) {
-									flower = H;
+								if (hidden.spriteName == setting.name) {
+									flower = hidden;
 								}
 							}
 							if ((flower == null) && (!this.checkDone ())) {
-								flower = FlowersProcessor.instance.GenerateOfType (O.itemName);
+								flower = FlowersProcessor.instance.GenerateOfType (setting.itemName);
 							}
 							if (flower != null) {
 								IsoCameraMove.SetTarget (flower.gameObject);
@@ -234,8 +234,8 @@ public class StoryItem
 	{
 		Clicker produceClicker = null;
 		foreach (Clicker c in ClickerQuest.instance.clickers) {
-			foreach (EntityDropItem i in c.dropItems) {
-				if (i.itemType == itemName &&
+			foreach (EntityDropItem drop in c.dropItems) {
+				if (drop.itemType == itemName &&
 				    c.playerLevelMin <= Player.instance.level && c.playerLevelMax >= Player.instance.level) {
 					produceClicker = c;
 					break;

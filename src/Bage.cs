@@ -2,7 +2,7 @@
  * Shows an icon on a background above an entity and hides it after a timeout, or as soon as the
  * entity leaves its "wait" state. The int overload takes the icon name from the entity's current
  * state and the string overload uses the given name; both reset the countdown that Update drains.
- * switchIconsOff also stops the countdown, but it leaves the icon up while Traning.CatSceneAcvtive
+ * switchIconsOff also stops the countdown, but it leaves the icon up while Traning.CatSceneActive
  * holds for this entity.
  */
 using UnityEngine;
@@ -133,7 +133,7 @@ public class Bage : BageBase
 	/// </summary>
 	public override void switchIconsOff()
 	{
-	    if (Traning.CatSceneAcvtive(myState))
+	    if (Traning.CatSceneActive(myState))
 	    {
 	        return;
 	    }

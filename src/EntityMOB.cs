@@ -110,7 +110,7 @@ public class EntityMOB : EntityMOBBase {
             WayDone();
         }
 
-        if (Traning.CatSceneAcvtive(this))
+        if (Traning.CatSceneActive(this))
         {
             UIManager.Instance.GetWindow<UIQuests>().Init(Traning.CurrentQuest);
             return;

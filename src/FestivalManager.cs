@@ -46,7 +46,7 @@ public class FestivalManager : MonoBehaviour
 
     public DateTime LastSave;
     public DateTime LastSaveUpdated;
-    public static Action OnFestivaleItemUpdate;
+    public static Action OnFestivalItemUpdate;
 
     protected List<ItemFlagged> items;
     private Coroutine routine;
@@ -484,7 +484,7 @@ public class FestivalManager : MonoBehaviour
                 break;
             }
         }
-        Extensions.Execute(OnFestivaleItemUpdate);
+        Extensions.Execute(OnFestivalItemUpdate);
     }
 
     private bool AddItem(ItemFlagged _item)

@@ -64,7 +64,7 @@ public class ShopType
     /// Examples: "5" gives 5 and 5, "2-7" gives 2 and 7, "3-" gives 3 and 9999, "-4" gives 0 and 4,
     /// and an empty string gives 0 and 0. Non-numeric parts throw from int.Parse.
     /// </summary>
-    public static void parceRange(string range, out int left, out int right)
+    public static void parseRange(string range, out int left, out int right)
     {
         left = 0;
         right = 0;
@@ -112,7 +112,7 @@ public class ShopType
                     string range = parts[1].Trim().ToLower();
 
                     int left = 0, right = 0;
-                    parceRange(range, out left, out right);
+                    parseRange(range, out left, out right);
 
                     if (param == "count")
                         myConditions[name.ToUpper().Trim()] = new Vector2(left, right);

@@ -1335,7 +1335,7 @@ public class Traning
 	}
 
 	
-	public static bool CatSceneAcvtive(EntityBase currEntityBase)
+	public static bool CatSceneActive(EntityBase currEntityBase)
 	{
 		return _catSceneActive && currEntityBase.Equals(mob);
 	}

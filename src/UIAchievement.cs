@@ -48,7 +48,7 @@ public class UIAchievement : WindowBase
     /// </summary>
     public Achievement[] GetSortedAchievements()
     {
-        var sortedAchievements = AchievementManager.Instance.Achivements.ToArray();
+        var sortedAchievements = AchievementManager.Instance.Achievements.ToArray();
 
         for (int step = 0; step < sortedAchievements.Length; ++step)
         {
@@ -69,7 +69,7 @@ public class UIAchievement : WindowBase
     {
         int doneCount = AchievementManager.Instance.GetDoneAchievementsCount();
         // Three per achievement, matching the three medals each line shows.
-        int total = AchievementManager.Instance.Achivements.Count * 3;
+        int total = AchievementManager.Instance.Achievements.Count * 3;
         return string.Format("{0}: {1}/{2}", Language.GetValue("DONE"), doneCount, total);
     }
 

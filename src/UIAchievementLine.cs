@@ -33,7 +33,7 @@ public class UIAchievementLine : UIItems
         // medalsSprite[3].
         for (int i = 0; i <= medals.Length - 1; i++)
         {
-            if(_myAchievement.Finishded || _myAchievement.Level > i)
+            if(_myAchievement.Finished || _myAchievement.Level > i)
             {
                 medals[i].sprite = medalsSprite[i];
             }
@@ -46,7 +46,7 @@ public class UIAchievementLine : UIItems
         // Past the last level there is no next reward, so the reward labels are left unchanged.
         if(_myAchievement.Level < _myAchievement.Levels.Count)
         {
-            LabelExp.text = _myAchievement.Levels[_myAchievement.Level].ExpirienceReward.ToString();
+            LabelExp.text = _myAchievement.Levels[_myAchievement.Level].ExperienceReward.ToString();
             LabelRuby.text = _myAchievement.Levels[_myAchievement.Level].RubyReward.ToString();
         }
 
@@ -60,7 +60,7 @@ public class UIAchievementLine : UIItems
         else
         {
             GetRewardButton.gameObject.SetActive(false);
-            if (_myAchievement.Finishded)
+            if (_myAchievement.Finished)
             {
                 // Hides the bar's parent so the bar and its text disappear together.
                 slider.transform.parent.gameObject.SetActive(false);

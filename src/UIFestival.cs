@@ -187,7 +187,7 @@ public class UIFestival : WindowBase
 	public override void OnOpen()
 	{
 		// The subscription here is removed in OnClose, so a closed window doesn't refresh.
-		FestivalManager.OnFestivaleItemUpdate += OnFestivaleItemUpdate;
+		FestivalManager.OnFestivalItemUpdate += OnFestivaleItemUpdate;
 		closeButton.onClick.AddListener(() => Close());
 		sendOrder.onClick.AddListener(SendOrder);
 		reRollItems.onClick.AddListener(TryReRoll);
@@ -202,7 +202,7 @@ public class UIFestival : WindowBase
 
 	public override void OnClose()
 	{
-		FestivalManager.OnFestivaleItemUpdate -= OnFestivaleItemUpdate;
+		FestivalManager.OnFestivalItemUpdate -= OnFestivaleItemUpdate;
 		// This also stops the endless RefreshImportTime loop.
 		StopAllCoroutines();
 		sendOrder.onClick.RemoveAllListeners();

@@ -80,9 +80,9 @@ public class ShopTests
 		Assert.Equal(0, ShopTable.getMaxLines("bed"));
 		Assert.True(ShopTable.isNewBuilding("pen"));
 		int left, right;
-		ShopType.parceRange("3-", out left, out right);
+		ShopType.parseRange("3-", out left, out right);
 		Assert.Equal(new[] { 3, ShopType.maxInt }, new[] { left, right });
-		ShopType.parceRange("-4", out left, out right);
+		ShopType.parseRange("-4", out left, out right);
 		Assert.Equal(new[] { 0, 4 }, new[] { left, right });
 		ShopTable.Load();
 	}

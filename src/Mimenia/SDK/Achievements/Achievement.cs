@@ -14,14 +14,14 @@ namespace Mimenia.SDK.Achievements
 		public float Progress;
 		public int Level;
 
-		public bool Finishded
+		public bool Finished
 		{
 			get { return Level >= Levels.Count; }
 		}
 
 		public bool Done
 		{
-			get { return !Finishded && Progress >= Levels[Level].Target; }
+			get { return !Finished && Progress >= Levels[Level].Target; }
 		}
 
 		public bool RewardDone
@@ -31,7 +31,7 @@ namespace Mimenia.SDK.Achievements
 
 		public float MaxProgress
 		{
-			get { return Levels[Finishded ? Levels.Count - 1 : Level].Target; }
+			get { return Levels[Finished ? Levels.Count - 1 : Level].Target; }
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Mimenia.SDK.Achievements
 		{
 			get
 			{
-				if (Finishded)
+				if (Finished)
 				{
 					return 1f;
 				}
@@ -58,7 +58,7 @@ namespace Mimenia.SDK.Achievements
 			}
 			AchievementLevel level = Levels[Level];
 			Level++;
-			PlayerItems.AddItem(PlayerItems.ExperienceName, level.ExpirienceReward, null, false, false);
+			PlayerItems.AddItem(PlayerItems.ExperienceName, level.ExperienceReward, null, false, false);
 			PlayerItems.AddItem(PlayerItems.rubyName, level.RubyReward, null, false, false);
 			AchievementManager.Instance.Notify();
 		}

@@ -6,7 +6,7 @@ namespace Mimenia.SDK.Achievements
 	public class AchievementLevel
 	{
 		public float Target;
-		public int ExpirienceReward;
+		public int ExperienceReward;
 		public int RubyReward;
 	}
 }

@@ -16,7 +16,7 @@ namespace Mimenia.SDK.Achievements
 		public static string SerializedData = string.Empty;
 
 		public int AppearLevel;
-		public List<Achievement> Achivements = new List<Achievement>();
+		public List<Achievement> Achievements = new List<Achievement>();
 
 		public AchievementManager()
 		{
@@ -33,9 +33,9 @@ namespace Mimenia.SDK.Achievements
 				string[] targets = cells[2].Split(','), exp = cells[3].Split(','), ruby = cells[4].Split(',');
 				for (int l = 0; l < targets.Length; l++)
 				{
-					achievement.Levels.Add(new AchievementLevel { Target = float.Parse(targets[l]), ExpirienceReward = int.Parse(exp[l]), RubyReward = int.Parse(ruby[l]) });
+					achievement.Levels.Add(new AchievementLevel { Target = float.Parse(targets[l]), ExperienceReward = int.Parse(exp[l]), RubyReward = int.Parse(ruby[l]) });
 				}
-				Achivements.Add(achievement);
+				Achievements.Add(achievement);
 			}
 			Quests.QuestDoneEvent += obj => AddProgress("QUEST", 1);
 			EntityMOB.QuestDoneEvent += obj => AddProgress("MOB", 1);
@@ -49,9 +49,9 @@ namespace Mimenia.SDK.Achievements
 			{
 				return;
 			}
-			foreach (Achievement achievement in Achivements)
+			foreach (Achievement achievement in Achievements)
 			{
-				if (achievement.Event == pEvent && !achievement.Finishded)
+				if (achievement.Event == pEvent && !achievement.Finished)
 				{
 					achievement.Progress += pCount;
 				}
@@ -62,7 +62,7 @@ namespace Mimenia.SDK.Achievements
 		public int GetDoneAchievementsCount()
 		{
 			int count = 0;
-			foreach (Achievement achievement in Achivements)
+			foreach (Achievement achievement in Achievements)
 			{
 				count += achievement.Level;
 			}
@@ -75,7 +75,7 @@ namespace Mimenia.SDK.Achievements
 		public void Notify()
 		{
 			int best = -1;
-			foreach (Achievement achievement in Achivements)
+			foreach (Achievement achievement in Achievements)
 			{
 				if (achievement.Done)
 				{
@@ -91,7 +91,7 @@ namespace Mimenia.SDK.Achievements
 		public void Deserialize()
 		{
 			JSONObject data = new JSONObject(string.IsNullOrEmpty(SerializedData) ? "{}" : SerializedData);
-			foreach (Achievement achievement in Achivements)
+			foreach (Achievement achievement in Achievements)
 			{
 				achievement.Progress = 0;
 				achievement.Level = 0;
@@ -108,7 +108,7 @@ namespace Mimenia.SDK.Achievements
 		public string Serialize()
 		{
 			JSONObject data = new JSONObject(JSONObject.Type.OBJECT);
-			foreach (Achievement achievement in Achivements)
+			foreach (Achievement achievement in Achievements)
 			{
 				JSONObject saved = new JSONObject(JSONObject.Type.OBJECT);
 				saved.AddField("p", achievement.Progress);

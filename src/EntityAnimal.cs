@@ -345,7 +345,7 @@ public class EntityAnimal : EntityBase
         }
         else
         {
-            GUID.instance.NotEnoughtDelay("ruby", money - playerCursor, "Speed-up");
+            GUID.instance.NotEnoughDelay("ruby", money - playerCursor, "Speed-up");
         }
         Traning.changeState(EnableAction.ENTITY_BOOST, null);
     }

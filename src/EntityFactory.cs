@@ -367,7 +367,7 @@ public class EntityFactory : EntityBase
         }
         else
         {
-            GUID.instance.NotEnoughtDelay("ruby", price - ruby, "Speed-up");
+            GUID.instance.NotEnoughDelay("ruby", price - ruby, "Speed-up");
         }
         Traning.changeState(EnableAction.ENTITY_BOOST);
     }

@@ -302,7 +302,7 @@ public class EntityFestival : EntityBase
         }
         else
         {
-            GUID.instance.NotEnoughtDelay("ruby", price - ruby, "Speed-up");
+            GUID.instance.NotEnoughDelay("ruby", price - ruby, "Speed-up");
         }
         Traning.changeState(EnableAction.ENTITY_BOOST);
     }

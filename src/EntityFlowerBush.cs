@@ -147,7 +147,7 @@ public class EntityFlowerBush : EntityBase
 	{
 		EntityStateType entityStateType = GetStateByName(currentState.nextState);
 		
-		if (PlayerItems.Enought(entityStateType.requiredItems))
+		if (PlayerItems.Enough(entityStateType.requiredItems))
 		{
 			foreach (ItemPrice itemPrice in entityStateType.requiredItems)
 			{
@@ -266,7 +266,7 @@ public class EntityFlowerBush : EntityBase
 		}
 		else
 		{
-			GUID.instance.NotEnoughtDelay("ruby", num2 - num, "Speed-up");
+			GUID.instance.NotEnoughDelay("ruby", num2 - num, "Speed-up");
 		}
 		Traning.changeState(EnableAction.ENTITY_BOOST, null);
 	}

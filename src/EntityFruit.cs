@@ -337,7 +337,7 @@ public class EntityFruit : EntityBase
 		}
 		else
 		{
-			GUID.instance.NotEnoughtDelay("ruby", num2 - num, "Speed-up");
+			GUID.instance.NotEnoughDelay("ruby", num2 - num, "Speed-up");
 		}
 		Traning.changeState(EnableAction.ENTITY_BOOST, null);
 	}

@@ -135,7 +135,7 @@ public class EntityGarbage : EntityBase
 		EntityStateType stateByName = GetStateByName(currentState.nextState);
 		if (stateByName != null)
 		{
-			if (PlayerItems.Enought(stateByName.requiredItems))
+			if (PlayerItems.Enough(stateByName.requiredItems))
 			{
 				ItemPrice[] requiredItems = stateByName.requiredItems;
 				foreach (ItemPrice itemPrice in requiredItems)

@@ -213,7 +213,7 @@ public class EntityGardenBed : EntityBase
 		}
 		else
 		{
-			GUID.instance.NotEnoughtDelay("ruby", price-count, "Speed-up");
+			GUID.instance.NotEnoughDelay("ruby", price-count, "Speed-up");
 		}
 		Traning.changeState(EnableAction.ENTITY_BOOST);
 	}

@@ -277,7 +277,7 @@ public class EntityMine : EntityBase
 		}
 		else
 		{
-			GUID.instance.NotEnoughtDelay("ruby", price-count, "Speed-up");
+			GUID.instance.NotEnoughDelay("ruby", price-count, "Speed-up");
 		}
 		Traning.changeState(EnableAction.ENTITY_BOOST);
 		

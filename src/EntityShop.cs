@@ -228,7 +228,7 @@ public class EntityShop : EntityBase
 			Sections.changed = true;
 		}
 		else
-			GUID.instance.NotEnoughtDelay("ruby", price - cnt, "Speed-up");
+			GUID.instance.NotEnoughDelay("ruby", price - cnt, "Speed-up");
 		
 		Traning.changeState(EnableAction.ENTITY_BOOST, null);
 	}

@@ -46,7 +46,7 @@ public class EntityTree : EntityBase
 		EntityStateType nextState = GetStateByName(currentState.nextState);
 		if(nextState != null)
 		{
-			if(PlayerItems.Enought(nextState.requiredItems))
+			if(PlayerItems.Enough(nextState.requiredItems))
 			{
 				foreach(ItemPrice request in nextState.requiredItems)
 					PlayerItems.RemoveItem(request.typeName, request.count, gameObject, "harvest");

@@ -157,7 +157,7 @@ public class EntityWharf : EntityBase
     {
         if (PlayerItems.itemCount("ruby") < boostPrice())
         {
-            GUID.instance.NotEnoughtDelay("ruby", boostPrice() - PlayerItems.itemCount("ruby"), "Speed-up");
+            GUID.instance.NotEnoughDelay("ruby", boostPrice() - PlayerItems.itemCount("ruby"), "Speed-up");
             return;
         }
         nextArrivalTime = Clocks.time;

@@ -38,24 +38,24 @@ public class GUID : MonoBehaviour
 	/// <summary>
 	/// Not enough of pItem (pCount short): opens the bank on its page.
 	/// </summary>
-	public void notEnought(string pItem, int pCount, string pFrom)
+	public void notEnough(string pItem, int pCount, string pFrom)
 	{
 		Statistics.TrackEvent("Monetization", "NotEnough", pFrom, pCount);
 		ShowBank(pItem, false, pFrom);
 	}
 
 	/// <summary>
-	/// As notEnought, once the window that asked has closed at the end of the frame.
+	/// As notEnough, once the window that asked has closed at the end of the frame.
 	/// </summary>
-	public void NotEnoughtDelay(string pItem, int pCount, string pFrom)
+	public void NotEnoughDelay(string pItem, int pCount, string pFrom)
 	{
-		StartCoroutine(notEnoughtLater(pItem, pCount, pFrom));
+		StartCoroutine(notEnoughLater(pItem, pCount, pFrom));
 	}
 
-	private IEnumerator notEnoughtLater(string pItem, int pCount, string pFrom)
+	private IEnumerator notEnoughLater(string pItem, int pCount, string pFrom)
 	{
 		yield return new WaitForEndOfFrame();
-		notEnought(pItem, pCount, pFrom);
+		notEnough(pItem, pCount, pFrom);
 	}
 
 	/// <summary>

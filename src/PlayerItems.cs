@@ -288,7 +288,7 @@ public class PlayerItems : MonoBehaviour
 		return instance.items.ContainsKey(pName) ? instance.items[pName].count : 0;
 	}
 
-	public static bool Enought(ItemPrice[] items)
+	public static bool Enough(ItemPrice[] items)
 	{
 		foreach (var itemPrice in items)
 		{

@@ -247,9 +247,9 @@ public class UIDeskOrder : WindowBase
         }
         else
         {
-            // Not enough gems: nothing is removed and notEnought gets the gem price and a source
+            // Not enough gems: nothing is removed and notEnough gets the gem price and a source
             // label.
-            GUID.instance.notEnought("ruby", cost, "Desk Speed Up");
+            GUID.instance.notEnough("ruby", cost, "Desk Speed Up");
         }
     }
 }

@@ -83,7 +83,7 @@ public class UIFestival : WindowBase
 			// Without enough gems, the move target is cancelled, a delayed notice is shown, and
 			// the window closes.
 			ControlMoveTarget.OnCancelButton();
-			GUID.instance.NotEnoughtDelay("ruby", reRollPrice, "UINeedResources");
+			GUID.instance.NotEnoughDelay("ruby", reRollPrice, "UINeedResources");
 			Close();
 		}
 	}

@@ -46,7 +46,7 @@ public class UIItemsBuyButton : UIItemIC
             }
             else
             {
-                GUID.instance.notEnought("ruby", needPrice, "Bank Button");
+                GUID.instance.notEnough("ruby", needPrice, "Bank Button");
             }
         });
 

@@ -66,7 +66,7 @@ public class UIMine : WindowBase {
     {
         EntityStateType newState = myEntity.GetStateByName(newName);
 
-        if (PlayerItems.Enought(newState.requiredItems))
+        if (PlayerItems.Enough(newState.requiredItems))
         {
             PlayerItems.pay(newState.requiredItems, myEntity.gameObject);
             myEntity.ChangeState(newName);

@@ -156,7 +156,7 @@ public class UINeedResources : WindowBase
         else
         {
             ControlMoveTarget.OnCancelButton();
-            GUID.instance.NotEnoughtDelay("ruby", price, "UINeedResources");
+            GUID.instance.NotEnoughDelay("ruby", price, "UINeedResources");
         }
         Close();
     }

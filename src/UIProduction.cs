@@ -44,7 +44,7 @@ public class UIProduction : MonoBehaviour
         }
         else
         {
-            GUID.instance.NotEnoughtDelay("ruby", price, "BuySlot");
+            GUID.instance.NotEnoughDelay("ruby", price, "BuySlot");
         }
     }
 

@@ -31,7 +31,7 @@ namespace B83.ExpressionParser
 
 		public override string ToString()
 		{
-			return ""+""+m_Value+"";
+			return m_Value.ToString();
 		}
 
 		private double m_Value;

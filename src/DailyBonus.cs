@@ -28,7 +28,7 @@ public class DailyBonus : WindowBase
 
     public Image[] bonus;
 
-    private ItemPrice itm;
+    private ItemPrice todayReward;
     private int friendCount;
     private bool canGet = true;
 
@@ -85,13 +85,13 @@ public class DailyBonus : WindowBase
         {
             Player.BonusDayNo = 0;
         }
-        itm = rewards[Player.BonusDayNo];
+        todayReward = rewards[Player.BonusDayNo];
         // Captured at open, so the coin bonus granted on close uses this count.
         friendCount = Friends.instance.countReal();
-        bonusCount.text = itm.count.ToString();
-        bonusItem.sprite = Sprites.GetSpriteByName(itm.typeName);
+        bonusCount.text = todayReward.count.ToString();
+        bonusItem.sprite = Sprites.GetSpriteByName(todayReward.typeName);
 
-        Sprite itemSprite = Sprites.GetSpriteByName(itm.typeName);
+        Sprite itemSprite = Sprites.GetSpriteByName(todayReward.typeName);
         foreach (var item in bonus)
         {
             item.sprite = itemSprite;
@@ -136,7 +136,7 @@ public class DailyBonus : WindowBase
         canGet = false;
         Player.lastBonusDay = DateTime.Now.ToString("yyyy-MM-dd");
         Player.BonusDayNo++;
-        PlayerItems.AddItem(itm.typeName, itm.count, UIShop.instance.gameObject, false, true);
+        PlayerItems.AddItem(todayReward.typeName, todayReward.count, UIShop.instance.gameObject, false, true);
         PlayerItems.AddItem("coin", friendCount, UIShop.instance.gameObject, false, true);
     }
 }

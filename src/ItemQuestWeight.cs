@@ -27,7 +27,7 @@ public class QuestTable : TableBase
 	    var table = Tables.GetTable("quest"); 
 		foreach(var line in table.lines)
 		{
-			string[] row = line.Split(char.Parse("	"));
+			string[] row = line.Split('\t');
 		    string name = row[0];
             if (name == string.Empty)
 		    {

@@ -59,12 +59,10 @@ public class PlayerEntities : MonoBehaviour
     {
         if (pName == string.Empty && pState == string.Empty && entityType == EntityTypes.NONE && pTerrID == -1 && !first && !skipNotBought) return instance.gameObject.GetComponentsInChildren<EntityBase>(true);
         System.Collections.Generic.List<EntityBase> list = new System.Collections.Generic.List<EntityBase>();
-        EntityBase item;
         EntityBase[] items = getEnteties();
-        foreach (EntityBase entity in items)
+        foreach (EntityBase item in items)
         {
 
-            item = entity;
             if (skipNotBought && item.shopItem != null && item.shopItem.name == item.name) continue;
             if (pName == string.Empty || item.name == pName)
             {
@@ -104,11 +102,9 @@ public class PlayerEntities : MonoBehaviour
     public static T GetEntityByID<T>(int pID) where T : EntityBase
     {
         T[] items = instance.gameObject.GetComponentsInChildren<T>(true);
-        EntityBase item;
-        foreach (T it in items)
+        foreach (T item in items)
         {
-            item = it;
-            if (item.ID == pID) return item as T;
+            if (item.ID == pID) return item;
         }
         return null;
     }
@@ -121,14 +117,12 @@ public class PlayerEntities : MonoBehaviour
     public static System.Collections.Generic.List<T> GetEntities<T>(EntityTypes pType, string pName = "") where T : EntityBase
     {
         T[] items = instance.gameObject.GetComponentsInChildren<T>(true);
-        EntityBase item;
         System.Collections.Generic.List<T> list = new System.Collections.Generic.List<T>();
-        foreach (T it in items)
+        foreach (T item in items)
         {
-            item = it;
             if (item.WhoAmI == pType)
             {
-                if (string.IsNullOrEmpty(pName) || pName == item.name) list.Add(item as T);
+                if (string.IsNullOrEmpty(pName) || pName == item.name) list.Add(item);
             }
         }
         return list;

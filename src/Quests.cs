@@ -487,13 +487,13 @@ public class Quests : MonoBehaviour
 		return Mathf.RoundToInt(count);
 	}
 
-	private static void tryFill(List<ItemQuestType> questes, List<ItemQuestType> itemList, float goal, int qcnt, QuestComplexity checkType) 
+	private static void tryFill(List<ItemQuestType> candidates, List<ItemQuestType> itemList, float goal, int qcnt, QuestComplexity checkType) 
 	{
 		List<ItemQuestType> good = new List<ItemQuestType>();
 		float avg = goal/qcnt;
 		if (checkType == QuestComplexity.Challenge) {
 			avg *= 0.45f;
-			foreach(ItemQuestType curr in questes) {
+			foreach(ItemQuestType curr in candidates) {
 				ItemQuestWeight qw = weightState[curr.itemName];
 				int own = PlayerItems.itemCount(curr.itemName);
 				if (own * qw.craftComplexity <= avg && qw.minLevel >= Player.instance.level - 5) {
@@ -501,7 +501,7 @@ public class Quests : MonoBehaviour
 				}
 			}
 		} else if (checkType == QuestComplexity.Easy) {
-			foreach(ItemQuestType curr in questes) {
+			foreach(ItemQuestType curr in candidates) {
 				ItemQuestWeight qw = weightState[curr.itemName];
 				int own = PlayerItems.itemCount(curr.itemName);
 				if (own * qw.craftComplexity >= avg ||
@@ -510,7 +510,7 @@ public class Quests : MonoBehaviour
 				}
 			}
 		} else if (checkType == QuestComplexity.Tutorial) {
-			foreach(ItemQuestType curr in questes) {
+			foreach(ItemQuestType curr in candidates) {
 				ItemQuestWeight qw = weightState[curr.itemName];
 				int own = PlayerItems.itemCount(curr.itemName);
 				if (own * qw.craftComplexity >= avg) {

@@ -147,19 +147,19 @@ public class BannerRouter : MonoBehaviour {
             }
             else if(data != null && data.Length > 0)
             {
-                string tdata = string.Empty;
-                bool isNoEmpty = false;
+                string joined = string.Empty;
+                bool anyValue = false;
                 foreach(string t in data)
                 {
-                    tdata += t + "|";
+                    joined += t + "|";
                     if(!string.IsNullOrEmpty(t))
                     {
-                        isNoEmpty = true;
+                        anyValue = true;
                     }
                 }
-                if (isNoEmpty)
+                if (anyValue)
                 {
-                    Debug.LogError("error parcing " + tdata);
+                    Debug.LogError("error parcing " + joined);
                 }
                 return;
             }
@@ -203,9 +203,9 @@ public class BannerRouter : MonoBehaviour {
 	    {
             files.Actualize(false);
 
-            var strings = config.asString.Split('\n');
+            var lines = config.asString.Split('\n');
             string[] columnnames = null;
-            foreach (var line in strings)
+            foreach (var line in lines)
             {
                 string[] columns = line.Split('\t');
 

@@ -76,8 +76,8 @@ public class PlayerEntities : MonoBehaviour
                             {
                                 if (pX != 0f)
                                 {
-                                    Vector3 t = item.gameObject.transform.position;
-                                    if (t.x != pX) continue;
+                                    Vector3 position = item.gameObject.transform.position;
+                                    if (position.x != pX) continue;
                                 }
                                 if (pZ == 0f || item.gameObject.transform.position.z == pZ)
                                 {

@@ -55,7 +55,7 @@ public class DragCancelButton:MonoBehaviour {
         // Destroys any previous target and removes the listeners before new ones are added.
         DeleteEntity();
         UIManager.OnWindowOpened += UiManagerOnOnWindowOpened;
-        UIShopItem.onStartDrug += DeleteEntity;
+        UIShopItem.onStartDrag += DeleteEntity;
         currentTarget = currentTargetEntity;
         CancelButton.onClick.AddListener(DeleteEntity);
         Enabled(true);
@@ -73,7 +73,7 @@ public class DragCancelButton:MonoBehaviour {
     public void Reset()
     {
         UIManager.OnWindowOpened -= UiManagerOnOnWindowOpened;
-        UIShopItem.onStartDrug -= DeleteEntity;
+        UIShopItem.onStartDrag -= DeleteEntity;
         CancelButton.onClick.RemoveAllListeners();
         Enabled(false);
         currentTarget = null;
@@ -83,7 +83,7 @@ public class DragCancelButton:MonoBehaviour {
     {
         // Unsubscribes even when there is no target, so a stale event can never act twice.
         UIManager.OnWindowOpened -= UiManagerOnOnWindowOpened;
-        UIShopItem.onStartDrug -= DeleteEntity;
+        UIShopItem.onStartDrag -= DeleteEntity;
         if (currentTarget == null)
             return;
         CancelButton.onClick.RemoveAllListeners();

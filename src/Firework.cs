@@ -54,7 +54,7 @@ public class Firework : WindowBase {
         {
             for (int i = 0; i < fireworkCount; i++)
             {
-                Transform newItemObjectTransform = Instantiate (fireworkPrefab[Random.Range(0, fireworkPrefab.Length)]) as Transform;
+                Transform newItemObjectTransform = Instantiate (fireworkPrefab[Random.Range(0, fireworkPrefab.Length)]);
                 newItemObjectTransform.SetParent (transform);
                 newItemObjectTransform.localScale = Vector3.one;
                 newItemObjectTransform.localPosition = NewFireworkTransform ();

@@ -21,7 +21,7 @@ public class StoreProgressBar : MonoBehaviour
 
     public void calcProgress()
     {
-        this.progress = (float)PlayerItems.TotalCount / (float)EntityStorage.capacity;
+        this.progress = (float)PlayerItems.TotalCount / EntityStorage.capacity;
     }
 
     public float progress

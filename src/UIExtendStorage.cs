@@ -27,10 +27,7 @@ public class UIExtendStorage : WindowBase
         int i = 0;
         foreach (ItemPrice needMaterial in store.needMaterials)
         {
-            UIItemsList uiItemsList = this.itemsGrid;
-            int index = i;
-            i = index + 1;
-            ((UIItemsBuyButton) uiItemsList.getElement(index, true)).Init(needMaterial.typeName, needMaterial.count, new System.Action(this.Refresh));
+            ((UIItemsBuyButton) this.itemsGrid.getElement(i++, true)).Init(needMaterial.typeName, needMaterial.count, this.Refresh);
             yield return null;
         }
     }
@@ -46,8 +43,8 @@ public class UIExtendStorage : WindowBase
     {
         this.Refresh();
         Control.Disable();
-        this.CloseButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
-        this.ExtendButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() =>
+        this.CloseButton.onClick.AddListener(() => this.Close(false));
+        this.ExtendButton.onClick.AddListener(() =>
         {
             if (EntityStorage.instance.upGrade())
             {
@@ -55,9 +52,9 @@ public class UIExtendStorage : WindowBase
             }
             else
             {
-                UIManager.Instance.GetWindow<UINeedResources>().MainInit((System.Collections.Generic.IList<ItemPrice>) EntityStorage.instance.needMaterials, (System.Action) (() => EntityStorage.instance.upGrade()), (System.Action) null, true, "NAWINDOW", "RUBY_BUILD", "NAWBUTTON");
+                UIManager.Instance.GetWindow<UINeedResources>().MainInit(EntityStorage.instance.needMaterials, () => EntityStorage.instance.upGrade(), null, true, "NAWINDOW", "RUBY_BUILD", "NAWBUTTON");
             }
-        }));
+        });
     }
 
     public override void OnClose()

@@ -112,8 +112,8 @@ public class UIFriendsItem : UIItems {
             var names = friend.Name.Split(' ');
             if (names.Length > 0)
             {
-                if (names[0].ToString().Length > 9)
-                    names[0] = names[0].ToString().Substring(0, 7) + "..";
+                if (names[0].Length > 9)
+                    names[0] = names[0].Substring(0, 7) + "..";
                 nm.text = names[0];
             }
             else

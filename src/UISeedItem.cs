@@ -18,12 +18,12 @@ public class UISeedItem : UIItemDrag, IPointerClickHandler
     menuState _state;
     private bool Hint;
 
-    private bool isAvalible = true;
-    public bool avalible
+    private bool isAvailable = true;
+    public bool available
     {
-        get { return isAvalible; }
+        get { return isAvailable; }
         set { image.material = value ? null : Materials.Get(MaterialType.Grayscale);
-              isAvalible = value;
+              isAvailable = value;
         
               switch (myTypes)
               {
@@ -65,16 +65,16 @@ public class UISeedItem : UIItemDrag, IPointerClickHandler
         myTypes = whoCall == EntityTypes.GARDENBED ? ItemTypes.Farm : ItemTypes.Plant;
     }
 
-    public void Basket(bool avaliable)
+    public void Basket(bool available)
     {
         CounText.enabled = false;
         CountBG.enabled = false;
         LevelText.enabled = false;
     }
 
-    public void Buisnes(bool avaliable)
+    public void Buisnes(bool available)
     {
-        LevelText.enabled = !avaliable;
+        LevelText.enabled = !available;
         CountBG.enabled = false;
         if (_state.count != "1")
         {
@@ -87,7 +87,7 @@ public class UISeedItem : UIItemDrag, IPointerClickHandler
         }
     }
 
-    public void Animals(bool avaliable)
+    public void Animals(bool available)
     {
         CountBG.enabled =   true;
         LevelText.enabled = false;
@@ -95,12 +95,12 @@ public class UISeedItem : UIItemDrag, IPointerClickHandler
         CounText.text = PlayerItems.itemCount(_state.icon).ToString();
     }
 
-    public void Farm(bool avaliable)
+    public void Farm(bool available)
     {
-        CountBG.enabled =   avaliable;
-        CounText.enabled =  avaliable;
-        LevelText.enabled = !avaliable;
-        if (avaliable)
+        CountBG.enabled =   available;
+        CounText.enabled =  available;
+        LevelText.enabled = !available;
+        if (available)
         {
             CounText.text = PlayerItems.itemCount(SowName).ToString();
         }
@@ -164,11 +164,11 @@ public class UISeedItem : UIItemDrag, IPointerClickHandler
         if (Player.instance.level < state.minLevel)
         {
             LevelText.text = Language.GetValue("LEV", state.minLevel.ToString());
-            avalible = false;
+            available = false;
         }
         else
         {
-            avalible = true;
+            available = true;
         }
     }
 

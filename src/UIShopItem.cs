@@ -6,8 +6,8 @@ using UnityEngine.UI;
 public class UIShopItem : UIItems, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerDownHandler
 {
     private static readonly Vector2 dragDelta = new Vector2(2f, 0.1f);
-    private const float popTreshold = 0.25f;
-    private bool isAvalible = true;
+    private const float popThreshold = 0.25f;
+    private bool isAvailable = true;
     public Image icon;
     public Image coin;
     public Text priceLabel;
@@ -22,32 +22,32 @@ public class UIShopItem : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
     {
         get
         {
-            if (!(bool) scroller)
+            if (!scroller)
                 scroller = this.GetComponentInParent<ScrollRect>();
             return scroller;
         }
     }
-    private bool isBuyed;
+    private bool isBought;
 
-    public bool avalible
+    public bool available
     {
         get
         {
-            return this.isAvalible;
+            return this.isAvailable;
         }
         set
         {
-            if (this.isAvalible == value)
+            if (this.isAvailable == value)
                 return;
-            this.isAvalible = value;
+            this.isAvailable = value;
             this.coin.gameObject.SetActive(value);
             this.countLabel.gameObject.SetActive(value);
             this.priceLabel.gameObject.SetActive(value);
-            this.icon.material = value ? (Material) null : Materials.Get(MaterialType.Grayscale);
+            this.icon.material = value ? null : Materials.Get(MaterialType.Grayscale);
         }
     }
 
-    public static Action onStartDrug;
+    public static Action onStartDrag;
 
     public void Init(ShopType entities)
     {
@@ -58,16 +58,16 @@ public class UIShopItem : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
         this.nameLabel.text = this.myType.localeName;
         this.discriptionLabel.text = this.myType.localeInfo;
         this.icon.sprite = Sprites.GetSpriteByName(this.myType.name);
-        this.avalible = this.myType.disabled == null;
+        this.available = this.myType.disabled == null;
     }
 
     public void OnDrag(PointerEventData eventData)
     {
         this.Scroller.OnDrag(eventData);
-        if (!this.avalible)
+        if (!this.available)
             return;
-        this.dragger.localPosition = (Vector3) (eventData.position - eventData.pressPosition);
-        if (this.isBuyed || !Traning.IsEnabled(EnableAction.SHOP_BUY, this.myType.name) || eventData.position.x / (float) Screen.width <= 0.25f)
+        this.dragger.localPosition = eventData.position - eventData.pressPosition;
+        if (this.isBought || !Traning.IsEnabled(EnableAction.SHOP_BUY, this.myType.name) || eventData.position.x / Screen.width <= popThreshold)
         {
             this.dragger.localPosition = new Vector3(Mathf.Pow(Mathf.Abs(this.dragger.localPosition.x), 0.65f) * Mathf.Sign(this.dragger.localPosition.x) * UIShopItem.dragDelta.x, this.dragger.localPosition.y * UIShopItem.dragDelta.y);
         }
@@ -76,31 +76,31 @@ public class UIShopItem : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
             this.OnEndDrag(eventData);
             if (this.myType.disabled == null)
             {
-                EntityBase entityBase = PlayerEntities.AddEntity((MonoBehaviour) this, this.myType.name, true);
-                if ((bool) entityBase)
+                EntityBase entityBase = PlayerEntities.AddEntity(this, this.myType.name, true);
+                if (entityBase)
                 {
                     entityBase.shopItem = myType;
-                    MapObject component = entityBase.GetComponent<MapObject>();
-                    if ((bool) component)
-                        component.canUse = false;
+                    MapObject mapObject = entityBase.GetComponent<MapObject>();
+                    if (mapObject)
+                        mapObject.canUse = false;
                 }
             }
             UIShop.instance.BuyClose(this.myType);
-            this.isBuyed = true;
+            this.isBought = true;
         }
     }
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        this.isBuyed = false;
+        this.isBought = false;
         Control.GUIClick = true;
     }
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        this.isBuyed = false;
+        this.isBought = false;
         this.Scroller.OnBeginDrag(eventData);
-        Extensions.Execute(UIShopItem.onStartDrug);
+        Extensions.Execute(UIShopItem.onStartDrag);
     }
 
     public void OnEndDrag(PointerEventData eventData)

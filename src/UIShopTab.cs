@@ -14,7 +14,7 @@ public class UIShopTab : UIBankTab, IPointerClickHandler, IEventSystemHandler
 
     public void Reset(string currentPage)
     {
-        if (!(bool) this.myAnimator)
+        if (!this.myAnimator)
             return;
         this.Reset(this.pageName == currentPage);
     }

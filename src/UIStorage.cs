@@ -31,7 +31,7 @@ public class UIStorage : WindowBase
         foreach (string Key  in PlayerItems.instance.itemsKeys())
         {
             ItemType itemType = Items.GetItemType(Key);
-            if (itemType != (ItemType) null && itemType.category == this.currentPage)
+            if (itemType != null && itemType.category == this.currentPage)
             {
                 var itemPrefab = this.itemsGrid.getElement(nr, true) as UIItemStorage;
                 itemPrefab.Init(Key);
@@ -53,12 +53,11 @@ public class UIStorage : WindowBase
     public override void OnOpen()
     {
         this.storeProgress.calcProgress();
-        this.CloseButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
-        Button.ButtonClickedEvent buttonClickedEvent = this.ExtendButton.onClick;
-        buttonClickedEvent.AddListener((UnityEngine.Events.UnityAction) (() =>
+        this.CloseButton.onClick.AddListener(() => this.Close(false));
+        this.ExtendButton.onClick.AddListener(() =>
         {
             UIManager.Instance.OpenWindow<UIExtendStorage>();
-        }));
+        });
         this.upLabel.text = Language.GetValue("STOREUP", string.Empty);
         this.storeLabel.text = Language.GetValue("STORE", PlayerItems.TotalCount.ToString() + " / " + EntityStorage.capacity.ToString());
         Control.Disable();

@@ -12,7 +12,7 @@ public class UIStorageTab : UIBankTab, IPointerClickHandler
 
     public void Reset(ItemCategory currentPage)
     {
-        if (!((UnityEngine.Object) this.myAnimator != (UnityEngine.Object) null))
+        if (this.myAnimator == null)
             return;
         this.Reset(this.pageName == currentPage);
     }

@@ -15,7 +15,7 @@ public class UISuperFriendly : WindowBase
 
     public void Init()
     {
-        this.onClick = (System.Action<int>) (i => Friends.instance.FBButtonPressed(i));
+        this.onClick = i => Friends.instance.FBButtonPressed(i);
         foreach (UISuperFriendlyButton button in this.buttons)
             button.Init(this.onClick);
     }
@@ -30,7 +30,7 @@ public class UISuperFriendly : WindowBase
     public override void OnOpen()
     {
         base.OnOpen();
-        this.CloseButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
+        this.CloseButton.onClick.AddListener(() => this.Close(false));
         this.Init();
         Control.Disable();
     }

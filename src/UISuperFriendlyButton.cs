@@ -13,12 +13,12 @@ public class UISuperFriendlyButton : MonoBehaviour
     {
         this.buttonText.text = Language.GetValue("FB_QUEST_" + this.FBType.ToString());
         this.button.onClick.RemoveAllListeners();
-        if ((int) Friends.questStage < this.FBType)
+        if (Friends.questStage < this.FBType)
         {
             this.rewardText.text = Language.GetValue("FB_REWARD");
             this.rewardText.gameObject.SetActive(true);
             this.doneFlag.gameObject.SetActive(false);
-            this.button.onClick.AddListener((UnityEngine.Events.UnityAction) (() => onClick(this.FBType)));
+            this.button.onClick.AddListener(() => onClick(this.FBType));
         }
         else
         {

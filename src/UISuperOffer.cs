@@ -32,22 +32,22 @@ public class UISuperOffer : WindowBase
         }
         else
         {
-            Debug.LogError((object) "mygoods is null");
+            Debug.LogError("mygoods is null");
         }
         this.Close(false);
     }
 
     public override void OnOpen()
     {
-        this.buyNowButton.onClick.AddListener(new UnityEngine.Events.UnityAction(Buy));
-        this.closeButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
+        this.buyNowButton.onClick.AddListener(Buy);
+        this.closeButton.onClick.AddListener(() => this.Close(false));
         this.StartCoroutine(this.UpdateTime());
         base.OnOpen();
     }
 
     public override void OnClose()
     {
-        this.myGoods = (virtualGood) null;
+        this.myGoods = null;
         this.buyNowButton.onClick.RemoveAllListeners();
         this.closeButton.onClick.RemoveAllListeners();
         base.OnClose();
@@ -64,11 +64,11 @@ public class UISuperOffer : WindowBase
         WaitForSeconds wait = new WaitForSeconds(1f);
         while (true)
         {
-            long num = SpecialOffer.instance.validThru - Clocks.time;
-            if (num < 0L)
-                num = 0L;
-            this.timeText.text = Clocks.secToStr(num);
-            yield return (object) wait;
+            long secondsLeft = SpecialOffer.instance.validThru - Clocks.time;
+            if (secondsLeft < 0L)
+                secondsLeft = 0L;
+            this.timeText.text = Clocks.secToStr(secondsLeft);
+            yield return wait;
         }
     }
 }

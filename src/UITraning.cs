@@ -52,7 +52,7 @@ public class UITraning : WindowBase
     public override void OnClose()
     {
         this.nextButton.onClick.RemoveAllListeners();
-        this.nextButtonClick = (System.Action) null;
+        this.nextButtonClick = null;
         base.OnClose();
     }
 
@@ -60,7 +60,7 @@ public class UITraning : WindowBase
     {
         this.StartCoroutine(this.WaitButtonActive());
         this.PlayMobAnim();
-        this.nextButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.NextButtonClick));
+        this.nextButton.onClick.AddListener(this.NextButtonClick);
         base.OnOpen();
     }
 
@@ -89,8 +89,7 @@ public class UITraning : WindowBase
 
     private void SetPosition(UITraning.TutorialPosition pos)
     {
-        UITraning.TutorialPosition tutorialPosition = pos;
-        switch (tutorialPosition)
+        switch (pos)
         {
             case UITraning.TutorialPosition.TopLeft:
                 this.bgScale.Set(1f, 1f);
@@ -119,8 +118,8 @@ public class UITraning : WindowBase
         this.panel.pivot = this.anchorPanel;
         this.panel.anchorMin = this.anchorPanel;
         this.panel.anchorMax = this.anchorPanel;
-        this.bg.localScale = (Vector3) this.bgScale;
-        this.parrot.localScale = (Vector3) this.bgScale;
+        this.bg.localScale = this.bgScale;
+        this.parrot.localScale = this.bgScale;
     }
 
     public IEnumerator PlayAnim()
@@ -137,7 +136,7 @@ public class UITraning : WindowBase
 
     private void PlayMobAnim()
     {
-        if ((Object) this.mob == (Object) null || this.animations.Count == 0)
+        if (this.mob == null || this.animations.Count == 0)
             return;
         this.StartCoroutine(this.PlayAnim());
     }

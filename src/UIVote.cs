@@ -28,8 +28,8 @@ public class UIVote : WindowBase
 
     public override void OnOpen()
     {
-        this.okButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.Ok));
-        this.noButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.Cancel));
+        this.okButton.onClick.AddListener(this.Ok);
+        this.noButton.onClick.AddListener(this.Cancel);
         Control.Disable();
         base.OnOpen();
     }

@@ -25,14 +25,14 @@ public class UIWharf : WindowBase
         foreach (MobItem mob in EntityWharf.instance.mobs)
         {
             var element = this.Items.getElement(index, true) as UIWharfItem;
-            element.Init(EntityWharf.TaskDone(index), mob, new System.Action<EntityBase>(this.OnTouristClick));
+            element.Init(EntityWharf.TaskDone(index), mob, this.OnTouristClick);
             ++index;
         }
     }
 
     private void OnTouristClick(EntityBase myEntity)
     {
-        if ((Object) myEntity != (Object) null)
+        if (myEntity != null)
             IsoCameraMove.SetTarget(myEntity.texturedObject, true, false);
         this.Close(false);
     }
@@ -43,10 +43,10 @@ public class UIWharf : WindowBase
         {
             this.timeLabel.text = EntityWharf.instance.timeToReady();
             EntityWharf.instance.timeToReady();
-            this.slider.value = (float) EntityWharf.instance.percent / 100f;
-            int num2 = EntityWharf.instance.boostPrice();
-            this.costLabel.text = num2.ToString();
-            if (num2 == 0)
+            this.slider.value = EntityWharf.instance.percent / 100f;
+            int price = EntityWharf.instance.boostPrice();
+            this.costLabel.text = price.ToString();
+            if (price == 0)
             {
                 this.costLabel.text = Language.GetValue("FREE");
                 if (this.rubyIcon.enabled)
@@ -61,8 +61,8 @@ public class UIWharf : WindowBase
     public override void OnOpen()
     {
         this.textLabel.text = !EntityWharf.instance.isTask ? Language.GetValue("TIME_TO_ARRIVE") : Language.GetValue("TIME_TO_ESCAPE");
-        this.closeButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
-        this.boostButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.DoBoost));
+        this.closeButton.onClick.AddListener(() => this.Close(false));
+        this.boostButton.onClick.AddListener(this.DoBoost);
         this.Prepare();
         Control.Disable();
         base.OnOpen();

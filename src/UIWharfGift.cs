@@ -8,8 +8,8 @@ public class UIWharfGift : WindowBase
 
     public override void OnOpen()
     {
-        this.closeButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
-        this.takeButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
+        this.closeButton.onClick.AddListener(() => this.Close(false));
+        this.takeButton.onClick.AddListener(() => this.Close(false));
         Control.Disable();
         base.OnOpen();
     }

@@ -13,8 +13,8 @@ public class UIWharfItem : UIItemsSprite
         this.Init(Sprites.GetSpriteByName(entity.name + "_small"));
         this.taskDone.enabled = done;
         this.button.onClick.RemoveAllListeners();
-        if (!((UnityEngine.Object) entity.mob != (UnityEngine.Object) null))
+        if (entity.mob == null)
             return;
-        this.button.onClick.AddListener((UnityEngine.Events.UnityAction) (() => Extensions.Execute<EntityBase>(click, (EntityBase) entity.mob)));
+        this.button.onClick.AddListener(() => Extensions.Execute<EntityBase>(click, entity.mob));
     }
 }

@@ -48,11 +48,11 @@ public class DragRotateBar : MonoBehaviour {
             // Maps a value from 0 to 1 onto an arrow index. With four arrows, 0.5 gives index 2,
             // and 1.0 gives 4, which is clamped to 3. Arrows are only switched on here; HideArrows
             // switches them off.
-            int val = (int)(value * maxIndex);
-            if (val >= Arrows.Length)
-                val = Arrows.Length - 1;
-            if (!Arrows[val].enabled)
-                Arrows[val].enabled = true;
+            int index = (int)(value * maxIndex);
+            if (index >= Arrows.Length)
+                index = Arrows.Length - 1;
+            if (!Arrows[index].enabled)
+                Arrows[index].enabled = true;
         }
     }
 

@@ -14,14 +14,14 @@ public class HUD : MonoBehaviour
     public static event Action<string> OnAnimationEnd;
 
     [SerializeField] private Transform particlePrefab;
-    RectTransform _r;
-    Camera _c;
+    RectTransform _rect;
+    Camera _camera;
 
     int particleCount;
 
     public Vector3 WorldToScreen(Vector3 worldCoord)
     {
-        Vector3 screenCoord = RectTransformUtility.WorldToScreenPoint(_c, worldCoord);
+        Vector3 screenCoord = RectTransformUtility.WorldToScreenPoint(_camera, worldCoord);
         return screenCoord;
     }
 
@@ -29,22 +29,22 @@ public class HUD : MonoBehaviour
     {
         Vector3 result;
         // The result is the point on this rectangle's plane that lies under the screen position.
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(_r, uiCoord, _c, out result);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(_rect, uiCoord, _camera, out result);
         return result;
     }
 
     public Vector3 WorldToLocal(Vector3 worldCoord)
     {
-        return _r.InverseTransformPoint(worldCoord);
+        return _rect.InverseTransformPoint(worldCoord);
     }
 
     void Awake()
     {
         instance = this;
-        _r = GetComponent<RectTransform>();
+        _rect = GetComponent<RectTransform>();
         // The camera is searched for among the children of the parent, so this object needs a
         // parent.
-        _c = transform.parent.GetComponentInChildren<Camera>();
+        _camera = transform.parent.GetComponentInChildren<Camera>();
     }
     void OnDestroy()
     {

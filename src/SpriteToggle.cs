@@ -16,14 +16,14 @@ public class SpriteToggle: UIItems
     /// <summary>
     /// Starts true, but the sprite only changes once active is assigned.
     /// </summary>
-    bool isCheced = true;
+    bool isChecked = true;
 
     public bool active
     {
-        get { return isCheced; }
+        get { return isChecked; }
         set
         {
-            isCheced = value;
+            isChecked = value;
             image.sprite = value ? activeSprite : passiveSprite;
         }
     }

@@ -60,8 +60,7 @@ public class UIFestival : WindowBase
 
 	private void SendOrder()
 	{
-		var tempList = exportItemList;
-		if (FestivalManager.Current.Sell(tempList))
+		if (FestivalManager.Current.Sell(exportItemList))
 		{
 			Close();
 			// The slots are cleared only when Sell succeeds; a failed sale keeps them loaded.
@@ -135,8 +134,8 @@ public class UIFestival : WindowBase
 		{
 			foreach (var item in reward)
 			{
-				var obj = (ExportFestivaleBox)itemsExport.getElement(index);
-				obj.ShowCoin(item);
+				var box = (ExportFestivaleBox)itemsExport.getElement(index);
+				box.ShowCoin(item);
 				index++;
 			}
 		}
@@ -145,13 +144,13 @@ public class UIFestival : WindowBase
 		{
 			var name = exportItemArray[i] != null ? exportItemArray[i].typeName : string.Empty;
 			var count = name.Equals(string.Empty) ? 0 : PlayerItems.itemCount(name);
-			var obj = (ExportFestivaleBox)itemsExport.getElement(i);
+			var box = (ExportFestivaleBox)itemsExport.getElement(i);
 
 			// A slot whose good is no longer in stock is emptied in the array as well as on
 			// screen.
 			if (exportItemArray[i] == null || count <= 0)
 			{
-				obj.ShowEmpty();
+				box.ShowEmpty();
 				exportItemArray[i] = null;
 				continue;
 			}
@@ -162,7 +161,7 @@ public class UIFestival : WindowBase
 			{
 				exportItemArray[i] = new ItemPrice(name, count);
 			}
-			obj.ShowItem(exportItemArray[i]);
+			box.ShowItem(exportItemArray[i]);
 		}
 
 		itemsImport.Clear(0);
@@ -170,8 +169,8 @@ public class UIFestival : WindowBase
 
 		foreach (var item in FestivalManager.Current.BuyingItems)
 		{
-			var obj = (ImportFestivalBox)itemsImport.getElement(j);
-			obj.ShowItem(item);
+			var box = (ImportFestivalBox)itemsImport.getElement(j);
+			box.ShowItem(item);
 			j++;
 		}
 

@@ -99,12 +99,12 @@ public class UIHint : WindowBase
     {
         yield return new WaitForSeconds(0.1f);
         ItemsList.Clear (0);
-        var reciepe = state.requiredItems;
+        var recipe = state.requiredItems;
         int i = 0;
-        foreach(var eng in reciepe)
+        foreach(var ingredient in recipe)
         {
             var product = ItemsList.getElement(i) as UINeedItem;
-            product.Init(eng);
+            product.Init(ingredient);
             i++;
         }
         yield return new WaitForSeconds(0.1f);

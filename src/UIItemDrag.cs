@@ -6,13 +6,13 @@ public class UIItemDrag : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
 {
     public Image image;
     public Transform myTransform;
-    public bool isDrug = false;
+    public bool isDragging = false;
 
     public delegate void ReciepeDragOverAct(UIItemDrag item);
     public delegate void ReciepeDragEndAct();
 
-    public static ReciepeDragOverAct onReciepeDragStart;
-    public static ReciepeDragEndAct  onReciepeDragEnd;
+    public static ReciepeDragOverAct onRecipeDragStart;
+    public static ReciepeDragEndAct  onRecipeDragEnd;
 
     protected RectTransform myCanvasTransform;
     protected Camera worldCamera;
@@ -20,10 +20,10 @@ public class UIItemDrag : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
 
     public virtual void OnBeginDrag(PointerEventData eventData)
     {
-        isDrug = true;
+        isDragging = true;
         image.transform.SetParent(myTransform.parent);
         image.transform.SetAsLastSibling();
-        if (onReciepeDragStart != null) onReciepeDragStart(this);
+        if (onRecipeDragStart != null) onRecipeDragStart(this);
     }
 
     public virtual void OnDrag(PointerEventData eventData)
@@ -36,12 +36,12 @@ public class UIItemDrag : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
     public virtual void OnEndDrag(PointerEventData eventData)
     {
         Clear();
-        if (onReciepeDragEnd != null) onReciepeDragEnd();
+        if (onRecipeDragEnd != null) onRecipeDragEnd();
     }
 
     public virtual void Clear()
     {
-        isDrug = false; 
+        isDragging = false; 
         image.transform.SetParent(myTransform);
         image.transform.localPosition = Vector3.zero;
         image.transform.SetAsLastSibling();

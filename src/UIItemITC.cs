@@ -16,13 +16,13 @@ public class UIItemITC : UIItems {
         infoButton.onClick.RemoveAllListeners();
 
         int haveCount = request.checkProgress();
-        var toltalCount = haveCount + "/" + request.count;
+        var totalCount = haveCount + "/" + request.count;
 
         if (haveCount >= 0 && haveCount < request.count) {
             Init(
                 Sprites.GetSpriteByName(request.getIcon()),
                 StoryList.instance.getQuestText(request),
-                toltalCount
+                totalCount
             );
             PriceText.text = request.completePrice().ToString();
 
@@ -38,7 +38,7 @@ public class UIItemITC : UIItems {
             InitDone(
                 Sprites.GetSpriteByName(request.getIcon()),
                 StoryList.instance.getQuestText(request),
-                toltalCount
+                totalCount
             );
         }
 

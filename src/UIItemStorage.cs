@@ -11,21 +11,21 @@ public class UIItemStorage : UIItems, IPointerDownHandler, IPointerUpHandler {
     public void Init(string item) {
         _myItem = item;
         image.sprite = Sprites.GetSpriteByName(item);
-        var needAmount = PlayerItems.itemCount(item) - UIFestival.Instance.ItemInListCount(item);
-        count.text = needAmount.ToString();
+        var availableCount = PlayerItems.itemCount(item) - UIFestival.Instance.ItemInListCount(item);
+        count.text = availableCount.ToString();
     }
 
     public void OnPointerDown(PointerEventData eventData) {
-        if (UIStorage._aborigeneBox > -1) {
+        if (UIStorage._boxIndex > -1) {
             clickPoint = eventData.position;
         }
     }
 
     public void OnPointerUp(PointerEventData eventData) {
-        if (UIStorage._aborigeneBox > -1 &&
+        if (UIStorage._boxIndex > -1 &&
             Vector2.Distance(clickPoint, eventData.position) < 7f &&
             PlayerItems.itemCount(_myItem) - UIFestival.Instance.ItemInListCount(_myItem) > 0) {
-            UILoadGoods.Show(_myItem, UIStorage._aborigeneBox);
+            UILoadGoods.Show(_myItem, UIStorage._boxIndex);
         }
     }
 }

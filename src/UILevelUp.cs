@@ -69,12 +69,12 @@ public class UILevelUp : WindowBase
 
         yield return null;
 
-        ItemPrice[] bonuse = PlayerExperience.getBonus(Player.instance.level);
+        ItemPrice[] bonuses = PlayerExperience.getBonus(Player.instance.level);
 
         coinBonus.text = "0";
         rubyBonus.text = WrapperBase.instance.connectionValid() ? "+1" : "0";
 
-        foreach (ItemPrice b in bonuse)
+        foreach (ItemPrice b in bonuses)
         {
             if (b.typeName == "coin")
             {
@@ -101,10 +101,10 @@ public class UILevelUp : WindowBase
         items.Clear(0);
         yield return null;
         int nr = 0;
-        foreach (KeyValuePair<string, int> nm in nowAvail)
+        foreach (KeyValuePair<string, int> item in nowAvail)
         {
             ((UILevelUpItem)items.getElement(nr++))
-                .Init(nm.Key, nm.Value);
+                .Init(item.Key, item.Value);
         }
         yield return null;
 

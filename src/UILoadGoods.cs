@@ -27,14 +27,14 @@ public class UILoadGoods : WindowBase
     string _myItem;
     int _currentCount, _currentMax;
 
-    static int _aborigeneBox = -1;
+    static int _boxIndex = -1;
 
     /// <summary>
     /// Возврашет на склад.
     /// </summary>
     void ResetItem()
     {
-        UIStorage.Show(_aborigeneBox);
+        UIStorage.Show(_boxIndex);
     }
     /// <summary>
     /// Отправляет заказ
@@ -42,7 +42,7 @@ public class UILoadGoods : WindowBase
     void SendOrder()
     {
         var _itemPrice = _currentCount <= 0 ? null : new ItemPrice(_myItem, _currentCount);
-        UIFestival.Instance.AddItem(_itemPrice, _aborigeneBox);
+        UIFestival.Instance.AddItem(_itemPrice, _boxIndex);
     }
     /// <summary>
     /// Увеличивает количество предмета в заказе
@@ -84,7 +84,7 @@ public class UILoadGoods : WindowBase
         var inFestShop = UIFestival.Instance.ItemInListCount(myItem);
         if (reset)
         {
-            _currentCount = UIFestival.Instance.exportItemArray[_aborigeneBox].count;
+            _currentCount = UIFestival.Instance.exportItemArray[_boxIndex].count;
             inFestShop -= _currentCount;
             itemInStorageText.text = (PlayerItems.itemCount(myItem) - inFestShop).ToString();
             if (_currentMax > (PlayerItems.itemCount(myItem) - inFestShop))
@@ -124,7 +124,7 @@ public class UILoadGoods : WindowBase
 
     public static void Show(string myItem, int box, bool reset = false)
     {
-        _aborigeneBox = box;
+        _boxIndex = box;
         var itemLoadWindow = UIManager.Instance.GetWindow<UILoadGoods>();
         itemLoadWindow.SetItem(myItem, reset);
     }

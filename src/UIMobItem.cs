@@ -17,7 +17,7 @@ public class UIMobItem : UIItemDrag, IPointerClickHandler {
     {
         Control.GUIClick = true;
 
-        if ((!isDrug)&&(ParentEntity != null))
+        if ((!isDragging)&&(ParentEntity != null))
         {
             if (UIManager.Instance.GetWindow<UIHint>().Init(ParentEntity, ParentEntity.currentState.name, this))
             {
@@ -28,7 +28,7 @@ public class UIMobItem : UIItemDrag, IPointerClickHandler {
 
     public override void Clear()
     {
-        isDrug = false;
+        isDragging = false;
         image.transform.SetParent(myTransform);
         image.transform.localPosition = Vector3.zero;
         image.transform.SetAsLastSibling();

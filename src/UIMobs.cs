@@ -28,7 +28,7 @@ public class UIMobs : WindowBase {
 
     List<GameObject> allMobs = new List<GameObject>();
 
-    List<SituationView> pView = new List<SituationView>();
+    List<SituationView> animViews = new List<SituationView>();
 
     Coroutine animRoutine;
 	
@@ -92,7 +92,7 @@ public class UIMobs : WindowBase {
         Traning.changeState(EnableAction.MOB_QUEST_OPEN, null);
 		NoButton.onClick.AddListener(CancelQuest);
         WaitButton.onClick.AddListener(delegate { Close();});
-        UIItemDrag.onReciepeDragEnd += OnReciepeDragEnd;
+        UIItemDrag.onRecipeDragEnd += OnRecipeDragEnd;
 
 	    base.OnOpen();
 	}
@@ -108,7 +108,7 @@ public class UIMobs : WindowBase {
         Close();
 	}
 
-    private void OnReciepeDragEnd()
+    private void OnRecipeDragEnd()
     {
         sendMob();
     }
@@ -117,7 +117,7 @@ public class UIMobs : WindowBase {
 	{
 		WaitButton.onClick.RemoveAllListeners();
 		NoButton.onClick.RemoveAllListeners();
-        UIItemDrag.onReciepeDragEnd -= OnReciepeDragEnd;
+        UIItemDrag.onRecipeDragEnd -= OnRecipeDragEnd;
 
 		Control.Enable();
 
@@ -136,7 +136,7 @@ public class UIMobs : WindowBase {
     {
         while (true)
         {
-            foreach (SituationView view in pView)
+            foreach (SituationView view in animViews)
             {
                 mob.playAnimation(view.views[0]);
                 yield return new WaitForSeconds(view.PlayTime + 0.5f);
@@ -146,11 +146,11 @@ public class UIMobs : WindowBase {
 	
 	private void PlayMobAnim(GameObject body)
     {
-		EntityMOBBase comp = body.GetComponent<EntityMOBBase>();
+		EntityMOBBase mob = body.GetComponent<EntityMOBBase>();
 
-		if (comp)
+		if (mob)
 		{
-			comp.enabled = true;
+			mob.enabled = true;
 		}
 		
 		StatePlayer state = body.GetComponentInChildren<StatePlayer>();
@@ -168,24 +168,24 @@ public class UIMobs : WindowBase {
 		if (animRoutine != null)
 			StopCoroutine(animRoutine);
 
-	    pView.Clear();
-        SituationView[] views = comp.GetStateByName("wait").situations;
+	    animViews.Clear();
+        SituationView[] views = mob.GetStateByName("wait").situations;
 
         foreach (SituationView view in views)
         {
             if ((view.name == "joy") || (view.name == "stay_1") || (view.name == "stay_2"))
             {
-                pView.Add(view);
+                animViews.Add(view);
             }
             else if (view.name == "hail")
             {
-                pView.Insert(0,view);
+                animViews.Insert(0,view);
             }
         }
 
-        if (pView.Count > 0)
+        if (animViews.Count > 0)
         {
-            animRoutine = StartCoroutine(PlayAnim(comp));
+            animRoutine = StartCoroutine(PlayAnim(mob));
         }
 	}
 	
@@ -208,23 +208,23 @@ public class UIMobs : WindowBase {
 	{
 		GameObject body = Instantiate(pEntityState.gameObject);
 		
-		Pather comp1 = body.GetComponent<Pather>();
-		if (comp1)
+		Pather pather = body.GetComponent<Pather>();
+		if (pather)
 		{
-			comp1.enabled = false;
+			pather.enabled = false;
 		}
 		
-		Bage comp2 = body.GetComponent<Bage>();
-		if (comp2)
+		Bage bage = body.GetComponent<Bage>();
+		if (bage)
 		{
-			comp2.enabled = false;
-            comp2.switchIconsOff();
+			bage.enabled = false;
+            bage.switchIconsOff();
 		}
 		
-		EntityMOBBase comp3 = body.GetComponent<EntityMOBBase>();
-		if (comp3)
+		EntityMOBBase mob = body.GetComponent<EntityMOBBase>();
+		if (mob)
 		{
-			comp3.enabled = false;	
+			mob.enabled = false;	
 		}
 		
 		StatePlayer state = body.GetComponentInChildren<StatePlayer>();

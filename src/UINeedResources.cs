@@ -138,8 +138,8 @@ public class UINeedResources : WindowBase
 
     void OnBuyClick()
     {
-        int val = PlayerItems.itemCount("ruby");
-        if (val >= price)
+        int rubies = PlayerItems.itemCount("ruby");
+        if (rubies >= price)
         {
             PlayerItems.RemoveItem("ruby", price, gameObject, "notEnought");
             if (addItems)
@@ -185,8 +185,8 @@ public class UINeedResources : WindowBase
             Comment.text = Language.GetValue("RUBY_ROOM_1", Language.GetValue(dockState.name).ToLower());
         }
 
-        int val = ent.shopItem.priceVal - PlayerItems.itemCount("coin");
-        myItems.Add("coin", val);
+        int missingCoins = ent.shopItem.priceVal - PlayerItems.itemCount("coin");
+        myItems.Add("coin", missingCoins);
         SetCellSize(1);
         ((UIItemIC)ItemsList
            .getElement(0, true))

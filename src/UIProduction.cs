@@ -136,8 +136,7 @@ public class UIProduction : MonoBehaviour
             {
                 foreach (var job in _entity.jobStack)
                 {
-                    var element = SlotItemsList.getElement(i, true);
-                    var slot = (UIProductionSlot)element;
+                    var slot = (UIProductionSlot)SlotItemsList.getElement(i, true);
                     slot.Init(Sprites.GetSpriteByName(job));
                     i++;
                     yield return null;

@@ -99,12 +99,12 @@ public class UIQuestsListItem : UIItems, IPointerClickHandler
         {
             return;
         }
-        int tpr = quest.totalProgress();
-        if (tpr != prognum && prognum >= 0)
+        int totalProgress = quest.totalProgress();
+        if (totalProgress != prognum && prognum >= 0)
         {
             quest.progress = true;
         }
-        prognum = tpr;
+        prognum = totalProgress;
         if (quest.checkDone())
         {
             update.enabled = false;

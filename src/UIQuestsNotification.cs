@@ -39,10 +39,10 @@ public class UIQuestsNotification : MonoBehaviour, IPointerDownHandler
 		panel.gameObject.SetActive(!UIManager.Instance.AnyWindowsOpened());
 
 		panel.enabled = true;
-		bool ch = Random.Range(0, 2)>0;
-		_beeAnimator.gameObject.SetActive(ch);
-		_ostrichAnimator.gameObject.SetActive(!ch);
-		currentAnimator = ch ? _beeAnimator : _ostrichAnimator;
+		bool showBee = Random.Range(0, 2)>0;
+		_beeAnimator.gameObject.SetActive(showBee);
+		_ostrichAnimator.gameObject.SetActive(!showBee);
+		currentAnimator = showBee ? _beeAnimator : _ostrichAnimator;
 		StopAllCoroutines();
 		StartCoroutine(UpdateParrotAnimation());
 	}

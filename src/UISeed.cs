@@ -60,7 +60,7 @@ public class UISeed : WindowBase
     private EntityBase _entity;
 
     private int itemOnPagesCount = 6;
-    private List<List<menuState>> recieptList = new List<List<menuState>>();
+    private List<List<menuState>> recipePages = new List<List<menuState>>();
     private List<menuState> AvailStates = new List<menuState>();
     public GameObject arrow;
     private int currentPageNumber;
@@ -81,19 +81,19 @@ public class UISeed : WindowBase
     {
         pagesIndicators.gameObject.SetActive(act);
         if (!act) return;
-        for (int i = 0; i < recieptList.Count; i++)
+        for (int i = 0; i < recipePages.Count; i++)
         {
             ((SpriteToggle) pagesIndicators.getElement(i)).active = (i == currentPageNumber);
         }
     }
 
-    private void SetList(List<menuState> _reciept)
+    private void SetList(List<menuState> recipes)
     {
         AvailStates.Sort(MSC);
-        recieptList.Clear();
+        recipePages.Clear();
         int ind = 0;
         List<menuState> newList = new List<menuState>();
-        foreach (menuState ms in _reciept)
+        foreach (menuState ms in recipes)
         {
             if (ind < itemOnPagesCount)
             {
@@ -102,7 +102,7 @@ public class UISeed : WindowBase
             }
             else
             {
-                recieptList.Add(new List<menuState>(newList));
+                recipePages.Add(new List<menuState>(newList));
                 newList.Clear();
                 newList.Add(ms);
                 ind = 1;
@@ -115,11 +115,11 @@ public class UISeed : WindowBase
         }
         if (newList.Count > 0)
         {
-            recieptList.Add(new List<menuState>(newList));
+            recipePages.Add(new List<menuState>(newList));
             newList.Clear();
         }
 
-        SetIndicatorsActive(recieptList.Count > 1);
+        SetIndicatorsActive(recipePages.Count > 1);
     }
 
     private void LoadList(EntityBase es)
@@ -179,7 +179,7 @@ public class UISeed : WindowBase
     private void NextPage()
     {
         currentPageNumber++;
-        if (recieptList.Count > currentPageNumber)
+        if (recipePages.Count > currentPageNumber)
         {
             StopAllCoroutines();
             StartCoroutine(ShowCurrentPage());
@@ -200,17 +200,17 @@ public class UISeed : WindowBase
     private IEnumerator ShowCurrentPage()
     {
         ItemsList.Clear();
-        if (recieptList.Count > 0)
+        if (recipePages.Count > 0)
         {
-            SetAxis(recieptList[currentPageNumber].Count > 2);
+            SetAxis(recipePages[currentPageNumber].Count > 2);
         }
 
         yield return null;
 
         int i = 0;
-        if (recieptList.Count > 0)
+        if (recipePages.Count > 0)
         {
-            foreach (var state in recieptList[currentPageNumber])
+            foreach (var state in recipePages[currentPageNumber])
             {
                 ((UISeedItem)ItemsList.getElement(i)).Init(state, _entity.WhoAmI);
                 i++;
@@ -219,7 +219,7 @@ public class UISeed : WindowBase
         }
     }
 
-    private void OnReciepeDragEnd()
+    private void OnRecipeDragEnd()
     {
         if (Traning.IsEnabled(EnableAction.FACTORY_ADD))
         {
@@ -271,7 +271,7 @@ public class UISeed : WindowBase
         foreach (UISeedItem listItem in listItems)
         {
 
-            if (!listItem.isDrug)
+            if (!listItem.isDragging)
                 listItem.gameObject.SetActive(false);
             else
             {
@@ -280,7 +280,7 @@ public class UISeed : WindowBase
         }
     }
 
-    private void OnReciepeDragStart(UIItemDrag pItem)
+    private void OnRecipeDragStart(UIItemDrag pItem)
     {
         startPosition = Input.mousePosition;
         Control.instance.activeItem = (UISeedItem) pItem;
@@ -315,10 +315,10 @@ public class UISeed : WindowBase
         SetList(AvailStates);
 
         if (_entity.WhoAmI == EntityTypes.TREE && 
-            (recieptList.Count > 0) &&
-            (recieptList[0][0].minLevel > Player.instance.level))
+            (recipePages.Count > 0) &&
+            (recipePages[0][0].minLevel > Player.instance.level))
         {
-            SoaringText.instance.Show(recieptList[0][0].minLevel);
+            SoaringText.instance.Show(recipePages[0][0].minLevel);
             return false;
         }
         return base.Open(es);
@@ -330,8 +330,8 @@ public class UISeed : WindowBase
 
         Control.Disable();
 
-        UIItemDrag.onReciepeDragStart += OnReciepeDragStart;
-        UIItemDrag.onReciepeDragEnd += OnReciepeDragEnd;
+        UIItemDrag.onRecipeDragStart += OnRecipeDragStart;
+        UIItemDrag.onRecipeDragEnd += OnRecipeDragEnd;
 
         Traning.changeState(EnableAction.ENTITY_SEED_SHOW);
 
@@ -366,8 +366,8 @@ public class UISeed : WindowBase
 
         Control.Enable();
 
-        UIItemDrag.onReciepeDragStart -= OnReciepeDragStart;
-        UIItemDrag.onReciepeDragEnd -= OnReciepeDragEnd;
+        UIItemDrag.onRecipeDragStart -= OnRecipeDragStart;
+        UIItemDrag.onRecipeDragEnd -= OnRecipeDragEnd;
 
         if (_entity.WhoAmI == EntityTypes.FACTORY)
         {

@@ -13,7 +13,7 @@ public class UIStorage : WindowBase
     public Text upLabel;
     public static UIStorage instance;
     private ItemCategory currentPage = ItemCategory.PRODUCT;
-    public static int _aborigeneBox = -1;
+    public static int _boxIndex = -1;
     protected override void Awake()
     {
         UIStorage.instance = this;
@@ -28,13 +28,13 @@ public class UIStorage : WindowBase
     private IEnumerator loadItem()
     {
         int nr = 0;
-        foreach (string Key  in PlayerItems.instance.itemsKeys())
+        foreach (string itemName  in PlayerItems.instance.itemsKeys())
         {
-            ItemType itemType = Items.GetItemType(Key);
+            ItemType itemType = Items.GetItemType(itemName);
             if (itemType != null && itemType.category == this.currentPage)
             {
-                var itemPrefab = this.itemsGrid.getElement(nr, true) as UIItemStorage;
-                itemPrefab.Init(Key);
+                var storageItem = this.itemsGrid.getElement(nr, true) as UIItemStorage;
+                storageItem.Init(itemName);
                 nr+=1;
                 yield return null;
             }
@@ -71,13 +71,13 @@ public class UIStorage : WindowBase
         this.ExtendButton.onClick.RemoveAllListeners();
         Control.Enable();
         Control.GUIClick = false;
-        _aborigeneBox = -1;
+        _boxIndex = -1;
         base.OnClose();
     }
 
     public static void Show(int boxIndex = -1)
     {
-        UIStorage._aborigeneBox = boxIndex;
+        UIStorage._boxIndex = boxIndex;
         UIManager.Instance.OpenWindow<UIStorage>();
     }
 }

@@ -74,16 +74,16 @@ public class ResourceIndicator : MonoBehaviour
 		float diff = Mathf.Abs(targetValue - value);
 		var delta = diff/stepsCount;
 
-		var tempVal = (int)(targetValue <= value ? value - delta : value + delta);
+		var newValue = (int)(targetValue <= value ? value - delta : value + delta);
 
 		stepsCount--;
 		if (stepsCount <= 0)
 		{
-			tempVal = targetValue;
+			newValue = targetValue;
 			stepsCount = 0;
 		}
 
-		SetValue(tempVal);
+		SetValue(newValue);
 	}
 
 	public virtual void Pulse()

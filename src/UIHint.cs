@@ -183,13 +183,13 @@ public class UIHint : WindowBase
         {
             if(pEs)
             {
-                EntityStateType t = pEs.GetStateByName(pState);
+                EntityStateType state = pEs.GetStateByName(pState);
                 parentEntity = pEs;
-                if (t == null || t.requiredItems == null || t.requiredItems.Length < 1)
+                if (state == null || state.requiredItems == null || state.requiredItems.Length < 1)
                     return false;
                 hintTransform.localScale = Vector3.zero;
                 Open();
-                StartCoroutine(LoadItem(t));
+                StartCoroutine(LoadItem(state));
                 hintShadow.transform.SetParent(item.transform);
                 return true;
             }

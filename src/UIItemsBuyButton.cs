@@ -15,16 +15,16 @@ public class UIItemsBuyButton : UIItemIC
     {
 		image.sprite = Sprites.GetSpriteByName(pName);
 		int haveCount = PlayerItems.itemCount(pName);
-		int helpCount = needCount - haveCount;
+		int missingCount = needCount - haveCount;
         int needPrice = 0;
 
-        if (helpCount < 0)
+        if (missingCount < 0)
         {
-            helpCount = 0;
+            missingCount = 0;
         }
-        else if (helpCount > 0)
+        else if (missingCount > 0)
         {
-            needPrice = QuestTable.ItemPrice(pName) * helpCount;
+            needPrice = QuestTable.ItemPrice(pName) * missingCount;
             if (needPrice < 1) needPrice = 1;
         }
 
@@ -39,7 +39,7 @@ public class UIItemsBuyButton : UIItemIC
             else if (PlayerItems.itemCount("ruby") >= needPrice)
             {
                 PlayerItems.RemoveItem("ruby", needPrice, Control.currentTarget, "rubyButton");
-                PlayerItems.AddItem(pName, helpCount, EntityStorage.instance.gameObject);
+                PlayerItems.AddItem(pName, missingCount, EntityStorage.instance.gameObject);
                 if (refresh != null) refresh();
                 if (ClickEvent != null) ClickEvent();
                 ClickEvent = null;
@@ -50,9 +50,9 @@ public class UIItemsBuyButton : UIItemIC
             }
         });
 
-        BuyButton.transform.parent.gameObject.SetActive(helpCount > 0);
-        text.text       = helpCount <= 0 ? needCount + "/" + needCount : haveCount + "/" + needCount;
-        text.color      = helpCount <= 0 ? GoodColor : BadColor;
-		okImage.enabled = helpCount <= 0;
+        BuyButton.transform.parent.gameObject.SetActive(missingCount > 0);
+        text.text       = missingCount <= 0 ? needCount + "/" + needCount : haveCount + "/" + needCount;
+        text.color      = missingCount <= 0 ? GoodColor : BadColor;
+		okImage.enabled = missingCount <= 0;
 	}
 }

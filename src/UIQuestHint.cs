@@ -62,9 +62,9 @@ public class UIQuestHint : WindowBase, IPointerClickHandler
                     {
                         if(request.name != "[any]")
                         {
-                            var state = Entities.getWaysToMake(request.name).First();
-                            if (state != null)
-                                InfoText.text = string.Format("{0}: {1}", Language.Get("produce"), Language.Get(state.name));
+                            var entity = Entities.getWaysToMake(request.name).First();
+                            if (entity != null)
+                                InfoText.text = string.Format("{0}: {1}", Language.Get("produce"), Language.Get(entity.name));
                             else
                                 InfoText.text = Language.Get(request.name + "_info");
                         }

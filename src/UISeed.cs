@@ -125,19 +125,19 @@ public class UISeed : WindowBase
     private void LoadList(EntityBase es)
     {
         AvailStates.Clear();
-        EntityYard EYard;
-        EYard = null;
+        EntityYard yard;
+        yard = null;
         if (es.myBuilding != "")
         {
             EntityBase myYard = es.getMoveTarget();
             if (myYard != null)
             {
-                EYard = (myYard as EntityYard);
+                yard = (myYard as EntityYard);
             }
         }
-        if (EYard != null)
+        if (yard != null)
         {
-            foreach (EntityAnimal animal in EYard.items)
+            foreach (EntityAnimal animal in yard.items)
             {
                 if (animal != null)
                 {
@@ -149,8 +149,8 @@ public class UISeed : WindowBase
         }
         else
         {
-            List<menuState> es_states = es.getAvailStates();
-            addItems(es.gameObject, es_states);
+            List<menuState> states = es.getAvailStates();
+            addItems(es.gameObject, states);
         }
     }
 

@@ -78,11 +78,11 @@ public class UIShop : WindowBase
         float i = 0;
         foreach (ShopType tp in (types.Values))
         {
-            float id = 0;
-            id = (tp.disabled != null && tp.disabled.type != disType.NEEDENTITY) ? (tp.disabled.type == disType.NEEDLEVEL ? tp.disabled.count : 100) : 0;
-            id += (i / 1000f);
-            if (!list.ContainsKey(id))
-                list.Add(id, tp);
+            float sortKey = 0;
+            sortKey = (tp.disabled != null && tp.disabled.type != disType.NEEDENTITY) ? (tp.disabled.type == disType.NEEDLEVEL ? tp.disabled.count : 100) : 0;
+            sortKey += (i / 1000f);
+            if (!list.ContainsKey(sortKey))
+                list.Add(sortKey, tp);
 
             i++;
         }
@@ -107,12 +107,12 @@ public class UIShop : WindowBase
         
         yield return null;
         int i = 0;
-        List<ShopType> ListId = FillItems(types);
+        List<ShopType> sortedTypes = FillItems(types);
         UIShopItem selectedItem = null;
         UIShopItem item;
         if (currentType == null)
         {
-            foreach (ShopType tp in ListId)
+            foreach (ShopType tp in sortedTypes)
             {
                 item = (UIShopItem) ItemsList.getElement(i);
                 item.Init(tp);
@@ -122,7 +122,7 @@ public class UIShop : WindowBase
         }
         else
         {
-            foreach (ShopType tp in ListId)
+            foreach (ShopType tp in sortedTypes)
             {
                 item = (UIShopItem)ItemsList.getElement(i);
                 item.Init(tp);

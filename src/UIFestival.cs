@@ -70,9 +70,9 @@ public class UIFestival : WindowBase
 
 	private void TryReRoll()
 	{
-		var rubys = PlayerItems.itemCount("ruby");
+		var rubies = PlayerItems.itemCount("ruby");
 
-		if (rubys >= reRollPrice)
+		if (rubies >= reRollPrice)
 		{
 			PlayerItems.RemoveItem("ruby", reRollPrice, gameObject, "festival");
 			DoReRoll();

@@ -6,19 +6,19 @@ public class UILastSeed : WindowBase
     public UIItemsList seeds;
     public Button okButton;
     public Button noButton;
-    private static EntityBase myEntityState = null;
+    private static EntityBase myEntity = null;
     private static string newState;
 
-    private static bool type = false;
+    private static bool noEntity = false;
     private static System.Action acceptAction;
 
     public static bool confirmed = false;
     public void init(List<string> names, EntityBase pEntity = null, string pState = "")
     {
         Open();
-        myEntityState = pEntity;
+        myEntity = pEntity;
         newState = pState;
-        type = pEntity == null;
+        noEntity = pEntity == null;
         acceptAction = null;
 
         seeds.Clear();
@@ -37,17 +37,17 @@ public class UILastSeed : WindowBase
     public void onConfirm()
     {
         confirmed = true;
-        if(type)
+        if(noEntity)
         {
             if(acceptAction != null) acceptAction(); else UIDeskOrder.runQuest();
         }
-        else if(myEntityState.WhoAmI == EntityTypes.MOB)
+        else if(myEntity.WhoAmI == EntityTypes.MOB)
         {
-            myEntityState.gameObject.GetComponent<EntityMOBBase>().execQuest(false);
+            myEntity.gameObject.GetComponent<EntityMOBBase>().execQuest(false);
         }
         else
         {
-            myEntityState.setJob(newState);
+            myEntity.setJob(newState);
         }
         Close(false);
     }

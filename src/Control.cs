@@ -5,8 +5,8 @@ using System.Collections.Generic;
 public class Control : MonoBehaviour
 {
 	private const float waitForMove = 0.6f;
-	private const float whaitWhaitForMove = 0.3f;
-	private const float sumWhait = waitForMove + whaitWhaitForMove;
+	private const float waitBeforeProgress = 0.3f;
+	private const float totalWaitForMove = waitForMove + waitBeforeProgress;
 
 	public LayerMask childClickableMask;
 	public LayerMask clickableMask;
@@ -203,7 +203,7 @@ public class Control : MonoBehaviour
 					}
 				}
 
-				if (fWaitForMove > sumWhait)
+				if (fWaitForMove > totalWaitForMove)
 				{
 					fWaitForMove = -1;
 					DragRotateBar.instance.HideArrows();
@@ -212,16 +212,16 @@ public class Control : MonoBehaviour
 					closeAllInterfaces();
 					GetCurrentTarget(false, true);
 				}
-				else if (fWaitForMove > whaitWhaitForMove)
+				else if (fWaitForMove > waitBeforeProgress)
 				{
 					if (DragRotateBar.instance.isEnabled)
 					{
-						DragRotateBar.instance.progress = (fWaitForMove - whaitWhaitForMove) / waitForMove;
+						DragRotateBar.instance.progress = (fWaitForMove - waitBeforeProgress) / waitForMove;
 					}
 					else 
 					{
 						DragRotateBar.instance.Enabled(true);
-						DragRotateBar.instance.SetCoord((Vector2)Input.mousePosition);
+						DragRotateBar.instance.SetCoord(Input.mousePosition);
 					}
 				}
 			}
@@ -591,10 +591,10 @@ public class Control : MonoBehaviour
 		yield return null;
 		IsoCameraMove.SetTarget(obj, false, false);
 		instance.ChangeCurrentTarget(obj);
-		iClickable clc = obj.GetComponent<iClickable>();
-		if (clc != null)
+		iClickable clickable = obj.GetComponent<iClickable>();
+		if (clickable != null)
 		{
-			clc.ShowMenu();
+			clickable.ShowMenu();
 		}
 	}
 }

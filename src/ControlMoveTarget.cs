@@ -25,8 +25,8 @@ public class ControlMoveTarget : MonoBehaviour
 			Debug.LogError("Empty default material!");
 			return;
 		}
-		SpriteRenderer[] RR = go.GetComponentsInChildren<SpriteRenderer>(true);
-		foreach (SpriteRenderer r in RR)
+		SpriteRenderer[] renderers = go.GetComponentsInChildren<SpriteRenderer>(true);
+		foreach (SpriteRenderer r in renderers)
 		{
 			r.material = instance.DefaultSpriteMaterial;
 		}
@@ -60,8 +60,8 @@ public class ControlMoveTarget : MonoBehaviour
 				collided(true);
 			}
 			target = Control.currentTargetEntity.getMoveTarget();
-			EntityBase tmpItem = target.GetComponent<EntityBase>();
-			if (tmpItem.movable || newEntity == true)
+			EntityBase targetEntity = target.GetComponent<EntityBase>();
+			if (targetEntity.movable || newEntity == true)
 			{
 				Control.enableControl = false;
 				oldPosition = target.transform.position;
@@ -147,10 +147,10 @@ public class ControlMoveTarget : MonoBehaviour
 				{
 					if (Control.currentTargetEntity.myBuildingObject != null)
 					{
-						EntityYard tmp = Control.currentTargetEntity.myBuildingObject.GetComponent<EntityYard>();
-						if (tmp.stackSlotAvail <= tmp.items.Count && tmp.stackSlotAvail < tmp.StackSlotMax)
+						EntityYard yard = Control.currentTargetEntity.myBuildingObject.GetComponent<EntityYard>();
+						if (yard.stackSlotAvail <= yard.items.Count && yard.stackSlotAvail < yard.StackSlotMax)
 						{
-							UIManager.Instance.GetWindow<UINeedResources>().initRoom(Control.currentTargetEntity, tmp, new System.Action(ControlMoveTarget.OnConfirmButton));
+							UIManager.Instance.GetWindow<UINeedResources>().initRoom(Control.currentTargetEntity, yard, new System.Action(ControlMoveTarget.OnConfirmButton));
 							enable = false;
 							return;
 						}
@@ -234,25 +234,25 @@ public class ControlMoveTarget : MonoBehaviour
 			{
 				target.transform.position = hit.point + Vector3.up / 2;
 				GameObject findObj = null;
-				EntityYard tmpItem = null;
+				EntityYard yard = null;
 				findObj = TheMap.GetObjectAtPoint(hit.point + Vector3.up / 2, target.myBuilding);
 
 				if (findObj != null)
 				{
-					tmpItem = findObj.gameObject.GetComponent<EntityYard>();
-					if (tmpItem != null)
+					yard = findObj.gameObject.GetComponent<EntityYard>();
+					if (yard != null)
 					{						
-						if (target.myBuildingObject == null || target.myBuildingObject != tmpItem)
+						if (target.myBuildingObject == null || target.myBuildingObject != yard)
 						{
-							if (target.myBuilding == tmpItem.name && tmpItem.items.Count < tmpItem.StackSlotMax)
+							if (target.myBuilding == yard.name && yard.items.Count < yard.StackSlotMax)
 							{
-								tmpItem.AnimateClick();
-								target.myBuildingObject = tmpItem;
+								yard.AnimateClick();
+								target.myBuildingObject = yard;
 								target.docked = true;
 								collided(false);
 							}
 						}
-						if (target.myBuildingObject == tmpItem)
+						if (target.myBuildingObject == yard)
 							return;
 					}
 				}
@@ -275,10 +275,10 @@ public class ControlMoveTarget : MonoBehaviour
 			GameObject findObj = TheMap.GetObjectAtPoint(target.transform.position, target.myBuilding);
 			if (findObj != null)
 			{
-				EntityYard tmpItem = findObj.gameObject.GetComponent<EntityYard>();
-				if (tmpItem != null)
+				EntityYard yard = findObj.gameObject.GetComponent<EntityYard>();
+				if (yard != null)
 				{
-					if (target.myBuilding == tmpItem.name && tmpItem.items.Count < tmpItem.StackSlotMax)
+					if (target.myBuilding == yard.name && yard.items.Count < yard.StackSlotMax)
 					{
 						return true;
 					}
@@ -290,7 +290,7 @@ public class ControlMoveTarget : MonoBehaviour
 
 	private static bool isCollided = false;
 
-	public static void collided(bool flag)
+	public static void collided(bool pCollided)
 	{
 		if (Control.currentTargetEntity == null ||
 		    Control.currentTarget == null)
@@ -298,11 +298,11 @@ public class ControlMoveTarget : MonoBehaviour
 			return;
 		}
 
-		if (flag == isCollided)
+		if (pCollided == isCollided)
 		{
 			return;
 		}
-		isCollided = flag;
+		isCollided = pCollided;
 		Color col;
 		if (isCollided)
 		{

@@ -77,22 +77,22 @@ public class TheMap : MonoBehaviour {
 		if(pX >= instance.width || pX < 0) return false;
 		if(pY >= instance.height || pY < 0) return false;
 		if (_map[pX, pY] == 0) {
-			MapCellState f = MapCellState.NotMy;
+			MapCellState state = MapCellState.NotMy;
 			foreach(closedTerrain terr in instance.terrains) {
-				f = terr.cellState(pX, pY);
-				if( f == MapCellState.Disabled || f == MapCellState.Closed) return false;
-                else if (f == MapCellState.Usable) return true;
+				state = terr.cellState(pX, pY);
+				if( state == MapCellState.Disabled || state == MapCellState.Closed) return false;
+                else if (state == MapCellState.Usable) return true;
 			}
 		} else
 			return _map[pX, pY] == pID;
 		return false;
 	}
 	static public bool pointEnabled(int pX, int pY) {
-		MapCellState f = MapCellState.NotMy;
+		MapCellState state = MapCellState.NotMy;
 		foreach(closedTerrain terr in instance.terrains) {
-			f = terr.isPointUsable(pX, pY);
-			if( f == MapCellState.Disabled || f == MapCellState.Closed) return false;
-            else if (f == MapCellState.Usable) return true;
+			state = terr.isPointUsable(pX, pY);
+			if( state == MapCellState.Disabled || state == MapCellState.Closed) return false;
+            else if (state == MapCellState.Usable) return true;
 		}
 		return false;
 	}
@@ -108,8 +108,8 @@ public class TheMap : MonoBehaviour {
 				if(!cellIsFree(XY.X + i, XY.Y + j, 0)) return false;
 		if (pConsiderHeight)
 			for(int i = 1; i < 4; i++) {
-				MapObject obj = getObjectAtCell(XY - Point.One * i);
-				if(obj != null && (float)obj.Gaborites.z / 2f > i) return false;
+				MapObject other = getObjectAtCell(XY - Point.One * i);
+				if(other != null && other.Gaborites.z / 2f > i) return false;
 			}
 		return true;
 	}
@@ -146,9 +146,9 @@ public class TheMap : MonoBehaviour {
 	}
 	static public GameObject GetObjectAtPoint(Vector3 pPoint, string seekObj = "") {
 		if(instance == null) return null;
-        float maxi = float.MaxValue;
+        float minDistance = float.MaxValue;
 		MapObject result = null;
-        float ddd;
+        float distance;
 		// get cell coordinates
 		Point p = WorldToMap(pPoint);
 		MapObject cur = null;
@@ -161,13 +161,13 @@ public class TheMap : MonoBehaviour {
 				continue;
             if(!string.IsNullOrEmpty(seekObj) && seekObj != cur.name)
                 continue;
-			ddd = Vector3.Magnitude(cur.ObjectWorldCenter - (pos - Vector3.up * cellH / 2f * ((i <= -1) ? i : -1)));
-			if (ddd < maxi) {
-				maxi = ddd;
+			distance = Vector3.Magnitude(cur.ObjectWorldCenter - (pos - Vector3.up * cellH / 2f * ((i <= -1) ? i : -1)));
+			if (distance < minDistance) {
+				minDistance = distance;
 				result = cur;
 			}
 		}
-		if (maxi < 0.36f || (result != null ? result.name : " ") == seekObj)
+		if (minDistance < 0.36f || (result != null ? result.name : " ") == seekObj)
 			return result.gameObject;
 	
 		result = getObjectAtCell(p);		
@@ -216,7 +216,7 @@ public class TheMap : MonoBehaviour {
 	public void wallCleaner() {
 		if (fence != null)
 			Destroy(fence);
-		fence = Instantiate(Game.instance.fencePrefab) as GameObject;
+		fence = Instantiate(Game.instance.fencePrefab);
 		fence.name = fence.name.Replace("(Clone)", string.Empty);
 		fence.transform.parent = gameObject.transform;
 		GameObject[] tabs = fence.GetComponent<SaleTabs>().Tabs;
@@ -227,13 +227,13 @@ public class TheMap : MonoBehaviour {
 			} else
 				Destroy(w.gameObject);
 		// delete tabs
-		bool f = false;
+		bool tabFound = false;
 		for(int i = 0; i < tabs.Length; i++) {
-			if(f || instance.enTerrs[i + 1]) {
+			if(tabFound || instance.enTerrs[i + 1]) {
 					if(tabs[i] != null)
 						Destroy(tabs[i]);
 			} else {
-				f = true;
+				tabFound = true;
 				actualTab = tabs[i];
 			}
 		}
@@ -247,20 +247,20 @@ public class TheMap : MonoBehaviour {
 	public string Serialize(bool reBuild = false) {
 		if(SerializedObjects == string.Empty || reBuild) {
 			SerializedObjects = string.Empty;
-			JSONObject real = new JSONObject(JSONObject.Type.ARRAY);
+			JSONObject terrainsJson = new JSONObject(JSONObject.Type.ARRAY);
 			foreach(closedTerrain terr in terrains) {
 				JSONObject jso = terr.Serialize();
-				if(jso != null) real.Add(jso);
+				if(jso != null) terrainsJson.Add(jso);
 			}
-			SerializedObjects = real.print();
+			SerializedObjects = terrainsJson.print();
 		}
 		return SerializedObjects;
 	}
 	public void doLoadData(JSONObject data) {
 		foreach (JSONObject obj in data.list) {
-			int name = (int) obj.GetField("terrainNumber").n;
+			int number = (int) obj.GetField("terrainNumber").n;
 			foreach(closedTerrain t in terrains) {
-				if(t.terrainNumber == name) {
+				if(t.terrainNumber == number) {
 					t.loadData(obj);
 					break;
 				}

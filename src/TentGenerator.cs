@@ -94,9 +94,9 @@ public class TentGenerator : MonoBehaviour
 		owner.OnConfirm += OnConfirm;
 	}
 
-	void OnConfirm(bool _b)
+	void OnConfirm(bool _confirmed)
 	{
-		if(_b)
+		if(_confirmed)
 		{
 			StartCoroutine(animatePut());
 			StartCoroutine(ShakeAnimation());
@@ -241,35 +241,35 @@ public class TentGenerator : MonoBehaviour
 		StopCoroutine("animateIdle");
 
 		Transform tr = Shine.transform;
-		Material Iins = Insides.GetComponent<MeshRenderer>().material;
-		SpriteRenderer[] shpts = new SpriteRenderer[3];
+		Material insidesMaterial = Insides.GetComponent<MeshRenderer>().material;
+		SpriteRenderer[] shineParts = new SpriteRenderer[3];
 
-		List<float> angls = new List<float>(shpts.Length);
-		for (int i = shpts.Length - 1; i >= 0; i--)
-			angls.Add(-50
-				+ i * (range / (shpts.Length - 1))
+		List<float> angles = new List<float>(shineParts.Length);
+		for (int i = shineParts.Length - 1; i >= 0; i--)
+			angles.Add(-50
+				+ i * (range / (shineParts.Length - 1))
 				+ Random.Range(-random, +random)
 			);
-		for (int i = shpts.Length - 1; i >= 0; i--)
+		for (int i = shineParts.Length - 1; i >= 0; i--)
 		{
 			SpriteRenderer part = Instantiate(ShinePart.gameObject).GetComponent<SpriteRenderer>();
 			part.transform.SetParent(transform, false);
 			part.transform.localPosition = new Vector3(2, 0, 2);
-			int num = Random.Range (0, angls.Count);
-			part.transform.Rotate(0, 0, angls[num]);
-			angls.RemoveAt(num);
+			int index = Random.Range (0, angles.Count);
+			part.transform.Rotate(0, 0, angles[index]);
+			angles.RemoveAt(index);
 			part.gameObject.SetActive(true);
-			shpts[i] = part;
+			shineParts[i] = part;
 		}
 
-		var firstShinePartColor = shpts[0].color;
+		var firstShinePartColor = shineParts[0].color;
 
 		for (float t = 0;; t += Time.deltaTime * 1)
 		{
 			if (t > 1)
 			{
-				for (int i = shpts.Length - 1; i >= 0; i--)
-					Destroy(shpts[i].gameObject);
+				for (int i = shineParts.Length - 1; i >= 0; i--)
+					Destroy(shineParts[i].gameObject);
 
 				Trans.localScale = Vector3.one;
 				// Разлетание элементов тента в разные стороны
@@ -316,13 +316,13 @@ public class TentGenerator : MonoBehaviour
 				yield break;
 			}
 			Trans3D.localScale = Vector3.one + new Vector3(0.2f, 0.4f, 0.2f) * Mathf.Pow(t, 0.2f);
-			Iins.color = Color.Lerp(firstShinePartColor, Color.white, t);
-			for (int i = shpts.Length - 1; i >= 0; i--)
+			insidesMaterial.color = Color.Lerp(firstShinePartColor, Color.white, t);
+			for (int i = shineParts.Length - 1; i >= 0; i--)
 			{
-				float tt = t * (shpts.Length + 1) - i;
+				float tt = t * (shineParts.Length + 1) - i;
 				tt = Mathf.Min(1, tt) + (Mathf.Max(tt, 1) - 1) * 0.1f;
-				shpts[i].color = Color.Lerp(firstShinePartColor, Color.white, tt);
-				shpts[i].transform.localScale = new Vector3(0.5f * tt, 1f / (Mathf.Min(1, tt) * 0.8f + 0.2f), 1);
+				shineParts[i].color = Color.Lerp(firstShinePartColor, Color.white, tt);
+				shineParts[i].transform.localScale = new Vector3(0.5f * tt, 1f / (Mathf.Min(1, tt) * 0.8f + 0.2f), 1);
 			}
 			yield return null;
 		}
@@ -455,8 +455,8 @@ public class TentGenerator : MonoBehaviour
 
 	Transform MakeInsides()
 	{
-		GameObject Ins = (GameObject)Instantiate(ShadowBox);
-		Transform Tr = Ins.transform;
+		GameObject insides = Instantiate(ShadowBox);
+		Transform Tr = insides.transform;
 		Tr.SetParent(Trans, false);
 		Tr.localPosition = new Vector3(
 			0.25f * size.x / 2,
@@ -473,7 +473,7 @@ public class TentGenerator : MonoBehaviour
 
 	T Choose<T>(params T[] _values)
 	{
-		int num = Random.Range(0, _values.Length);
-		return _values[num];
+		int index = Random.Range(0, _values.Length);
+		return _values[index];
 	}
 }

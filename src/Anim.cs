@@ -51,10 +51,10 @@ public class Anim : MonoBehaviour
                 int frameLabel = swfMC.getFrameLabel(Stage);
                 if (frameLabel > 0)
                 {
-                    int num;
+                    int endLabel;
                     int length;
-                    if ((num = swfMC.getFrameLabel(Stage + "_end")) > 0)
-                        length = num - frameLabel + 1;
+                    if ((endLabel = swfMC.getFrameLabel(Stage + "_end")) > 0)
+                        length = endLabel - frameLabel + 1;
                     else
                         length = 1;
                     AnimInfo anim;

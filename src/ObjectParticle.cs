@@ -10,7 +10,7 @@ public class ObjectParticle : MonoBehaviour
 	SpriteRenderer Spr;
 	Transform Trans;
 
-	float Time;
+	float age;
 
 	void Awake()
 	{
@@ -22,13 +22,13 @@ public class ObjectParticle : MonoBehaviour
 
 	void Update()
 	{
-		Trans.localPosition += Speed * UnityEngine.Time.deltaTime;
-		Trans.Rotate(AngleSpeed * UnityEngine.Time.deltaTime);
-		Speed += Gravity * UnityEngine.Time.deltaTime;
-		Spr.color = new Color(1, 1, 1, 4 - 4 * Time / Life);
+		Trans.localPosition += Speed * Time.deltaTime;
+		Trans.Rotate(AngleSpeed * Time.deltaTime);
+		Speed += Gravity * Time.deltaTime;
+		Spr.color = new Color(1, 1, 1, 4 - 4 * age / Life);
 
-		if(Time > Life)
+		if(age > Life)
 			Destroy(gameObject);
-		Time += UnityEngine.Time.deltaTime;
+		age += Time.deltaTime;
 	}
 }

@@ -10,44 +10,44 @@ public static class SpriteTools
 {
 
 	//takes an x and y and image scale to draw the sprite
-	public static void Draw( this Sprite _spriteIndex, float x, float y , float image_xscale, float image_yscale)
+	public static void Draw( this Sprite _sprite, float x, float y , float image_xscale, float image_yscale)
 	{
-		if( _spriteIndex == null )
+		if( _sprite == null )
 			return;
 	
 		// Moves the origin by the pivot and trim offsets, scaled like the image, so that x and y
 		// mark the pivot rather than the corner.
-		x-=(_spriteIndex.pivot.x + _spriteIndex.rect.x - _spriteIndex.textureRect.x)*image_xscale;
-		y-=(_spriteIndex.pivot.y + _spriteIndex.textureRectOffset.y - _spriteIndex.rect.height)*image_yscale;
+		x-=(_sprite.pivot.x + _sprite.rect.x - _sprite.textureRect.x)*image_xscale;
+		y-=(_sprite.pivot.y + _sprite.textureRectOffset.y - _sprite.rect.height)*image_yscale;
 	
-		Rect screen_coord = new Rect (x, y, _spriteIndex.textureRect.width * image_xscale, _spriteIndex.textureRect.height * image_yscale);
+		Rect screen_coord = new Rect (x, y, _sprite.textureRect.width * image_xscale, _sprite.textureRect.height * image_yscale);
 		
-		Texture tex = _spriteIndex.texture;
+		Texture tex = _sprite.texture;
 		
 		// Example: a 64x32 textureRect at (128,0) in a 256x256 texture gives UVs (0.5, 0, 0.25,
 		// 0.125).
-		Rect uvs = new Rect (_spriteIndex.textureRect.x / tex.width, _spriteIndex.textureRect.y / tex.height, _spriteIndex.textureRect.width / tex.width, _spriteIndex.textureRect.height / tex.height);
+		Rect uvs = new Rect (_sprite.textureRect.x / tex.width, _sprite.textureRect.y / tex.height, _sprite.textureRect.width / tex.width, _sprite.textureRect.height / tex.height);
 		
 		GUI.DrawTextureWithTexCoords (screen_coord, tex, uvs);
 	}
 
 
-	public static void Draw( this Sprite _spriteIndex, Rect _rect)
+	public static void Draw( this Sprite _sprite, Rect _rect)
 	{
-		if( _spriteIndex == null )
+		if( _sprite == null )
 			return;
 	
-		Texture2D _tex = _spriteIndex.texture;
+		Texture2D _tex = _sprite.texture;
 		
-		Rect _uv = _spriteIndex.UVs();
+		Rect _uv = _sprite.UVs();
 	
 		float _ratio = 1.0f;
 		
 		// Tightly packed sprites have no meaningful textureRect, so their aspect comes from the UV
 		// bounds in texture pixels.
-		if(!_spriteIndex.packed || _spriteIndex.packingMode == SpritePackingMode.Rectangle)
+		if(!_sprite.packed || _sprite.packingMode == SpritePackingMode.Rectangle)
 		{
-			_ratio = _spriteIndex.textureRect.width / _spriteIndex.textureRect.height;
+			_ratio = _sprite.textureRect.width / _sprite.textureRect.height;
 		}
 		else
 		{
@@ -70,17 +70,17 @@ public static class SpriteTools
 
 	}
 
-	public static Rect UVs( this Sprite _spriteIndex )
+	public static Rect UVs( this Sprite _sprite )
 	{
 		Rect _uv;
 		
-		if (!_spriteIndex.packed || _spriteIndex.packingMode == SpritePackingMode.Rectangle)
+		if (!_sprite.packed || _sprite.packingMode == SpritePackingMode.Rectangle)
 		{
-			Texture2D _tex = _spriteIndex.texture;
-			_uv = new Rect (_spriteIndex.textureRect.x / _tex.width,
-			                     _spriteIndex.textureRect.y / _tex.height,
-			                     _spriteIndex.textureRect.width / _tex.width,
-			                     _spriteIndex.textureRect.height / _tex.height);
+			Texture2D _tex = _sprite.texture;
+			_uv = new Rect (_sprite.textureRect.x / _tex.width,
+			                     _sprite.textureRect.y / _tex.height,
+			                     _sprite.textureRect.width / _tex.width,
+			                     _sprite.textureRect.height / _tex.height);
 		}
 		else
 		{		
@@ -88,14 +88,14 @@ public static class SpriteTools
 				
 			_uv = new Rect(1,1,-1,-1);
 			
-			for(int _v=_spriteIndex.uv.Length-1;_v >= 0; _v--)
+			for(int _v=_sprite.uv.Length-1;_v >= 0; _v--)
 			{
 				// Example: vertices with x at 0.25 and 0.75 and y at 0.5 and 1 give the bounds
 				// (0.25, 0.5) to (0.75, 1).
-				_uv.xMin = Mathf.Min(_uv.xMin, _spriteIndex.uv[_v].x);
-				_uv.xMax = Mathf.Max(_uv.xMax, _spriteIndex.uv[_v].x);
-				_uv.yMin = Mathf.Min(_uv.yMin, _spriteIndex.uv[_v].y);
-				_uv.yMax = Mathf.Max(_uv.yMax, _spriteIndex.uv[_v].y);
+				_uv.xMin = Mathf.Min(_uv.xMin, _sprite.uv[_v].x);
+				_uv.xMax = Mathf.Max(_uv.xMax, _sprite.uv[_v].x);
+				_uv.yMin = Mathf.Min(_uv.yMin, _sprite.uv[_v].y);
+				_uv.yMax = Mathf.Max(_uv.yMax, _sprite.uv[_v].y);
 			}
 		}
 		

@@ -19,23 +19,22 @@ public class BGObjects : MonoBehaviour
 
     private void Sort()
     {
-        int num = 0;
+        int renderQueue = 0;
         foreach (GameObject gameObject in this.GameObjects)
         {
-            gameObject.GetComponent<Renderer>().material.renderQueue = num;
-            ++num;
+            gameObject.GetComponent<Renderer>().material.renderQueue = renderQueue;
+            ++renderQueue;
         }
-        GameObject smoke = this.Smoke;
-        if ((bool) smoke)
-            smoke.GetComponent<Renderer>().sharedMaterial.renderQueue = 7000;
-        if (!(bool) Player.instance)
+        if (this.Smoke)
+            this.Smoke.GetComponent<Renderer>().sharedMaterial.renderQueue = 7000;
+        if (!Player.instance)
             return;
         BGObjects.resetSmoke();
     }
 
     public static void resetSmoke()
     {
-        if ((Object) BGObjects.instance == (Object) null)
+        if (BGObjects.instance == null)
             return;
         int index = 0;
         while (index < TheMap.terrLevels.Length && TheMap.terrLevels[index] <= Player.instance.level)
@@ -46,7 +45,7 @@ public class BGObjects : MonoBehaviour
         }
         else
         {
-            if (!((Object) BGObjects.instance.Smoke != (Object) null))
+            if (!(BGObjects.instance.Smoke != null))
                 return;
             if (!BGObjects.instance.Smoke.activeSelf)
                 BGObjects.instance.Smoke.SetActive(true);

@@ -116,10 +116,8 @@ public class CharacterControl : MonoBehaviour
         // a 0.02 s frame move 0.014 forward and 0.014 down.
         controller.Move((forward + new Vector3(0, -1, 0)) * moveSpeed);
 
-		Vector3 position = transform.position;
-
 		// Height is clamped so the character never stays below 0.
-		if (position.y < 0)
+		if (transform.position.y < 0)
 		{
 			transform.position = new Vector3(transform.position.x, 0, transform.position.z);
 		}

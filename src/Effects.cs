@@ -37,7 +37,7 @@ public class Effects : MonoBehaviour
 	/// </summary>
 	public static GameObject Spawn(string name, Vector3 position, float autoDestruct = 0)
 	{
-		GameObject fx = (GameObject)Instantiate(GetEffectPrefab(name));
+		GameObject fx = Instantiate(GetEffectPrefab(name));
 		fx.transform.position = position;
 		// An autoDestruct of zero or less means a 5 second lifetime.
 		Destroy(fx, autoDestruct > 0 ? autoDestruct : 5);

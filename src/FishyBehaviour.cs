@@ -14,15 +14,9 @@ public class FishyBehaviour : MonoBehaviour
     [SerializeField]
     private SpriteRenderer[] sprites;
 
-    public FishyBehaviour()
-    {
-    }
-
     public void setUnderwater()
     {
-        SpriteRenderer[] array = sprites;
-
-        foreach (SpriteRenderer spriteRenderer in array)
+        foreach (SpriteRenderer spriteRenderer in sprites)
         {
             spriteRenderer.color = underwater;
         }
@@ -30,9 +24,7 @@ public class FishyBehaviour : MonoBehaviour
 
     public void jumpOut()
     {
-        SpriteRenderer[] array = sprites;
-
-        foreach (SpriteRenderer spriteRenderer in array)
+        foreach (SpriteRenderer spriteRenderer in sprites)
         {
             spriteRenderer.color = Color.white;
         }

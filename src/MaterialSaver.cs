@@ -8,10 +8,6 @@ public class MaterialSaver : MonoBehaviour
 
     public Texture tex;
 
-    public MaterialSaver()
-    {
-    }
-
     private void Awake()
     {
         mesh.material = new Material(shade);

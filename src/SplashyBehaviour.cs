@@ -9,10 +9,6 @@ public class SplashyBehaviour : MonoBehaviour
     [SerializeField]
     private Vector3 scale;
 
-    public SplashyBehaviour()
-    {
-    }
-
     public void reconnect()
     {
         if (parent != null)

@@ -70,7 +70,7 @@ public class TArrow : MonoBehaviour {
 
                 instance.transform.localScale = new Vector3(1.05f, 0.9f, 1f);
 
-                Tweener t = (Tweener)HOTween.To(instance.transform, timeFrom,
+                Tweener t = HOTween.To(instance.transform, timeFrom,
                                                 new TweenParms().
                                                     Prop("localPosition", instance.transform.localPosition + new Vector3(0f, 70f, 0f)).
                                                     Prop("localScale", new Vector3(1f, 1f, 1f)).
@@ -89,7 +89,7 @@ public class TArrow : MonoBehaviour {
 
                 instance.transform.localPosition = coords[0];
 
-                Tweener t = (Tweener)HOTween.To(instance.transform, timeFrom,
+                Tweener t = HOTween.To(instance.transform, timeFrom,
                     new TweenParms().
                         Prop("localPosition", instance.transform.localPosition + new Vector3(0f, 70f, 0f)).
                         Prop("localScale", new Vector3(1f, 1f, 1f)).
@@ -107,7 +107,7 @@ public class TArrow : MonoBehaviour {
                 instance.transform.localPosition = coords[0];
                 instance.transform.localPosition += new Vector3(-120f, 0f, 0f);
 
-                Tweener t = (Tweener)HOTween.To(instance.transform, timeFrom,
+                Tweener t = HOTween.To(instance.transform, timeFrom,
                     new TweenParms().
                         Prop("localPosition", instance.transform.localPosition + new Vector3(70f, 0f, 0f)).
                         Prop("localScale", new Vector3(1f, 1f, 1f)).

@@ -14,7 +14,7 @@ public class TweenDrop : UITweener
     public Vector3 to;
     public int offset;
     Transform mTrans;
-    private const float TwoPi = (float)(Mathf.PI * 2);
+    private const float TwoPi = Mathf.PI * 2;
 
 
     /// <summary>
@@ -30,12 +30,11 @@ public class TweenDrop : UITweener
     protected override void OnUpdate(float factor, bool isFinished)
     {
         var p = factor * 0.5f;
-        var multp = factor;
         // The 0.001 keeps the divisor above zero at factor 0.
         var a = factor + 0.001f;
         // At factor 0, s is 0; at factor 1, p is 0.5, giving 5 × 2^-5 × sin(π/1.001), about
         // 0.0005. The wobble therefore fades out near both ends.
-        float s = amplitude * (float)(Mathf.Pow(2, -10 * p) * Mathf.Sin(p * multp * TwoPi / a));
+        float s = amplitude * (Mathf.Pow(2, -10 * p) * Mathf.Sin(p * factor * TwoPi / a));
         // With offset 0, this reduces to a plain linear move from from to to.
         cachedTransform.localPosition = from * (1f - factor) + to * factor + new Vector3(s * offset, s * offset, 0);
 

@@ -17,8 +17,8 @@ public class ControlAnchor : MonoBehaviour {
 		isElementsVisible = enable;
 		if (instance != null)
 		{
-			Transform[] arr = instance.gameObject.GetComponentsInChildren<Transform>(true);
-			foreach (Transform trans in arr)
+			Transform[] children = instance.gameObject.GetComponentsInChildren<Transform>(true);
+			foreach (Transform trans in children)
 			{
 				if (trans.parent == instance.gameObject.transform && trans.gameObject != me)
 				{

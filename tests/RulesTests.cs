@@ -1,6 +1,6 @@
 using Xunit;
 
-// Rules the game's own classes carry (issue 3), through their first-commit callers.
+// Rules the game's own classes carry, through their first-commit callers.
 public class RulesTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Level-up, the shop, moving, land and sections (issue 6), on farms made from the starting profile
+// Level-up, the shop, moving, land and sections, on farms made from the starting profile
 // with a player past the tutorial (level 4, experience 250 of the 260 that level 5 needs).
 public class ShopTests
 {

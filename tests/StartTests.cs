@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start (issue 4): boot, save and reload, tap routing, camera, scene export.
+// The start: boot, save and reload, tap routing, camera, scene export.
 public class StartTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using Mimenia.SDK.Achievements;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: story quests, the tutorial, the daily bonus, achievements and chests.
+// Story quests, the tutorial, the daily bonus, achievements and chests.
 public class StoryTests
 {
 	static readonly string Today = DateTime.Now.ToString("yyyy-MM-dd");

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Orders, trade and visitors (issue 7) on a farm past the tutorial: the starting farm at level 7, with
+// Orders, trade and visitors on a farm past the tutorial: the starting farm at level 7, with
 // the city (festival trader, wharf, casino, home, mailbox, citizen) and the order desk beside it.
 public class TradeTests
 {

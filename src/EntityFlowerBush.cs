@@ -83,11 +83,11 @@ public class EntityFlowerBush : EntityBase
 			}
 			else
 			{
-				float num = (float)(currentTimer - Clocks.time);
-				if (num > (float)currentState.timer)
+				float remain = currentTimer - Clocks.time;
+				if (remain > currentState.timer)
 				{
 					currentTimer = Clocks.time + currentState.timer;
-					num = (float)currentState.timer;
+					remain = currentState.timer;
 				}
 				if (percent >= nextPercent)
 				{
@@ -130,8 +130,7 @@ public class EntityFlowerBush : EntityBase
 			Dead();
 			return;
 		}
-		EntityDropItem[] dropItems = currentState.dropItems;
-		foreach (EntityDropItem entityDropItem in dropItems)
+		foreach (EntityDropItem entityDropItem in currentState.dropItems)
 		{
 			if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 			{
@@ -145,16 +144,15 @@ public class EntityFlowerBush : EntityBase
 
 	public void Dead()
 	{
-		EntityStateType entityStateType = GetStateByName(currentState.nextState);
+		EntityStateType nextState = GetStateByName(currentState.nextState);
 		
-		if (PlayerItems.Enought(entityStateType.requiredItems))
+		if (PlayerItems.Enought(nextState.requiredItems))
 		{
-			foreach (ItemPrice itemPrice in entityStateType.requiredItems)
+			foreach (ItemPrice itemPrice in nextState.requiredItems)
 			{
 				PlayerItems.RemoveItem(itemPrice.typeName, itemPrice.count, base.gameObject, "harvest");
 			}
-			EntityDropItem[] dropItems = currentState.dropItems;
-			foreach (EntityDropItem entityDropItem in dropItems)
+			foreach (EntityDropItem entityDropItem in currentState.dropItems)
 			{
 				if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 				{
@@ -169,7 +167,7 @@ public class EntityFlowerBush : EntityBase
 		{
 			UINeedResources window = UIManager.Instance.GetWindow<UINeedResources>();
 			string label = UINeedResources.TextTag(this);
-			window.MainInit(entityStateType.requiredItems, Dead, null, true, "NAWINDOW", label, "NAWBUTTON");
+			window.MainInit(nextState.requiredItems, Dead, null, true, "NAWINDOW", label, "NAWBUTTON");
 		}
 	}
 
@@ -242,21 +240,21 @@ public class EntityFlowerBush : EntityBase
 		{
 			return 0;
 		}
-		float num = (float)(currentTimer - Clocks.time);
-		return (int)((num / 1800f) + 1f);
+		float remain = currentTimer - Clocks.time;
+		return (int)((remain / 1800f) + 1f);
 	}
 
 	public override void boost()
 	{
-		int num = PlayerItems.itemCount("ruby");
-		int num2 = boostPrice();
-		if (num >= num2)
+		int rubies = PlayerItems.itemCount("ruby");
+		int price = boostPrice();
+		if (rubies >= price)
 		{
-			PlayerItems.RemoveItem("ruby", num2, base.gameObject, "boost");
-			EntityBase entityBase = EntityBase.findNearSimilar(this, true);
-			if (entityBase != null)
+			PlayerItems.RemoveItem("ruby", price, base.gameObject, "boost");
+			EntityBase similar = EntityBase.findNearSimilar(this, true);
+			if (similar != null)
 			{
-				base.StartCoroutine(Control.instance.delayChangeTarget(entityBase.gameObject));
+				base.StartCoroutine(Control.instance.delayChangeTarget(similar.gameObject));
 			}
 			else
 			{
@@ -266,7 +264,7 @@ public class EntityFlowerBush : EntityBase
 		}
 		else
 		{
-			GUID.instance.NotEnoughtDelay("ruby", num2 - num, "Speed-up");
+			GUID.instance.NotEnoughtDelay("ruby", price - rubies, "Speed-up");
 		}
 		Traning.changeState(EnableAction.ENTITY_BOOST, null);
 	}
@@ -331,15 +329,15 @@ public class EntityFlowerBush : EntityBase
 		}
 		if ((currentSituation.animation == AnimationType.PERCENT && (percent >= nextPercent || currentTimer < 1L)) || (currentSituation.animation != AnimationType.PERCENT && currentView == null))
 		{
-			int num = currentSituation.views.Length;
-			for (int i = 0; i < num; i++)
+			int viewCount = currentSituation.views.Length;
+			for (int i = 0; i < viewCount; i++)
 			{
 				if (percent < currentSituation.views[i].percent && currentView != null)
 				{
 					break;
 				}
 				currentView = currentSituation.views[i];
-				if (i < num - 1)
+				if (i < viewCount - 1)
 				{
 					nextPercent = currentSituation.views[i + 1].percent;
 				}
@@ -392,7 +390,7 @@ public class EntityFlowerBush : EntityBase
         }
         if (data.HasField("fruits"))
         {
-            foreach (JSONObject j in data.GetField("fruits", (JSONObject)null).list)
+            foreach (JSONObject j in data.GetField("fruits", null).list)
             {
                 long res = 0;
                 long.TryParse(j.str, out res);

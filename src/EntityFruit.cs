@@ -73,8 +73,7 @@ public class EntityFruit : EntityBase
 			EntityBase[] enteties = PlayerEntities.getEnteties(myBuilding, string.Empty, -1, 0f, 0f, false, false, EntityTypes.NONE);
 			if (enteties != null && enteties.Length > 0)
 			{
-				EntityBase[] array = enteties;
-				foreach (EntityBase entityBase in array)
+				foreach (EntityBase entityBase in enteties)
 				{
 					if (entityBase.ID != parentID)
 					{
@@ -96,18 +95,17 @@ public class EntityFruit : EntityBase
 			EntityBase[] entities = PlayerEntities.GetEntities<EntityTree>();
 			if (entities != null && entities.Length > 0)
 			{
-				EntityBase[] array2 = entities;
-				foreach (EntityBase entityBase2 in array2)
+				foreach (EntityBase entityBase in entities)
 				{
-					if (entityBase2.serialized != null && entityBase2.serialized.HasField("ID") && entityBase2.serialized.GetField("ID", null).str == serialized.GetField("PARENT_ID", null).str)
+					if (entityBase.serialized != null && entityBase.serialized.HasField("ID") && entityBase.serialized.GetField("ID", null).str == serialized.GetField("PARENT_ID", null).str)
 					{
-						parentID = entityBase2.ID;
-						myBuildingObject = entityBase2;
+						parentID = entityBase.ID;
+						myBuildingObject = entityBase;
 						myTrans.parent = myBuildingObject.transform;
-						EntityTree entityTree2 = entityBase2 as EntityTree;
-						if (entityTree2 != null)
+						EntityTree entityTree = entityBase as EntityTree;
+						if (entityTree != null)
 						{
-							entityTree2.added(this);
+							entityTree.added(this);
 						}
 						break;
 					}
@@ -126,13 +124,13 @@ public class EntityFruit : EntityBase
 		{
 			return parentID;
 		}
-		if ((bool)myBuildingObject)
+		if (myBuildingObject)
 		{
-			EntityBase component = myBuildingObject.GetComponent<EntityBase>();
-			if (component != null && component.ID > 0)
+			EntityBase building = myBuildingObject.GetComponent<EntityBase>();
+			if (building != null && building.ID > 0)
 			{
-				parentID = component.ID;
-				return component.ID;
+				parentID = building.ID;
+				return building.ID;
 			}
 		}
 		return 0;
@@ -156,7 +154,7 @@ public class EntityFruit : EntityBase
 			currentState = GetStateByName(data.GetField("state", null).str);
 			currentSituation = null;
 		}
-		if (data.HasField("timer") && !(data.GetField("timer", null).str == string.Empty))
+		if (data.HasField("timer") && data.GetField("timer", null).str != string.Empty)
 		{
 			currentTimer = long.Parse(data.GetField("timer", null).str);
 		}
@@ -238,7 +236,7 @@ public class EntityFruit : EntityBase
 		}
 		Show();
 		ChangeViewState(pSituation);
-		if ((bool)base.gameObject && (bool)Control.instance)
+		if (base.gameObject && Control.instance)
 		{
 			Control.instance.updateState(base.gameObject);
 		}
@@ -262,18 +260,16 @@ public class EntityFruit : EntityBase
 		EntityStateType stateByName = GetStateByName(pName);
 		if (stateByName.requiredItems.Length > 0)
 		{
-			ItemPrice[] requiredItems = stateByName.requiredItems;
-			foreach (ItemPrice itemPrice in requiredItems)
+			foreach (ItemPrice itemPrice in stateByName.requiredItems)
 			{
 				if (PlayerItems.itemCount(itemPrice.typeName) < itemPrice.count)
 				{
 					return stateByName.requiredItems;
 				}
 			}
-			ItemPrice[] requiredItems2 = stateByName.requiredItems;
-			foreach (ItemPrice itemPrice2 in requiredItems2)
+			foreach (ItemPrice itemPrice in stateByName.requiredItems)
 			{
-				PlayerItems.RemoveItem(itemPrice2.typeName, itemPrice2.count, base.gameObject, "seed");
+				PlayerItems.RemoveItem(itemPrice.typeName, itemPrice.count, base.gameObject, "seed");
 			}
 		}
 		return null;
@@ -290,38 +286,36 @@ public class EntityFruit : EntityBase
 		{
 			return 0;
 		}
-		float num = (float)(currentTimer - Clocks.time);
+		float remain = currentTimer - Clocks.time;
 		if (Traning.IsEnabled(EnableAction.COST_BOOST_PRICE, string.Empty))
 		{
-			return (int)((num / 1800f) + 1f);
+			return (int)((remain / 1800f) + 1f);
 		}
 		return 0;
 	}
 
 	public override void boost()
 	{
-		int num = PlayerItems.itemCount("ruby");
-		int num2 = boostPrice();
+		int rubies = PlayerItems.itemCount("ruby");
+		int price = boostPrice();
 		string label = currentProduct();
-		if (num >= num2)
+		if (rubies >= price)
 		{
-			PlayerItems.RemoveItem("ruby", num2, base.gameObject, "boost");
-			EntityFruit[] array = (myBuildingObject as EntityTree).items.ToArray();
-			EntityFruit[] array2 = array;
-			foreach (EntityFruit entityFruit in array2)
+			PlayerItems.RemoveItem("ruby", price, base.gameObject, "boost");
+			foreach (EntityFruit entityFruit in (myBuildingObject as EntityTree).items.ToArray())
 			{
 				entityFruit.TimerEnd();
 			}
-			EntityBase entityBase = EntityBase.findNearSimilar(myBuildingObject, true);
-			if (entityBase != null)
+			EntityBase similar = EntityBase.findNearSimilar(myBuildingObject, true);
+			if (similar != null)
 			{
-				if (entityBase is EntityTree)
+				if (similar is EntityTree)
 				{
-					base.StartCoroutine(Control.instance.delayChangeTarget(Extensions.First<EntityFruit>((entityBase as EntityTree).items, null).gameObject));
+					base.StartCoroutine(Control.instance.delayChangeTarget(Extensions.First<EntityFruit>((similar as EntityTree).items, null).gameObject));
 				}
 				else
 				{
-					base.StartCoroutine(Control.instance.delayChangeTarget(entityBase.gameObject));
+					base.StartCoroutine(Control.instance.delayChangeTarget(similar.gameObject));
 				}
 			}
 			else
@@ -337,15 +331,14 @@ public class EntityFruit : EntityBase
 		}
 		else
 		{
-			GUID.instance.NotEnoughtDelay("ruby", num2 - num, "Speed-up");
+			GUID.instance.NotEnoughtDelay("ruby", price - rubies, "Speed-up");
 		}
 		Traning.changeState(EnableAction.ENTITY_BOOST, null);
 	}
 
 	public void DoContinue(long pTimer)
 	{
-		EntityStateType[] array = states;
-		foreach (EntityStateType entityStateType in array)
+		foreach (EntityStateType entityStateType in states)
 		{
 			if (entityStateType.timer > 5)
 			{
@@ -376,7 +369,7 @@ public class EntityFruit : EntityBase
 			OnStateUpdate(AnimationSituation.NONE);
 			if (currentState.timer > 0)
 			{
-				currentTimer = (long)(Clocks.time + currentState.timer);
+				currentTimer = Clocks.time + currentState.timer;
 			}
 			else
 			{
@@ -414,7 +407,7 @@ public class EntityFruit : EntityBase
 
 	public override void NextState()
 	{
-		if (currentState != null && !(currentState.nextState == string.Empty))
+		if (currentState != null && currentState.nextState != string.Empty)
 		{
 			if (currentState.nextState == currentState.name)
 			{
@@ -426,54 +419,53 @@ public class EntityFruit : EntityBase
 
 	public static SituationView getSituation(EntityStateType state, string pName, AnimationSituation pSit = AnimationSituation.NONE, SituationView cs = null)
 	{
-		SituationView situationView = null;
+		SituationView defaultSituation = null;
 		if (state == null)
 		{
 			return null;
 		}
-		SituationView[] situations = state.situations;
-		foreach (SituationView situationView2 in situations)
+		foreach (SituationView sit in state.situations)
 		{
-			if ((situationView2.name == pName && pName != string.Empty) || (situationView2.situation == pSit && pSit != 0))
+			if ((sit.name == pName && pName != string.Empty) || (sit.situation == pSit && pSit != AnimationSituation.NONE))
 			{
-				return situationView2;
+				return sit;
 			}
-			if (situationView2.situation == AnimationSituation.DEFAULT)
+			if (sit.situation == AnimationSituation.DEFAULT)
 			{
-				situationView = situationView2;
+				defaultSituation = sit;
 			}
 		}
-		if (situationView == null)
+		if (defaultSituation == null)
 		{
 			if (state.AutoChangeType == changeViewType.RANDOM)
 			{
-				int num = UnityEngine.Random.Range(0, 99);
-				int num2 = 0;
-				SituationView situationView3 = null;
+				int roll = UnityEngine.Random.Range(0, 99);
+				int chanceSum = 0;
+				SituationView firstChanced = null;
 				for (int j = 0; j < state.situations.Length; j++)
 				{
-					SituationView situationView4 = state.situations[j];
-					if (situationView4.AutoUseChance <= 0)
+					SituationView sit = state.situations[j];
+					if (sit.AutoUseChance <= 0)
 					{
 						continue;
 					}
-					if (situationView3 == null)
+					if (firstChanced == null)
 					{
-						situationView3 = situationView4;
+						firstChanced = sit;
 					}
-					num2 += situationView4.AutoUseChance;
-					if (num2 > num)
+					chanceSum += sit.AutoUseChance;
+					if (chanceSum > roll)
 					{
-						return situationView4;
+						return sit;
 					}
 				}
-				if (situationView3 != null)
+				if (firstChanced != null)
 				{
-					return situationView3;
+					return firstChanced;
 				}
-				if (situationView != null)
+				if (defaultSituation != null)
 				{
-					return situationView;
+					return defaultSituation;
 				}
 				if (state.situations.Length > 0)
 				{
@@ -495,7 +487,7 @@ public class EntityFruit : EntityBase
 				return state.situations[0];
 			}
 		}
-		return situationView;
+		return defaultSituation;
 	}
 
 	public override bool IsReadyForDrop(DropType dropType = DropType.FIELD)
@@ -536,8 +528,7 @@ public class EntityFruit : EntityBase
 		if (currentState != null && currentState.dropItems != null && currentState.dropItems.Length > 0)
 		{
 			Traning.changeState(EnableAction.ENTITY_DROP, base.gameObject);
-			EntityDropItem[] dropItems = currentState.dropItems;
-			foreach (EntityDropItem entityDropItem in dropItems)
+			foreach (EntityDropItem entityDropItem in currentState.dropItems)
 			{
 				if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 				{
@@ -567,7 +558,7 @@ public class EntityFruit : EntityBase
 
 	public override void Show()
 	{
-		if ((bool)texturedObject && !texturedObject.activeSelf)
+		if (texturedObject && !texturedObject.activeSelf)
 		{
 			texturedObject.SetActive(true);
 		}
@@ -575,7 +566,7 @@ public class EntityFruit : EntityBase
 
 	public override void Hide()
 	{
-		if ((bool)texturedObject && texturedObject.activeSelf)
+		if (texturedObject && texturedObject.activeSelf)
 		{
 			texturedObject.SetActive(false);
 		}
@@ -626,15 +617,15 @@ public class EntityFruit : EntityBase
 			{
 				if (percent >= nextPercent || currentTimer < 1L)
 				{
-					int num = currentSituation.views.Length;
-					for (int i = 0; i < num; i++)
+					int viewCount = currentSituation.views.Length;
+					for (int i = 0; i < viewCount; i++)
 					{
 						if (percent < currentSituation.views[i].percent && currentView != null)
 						{
 							break;
 						}
 						currentView = currentSituation.views[i];
-						if (i < num - 1)
+						if (i < viewCount - 1)
 						{
 							nextPercent = currentSituation.views[i + 1].percent;
 						}
@@ -696,10 +687,9 @@ public class EntityFruit : EntityBase
 		{
 			return string.Empty;
 		}
-		EntityDropItem[] dropItems = currentState.dropItems;
-		foreach (EntityDropItem entityDropItem in dropItems)
+		foreach (EntityDropItem entityDropItem in currentState.dropItems)
 		{
-			if (!(entityDropItem.itemType == "coin") && !(entityDropItem.itemType == "ruby"))
+			if (entityDropItem.itemType != "coin" && entityDropItem.itemType != "ruby")
 			{
 				return entityDropItem.itemType;
 			}

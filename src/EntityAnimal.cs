@@ -81,10 +81,10 @@ public class EntityAnimal : EntityBase
         else if (parentID < 1 && !myBuildingObject
             && serialized != null && serialized.HasField("PARENT_ID") && serialized.GetField("PARENT_ID").type == JSONObject.Type.NUMBER)
         {
-            var objs = PlayerEntities.GetEntities<EntityYard>();
-            if (objs != null && objs.Length > 0)
+            var yards = PlayerEntities.GetEntities<EntityYard>();
+            if (yards != null && yards.Length > 0)
             {
-                foreach (var e in objs)
+                foreach (var e in yards)
                 {
                     if (e.serialized != null
                         && e.serialized.HasField("ID")
@@ -108,8 +108,8 @@ public class EntityAnimal : EntityBase
         }
         else if (PlayerEntities.instance.renestPets)
         {
-            var enc = PlayerEntities.instance.GetComponentsInChildren<EntityYard>(true);
-            foreach (EntityYard e in enc)
+            var yards = PlayerEntities.instance.GetComponentsInChildren<EntityYard>(true);
+            foreach (EntityYard e in yards)
             {
                 if (e.canAdd(name))
                 {
@@ -130,11 +130,11 @@ public class EntityAnimal : EntityBase
         if (parentID > 0) return parentID;
         if (myBuildingObject)
         {
-            var plnt = myBuildingObject.GetComponent<EntityBase>();
-            if (plnt != null && plnt.ID > 0)
+            var building = myBuildingObject.GetComponent<EntityBase>();
+            if (building != null && building.ID > 0)
             {
-                parentID = plnt.ID;
-                return plnt.ID;
+                parentID = building.ID;
+                return building.ID;
             }
         }
         return 0;
@@ -146,9 +146,9 @@ public class EntityAnimal : EntityBase
     /// <param name="data">массив состояний</param>
     public override void LoadParameters(JSONObject data)
     {
-        string pst = string.Empty;
+        string stateName = string.Empty;
         if (data.HasField("state"))
-            pst = data.GetField("state").str;
+            stateName = data.GetField("state").str;
         stop();
         if (data.HasField("PARENT_ID"))
         {
@@ -158,9 +158,9 @@ public class EntityAnimal : EntityBase
         {
             parentID = 0;
         }
-        if (pst != string.Empty)
+        if (stateName != string.Empty)
         {
-            currentState = GetStateByName(pst);
+            currentState = GetStateByName(stateName);
             currentSituation = null;
         }
         base.LoadParameters(data);
@@ -326,26 +326,26 @@ public class EntityAnimal : EntityBase
     /// </summary>
     public override void boost()
     {
-        int playerCursor = PlayerItems.itemCount("ruby");
-        int money = boostPrice();
-        string bft = currentProduct();
-        if (playerCursor >= money)
+        int rubies = PlayerItems.itemCount("ruby");
+        int price = boostPrice();
+        string product = currentProduct();
+        if (rubies >= price)
         {
-            PlayerItems.RemoveItem("ruby", money, gameObject, "boost");
-            var propellerEntity = findNearSimilar(this, true);
-            if (propellerEntity)
+            PlayerItems.RemoveItem("ruby", price, gameObject, "boost");
+            var similar = findNearSimilar(this, true);
+            if (similar)
             {
-                StartCoroutine(Control.instance.delayChangeTarget(propellerEntity.gameObject));
+                StartCoroutine(Control.instance.delayChangeTarget(similar.gameObject));
             }
             currentTimer = Clocks.time + 1;
             if (SpeedUpEvent != null)
             {
-                SpeedUpEvent(bft, this);
+                SpeedUpEvent(product, this);
             }
         }
         else
         {
-            GUID.instance.NotEnoughtDelay("ruby", money - playerCursor, "Speed-up");
+            GUID.instance.NotEnoughtDelay("ruby", price - rubies, "Speed-up");
         }
         Traning.changeState(EnableAction.ENTITY_BOOST, null);
     }
@@ -442,7 +442,7 @@ public class EntityAnimal : EntityBase
     /// <param name="pSit">гарантированное значение из списка-перечисления возможных значений</param>
     public static SituationView getSituation(EntityStateType state, string pName, AnimationSituation pSit = AnimationSituation.NONE, SituationView cs = null)
     {
-        SituationView ndef = null;
+        SituationView first = null;
         if (state == null)
         {
             return null;
@@ -460,30 +460,30 @@ public class EntityAnimal : EntityBase
         }
         if (state.AutoChangeType == changeViewType.RANDOM)
         {
-            int chance = Random.Range(0, 99);
-            int idx = 0;
-            SituationView needif = null;
+            int roll = Random.Range(0, 99);
+            int chanceSum = 0;
+            SituationView firstChanced = null;
             for (int i = 0; i < state.situations.Length; i++)
             {
                 if (state.situations[i].AutoUseChance > 0)
                 {
-                    if (needif == null)
+                    if (firstChanced == null)
                     {
-                        needif = state.situations[i];
+                        firstChanced = state.situations[i];
                     }
-                    idx += state.situations[i].AutoUseChance;
-                    if (idx > chance)
+                    chanceSum += state.situations[i].AutoUseChance;
+                    if (chanceSum > roll)
                     {
                         return state.situations[i];
                     }
                 }
             }
-            if (needif != null)
+            if (firstChanced != null)
             {
-                return needif;
+                return firstChanced;
             }
-            if (ndef != null)
-                return ndef;
+            if (first != null)
+                return first;
             else if (state.situations.Length > 0)
                 return state.situations[0];
         }
@@ -507,12 +507,12 @@ public class EntityAnimal : EntityBase
             {
                 return s;
             }
-            if (ndef == null)
+            if (first == null)
             {
-                ndef = s;
+                first = s;
             }
         }
-        return ndef;
+        return first;
     }
 
     public override bool IsReadyForDrop(DropType dropType = DropType.FIELD)
@@ -753,22 +753,22 @@ public class EntityStateType
 
 
 
-    private int dc = -1;
+    private int cachedDropCount = -1;
 
-    private int nc = -1;
+    private int cachedNeedCount = -1;
     public int dropCount()
     {
-        if (dc >= 0)
+        if (cachedDropCount >= 0)
         {
-            return dc;
+            return cachedDropCount;
         }
         foreach (EntityDropItem drop in dropItems)
         {
             if (drop.itemType != "experience")
             {
 
-                dc = drop.maxCount;
-                return dc;
+                cachedDropCount = drop.maxCount;
+                return cachedDropCount;
             }
         }
         return 0;
@@ -785,40 +785,40 @@ public class EntityStateType
 
     public int needCount()
     {
-        if (nc < 0)
+        if (cachedNeedCount < 0)
         {
             if (requiredItems.Length > 0)
             {
-                nc = requiredItems[0].count;
+                cachedNeedCount = requiredItems[0].count;
             }
             else
             {
-                nc = 0;
+                cachedNeedCount = 0;
             }
         }
-        return nc;
+        return cachedNeedCount;
     }
 
     public JSONObject serialize()
     {
         JSONObject res = new JSONObject(JSONObject.Type.OBJECT);
         res.AddField("name", name);
-        JSONObject spiski = new JSONObject(JSONObject.Type.ARRAY);
+        JSONObject required = new JSONObject(JSONObject.Type.ARRAY);
         if (requiredItems != null)
             foreach (ItemPrice s in requiredItems)
             {
                 if (s != null)
-                    spiski.Add(s.serialize());
+                    required.Add(s.serialize());
             }
-        res.AddField("required", spiski);
-        JSONObject dr = new JSONObject(JSONObject.Type.ARRAY);
+        res.AddField("required", required);
+        JSONObject drops = new JSONObject(JSONObject.Type.ARRAY);
         if (dropItems != null)
             foreach (EntityDropItem d in dropItems)
             {
                 if (d != null)
-                    dr.Add(d.serialize());
+                    drops.Add(d.serialize());
             }
-        res.AddField("drops", dr);
+        res.AddField("drops", drops);
         res.AddField("timer", timer);
         if (countCanDrop > 0 && droppedCount > 0)
             res.AddField("droppedCount", droppedCount);

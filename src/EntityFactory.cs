@@ -353,14 +353,14 @@ public class EntityFactory : EntityBase
     {
         int ruby = PlayerItems.itemCount("ruby");
         int price = boostPrice();
-        string newOne = currentProduct();
+        string product = currentProduct();
         if (ruby >= price)
         {
             PlayerItems.RemoveItem("ruby", price, gameObject, "boost");
             dTime = 0;
             if (SpeedUpEvent != null)
             {
-                SpeedUpEvent(newOne, this);
+                SpeedUpEvent(product, this);
             }
             if (currentState.plaintState != PlaintState.REPAIRED)
                 NextState();
@@ -454,7 +454,7 @@ public class EntityFactory : EntityBase
 
     public static SituationView getSituation(EntityStateType state, string pName, AnimationSituation pSit = AnimationSituation.NONE, SituationView cs = null)
     {
-        SituationView task = null;
+        SituationView defaultSituation = null;
         if (state == null) return null;
         foreach (SituationView item in state.situations)
         {
@@ -468,10 +468,10 @@ public class EntityFactory : EntityBase
             }
             if (item.situation == AnimationSituation.DEFAULT)
             {
-                task = item;
+                defaultSituation = item;
             }
         }
-        if (task == null)
+        if (defaultSituation == null)
         {
             if (cs != null)
             {
@@ -485,7 +485,7 @@ public class EntityFactory : EntityBase
             }
             return state.situations[0];
         }
-        return task;
+        return defaultSituation;
     }
     public override bool IsReadyForDrop(DropType dropType = DropType.FIELD)
     {

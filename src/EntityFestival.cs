@@ -217,7 +217,7 @@ public class EntityFestival : EntityBase
 
     public static SituationView getSituation(EntityStateType state, string pName, AnimationSituation pSit = AnimationSituation.NONE, SituationView cs = null)
     {
-        SituationView task = null;
+        SituationView defaultSituation = null;
         if (state == null) return null;
         foreach (SituationView item in state.situations)
         {
@@ -231,10 +231,10 @@ public class EntityFestival : EntityBase
             }
             if (item.situation == AnimationSituation.DEFAULT)
             {
-                task = item;
+                defaultSituation = item;
             }
         }
-        if (task == null)
+        if (defaultSituation == null)
         {
             if (cs != null)
             {
@@ -248,7 +248,7 @@ public class EntityFestival : EntityBase
             }
             return state.situations[0];
         }
-        return task;
+        return defaultSituation;
     }
 
     // View settings

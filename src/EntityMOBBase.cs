@@ -105,14 +105,14 @@ public abstract class EntityMOBBase : EntityBase
         }
     }
     private ItemPrice[] getPrice(string pName) {
-		EntityStateType tut = GetStateByName(pName);
+		EntityStateType state = GetStateByName(pName);
 
-		if(tut.requiredItems.Length > 0) {
-            foreach (ItemPrice ip in tut.requiredItems) {
+		if(state.requiredItems.Length > 0) {
+            foreach (ItemPrice ip in state.requiredItems) {
                 if (PlayerItems.itemCount(ip.typeName) < ip.count)
-                    return tut.requiredItems;
+                    return state.requiredItems;
 			}
-            foreach (ItemPrice ip in tut.requiredItems) {
+            foreach (ItemPrice ip in state.requiredItems) {
                 PlayerItems.RemoveItem(ip.typeName, ip.count, gameObject, "seed");
 			}
 		}
@@ -120,10 +120,10 @@ public abstract class EntityMOBBase : EntityBase
 	}
 
     public override bool setJob(string pName) {
-        bool f = false;    
+        bool sown = false;    
         if (currentState != null && currentState.plaintState == PlaintState.EMPTY)
-            f = sow(pName);
-        return f;
+            sown = sow(pName);
+        return sown;
     }
     public bool sow(string plaintName) {
         ItemPrice[] requiredItems = getPrice(plaintName);
@@ -188,22 +188,22 @@ public abstract class EntityMOBBase : EntityBase
 
         if (def == null) {
             if (state.AutoChangeType == changeViewType.RANDOM) {
-                int div = UnityEngine.Random.Range(0, 99);
-                int cOff = 0;
-                SituationView nilSituation = null;
+                int roll = UnityEngine.Random.Range(0, 99);
+                int chanceSum = 0;
+                SituationView firstChanced = null;
                 for (int i = 0; i < state.situations.Length; i++)
                 {
-                    SituationView OneComboPhys = state.situations[i];
-                    if (OneComboPhys.AutoUseChance > 0) {
-                        if (nilSituation == null) nilSituation = OneComboPhys;
-                        cOff += OneComboPhys.AutoUseChance;
-                        if (cOff > div)
-                            return OneComboPhys;
+                    SituationView sit = state.situations[i];
+                    if (sit.AutoUseChance > 0) {
+                        if (firstChanced == null) firstChanced = sit;
+                        chanceSum += sit.AutoUseChance;
+                        if (chanceSum > roll)
+                            return sit;
                     }
                 }
 
-                if (nilSituation != null)
-                    return nilSituation;
+                if (firstChanced != null)
+                    return firstChanced;
                 if (def != null)
                     return def;
                 if (state.situations.Length > 0)
@@ -326,11 +326,11 @@ public abstract class EntityMOBBase : EntityBase
             canAsk = new List<string>();
         else
             canAsk.Clear();
-        var temp = Entities.canMake(999);
-        List<ItemQuestType> av = QuestTable.AvailItem(name);
-        if (av == null) return;
-        foreach(ItemQuestType iqt in av) {
-            if (System.Array.IndexOf(temp, iqt.itemName) >= 0) {
+        var makeable = Entities.canMake(999);
+        List<ItemQuestType> available = QuestTable.AvailItem(name);
+        if (available == null) return;
+        foreach(ItemQuestType iqt in available) {
+            if (System.Array.IndexOf(makeable, iqt.itemName) >= 0) {
                 canAsk.Add(iqt.itemName);
             }
         }

@@ -114,13 +114,13 @@ public class EntityMine : EntityBase
 		
 		if(table.Count > 0)
 		{
-			string ss = string.Empty;
+			string tableNames = string.Empty;
 			foreach(string s in table)
 			{
-				if(ss == string.Empty) ss = s;
-				else ss += ";" + s;
+				if(tableNames == string.Empty) tableNames = s;
+				else tableNames += ";" + s;
 			}
-			j.AddField("table", ss);
+			j.AddField("table", tableNames);
 		}
 		if(_state != string.Empty)
 		{

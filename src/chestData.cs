@@ -49,15 +49,15 @@ public class chestData
 	{
         // Random.Range with int bounds excludes the upper one, so the tier's underlying value is 0
         // to 3.
-        type = (chestType)(byte)UnityEngine.Random.Range(0, 4);
+        type = (chestType)UnityEngine.Random.Range(0, 4);
         nextGenTime = pNext;
 
 		// сформировать сундук
-		string[] us = Entities.canMake(Player.instance.level);
+		string[] makeable = Entities.canMake(Player.instance.level);
 		List<ItemPrice> allows = new List<ItemPrice>();
 		foreach (ItemPrice item in dropItemsBad)
 		{
-			if (Extensions.IndexOf(us, item.typeName) >= 0)
+			if (Extensions.IndexOf(makeable, item.typeName) >= 0)
 			{
 				allows.Add(item);
 			}
@@ -103,7 +103,7 @@ public class chestData
 		if (data.HasField("type"))
 		{
 			// The tier is saved by its enum name and parsed back by that name.
-			type = (chestType)(byte)Enum.Parse(typeof(chestType), data["type"].str);
+			type = (chestType)Enum.Parse(typeof(chestType), data["type"].str);
 		}
 		if (data.HasField("time"))
 		{

@@ -176,13 +176,13 @@ public class Entities : MonoBehaviour
 			}
 		}
 
-		EntityDecor ed = null;
+		EntityDecor decor = null;
 		for (i = instance.prefabs.Length - 1; i >= 0; --i)
 		{
-			ed = instance.prefabs[i] as EntityDecor;
-			if (ed != null)
+			decor = instance.prefabs[i] as EntityDecor;
+			if (decor != null)
 			{
-				foreach (var v in ed.states)
+				foreach (var v in decor.states)
 				{
 					if (v.name == prefabName)
 					{
@@ -218,11 +218,11 @@ public class Entities : MonoBehaviour
 			{
 				//проверим количество совпадений
 				int len = 0;
-				JSONObject r = prepare(instance.OldBaseEntities[x].text, delIDS, out len);
+				JSONObject candidate = prepare(instance.OldBaseEntities[x].text, delIDS, out len);
 				if (len > resLen)
 				{
 					resLen = len;
-					res = r;
+					res = candidate;
 				}
 			}
 			loadPlayerEntities(res);
@@ -238,7 +238,7 @@ public class Entities : MonoBehaviour
 		foreach (JSONObject obj in pre.list)
 		{
 			string assetData = obj.GetField("asset", null).str;
-			bool _d = false;
+			bool deleted = false;
 			if (obj.HasField("ID"))
 			{
 				string currentId = obj.GetField("ID", null).str;
@@ -247,14 +247,14 @@ public class Entities : MonoBehaviour
 					if (id == currentId)
 					{
 						delCount++;
-						_d = true;
+						deleted = true;
 						break;
 					}
 				}
 				// Entries without an ID are dropped. The rest are kept when "deleted" and "has
 				// mine in the asset name" agree, e.g. a deleted mine or an undeleted house stays,
 				// and a deleted house or an undeleted mine goes.
-				if ((!_d && !assetData.Contains("mine")) || (_d && assetData.Contains("mine")))
+				if ((!deleted && !assetData.Contains("mine")) || (deleted && assetData.Contains("mine")))
 				{
 					res.Add(obj);
 				}
@@ -285,7 +285,7 @@ public class Entities : MonoBehaviour
 			Debug.LogError("prefab " + prefabType + " not found!");
 			return null;
 		}
-		EntityBase ent = (EntityBase)Instantiate(prefab);
+		EntityBase ent = Instantiate(prefab);
 		// Removing "(Clone)" keeps the instance name equal to the prefab name, and DestroyEntity
 		// later reports that name to ItemDeletedEvent.
 		ent.name = ent.name.Replace("(Clone)", string.Empty);

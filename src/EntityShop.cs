@@ -211,12 +211,12 @@ public class EntityShop : EntityBase
 	
 	public override void boost()
 	{
-		int cnt = PlayerItems.itemCount("ruby");
+		int rubies = PlayerItems.itemCount("ruby");
 		int price = boostPrice();
 		
 		string toAnalyticsProductName = currentProduct();
 		
-		if(cnt >= price)
+		if(rubies >= price)
 		{
 			PlayerItems.RemoveItem("ruby", price, gameObject, "boost");
 			Control.Enable();
@@ -228,7 +228,7 @@ public class EntityShop : EntityBase
 			Sections.changed = true;
 		}
 		else
-			GUID.instance.NotEnoughtDelay("ruby", price - cnt, "Speed-up");
+			GUID.instance.NotEnoughtDelay("ruby", price - rubies, "Speed-up");
 		
 		Traning.changeState(EnableAction.ENTITY_BOOST, null);
 	}

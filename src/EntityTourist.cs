@@ -21,10 +21,10 @@ public class EntityTourist : EntityMOBBase
         if (!firstStart)
         {
             if (currentState == null || currentState.plaintState != StatePlain.Wish) return false;
-            var l = PlayerEntities.checkSeeds(currentState.requiredItems);
-            if (l != null)
+            var missingItems = PlayerEntities.checkSeeds(currentState.requiredItems);
+            if (missingItems != null)
             {
-                UIManager.Instance.GetWindow<UILastSeed>().init(l, this, string.Empty);
+                UIManager.Instance.GetWindow<UILastSeed>().init(missingItems, this, string.Empty);
                 return false;
             }
 
@@ -69,11 +69,11 @@ public class EntityTourist : EntityMOBBase
             {
                 if (t.plaintState == StatePlain.Wish)
                 {
-                    int cnt = UnityEngine.Random.Range(0, canAsk.Count);
+                    int pick = UnityEngine.Random.Range(0, canAsk.Count);
                     t.requiredItems = new ItemPrice[1];
-                    t.requiredItems[0] = new ItemPrice(canAsk[cnt], UnityEngine.Random.Range(4, 7));
+                    t.requiredItems[0] = new ItemPrice(canAsk[pick], UnityEngine.Random.Range(4, 7));
 
-                    canAsk.Remove(canAsk[cnt]);
+                    canAsk.Remove(canAsk[pick]);
 
                     t.dropItems = new EntityDropItem[2];
                     t.dropItems[0] = new EntityDropItem("coin");

@@ -278,7 +278,7 @@ public class EntityTree : EntityBase
 	
 	private EntityFruit spawnFruit(long pTimer = 0)
 	{
-		GameObject res =  (GameObject)Instantiate(Entities.GetEntityPrefab(itemName).gameObject);
+		GameObject res =  Instantiate(Entities.GetEntityPrefab(itemName).gameObject);
 		res.name = res.name.Replace("(Clone)", string.Empty);
 		EntityFruit entity = res.GetComponent<EntityFruit>();
 		items.Add(entity);

@@ -61,7 +61,7 @@ public class FlowersProcessor : MonoBehaviour
 
 	private hiddenGameObject Create(string pName, Vector3 pPos)
 	{
-		hiddenGameObject h = (hiddenGameObject)Instantiate(flowerPrefab);
+		hiddenGameObject h = Instantiate(flowerPrefab);
 		h.name = pName;
 		h.spriteName = pName;
 		h.transform.position = pPos;

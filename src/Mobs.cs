@@ -21,7 +21,7 @@ public class Mobs : MonoBehaviour
             {
                 if (item.name == pName)
                 {
-                    search = Instantiate(item) as EntityBase;
+                    search = Instantiate(item);
                     search.transform.parent = instance.transform;
                     search.transform.localScale = Vector3.one;
                     search.name = pName;

@@ -24,12 +24,12 @@ public class EntityWharf : EntityBase
     public  MobItem[] mobs;
     private WharfState wharfState;     
     private bool       isLoaded;
-    private bool isUserNotifiedAdoutShipDeparture = false;
+    private bool isUserNotifiedAboutShipDeparture = false;
     public  bool showArrivalNotification;
 
     private long  nextArrivalTime = long.MinValue;
     private long  nextEscapeTime  = long.MinValue;
-    private float _t = 0.0f;
+    private float myDeltaTime = 0.0f;
 
     public bool isTask {
         get { return wharfState == WharfState.TASK && 
@@ -119,11 +119,11 @@ public class EntityWharf : EntityBase
         {
             for (int i = mobs.Length - 1; i >= 0; --i)
             {
-                string requiement = "t" + i;
+                string requirement = "t" + i;
                 
-                if (data.HasField(requiement))
+                if (data.HasField(requirement))
                 {
-                    tourist(i).GetStateByName("wait").unserialize(data.GetField(requiement));
+                    tourist(i).GetStateByName("wait").unserialize(data.GetField(requirement));
                     
                     string requiredMobState = "mob_state" + i;
                     if (data.HasField(requiredMobState) && !string.IsNullOrEmpty(data.GetField(requiredMobState).str))
@@ -132,10 +132,10 @@ public class EntityWharf : EntityBase
                         switch (pointedState)
                         {
                             case MobState.Forward:
-                                instance.setToutistState(i, MobState.Wait);
+                                instance.setTouristState(i, MobState.Wait);
                                 break;
                             default:
-                                instance.setToutistState(i, pointedState);    
+                                instance.setTouristState(i, pointedState);    
                                 break;
                         }
                     }
@@ -266,13 +266,13 @@ public class EntityWharf : EntityBase
     
     void Update()
     {
-        _t += Time.deltaTime;
+        myDeltaTime += Time.deltaTime;
 
-        if(_t < 1.0f)
+        if(myDeltaTime < 1.0f)
         {
             return;
         }
-        _t = 0f;
+        myDeltaTime = 0f;
         
         if(!isLoaded || !WharfAvailable)
             return;
@@ -331,7 +331,7 @@ public class EntityWharf : EntityBase
                 else
                 {
                     wharfState = WharfState.WAITING;
-                    isUserNotifiedAdoutShipDeparture = false;
+                    isUserNotifiedAboutShipDeparture = false;
                     
                     nextArrivalTime = nextEscapeTime + SHIP_ARRIVAL_TIMER;
 
@@ -343,9 +343,9 @@ public class EntityWharf : EntityBase
             }
 
             long timeLeft = nextEscapeTime - Clocks.time;
-            if(!isUserNotifiedAdoutShipDeparture && timeLeft > MIN_TIME_TO_NOTIFY_USER_ABOUT_DEPARTURE && timeLeft < TIME_TO_NOTIFY) {
+            if(!isUserNotifiedAboutShipDeparture && timeLeft > MIN_TIME_TO_NOTIFY_USER_ABOUT_DEPARTURE && timeLeft < TIME_TO_NOTIFY) {
                StartCoroutine(NotifyUserAboutDeparture());
-               isUserNotifiedAdoutShipDeparture = true;
+               isUserNotifiedAboutShipDeparture = true;
             }
         }
     }
@@ -521,17 +521,17 @@ public class EntityWharf : EntityBase
                 {
                     // после того как дошел до причала, ждет задания
                     case MobState.Forward:
-                        instance.setToutistState(i, MobState.Wait);
+                        instance.setTouristState(i, MobState.Wait);
                         return;
 
                     // после того как пришел "домой", убираем его с пристани
                     case MobState.Back:
-                        instance.setToutistState(i, MobState.Idle);
+                        instance.setTouristState(i, MobState.Idle);
                         return;
 
                     // конец работы, необходимо устанавливаем туристу новые координаты
                     case MobState.Wait:
-                        instance.setToutistState(i, MobState.Back);
+                        instance.setTouristState(i, MobState.Back);
                         return;
 
                     default:
@@ -551,7 +551,7 @@ public class EntityWharf : EntityBase
     /// <param name="pState">
     /// A <see cref="MobState"/>
     /// </param>
-    private void setToutistState(int pTouristNo, MobState pState, bool pJump = false)
+    private void setTouristState(int pTouristNo, MobState pState, bool pJump = false)
     {
         EntityTourist abstractTourist = tourist(pTouristNo);
         mobs[pTouristNo].state = pState;
@@ -644,7 +644,7 @@ public class EntityWharf : EntityBase
             var mob = mobs[i];
             if(mob != null && mob.state != MobState.Idle && mob.state != MobState.Back)
             {
-                setToutistState(i, MobState.Back);
+                setTouristState(i, MobState.Back);
             }
         }
     }
@@ -663,7 +663,7 @@ public class EntityWharf : EntityBase
         {            
             if(pTourist == tourist(i))
             {
-                setToutistState(i, MobState.Back);
+                setTouristState(i, MobState.Back);
             }
             
             if(TaskDone(i))
@@ -697,7 +697,7 @@ public class EntityWharf : EntityBase
             {
                 mobs[i].state = MobState.Forward;
             }            
-            setToutistState(i, mobs[i].state, true);
+            setTouristState(i, mobs[i].state, true);
             yield return new WaitForSeconds(0.7f);
         }
         deployed = true;

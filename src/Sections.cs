@@ -111,7 +111,7 @@ public class Sections : MonoBehaviour
             all = new EntityBase[collected.Count];
             for (int i = 0; i < collected.Count; i++)
             {
-                all[i] = collected[i] as EntityBase;
+                all[i] = collected[i];
             }
             return all;
         }

@@ -198,16 +198,16 @@ public class StatePlayerAnim : StatePlayer
         }
         
         yield return null;
-        float loops = 5f;
+        float timeLeft = 5f;
 
         //дождемся назначения анимации 
         state = AnimationFile();
         
         doPlay(pName);
         while ((string.IsNullOrEmpty(state) || 
-            state == AnimationFile()) && loops > 0f)
+            state == AnimationFile()) && timeLeft > 0f)
         {
-            loops -= UnityEngine.Time.deltaTime;
+            timeLeft -= UnityEngine.Time.deltaTime;
             yield return null;
         }
         
@@ -216,13 +216,13 @@ public class StatePlayerAnim : StatePlayer
 
         while (true)
         {
-            loops = 5f;
+            timeLeft = 5f;
             //в ожидании изменения анимации
             if (!string.IsNullOrEmpty(state))
             {
-                while (state == AnimationFile() && loops > 0f)
+                while (state == AnimationFile() && timeLeft > 0f)
                 {
-                    loops -= UnityEngine.Time.deltaTime;
+                    timeLeft -= UnityEngine.Time.deltaTime;
                     yield return null;
                 }
             }
@@ -244,28 +244,28 @@ public class StatePlayerAnim : StatePlayer
         if(delay > 0)
             yield return new UnityEngine.WaitForSeconds(delay);
         
-        float loops = 5f;
+        float timeLeft = 5f;
 
         //дождемся назначения анимации 
         state = AnimationFile();
         
         doPlay(pName);
         while ((string.IsNullOrEmpty(state) ||
-            state == AnimationFile()) && loops > 0f)
+            state == AnimationFile()) && timeLeft > 0f)
         {
-            loops -= UnityEngine.Time.deltaTime;
+            timeLeft -= UnityEngine.Time.deltaTime;
             yield return null;
         }
         
         // зададим переменную, как только анимация обновится - перезапустим
         state = AnimationFile();
-        loops = (tmPlay > 1) ? tmPlay : 5;
+        timeLeft = (tmPlay > 1) ? tmPlay : 5;
         //в ожидании изменения анимации
         if (!string.IsNullOrEmpty(state))
         {
-            while (state == AnimationFile() && loops > 0f)
+            while (state == AnimationFile() && timeLeft > 0f)
             {
-                loops -= UnityEngine.Time.deltaTime;
+                timeLeft -= UnityEngine.Time.deltaTime;
                 yield return null;
             }
         }

@@ -15,7 +15,7 @@ public class EntityCasino : EntityBase
     { 
         get 
         {
-            if (Clocks.time >= instance._nextFreeGameTime && instance.isAvailible())
+            if (Clocks.time >= instance._nextFreeGameTime && instance.isAvailable())
             {
                 return true;
             }
@@ -183,7 +183,7 @@ public class EntityCasino : EntityBase
         {
             return;
         }
-        if(!instance.isAvailible())
+        if(!instance.isAvailable())
         {
             SoaringText.instance.Show(currentState.PlayerLevel);
         }
@@ -194,7 +194,7 @@ public class EntityCasino : EntityBase
         IsoCameraMove.SetTarget(transform.position);
     }
 
-    bool isAvailible()
+    bool isAvailable()
     {
         return currentState.PlayerLevel <= Player.instance.level;
     }

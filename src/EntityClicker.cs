@@ -20,10 +20,10 @@ public class EntityClicker : EntityBase
     protected override void Awake()
     {
         base.Awake();
-        mover = (RandomAreaMove)GetComponent(typeof(RandomAreaMove));
+        mover = GetComponent<RandomAreaMove>();
         if (growingAppearence)
         {
-            StartCoroutine(PlayAppearence(0.75f));
+            StartCoroutine(PlayAppearance(0.75f));
         }
     }
 
@@ -40,7 +40,7 @@ public class EntityClicker : EntityBase
         lounch(false);
     }
 
-    IEnumerator PlayAppearence(float time)
+    IEnumerator PlayAppearance(float time)
     {
         transform.localScale = Vector3.zero;
         float currentTime = 0;
@@ -228,28 +228,28 @@ public class EntityClicker : EntityBase
         {
             if (state.AutoChangeType == changeViewType.RANDOM)
             {
-                int r = UnityEngine.Random.Range(0, 99);
-                int cur = 0;
-                SituationView rndSit = null;
+                int roll = UnityEngine.Random.Range(0, 99);
+                int chanceSum = 0;
+                SituationView firstChanced = null;
                 for (int i = 0; i < state.situations.Length; i++)
                 {
-                    SituationView v = state.situations[i];
-                    if (v.AutoUseChance > 0)
+                    SituationView sit = state.situations[i];
+                    if (sit.AutoUseChance > 0)
                     {
-                        if (rndSit == null)
+                        if (firstChanced == null)
                         {
-                            rndSit = v;
+                            firstChanced = sit;
                         }
-                        cur += v.AutoUseChance;
-                        if (cur > r)
+                        chanceSum += sit.AutoUseChance;
+                        if (chanceSum > roll)
                         {
-                            return v;
+                            return sit;
                         }
                     }
                 }
-                if (rndSit != null)
+                if (firstChanced != null)
                 {
-                    return rndSit;
+                    return firstChanced;
                 }
                 if (defaultSituation != null)
                 {
@@ -419,15 +419,15 @@ public class EntityClicker : EntityBase
         Effects.Spawn("firework", transform.position, 0f);
         foreach (EntityDropItem item in myClicker.dropItems)
         {
-            int v = Random.Range(0, 100);
+            int roll = Random.Range(0, 100);
             if (Player.instance.level < 5 && myClicker.currentCount > 2)
             {
-                v = 0;
+                roll = 0;
             }
-            if(v < item.chance)  
+            if(roll < item.chance)  
             {
                 int value = Random.Range(item.minCount, item.maxCount + 1);
-                float fullPart = (float)PlayerItems.TotalCount / (float)EntityStorage.capacity;
+                float fullPart = (float)PlayerItems.TotalCount / EntityStorage.capacity;
                 if(item.itemType == "experience" || fullPart < 0.9) 
                 { 
                     dropItem(item.itemType, value, "Harvest"); 

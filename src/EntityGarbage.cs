@@ -59,7 +59,7 @@ public class EntityGarbage : EntityBase
 		UnityEngine.Object.Destroy(destroyEffect);
 	}
 
-	private IEnumerator delayerdDestroyer()
+	private IEnumerator delayedDestroyer()
 	{
 		yield return new WaitForSeconds(3f);
 		StartCoroutine(destroyer());
@@ -137,13 +137,11 @@ public class EntityGarbage : EntityBase
 		{
 			if (PlayerItems.Enought(stateByName.requiredItems))
 			{
-				ItemPrice[] requiredItems = stateByName.requiredItems;
-				foreach (ItemPrice itemPrice in requiredItems)
+				foreach (ItemPrice itemPrice in stateByName.requiredItems)
 				{
 					PlayerItems.RemoveItem(itemPrice.typeName, itemPrice.count, base.gameObject, "harvest");
 				}
-				EntityDropItem[] dropItems = currentState.dropItems;
-				foreach (EntityDropItem entityDropItem in dropItems)
+				foreach (EntityDropItem entityDropItem in currentState.dropItems)
 				{
 					if (UnityEngine.Random.Range(0, 100) < entityDropItem.chance)
 					{
@@ -153,7 +151,7 @@ public class EntityGarbage : EntityBase
 				}
 				Traning.changeState(EnableAction.ENTITY_HARVEST, null);
 				NextState();
-				StartCoroutine(delayerdDestroyer());
+				StartCoroutine(delayedDestroyer());
 			}
 			else
 			{

@@ -98,7 +98,7 @@ public class EntityGardenBed : EntityBase
 					currentTimer = Clocks.time + currentState.timer;
 					dt = currentState.timer;
 				}					
-				if(percent >= nextPercent) ChangeViewState(0);
+				if(percent >= nextPercent) ChangeViewState(AnimationSituation.NONE);
 			}
 		}
 	}
@@ -122,7 +122,7 @@ public class EntityGardenBed : EntityBase
 		}
 		else
 		{
-			ChangeViewState(0);
+			ChangeViewState(AnimationSituation.NONE);
 		}
 	}
 	
@@ -173,8 +173,8 @@ public class EntityGardenBed : EntityBase
 		ItemPrice[] req = getPrice(plaintName);
 		if (req != null){
 			UINeedResources window = UIManager.Instance.GetWindow<UINeedResources>();
-			var srcStateName = UINeedResources.TextTag(this);
-			window.MainInit(req, (() => sow(plaintName)), null, true, "NAWINDOW", srcStateName);
+			var label = UINeedResources.TextTag(this);
+			window.MainInit(req, (() => sow(plaintName)), null, true, "NAWINDOW", label);
 			return false;
 		}
 		ChangeState(plaintName);
@@ -305,23 +305,23 @@ public class EntityGardenBed : EntityBase
 		{
 			if(state.AutoChangeType == changeViewType.RANDOM)
 			{
-				int rInt = Random.Range(0, 99);
-				int summ = 0;
-				SituationView defSitt = null;
+				int roll = Random.Range(0, 99);
+				int chanceSum = 0;
+				SituationView firstChanced = null;
 				for(int i = 0; i < state.situations.Length; i++)
 				{
-					SituationView sitt = state.situations[i];
-					if(sitt.AutoUseChance > 0)
+					SituationView sit = state.situations[i];
+					if(sit.AutoUseChance > 0)
 					{
-						if(defSitt == null) defSitt = sitt;
-						summ += sitt.AutoUseChance;
-						if(summ > rInt)
+						if(firstChanced == null) firstChanced = sit;
+						chanceSum += sit.AutoUseChance;
+						if(chanceSum > roll)
 						{
-							return sitt;
+							return sit;
 						}
 					}
 				}
-				if(defSitt != null) return defSitt;
+				if(firstChanced != null) return firstChanced;
 				if(defSit != null) return defSit;
 				if(state.situations.Length > 0) return state.situations[0];
 			}

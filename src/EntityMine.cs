@@ -57,7 +57,7 @@ public class EntityMine : EntityBase
 		}
 		StartCoroutine(updateDropSprite());
 		
-		ChangeViewState(0);
+		ChangeViewState(AnimationSituation.NONE);
 		OnStateUpdate(0);
 	}
 	#endregion
@@ -357,23 +357,23 @@ public class EntityMine : EntityBase
 		{
 			if(state.AutoChangeType == changeViewType.RANDOM)
 			{
-				int rInt = Random.Range(0, 99);
-				int summ = 0;
-				SituationView defSitt = null;
+				int roll = Random.Range(0, 99);
+				int chanceSum = 0;
+				SituationView firstChanced = null;
 				for(int i = 0; i < state.situations.Length; i++)
 				{
-					SituationView sitt = state.situations[i];
-					if(sitt.AutoUseChance > 0)
+					SituationView sit = state.situations[i];
+					if(sit.AutoUseChance > 0)
 					{
-						if(defSitt == null) defSitt = sitt;
-						summ += sitt.AutoUseChance;
-						if(summ > rInt)
+						if(firstChanced == null) firstChanced = sit;
+						chanceSum += sit.AutoUseChance;
+						if(chanceSum > roll)
 						{
-							return sitt;
+							return sit;
 						}
 					}
 				}
-				if(defSitt != null) return defSitt;
+				if(firstChanced != null) return firstChanced;
 				if(defSit != null) return defSit;
 				if(state.situations.Length > 0) return state.situations[0];
 			}

@@ -98,7 +98,7 @@ public class EntityTourist : EntityMOBBase
         else if (currentState.AutoChangeType == changeViewType.RANDOM)
         {
             currentSituation = null;
-            ChangeViewState(0);
+            ChangeViewState(AnimationSituation.NONE);
             switchIconsOn(3);
         }
         else

@@ -58,7 +58,7 @@ public class EntityMine : EntityBase
 		StartCoroutine(updateDropSprite());
 		
 		ChangeViewState(AnimationSituation.NONE);
-		OnStateUpdate(0);
+		OnStateUpdate(AnimationSituation.NONE);
 	}
 	#endregion
 
@@ -88,8 +88,8 @@ public class EntityMine : EntityBase
 		
 		if(data.HasField("table"))
 		{
-			string[] dr = data.GetField("table").str.Split(';');
-			foreach(string s in dr)
+			string[] tableNames = data.GetField("table").str.Split(';');
+			foreach(string s in tableNames)
 			{
 				if(s.Trim() != string.Empty) table.Add(s);
 			}
@@ -307,7 +307,7 @@ public class EntityMine : EntityBase
 		{
 			Drop();
 		}
-		OnStateUpdate(0);
+		OnStateUpdate(AnimationSituation.NONE);
 	}
 
 	public override PlaintState ActionState()

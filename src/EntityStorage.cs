@@ -96,17 +96,17 @@ public class EntityStorage : EntityBase
 	public bool upGrade()
 	{
 		//проверка необходимого
-		foreach(ItemPrice seed in needMaterials)
-			if (seed!=null)
-				if(PlayerItems.itemCount(seed.typeName) < seed.count)
+		foreach(ItemPrice material in needMaterials)
+			if (material!=null)
+				if(PlayerItems.itemCount(material.typeName) < material.count)
 				return false;
 		
 		// повысим вместимость склада
 		capacity += stepCapacity;
 
-		foreach(ItemPrice seed in needMaterials)
-			if (seed!=null)
-				PlayerItems.RemoveItem(seed.typeName, seed.count, gameObject, "storeUp");
+		foreach(ItemPrice material in needMaterials)
+			if (material!=null)
+				PlayerItems.RemoveItem(material.typeName, material.count, gameObject, "storeUp");
 		
 		calcMaterials();
 		return true;

@@ -138,10 +138,10 @@ public class EntityTree : EntityBase
 	
 	public override bool setJob(string pName)
 	{
-		bool ret = false;
+		bool sown = false;
 		if(currentState != null && currentState.plaintState == PlaintState.EMPTY)
-			ret = sow(pName);
-		return ret;
+			sown = sow(pName);
+		return sown;
 	}
 	
 	private void removeFromPlaces(GameObject obj)
@@ -175,17 +175,17 @@ public class EntityTree : EntityBase
 		
 		if(places != null)
 		{
-			for(int num = Random.Range(0, places.Length - 1), first = -1; num != first; first = (first + 1) % places.Length)
+			for(int start = Random.Range(0, places.Length - 1), index = -1; start != index; index = (index + 1) % places.Length)
 			{
-				if(first == -1)
-					first = num;
-				placed = places[first];
+				if(index == -1)
+					index = start;
+				placed = places[index];
 				if(placed.IsEnabled)
 				{
 					placed.IsEnabled = false;
 					entity.transform.localPosition = placed.Point.point;
 					entity.texturedObject.SetActive(true);
-					entity.revert = first * 2 >= places.Length;
+					entity.revert = index * 2 >= places.Length;
 					break;
 				}
 			}
@@ -278,19 +278,19 @@ public class EntityTree : EntityBase
 	
 	private EntityFruit spawnFruit(long pTimer = 0)
 	{
-		GameObject res =  Instantiate(Entities.GetEntityPrefab(itemName).gameObject);
-		res.name = res.name.Replace("(Clone)", string.Empty);
-		EntityFruit entity = res.GetComponent<EntityFruit>();
+		GameObject fruitObject =  Instantiate(Entities.GetEntityPrefab(itemName).gameObject);
+		fruitObject.name = fruitObject.name.Replace("(Clone)", string.Empty);
+		EntityFruit entity = fruitObject.GetComponent<EntityFruit>();
 		items.Add(entity);
 		firstInit(entity, pTimer);
 		return entity;
 	}
 	
-	public void added(EntityFruit obj)
+	public void added(EntityFruit fruit)
 	{
-		if(!items.Contains(obj))
-			items.Add (obj);
-		firstInit(obj);
+		if(!items.Contains(fruit))
+			items.Add (fruit);
+		firstInit(fruit);
 	}
 	#endregion
 	
@@ -394,7 +394,7 @@ public class EntityTree : EntityBase
 		float dist = float.MaxValue;
 		long time = long.MaxValue;
 			
-		if(Physics.Raycast(ray, out hit, 100, (int)Control.instance.groundMask))
+		if(Physics.Raycast(ray, out hit, 100, Control.instance.groundMask))
 		{
 			foreach(EntityFruit fruit in items)
 			{
@@ -421,7 +421,7 @@ public class EntityTree : EntityBase
 	{
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hit;
-		if(Physics.Raycast(ray, out hit, 100, (int)Control.instance.groundMask))
+		if(Physics.Raycast(ray, out hit, 100, Control.instance.groundMask))
 		{
 			if(items == null)
 				return null;

@@ -171,11 +171,11 @@ public class EntityYard : EntityBase
         Ray  ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit  hit;
         EntityBase  result = null;
-        float       distR = float.MaxValue;
-        long        dist = long.MaxValue;
+        float       bestDist = float.MaxValue;
+        long        bestTimeLeft = long.MaxValue;
         
-        if( Physics.Raycast( ray, out hit, 100, (int)collisionMask ) ||
-            Physics.Raycast( ray, out hit, 100, (int)Control.instance.groundMask ) )
+        if( Physics.Raycast( ray, out hit, 100, collisionMask ) ||
+            Physics.Raycast( ray, out hit, 100, Control.instance.groundMask ) )
         {
             if(items == null)
                 return null;
@@ -185,16 +185,16 @@ public class EntityYard : EntityBase
                 if(item == null)
                     continue;
 
-                long itemDist = item.currentTimer - Clocks.time;
+                long itemTimeLeft = item.currentTimer - Clocks.time;
                 
                 float curDist = Vector3.Magnitude(hit.point - item.transform.position);
                 
                 if( result == null || 
-                    (dist > 0 && itemDist < dist) || 
-                    (itemDist <= 0 && curDist < distR) )
+                    (bestTimeLeft > 0 && itemTimeLeft < bestTimeLeft) || 
+                    (itemTimeLeft <= 0 && curDist < bestDist) )
                 {
-                    distR = curDist;
-                    dist = itemDist;
+                    bestDist = curDist;
+                    bestTimeLeft = itemTimeLeft;
                     result = item;
                 }
             }
@@ -211,11 +211,11 @@ public class EntityYard : EntityBase
         Ray  ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit  hit;
 
-        if (Physics.Raycast(ray, out hit, 100, (int) collisionMask))
+        if (Physics.Raycast(ray, out hit, 100, collisionMask))
         {
-            int l = (1 << hit.collider.gameObject.layer);
+            int layerBit = (1 << hit.collider.gameObject.layer);
             
-            if (hit.collider != myCollider && l == collisionMask.value)
+            if (hit.collider != myCollider && layerBit == collisionMask.value)
                 hit.collider.enabled = false;
 
             if (items == null)

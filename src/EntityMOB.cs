@@ -12,10 +12,10 @@ public class EntityMOB : EntityMOBBase {
         if (canAsk != null && canAsk.Count > 0) {
             foreach (EntityStateType state in states) {
                 if (state.plaintState != PlaintState.EMPTY || canAsk.Count <= 0) continue;
-                int rnd = UnityEngine.Random.Range(0, canAsk.Count);
+                int pick = UnityEngine.Random.Range(0, canAsk.Count);
                 state.requiredItems = new ItemPrice[1];
-                state.requiredItems[0] = new ItemPrice(canAsk[rnd], UnityEngine.Random.Range(1, 4));
-                canAsk.Remove(canAsk[rnd]);
+                state.requiredItems[0] = new ItemPrice(canAsk[pick], UnityEngine.Random.Range(1, 4));
+                canAsk.Remove(canAsk[pick]);
 
                 state.dropItems = new EntityDropItem[2];
                 state.dropItems[0] = new EntityDropItem("coin");
@@ -34,35 +34,35 @@ public class EntityMOB : EntityMOBBase {
         if (!firstStart)
         {
             if (currentState == null || currentState.plaintState != PlaintState.EMPTY) return false;
-            List<string> lneed = PlayerEntities.checkSeeds(currentState.requiredItems);
-            if(lneed != null) {
-                UIManager.Instance.GetWindow<UILastSeed>().init(lneed, this);
+            List<string> missingItems = PlayerEntities.checkSeeds(currentState.requiredItems);
+            if(missingItems != null) {
+                UIManager.Instance.GetWindow<UILastSeed>().init(missingItems, this);
                 return false;
             }
-            foreach (ItemPrice recTypePriceRequiredItem in currentState.requiredItems) {
-                if (PlayerItems.itemCount(recTypePriceRequiredItem.typeName) < recTypePriceRequiredItem.count) {
+            foreach (ItemPrice itemPrice in currentState.requiredItems) {
+                if (PlayerItems.itemCount(itemPrice.typeName) < itemPrice.count) {
                     var window = UIManager.Instance.GetWindow<UINeedResources>();
                     var text = UINeedResources.TextTag(this);
                     window.MainInit(currentState.requiredItems, () => { execQuest(firstStart); }, null, true, "NAWINDOW", text, "NAWBUTTON");
                     return false;
                 }
             }
-            foreach (ItemPrice recTypePriceRequiredItem in currentState.requiredItems) {
-                PlayerItems.RemoveItem(recTypePriceRequiredItem.typeName, recTypePriceRequiredItem.count, gameObject, "sendMob");
+            foreach (ItemPrice itemPrice in currentState.requiredItems) {
+                PlayerItems.RemoveItem(itemPrice.typeName, itemPrice.count, gameObject, "sendMob");
             }
             if (path) {
                 path.Stop();
             }
             int coins = 0;
-            int compas = 0;
+            int experience = 0;
             foreach (EntityDropItem dropItem in currentState.dropItems) {
                 if (dropItem.itemType == "coin")
                     coins += dropItem.maxCount;
                 else if (dropItem.itemType == "experience")
-                    compas += dropItem.maxCount;
+                    experience += dropItem.maxCount;
             }
             PlayerItems.AddItem("coin", coins, gameObject, false);
-            PlayerItems.AddItem("experience", compas, gameObject, false);
+            PlayerItems.AddItem("experience", experience, gameObject, false);
             SmileVisible();
 
             string item = Quests.getBonusItem(EntityTypes.MOB);

@@ -9,7 +9,7 @@ public class EntityShop : EntityBase
 	[System.NonSerialized]
 	PercentView currentView;
 	float myDeltaTime = 0;
-	bool fistInit = true;
+	bool firstInit = true;
 	
 	public BageBase bage;
 	

@@ -51,11 +51,11 @@ public class chestObject : MonoBehaviour, iClickable
     /// </summary>
     public void kill()
     {
-        StartCoroutine(dyer());
+        StartCoroutine(destroyer());
         PlayAnim(destroyView);
     }
 
-    private IEnumerator dyer()
+    private IEnumerator destroyer()
     {
         var destroyEffect = Effects.Spawn("destroy", transform.position);
         yield return new WaitForSeconds(1.5f);

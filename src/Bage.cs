@@ -23,12 +23,12 @@ public class Bage : BageBase
     private static float maxVisibleTimer = 10;
 
 	private float iconVisibleTimer;
-	private EntityBase myState;
+	private EntityBase myEntity;
 	private Vector3 iconPos;
 
 	void Awake()
 	{
-		myState = GetComponent<EntityBase>();
+		myEntity = GetComponent<EntityBase>();
 		iconPos = needIcon.transform.localPosition;
 	}
 
@@ -45,9 +45,9 @@ public class Bage : BageBase
 	
 	void Update()
 	{
-		if (iconVisibleTimer > 0 && myState != null)
+		if (iconVisibleTimer > 0 && myEntity != null)
 		{
-			if (myState.currentState != null && myState.currentState.name != "wait")
+			if (myEntity.currentState != null && myEntity.currentState.name != "wait")
 			{
 				switchIconsOff();
 			}
@@ -104,9 +104,9 @@ public class Bage : BageBase
 
 			// найти нужную иконку
 			string icoName = string.Empty;
-			if (myState != null && myState.currentState != null)
+			if (myEntity != null && myEntity.currentState != null)
 			{
-				icoName = myState.currentState.needIcon();
+				icoName = myEntity.currentState.needIcon();
 			}
 			if (icoName == string.Empty)
 			{
@@ -133,7 +133,7 @@ public class Bage : BageBase
 	/// </summary>
 	public override void switchIconsOff()
 	{
-	    if (Traning.CatSceneAcvtive(myState))
+	    if (Traning.CatSceneAcvtive(myEntity))
 	    {
 	        return;
 	    }

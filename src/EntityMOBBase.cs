@@ -33,7 +33,7 @@ public abstract class EntityMOBBase : EntityBase
         else Debug.LogError(name + " doesnt have player!"); 
     }
 
-	private float _currentTimer = -1;
+	private float situationTimeLeft = -1;
 
     #endregion
 
@@ -295,15 +295,15 @@ public abstract class EntityMOBBase : EntityBase
                 if (currentSituation.views != null && currentSituation.views.Length > 0) currentView = currentSituation.views[0];
                 if (currentView != null && !string.IsNullOrEmpty(currentView.name)) playAnimation(currentView, 0f, false);
             }
-			_currentTimer = currentSituation.PlayTime;
+			situationTimeLeft = currentSituation.PlayTime;
 
         }
     }
 
 	private void Update() {
-		if (_currentTimer > 0) {
-			_currentTimer -= Time.deltaTime;
-			if(_currentTimer <= 0) {
+		if (situationTimeLeft > 0) {
+			situationTimeLeft -= Time.deltaTime;
+			if(situationTimeLeft <= 0) {
 				currentSituation = null;
 				ChangeViewState(AnimationSituation.NONE);
 			}

@@ -42,16 +42,16 @@ public class EntityTourist : EntityMOBBase
                 PlayerItems.RemoveItem(q.typeName, q.count, gameObject, "sendMob");
             }
 
-            int coinsend = 0;
+            int coins = 0;
 
             foreach (EntityDropItem q in currentState.dropItems)
             {
                 if (q.itemType == "coin")
                 {
-                    coinsend += q.maxCount;
+                    coins += q.maxCount;
                 }
             }
-            PlayerItems.AddItem("coin", coinsend, gameObject, false, false);
+            PlayerItems.AddItem("coin", coins, gameObject, false, false);
             SmileVisible();
             questDoneHandler(gameObject);
 

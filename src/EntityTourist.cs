@@ -21,10 +21,10 @@ public class EntityTourist : EntityMOBBase
         if (!firstStart)
         {
             if (currentState == null || currentState.plaintState != StatePlain.Wish) return false;
-            var l = PlayerEntities.checkSeeds(currentState.requiredItems);
-            if (l != null)
+            var missingItems = PlayerEntities.checkSeeds(currentState.requiredItems);
+            if (missingItems != null)
             {
-                UIManager.Instance.GetWindow<UILastSeed>().init(l, this, string.Empty);
+                UIManager.Instance.GetWindow<UILastSeed>().init(missingItems, this, string.Empty);
                 return false;
             }
 
@@ -42,16 +42,16 @@ public class EntityTourist : EntityMOBBase
                 PlayerItems.RemoveItem(q.typeName, q.count, gameObject, "sendMob");
             }
 
-            int coinsend = 0;
+            int coins = 0;
 
             foreach (EntityDropItem q in currentState.dropItems)
             {
                 if (q.itemType == "coin")
                 {
-                    coinsend += q.maxCount;
+                    coins += q.maxCount;
                 }
             }
-            PlayerItems.AddItem("coin", coinsend, gameObject, false, false);
+            PlayerItems.AddItem("coin", coins, gameObject, false, false);
             SmileVisible();
             questDoneHandler(gameObject);
 
@@ -69,11 +69,11 @@ public class EntityTourist : EntityMOBBase
             {
                 if (t.plaintState == StatePlain.Wish)
                 {
-                    int cnt = UnityEngine.Random.Range(0, canAsk.Count);
+                    int pick = UnityEngine.Random.Range(0, canAsk.Count);
                     t.requiredItems = new ItemPrice[1];
-                    t.requiredItems[0] = new ItemPrice(canAsk[cnt], UnityEngine.Random.Range(4, 7));
+                    t.requiredItems[0] = new ItemPrice(canAsk[pick], UnityEngine.Random.Range(4, 7));
 
-                    canAsk.Remove(canAsk[cnt]);
+                    canAsk.Remove(canAsk[pick]);
 
                     t.dropItems = new EntityDropItem[2];
                     t.dropItems[0] = new EntityDropItem("coin");
@@ -98,7 +98,7 @@ public class EntityTourist : EntityMOBBase
         else if (currentState.AutoChangeType == changeViewType.RANDOM)
         {
             currentSituation = null;
-            ChangeViewState(0);
+            ChangeViewState(AnimationSituation.NONE);
             switchIconsOn(3);
         }
         else

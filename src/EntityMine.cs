@@ -57,8 +57,8 @@ public class EntityMine : EntityBase
 		}
 		StartCoroutine(updateDropSprite());
 		
-		ChangeViewState(0);
-		OnStateUpdate(0);
+		ChangeViewState(AnimationSituation.NONE);
+		OnStateUpdate(AnimationSituation.NONE);
 	}
 	#endregion
 
@@ -88,8 +88,8 @@ public class EntityMine : EntityBase
 		
 		if(data.HasField("table"))
 		{
-			string[] dr = data.GetField("table").str.Split(';');
-			foreach(string s in dr)
+			string[] tableNames = data.GetField("table").str.Split(';');
+			foreach(string s in tableNames)
 			{
 				if(s.Trim() != string.Empty) table.Add(s);
 			}
@@ -114,13 +114,13 @@ public class EntityMine : EntityBase
 		
 		if(table.Count > 0)
 		{
-			string ss = string.Empty;
+			string tableNames = string.Empty;
 			foreach(string s in table)
 			{
-				if(ss == string.Empty) ss = s;
-				else ss += ";" + s;
+				if(tableNames == string.Empty) tableNames = s;
+				else tableNames += ";" + s;
 			}
-			j.AddField("table", ss);
+			j.AddField("table", tableNames);
 		}
 		if(_state != string.Empty)
 		{
@@ -307,7 +307,7 @@ public class EntityMine : EntityBase
 		{
 			Drop();
 		}
-		OnStateUpdate(0);
+		OnStateUpdate(AnimationSituation.NONE);
 	}
 
 	public override PlaintState ActionState()
@@ -357,23 +357,23 @@ public class EntityMine : EntityBase
 		{
 			if(state.AutoChangeType == changeViewType.RANDOM)
 			{
-				int rInt = Random.Range(0, 99);
-				int summ = 0;
-				SituationView defSitt = null;
+				int roll = Random.Range(0, 99);
+				int chanceSum = 0;
+				SituationView firstChanced = null;
 				for(int i = 0; i < state.situations.Length; i++)
 				{
-					SituationView sitt = state.situations[i];
-					if(sitt.AutoUseChance > 0)
+					SituationView sit = state.situations[i];
+					if(sit.AutoUseChance > 0)
 					{
-						if(defSitt == null) defSitt = sitt;
-						summ += sitt.AutoUseChance;
-						if(summ > rInt)
+						if(firstChanced == null) firstChanced = sit;
+						chanceSum += sit.AutoUseChance;
+						if(chanceSum > roll)
 						{
-							return sitt;
+							return sit;
 						}
 					}
 				}
-				if(defSitt != null) return defSitt;
+				if(firstChanced != null) return firstChanced;
 				if(defSit != null) return defSit;
 				if(state.situations.Length > 0) return state.situations[0];
 			}

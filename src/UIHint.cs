@@ -99,12 +99,12 @@ public class UIHint : WindowBase
     {
         yield return new WaitForSeconds(0.1f);
         ItemsList.Clear (0);
-        var reciepe = state.requiredItems;
+        var recipe = state.requiredItems;
         int i = 0;
-        foreach(var eng in reciepe)
+        foreach(var ingredient in recipe)
         {
             var product = ItemsList.getElement(i) as UINeedItem;
-            product.Init(eng);
+            product.Init(ingredient);
             i++;
         }
         yield return new WaitForSeconds(0.1f);
@@ -183,13 +183,13 @@ public class UIHint : WindowBase
         {
             if(pEs)
             {
-                EntityStateType t = pEs.GetStateByName(pState);
+                EntityStateType state = pEs.GetStateByName(pState);
                 parentEntity = pEs;
-                if (t == null || t.requiredItems == null || t.requiredItems.Length < 1)
+                if (state == null || state.requiredItems == null || state.requiredItems.Length < 1)
                     return false;
                 hintTransform.localScale = Vector3.zero;
                 Open();
-                StartCoroutine(LoadItem(t));
+                StartCoroutine(LoadItem(state));
                 hintShadow.transform.SetParent(item.transform);
                 return true;
             }

@@ -13,7 +13,7 @@ public class UIStorage : WindowBase
     public Text upLabel;
     public static UIStorage instance;
     private ItemCategory currentPage = ItemCategory.PRODUCT;
-    public static int _aborigeneBox = -1;
+    public static int _boxIndex = -1;
     protected override void Awake()
     {
         UIStorage.instance = this;
@@ -28,13 +28,13 @@ public class UIStorage : WindowBase
     private IEnumerator loadItem()
     {
         int nr = 0;
-        foreach (string Key  in PlayerItems.instance.itemsKeys())
+        foreach (string itemName  in PlayerItems.instance.itemsKeys())
         {
-            ItemType itemType = Items.GetItemType(Key);
-            if (itemType != (ItemType) null && itemType.category == this.currentPage)
+            ItemType itemType = Items.GetItemType(itemName);
+            if (itemType != null && itemType.category == this.currentPage)
             {
-                var itemPrefab = this.itemsGrid.getElement(nr, true) as UIItemStorage;
-                itemPrefab.Init(Key);
+                var storageItem = this.itemsGrid.getElement(nr, true) as UIItemStorage;
+                storageItem.Init(itemName);
                 nr+=1;
                 yield return null;
             }
@@ -53,12 +53,11 @@ public class UIStorage : WindowBase
     public override void OnOpen()
     {
         this.storeProgress.calcProgress();
-        this.CloseButton.onClick.AddListener((UnityEngine.Events.UnityAction) (() => this.Close(false)));
-        Button.ButtonClickedEvent buttonClickedEvent = this.ExtendButton.onClick;
-        buttonClickedEvent.AddListener((UnityEngine.Events.UnityAction) (() =>
+        this.CloseButton.onClick.AddListener(() => this.Close(false));
+        this.ExtendButton.onClick.AddListener(() =>
         {
             UIManager.Instance.OpenWindow<UIExtendStorage>();
-        }));
+        });
         this.upLabel.text = Language.GetValue("STOREUP", string.Empty);
         this.storeLabel.text = Language.GetValue("STORE", PlayerItems.TotalCount.ToString() + " / " + EntityStorage.capacity.ToString());
         Control.Disable();
@@ -72,13 +71,13 @@ public class UIStorage : WindowBase
         this.ExtendButton.onClick.RemoveAllListeners();
         Control.Enable();
         Control.GUIClick = false;
-        _aborigeneBox = -1;
+        _boxIndex = -1;
         base.OnClose();
     }
 
     public static void Show(int boxIndex = -1)
     {
-        UIStorage._aborigeneBox = boxIndex;
+        UIStorage._boxIndex = boxIndex;
         UIManager.Instance.OpenWindow<UIStorage>();
     }
 }

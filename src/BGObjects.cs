@@ -45,13 +45,13 @@ public class BGObjects : MonoBehaviour
         }
         else
         {
-            if (!(BGObjects.instance.Smoke != null))
+            if (BGObjects.instance.Smoke == null)
                 return;
             if (!BGObjects.instance.Smoke.activeSelf)
                 BGObjects.instance.Smoke.SetActive(true);
-            StaticMovieClipBehaviour component = BGObjects.instance.Smoke.GetComponent<StaticMovieClipBehaviour>();
-            component.gotoAndStopFrame = index + 1;
-            component.Awake();
+            StaticMovieClipBehaviour smokeClip = BGObjects.instance.Smoke.GetComponent<StaticMovieClipBehaviour>();
+            smokeClip.gotoAndStopFrame = index + 1;
+            smokeClip.Awake();
         }
     }
 }

@@ -150,7 +150,7 @@ public class ControlMoveTarget : MonoBehaviour
 						EntityYard yard = Control.currentTargetEntity.myBuildingObject.GetComponent<EntityYard>();
 						if (yard.stackSlotAvail <= yard.items.Count && yard.stackSlotAvail < yard.StackSlotMax)
 						{
-							UIManager.Instance.GetWindow<UINeedResources>().initRoom(Control.currentTargetEntity, yard, new System.Action(ControlMoveTarget.OnConfirmButton));
+							UIManager.Instance.GetWindow<UINeedResources>().initRoom(Control.currentTargetEntity, yard, ControlMoveTarget.OnConfirmButton);
 							enable = false;
 							return;
 						}
@@ -166,7 +166,7 @@ public class ControlMoveTarget : MonoBehaviour
 				{
 					EntityBase ent = Control.currentTargetEntity;
 					UIManager.Instance.GetWindow<UINeedResources>().MainInit(new ItemPrice[] { new ItemPrice("coin", ent.shopItem.priceVal) },
-						new System.Action(ControlMoveTarget.OnConfirmButton),
+						ControlMoveTarget.OnConfirmButton,
 						delegate {
 							if (ent != null)
 							{

@@ -43,7 +43,7 @@ public class Control : MonoBehaviour
 		instance = this;
 		zoom = Camera.main.GetComponent<IsoCameraZoom>();
 
-		IsoCameraMove.cameraAtPosition += new CameraAtPos(camAtPos);
+		IsoCameraMove.cameraAtPosition += camAtPos;
 	}
 
 	public static void Enable()

@@ -239,8 +239,8 @@ public class TheMap : MonoBehaviour {
 		}
         disableColliders();
 	}
-	public bool checkElders(int num) {
-		for(int i = 0; i < num; i++)
+	public bool checkElders(int count) {
+		for(int i = 0; i < count; i++)
 			if(!enTerrs[i]) return false;
 		return true;
 	}

@@ -93,8 +93,7 @@ public class PlayerItems : MonoBehaviour
 		{
 			if (virtualGood.bonuses != null && virtualGood.bonuses.Length > 0)
 			{
-				var array = virtualGood.bonuses;
-				foreach (var virtualBonus in array)
+				foreach (var virtualBonus in virtualGood.bonuses)
 				{
 					if (virtualBonus.count > 0)
 					{

@@ -261,7 +261,7 @@ public class Traning
 					if (targetObject)
 					{
 						TArrow.waitFlag = true;
-						IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+						IsoCameraMove.cameraAtPosition += AtPositionEvent;
 						IsoCameraMove.SetTarget(targetObject);	
 					}
 					
@@ -336,7 +336,7 @@ public class Traning
 					if (targetObject)
 					{
 						TArrow.waitFlag = true;
-						IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+						IsoCameraMove.cameraAtPosition += AtPositionEvent;
 						IsoCameraMove.SetTarget(targetObject);
 					}
   						
@@ -405,7 +405,7 @@ public class Traning
 					    
 					TArrow.waitFlag = true;
 					
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetEs.texturedObject);
 					GUID.instance.traningWindow.SetButtonActive(false);
 					
@@ -435,7 +435,7 @@ public class Traning
 					GUID.instance.traningWindow.SetButtonActive(false);
 					
 					TArrow.waitFlag = true;
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetEs.texturedObject);
 					break;
 				
@@ -500,7 +500,7 @@ public class Traning
 					TArrow.waitFlag = true;
 					shift = new Vector3(0, 50, 0);
 					IsoCameraMove.follow(targetEs.gameObject);
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetEs.texturedObject);
 					GUID.instance.traningWindow.SetButtonActive(false);
 						
@@ -525,7 +525,7 @@ public class Traning
 					TArrow.waitFlag = true;
 					shift = new Vector3(0, 50, 0);
 					IsoCameraMove.follow(targetEs.gameObject);
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetEs.texturedObject);
 					GUID.instance.traningWindow.SetButtonActive(false);
 					
@@ -566,7 +566,7 @@ public class Traning
 					IsoCameraMove.SetTarget(targetEs.gameObject);
 					shift = new Vector3(0, 250, 0);
 					TArrow.waitFlag = true;
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					
 					GUID.instance.traningWindow.faceInit("granny");
 					GUID.instance.traningWindow.SetButtonActive(false);
@@ -713,7 +713,7 @@ public class Traning
 					shift = new Vector3(0, 250, 0);
 					
 					TArrow.waitFlag = true;
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetEs.texturedObject);
 					
 					arrows.Add(TArrow.WorldToScreenCoord(targetEs.texturedObject.transform.position));
@@ -834,7 +834,7 @@ public class Traning
 					
 					TArrow.waitFlag = true;
 					shift = new Vector3(50, 180, 0);
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetObject);
 					GUID.instance.traningWindow.SetButtonActive(false);
 					break;	
@@ -941,7 +941,7 @@ public class Traning
 					targetObject = targetEs.gameObject;
 					
 					TArrow.waitFlag = true;
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetEs.texturedObject);
 					GUID.instance.traningWindow.SetButtonActive(false);
 					break;	
@@ -980,7 +980,7 @@ public class Traning
 					GUID.instance.traningWindow.Close(false);
 
 					TArrow.waitFlag = true;
-					IsoCameraMove.cameraAtPosition += new CameraAtPos(AtPositionEvent);
+					IsoCameraMove.cameraAtPosition += AtPositionEvent;
 					IsoCameraMove.SetTarget(targetEs.texturedObject);
 					TArrow.PlayAnim(arrows, TAroowPos.top);
 					break;	
@@ -1331,7 +1331,7 @@ public class Traning
 		}
 		
 		Control.Disable();
-		IsoCameraMove.cameraAtPosition -= new CameraAtPos(AtPositionEvent);
+		IsoCameraMove.cameraAtPosition -= AtPositionEvent;
 	}
 
 	

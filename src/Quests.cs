@@ -51,7 +51,7 @@ public class Quests : MonoBehaviour
 	
 	private static Dictionary<string, ItemQuestWeight> weightState = new Dictionary<string, ItemQuestWeight>();
 	
-	private static int lastComplexetyLevel = -1;
+	private static int lastComplexityLevel = -1;
 	
 	void Awake()
 	{
@@ -376,9 +376,9 @@ public class Quests : MonoBehaviour
 				weightState[qw.itemName] = qw;
 			}
 			dirty = true;
-			lastComplexetyLevel = -1;
+			lastComplexityLevel = -1;
 		}
-		if (lastComplexetyLevel != Player.instance.level) {
+		if (lastComplexityLevel != Player.instance.level) {
 			if (!dirty) {
 				foreach(ItemQuestWeight curr in weightState.Values) {
 					curr.isInit = false;
@@ -387,7 +387,7 @@ public class Quests : MonoBehaviour
 			foreach(ItemQuestWeight curr in weightState.Values) {
 				InitQuestComplexity(curr);
 			}
-			lastComplexetyLevel = Player.instance.level;
+			lastComplexityLevel = Player.instance.level;
 		}
 		
 		if (questType == QuestComplexity.Tutorial || questType == QuestComplexity.Easy) {

@@ -101,16 +101,16 @@ public class UIFestival : WindowBase
 		Open();
 	}
 
-	public int ItemInListCount(string myItems)
+	public int ItemInListCount(string myItem)
 	{
-		int i = 0;
+		int count = 0;
 		foreach (var item in exportItemArray)
 		{
 			// Counts of the same good are added over all slots. Two slots holding wheat ×3 and ×2
 			// give 5.
-			if (item != null && myItems == item.typeName) i += item.count;
+			if (item != null && myItem == item.typeName) count += item.count;
 		}
-		return i;
+		return count;
 	}
 
 	public IEnumerator RefreshImportTime()
@@ -142,8 +142,8 @@ public class UIFestival : WindowBase
 
 		for (int i = index; i < exportItemArray.Length; i++)
 		{
-			var name = exportItemArray[i] != null ? exportItemArray[i].typeName : string.Empty;
-			var count = name.Equals(string.Empty) ? 0 : PlayerItems.itemCount(name);
+			var itemName = exportItemArray[i] != null ? exportItemArray[i].typeName : string.Empty;
+			var count = itemName.Equals(string.Empty) ? 0 : PlayerItems.itemCount(itemName);
 			var box = (ExportFestivaleBox)itemsExport.getElement(i);
 
 			// A slot whose good is no longer in stock is emptied in the array as well as on
@@ -159,7 +159,7 @@ public class UIFestival : WindowBase
 			// The load is clamped to stock. Loading 10 while holding 6 replaces the entry with 6.
 			if (exportItemArray[i].count > count)
 			{
-				exportItemArray[i] = new ItemPrice(name, count);
+				exportItemArray[i] = new ItemPrice(itemName, count);
 			}
 			box.ShowItem(exportItemArray[i]);
 		}
@@ -186,7 +186,7 @@ public class UIFestival : WindowBase
 	public override void OnOpen()
 	{
 		// The subscription here is removed in OnClose, so a closed window doesn't refresh.
-		FestivalManager.OnFestivalItemUpdate += OnFestivaleItemUpdate;
+		FestivalManager.OnFestivalItemUpdate += OnFestivalItemUpdate;
 		closeButton.onClick.AddListener(() => Close());
 		sendOrder.onClick.AddListener(SendOrder);
 		reRollItems.onClick.AddListener(TryReRoll);
@@ -194,14 +194,14 @@ public class UIFestival : WindowBase
 		Refresh();
 	}
 
-	private void OnFestivaleItemUpdate()
+	private void OnFestivalItemUpdate()
 	{
 		Refresh();
 	}
 
 	public override void OnClose()
 	{
-		FestivalManager.OnFestivalItemUpdate -= OnFestivaleItemUpdate;
+		FestivalManager.OnFestivalItemUpdate -= OnFestivalItemUpdate;
 		// This also stops the endless RefreshImportTime loop.
 		StopAllCoroutines();
 		sendOrder.onClick.RemoveAllListeners();

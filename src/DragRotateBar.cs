@@ -83,9 +83,9 @@ public class DragRotateBar : MonoBehaviour {
 
     public void SetCoord( Vector2 position)
     {
-        var c = UIManager.Instance.canvas;
-        myCanvasTransform = c.transform as RectTransform;
-        worldCamera = c.worldCamera;
+        var canvas = UIManager.Instance.canvas;
+        myCanvasTransform = canvas.transform as RectTransform;
+        worldCamera = canvas.worldCamera;
         
         // Turns the screen point into the canvas's local space using the canvas camera, then back
         // into a world position, so placement works with any canvas render mode.

@@ -131,7 +131,7 @@ public class UIDeskOrder : WindowBase
             }
             else
             {
-                var items = new Dictionary<string,int>();
+                var shortfall = new Dictionary<string,int>();
                 foreach (var item in instance.OrderInfo.myQuest.requiredItems)
                 {
                     // This is the shortfall per required item. Needing 5 and holding 3 adds 2, and
@@ -140,14 +140,14 @@ public class UIDeskOrder : WindowBase
                     var needToBuy = item.count - PlayerItems.itemCount(item.itemName);
                     if (needToBuy > 0)
                     {
-                        items.Add(item.itemName, needToBuy);
+                        shortfall.Add(item.itemName, needToBuy);
                     }
                 }
-                if (items.Count > 0 )
+                if (shortfall.Count > 0 )
                 { 
                     // The buying window gets the shortfall and a callback that sends the truck
                     // with the details panel's quest.
-                    UIManager.Instance.GetWindow<UINeedResources>().MainInit(items,
+                    UIManager.Instance.GetWindow<UINeedResources>().MainInit(shortfall,
                         () => GUID.instance.DoSendCar(instance.OrderInfo.myQuest));
                 }
                 else
@@ -182,18 +182,18 @@ public class UIDeskOrder : WindowBase
             }
             else
             {
-                var items = new Dictionary<string,int>();
+                var shortfall = new Dictionary<string,int>();
                 foreach (var item in instance.OrderInfo.myQuest.requiredItems)
                 {
                     var needToBuy = item.count - PlayerItems.itemCount(item.itemName);
                     if (needToBuy > 0)
                     {
-                        items.Add(item.itemName, needToBuy);
+                        shortfall.Add(item.itemName, needToBuy);
                     }
                 }
-                if (items.Count > 0 )
+                if (shortfall.Count > 0 )
                 { 
-                    UIManager.Instance.GetWindow<UINeedResources>().MainInit(items,
+                    UIManager.Instance.GetWindow<UINeedResources>().MainInit(shortfall,
                         () => GUID.instance.DoSendCar(instance.OrderInfo.myQuest));
                     Close();
                 }

@@ -45,7 +45,7 @@ public class UIDeskOrderItem : UIItems
         button.onClick.AddListener(OnPress);
     }
 
-    public void Init(QuestType myQuest, int t = -1)
+    public void Init(QuestType myQuest, int pTime = -1)
     {
         this.myQuest = myQuest;
         if (myQuest == null)
@@ -62,7 +62,7 @@ public class UIDeskOrderItem : UIItems
         inactiveFold.SetActive(!isRewardActive);
         _name.text = myQuest.localeBuilding();
 
-        time = t;
+        time = pTime;
 
         rewards.Clear(0);
         int i = 0;

@@ -37,10 +37,10 @@ public class UIMobs : WindowBase {
 		instance = this;
 	}
 	
-	public void Init(EntityBase pEntityState)
+	public void Init(EntityBase pEntity)
 	{
 		Open();
-		es = pEntityState;
+		es = pEntity;
 		if (es.currentState.requiredItems.Length > 0)
         {
             if (es.GetType() == typeof(EntityTourist))
@@ -70,7 +70,7 @@ public class UIMobs : WindowBase {
 			needItem.image.sprite = Sprites.GetSpriteByName(price.typeName);
 			count.text = itemCount + " /" + price.count;
 			count.color = price.count <= itemCount ? UIItems.GoodColor : UIItems.BadColor;
-            ShowMobsPrefab(pEntityState);
+            ShowMobsPrefab(pEntity);
 		}
 		if (es.currentState.dropItems.Length > 0) {
 			reward.text = es.currentState.dropItems[0].maxCount.ToString();
@@ -189,24 +189,24 @@ public class UIMobs : WindowBase {
         }
 	}
 	
-	private void ShowMobsPrefab(EntityBase pEntityState)
+	private void ShowMobsPrefab(EntityBase pEntity)
     {
 	    HideMobsPrefabs();
 		foreach (GameObject tempBody in allMobs)
         {
-            if (pEntityState.name == tempBody.name)
+            if (pEntity.name == tempBody.name)
             {
                 tempBody.SetActive(true);
                 PlayMobAnim(tempBody);
                 return;
             }
         }
-        LoadMobImage(pEntityState);
+        LoadMobImage(pEntity);
     }
 	
-	private void LoadMobImage(EntityBase pEntityState)
+	private void LoadMobImage(EntityBase pEntity)
 	{
-		GameObject body = Instantiate(pEntityState.gameObject);
+		GameObject body = Instantiate(pEntity.gameObject);
 		
 		Pather pather = body.GetComponent<Pather>();
 		if (pather)
@@ -267,7 +267,7 @@ public class UIMobs : WindowBase {
             }
 		}
 		
-        body.name = pEntityState.name;
+        body.name = pEntity.name;
         body.transform.localPosition = Vector3.zero;
         body.transform.localScale = rnChilds.Length > 0 ? Vector3.one*0.35f : Vector3.one;
         body.transform.rotation = Quaternion.identity;

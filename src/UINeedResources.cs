@@ -170,9 +170,9 @@ public class UINeedResources : WindowBase
     }
 
     #region ROOM
-    public void initRoom(EntityBase ent, EntityBase dockState, Action acceptAction)
+    public void initRoom(EntityBase ent, EntityBase yard, Action acceptAction)
     {
-        onBuyAction = () => { dockState.stackSlotAvail++; acceptAction(); };
+        onBuyAction = () => { yard.stackSlotAvail++; acceptAction(); };
         addItems = false;
         Label.text = Language.GetValue("NAROOM");
         ButLabel.text = Language.GetValue("ROOMBUTTON");
@@ -182,7 +182,7 @@ public class UINeedResources : WindowBase
         }
         else
         {
-            Comment.text = Language.GetValue("RUBY_ROOM_1", Language.GetValue(dockState.name).ToLower());
+            Comment.text = Language.GetValue("RUBY_ROOM_1", Language.GetValue(yard.name).ToLower());
         }
 
         int missingCoins = ent.shopItem.priceVal - PlayerItems.itemCount("coin");
@@ -191,8 +191,8 @@ public class UINeedResources : WindowBase
         ((UIItemIC)ItemsList
            .getElement(0, true))
            .Init(Sprites.GetSpriteByName(ent.name),
-                 Language.GetValue("ROOM_COUNT", (dockState.stackSlotAvail + 1).ToString(), dockState.StackSlotMax.ToString()));
-        price = (dockState.stackSlotAvail + 1 - dockState.stackSlotBase) * 10;
+                 Language.GetValue("ROOM_COUNT", (yard.stackSlotAvail + 1).ToString(), yard.StackSlotMax.ToString()));
+        price = (yard.stackSlotAvail + 1 - yard.stackSlotBase) * 10;
         PriceText.text = price.ToString();
         Open();
     }

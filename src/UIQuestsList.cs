@@ -97,9 +97,9 @@ public class UIQuestsList : MonoBehaviour
     {
         if (!Profile.MyFarm || !Profile.loaded)
             return;
-        foreach (var quest in allUiQuestItems)
+        foreach (var item in allUiQuestItems)
         {
-            quest.Check();
+            item.Check();
         }
     }
 

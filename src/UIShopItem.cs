@@ -49,10 +49,10 @@ public class UIShopItem : UIItems, IBeginDragHandler, IDragHandler, IEndDragHand
 
     public static Action onStartDrag;
 
-    public void Init(ShopType entities)
+    public void Init(ShopType shopType)
     {
         this.dragger.localPosition = Vector3.zero;
-        this.myType = entities;
+        this.myType = shopType;
         this.priceLabel.text = this.myType.priceVal.ToString();
         this.countLabel.text = this.myType.countVal;
         this.nameLabel.text = this.myType.localeName;

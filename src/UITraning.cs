@@ -30,9 +30,9 @@ public class UITraning : WindowBase
             if (nextButton.gameObject.activeInHierarchy)
             {
                 yield return new WaitForSeconds(0.5f);
-                List<Vector3> vector3List = new List<Vector3>();
-                vector3List.Add(TArrow.WorldToScreenCoord(GUID.instance.traningWindow.Button.transform.position));
-                TArrow.PlayAnim(vector3List, TAroowPos.right);
+                List<Vector3> coords = new List<Vector3>();
+                coords.Add(TArrow.WorldToScreenCoord(GUID.instance.traningWindow.Button.transform.position));
+                TArrow.PlayAnim(coords, TAroowPos.right);
                 yield break;
             }
             yield return null;
@@ -44,9 +44,9 @@ public class UITraning : WindowBase
         this.Button.SetActive(en);
         if (!en)
             return;
-        List<Vector3> vector3List = new List<Vector3>();
-        vector3List.Add(TArrow.WorldToScreenCoord(GUID.instance.traningWindow.Button.transform.position));
-        TArrow.PlayAnim(vector3List, TAroowPos.right);
+        List<Vector3> coords = new List<Vector3>();
+        coords.Add(TArrow.WorldToScreenCoord(GUID.instance.traningWindow.Button.transform.position));
+        TArrow.PlayAnim(coords, TAroowPos.right);
     }
 
     public override void OnClose()

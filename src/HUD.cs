@@ -21,8 +21,7 @@ public class HUD : MonoBehaviour
 
     public Vector3 WorldToScreen(Vector3 worldCoord)
     {
-        Vector3 screenCoord = RectTransformUtility.WorldToScreenPoint(_camera, worldCoord);
-        return screenCoord;
+        return RectTransformUtility.WorldToScreenPoint(_camera, worldCoord);
     }
 
     public Vector3 ScreenToWorld(Vector3 uiCoord)

@@ -26,7 +26,7 @@ public class UIQuestsListItem : UIItems, IPointerClickHandler
         _moveTo.x = 0;
         _moveTo.y = pPos;
         _moveTo.z = 0;
-        step = (transform.localPosition.y - (float)pPos) * Time.deltaTime / 0.5f;
+        step = (transform.localPosition.y - pPos) * Time.deltaTime / 0.5f;
         if (step < 0)
         {
             step = -step;

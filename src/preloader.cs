@@ -3,10 +3,6 @@ using UnityEngine;
 public class preloader : WindowBase
 {
 
-	public preloader()
-	{
-	}
-	
 	public void show()
 	{
 		Control.Disable();

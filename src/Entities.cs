@@ -199,7 +199,7 @@ public class Entities : MonoBehaviour
 	/// <summary>
 	/// Clear unnecessary profile items
 	/// </summary>
-	private static void parceOldProfile(string pData)
+	private static void parseOldProfile(string pData)
 	{
         string[] delIDS = pData.Split(',');
 		//выбирает из пришедшей строки удаленные объекты и удаляет их из сравнительного объекта
@@ -275,7 +275,7 @@ public class Entities : MonoBehaviour
 		// metka for delete entity
 		if (prefabType == "del")
 		{
-			parceOldProfile(entityData.GetStringField("ids"));
+			parseOldProfile(entityData.GetStringField("ids"));
 			return null;
 		}
 

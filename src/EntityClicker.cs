@@ -213,15 +213,15 @@ public class EntityClicker : EntityBase
         {
             return null;
         }
-        foreach (SituationView ss in state.situations)
+        foreach (SituationView sit in state.situations)
         {
-            if (ss.name == pName && pName != string.Empty || (ss.situation == pSit && pSit != AnimationSituation.DEFAULT))
+            if (sit.name == pName && pName != string.Empty || (sit.situation == pSit && pSit != AnimationSituation.DEFAULT))
             {
-                return ss;
+                return sit;
             }
-            if (ss.situation == AnimationSituation.DEFAULT)
+            if (sit.situation == AnimationSituation.DEFAULT)
             {
-                defaultSituation = ss;
+                defaultSituation = sit;
             }
         }
         if (defaultSituation == null)

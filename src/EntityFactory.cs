@@ -110,8 +110,8 @@ public class EntityFactory : EntityBase
         }
         if (data.HasField("jobs"))
         {
-            string[] tableNames = data.GetField("jobs").str.Split(new char[] { ';' });
-            foreach (string str in tableNames)
+            string[] jobNames = data.GetField("jobs").str.Split(new char[] { ';' });
+            foreach (string str in jobNames)
             {
                 if (str.Trim() != string.Empty)
                 {
@@ -171,19 +171,19 @@ public class EntityFactory : EntityBase
 
         if (jobStack != null && jobStack.Count > 0)
         {
-            string tableNames = string.Empty;
+            string jobNames = string.Empty;
             foreach (string str in jobStack)
             {
-                if (tableNames == string.Empty)
+                if (jobNames == string.Empty)
                 {
-                    tableNames = str;
+                    jobNames = str;
                 }
                 else
                 {
-                    tableNames = tableNames + ";" + str;
+                    jobNames = jobNames + ";" + str;
                 }
             }
-            data.AddField("jobs", tableNames);
+            data.AddField("jobs", jobNames);
         }
 
         data.AddField("slotAvail", stackSlotAvail);

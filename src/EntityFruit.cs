@@ -298,7 +298,7 @@ public class EntityFruit : EntityBase
 	{
 		int rubies = PlayerItems.itemCount("ruby");
 		int price = boostPrice();
-		string label = currentProduct();
+		string product = currentProduct();
 		if (rubies >= price)
 		{
 			PlayerItems.RemoveItem("ruby", price, base.gameObject, "boost");
@@ -326,7 +326,7 @@ public class EntityFruit : EntityBase
 			currentTimer = Clocks.time;
 			if (SpeedUpEvent != null)
 			{
-				SpeedUpEvent(label, this);
+				SpeedUpEvent(product, this);
 			}
 		}
 		else

@@ -50,12 +50,12 @@ public class EntityTree : EntityBase
 			{
 				foreach(ItemPrice request in nextState.requiredItems)
 					PlayerItems.RemoveItem(request.typeName, request.count, gameObject, "harvest");
-				foreach(EntityDropItem drops in currentState.dropItems)
+				foreach(EntityDropItem drop in currentState.dropItems)
 				{
-					if(Random.Range(0, 100) < drops.chance)
+					if(Random.Range(0, 100) < drop.chance)
 					{
-						int count = Random.Range(drops.minCount, drops.maxCount + 1);
-						dropItem(drops.itemType, count, "Harvest");
+						int count = Random.Range(drop.minCount, drop.maxCount + 1);
+						dropItem(drop.itemType, count, "Harvest");
 					}
 				}
 				

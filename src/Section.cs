@@ -25,7 +25,7 @@ public class Section : MonoBehaviour, iClickable
     /// Sends notificationMethodName to each listed object. DontRequireReceiver lets objects without
     /// that method be skipped silently instead of raising an error.
     /// </summary>
-    public void NotyfyObjectsOnLevelUp()
+    public void NotifyObjectsOnLevelUp()
     {
         for (int i = 0; i < notifyObjectsOnLevelUp.Length; i++)
         {
@@ -35,7 +35,7 @@ public class Section : MonoBehaviour, iClickable
 
     public void CheckCollider()
     {
-        NotyfyObjectsOnLevelUp();
+        NotifyObjectsOnLevelUp();
 
         if (Player.instance.level >= userLevel && collide != null)
         {

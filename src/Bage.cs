@@ -64,11 +64,11 @@ public class Bage : BageBase
 	/// </summary>
 	public override void switchIconsOn(string icoName)
 	{
-		int fsize = 2;
+		int div = 2;
 		if (needBack != null && needIcon != null)
 		{
-			// With fsize 2 the timer is 5, which lasts 2.5 seconds.
-			iconVisibleTimer = maxVisibleTimer / fsize;
+			// With div 2 the timer is 5, which lasts 2.5 seconds.
+			iconVisibleTimer = maxVisibleTimer / div;
 
 			if (icoName == string.Empty)
 			{
@@ -77,7 +77,7 @@ public class Bage : BageBase
 			else
 			{
 				// Alpha is forced to 255 so the background is fully opaque each time it is shown.
-				Color32 col = (Color32)needBack.transform.GetComponent<Renderer>().material.color;
+				Color32 col = needBack.transform.GetComponent<Renderer>().material.color;
 				col.a = 255;
 				needBack.transform.GetComponent<Renderer>().material.color = col;
 				needIcon.sprite = Sprites.GetSpriteByName(icoName);
@@ -114,7 +114,7 @@ public class Bage : BageBase
 			}
 			else
 			{
-				Color32 col = (Color32)needBack.transform.GetComponent<Renderer>().material.color;
+				Color32 col = needBack.transform.GetComponent<Renderer>().material.color;
 				col.a = 255;
 				needBack.transform.GetComponent<Renderer>().material.color = col;
 				needIcon.sprite = Sprites.GetSpriteByName(icoName);

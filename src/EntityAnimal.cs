@@ -26,13 +26,13 @@ public class EntityAnimal : EntityBase
             Debug.LogError(name + " doesnt have player!");
         }
         if (Profile.loaded)
-            lounch();
+            launch();
     }
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
-        if (lounched && !forcibly)
+        if (launched && !forcibly)
             return;
-        lounched = true;
+        launched = true;
         if (currentState == null || currentState.name == string.Empty)
         {
             currentState = GetStateByName(defaultState);
@@ -57,7 +57,7 @@ public class EntityAnimal : EntityBase
     }
     public override void stop()
     {
-        lounched = false;
+        launched = false;
         currentState = null;
         currentSituation = null;
     }
@@ -185,7 +185,7 @@ public class EntityAnimal : EntityBase
     #region update
     void Update()
     {
-        if (!lounched) return;
+        if (!launched) return;
         myDeltaTime += Time.deltaTime;
         if (myDeltaTime < 0.5f) return;
         myDeltaTime = 0;
@@ -359,7 +359,7 @@ public class EntityAnimal : EntityBase
     {
         if (states.Length == 0 || !PlayerItems.instance)
             return;
-        if (currentState != null && currentState.dropItems != null && currentState.dropItems.Length > 0 && lounched)//сбор ресурса
+        if (currentState != null && currentState.dropItems != null && currentState.dropItems.Length > 0 && launched)//сбор ресурса
         {
             Traning.changeState(EnableAction.ENTITY_DROP, gameObject);
             foreach (EntityDropItem drop in currentState.dropItems)

@@ -32,7 +32,7 @@ public abstract class EntityBase : MonoBehaviour, iClickable, TentGenerator.ITen
 
 	[NonSerialized] public EntityStateType currentState;
 	[NonSerialized] public SituationView currentSituation;
-	[NonSerialized] public bool lounched;
+	[NonSerialized] public bool launched;
 	[NonSerialized] public JSONObject serialized;
 	[NonSerialized] public ShopType shopItem;
 	[NonSerialized] public EntityBase myBuildingObject;
@@ -80,7 +80,7 @@ public abstract class EntityBase : MonoBehaviour, iClickable, TentGenerator.ITen
 	}
 
 	#region state machine (each kind of entity has its own)
-	public abstract void lounch(bool forcibly = false);
+	public abstract void launch(bool forcibly = false);
 	public abstract void stop();
 	public abstract PlaintState ActionState();
 	public abstract bool setJob(string pName);

@@ -110,10 +110,10 @@ public class EntityCasino : EntityBase
 
     void Start()
     {
-        lounch(false);
+        launch(false);
     }
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
         if (instance == null)
         {

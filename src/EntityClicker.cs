@@ -37,7 +37,7 @@ public class EntityClicker : EntityBase
         {
             Debug.LogError(name + " doesnt have player!");
         }
-        lounch(false);
+        launch(false);
     }
 
     IEnumerator PlayAppearance(float time)
@@ -58,13 +58,13 @@ public class EntityClicker : EntityBase
         mover.myPoint = pPoint;
     }
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
-        if (lounched && !forcibly)
+        if (launched && !forcibly)
         {
             return;
         }
-        lounched = true;
+        launched = true;
         currentState = GetStateByName(defaultState);
         currentSituation = null;
         ChangeViewState(AnimationSituation.DEFAULT);
@@ -72,7 +72,7 @@ public class EntityClicker : EntityBase
 
     public override void stop()
     {
-        lounched = false;
+        launched = false;
         currentState = null;
         currentSituation = null;
     }

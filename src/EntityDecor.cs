@@ -27,7 +27,7 @@ public class EntityDecor : EntityBase
     {
         if (Profile.loaded)
         {
-            lounch();
+            launch();
         }
     }
 
@@ -47,13 +47,13 @@ public class EntityDecor : EntityBase
         AttachToParent();
     }
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
-        if (lounched)
+        if (launched)
         {
             return;
         }
-        lounched = true;
+        launched = true;
         foreach (EntityStateType state in states)
         {
             if (state.name == gameObject.name)

@@ -26,13 +26,13 @@ public class EntityFactory : EntityBase
         {
             Debug.LogError(name + " doesnt have player!");
         }
-        if (Profile.loaded) lounch(false);
+        if (Profile.loaded) launch(false);
     }
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
-        if (lounched && !forcibly) return;
-        lounched = true;
+        if (launched && !forcibly) return;
+        launched = true;
         if (currentState == null || currentState.name == string.Empty)
         {
             currentState = GetStateByName(defaultState);
@@ -60,7 +60,7 @@ public class EntityFactory : EntityBase
     }
     public override void stop()
     {
-        lounched = false;
+        launched = false;
         currentState = null;
     }
 
@@ -200,7 +200,7 @@ public class EntityFactory : EntityBase
     private long dTime;
     void Update()
     {
-        if (!lounched) return;
+        if (!launched) return;
         myDeltaTime += Time.deltaTime;
         if (myDeltaTime < 0.5f) return;
 
@@ -420,7 +420,7 @@ public class EntityFactory : EntityBase
     public override void NextState()
     {
         if (currentState == null) return;
-        if (currentState.dropItems != null && currentState.dropItems.Length > 0 && lounched)
+        if (currentState.dropItems != null && currentState.dropItems.Length > 0 && launched)
         {
             foreach (EntityDropItem item in currentState.dropItems)
             {

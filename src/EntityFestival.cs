@@ -24,7 +24,7 @@ public class EntityFestival : EntityBase
 
     void Start()
     {
-        if (Profile.loaded) lounch(false);
+        if (Profile.loaded) launch(false);
     }
 
     public override void Show()
@@ -100,9 +100,9 @@ public class EntityFestival : EntityBase
         return data;
     }
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
-        if (lounched) return;
+        if (launched) return;
 
         if (currentState == null || currentState.name == string.Empty)
         {
@@ -110,17 +110,17 @@ public class EntityFestival : EntityBase
         }
         Show();
         ChangeViewState();
-        lounched = true;
+        launched = true;
     }
     public override void stop()
     {
-        lounched = false;
+        launched = false;
         currentState = null;
     }
 
     private void Update()
     {
-        if (!lounched) return;
+        if (!launched) return;
         myDeltaTime += Time.deltaTime;
         if (myDeltaTime < 0.5f) return;
         myDeltaTime = 0;

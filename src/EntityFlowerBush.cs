@@ -37,17 +37,17 @@ public class EntityFlowerBush : EntityBase
 	{
 		if (Profile.loaded)
 		{
-			lounch(false);
+			launch(false);
 		}
 	}
 
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
-		if (lounched && !forcibly)
+		if (launched && !forcibly)
 		{
 			return;
 		}
-		lounched = true;
+		launched = true;
 		if (currentState == null || string.IsNullOrEmpty(currentState.name))
 		{
 			NextState();
@@ -61,7 +61,7 @@ public class EntityFlowerBush : EntityBase
 
 	private void Update()
 	{
-		if (!lounched)
+		if (!launched)
 		{
 			return;
 		}
@@ -187,13 +187,13 @@ public class EntityFlowerBush : EntityBase
 
 	public override void Placed()
 	{
-		lounch(false);
+		launch(false);
 		base.Placed();
 	}
 
 	public override void stop()
 	{
-		lounched = false;
+		launched = false;
 		currentState = null;
 		currentSituation = null;
 	}

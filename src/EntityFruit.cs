@@ -31,17 +31,17 @@ public class EntityFruit : EntityBase
 		}
 		if (Profile.loaded)
 		{
-			lounch(false);
+			launch(false);
 		}
 	}
 
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
-		if (lounched && !forcibly)
+		if (launched && !forcibly)
 		{
 			return;
 		}
-		lounched = true;
+		launched = true;
 		if (currentState == null || currentState.name == string.Empty)
 		{
 			currentState = GetStateByName(defaultState);
@@ -61,7 +61,7 @@ public class EntityFruit : EntityBase
 
 	public override void stop()
 	{
-		lounched = false;
+		launched = false;
 		currentState = null;
 		currentSituation = null;
 	}
@@ -168,7 +168,7 @@ public class EntityFruit : EntityBase
 
 	private void Update()
 	{
-		if (!lounched)
+		if (!launched)
 		{
 			return;
 		}
@@ -356,7 +356,7 @@ public class EntityFruit : EntityBase
 	{
 		if (states.Length != 0)
 		{
-			if (lounched)
+			if (launched)
 			{
 				Drop();
 			}

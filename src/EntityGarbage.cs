@@ -21,7 +21,7 @@ public class EntityGarbage : EntityBase
 	{
 		if (Profile.loaded)
 		{
-			lounch(false);
+			launch(false);
 		}
 	}
 
@@ -76,11 +76,11 @@ public class EntityGarbage : EntityBase
 		AttachToParent();
 	}
 
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
-		if (!lounched)
+		if (!launched)
 		{
-			lounched = true;
+			launched = true;
 			currentState = GetStateByName(defaultState);
 			if (currentState != null)
 			{

@@ -36,12 +36,12 @@ public class EntityGardenBed : EntityBase
 		{
 			Debug.LogError(name + " doesnt have player!");
 		}
-		if(Profile.loaded) lounch();
+		if(Profile.loaded) launch();
 	}
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
-		if(lounched && !forcibly) return;
-		lounched = true;
+		if(launched && !forcibly) return;
+		launched = true;
 		
 		if(currentState == null || currentState.name == string.Empty)
 		{
@@ -63,7 +63,7 @@ public class EntityGardenBed : EntityBase
 	#region stop
 	public override void stop()
 	{		
-		lounched = false;
+		launched = false;
 		currentState = null;
 		currentSituation = null;
 	}
@@ -74,7 +74,7 @@ public class EntityGardenBed : EntityBase
 	public float myDeltaTime;
 	void Update()
 	{
-		if(!lounched) return;
+		if(!launched) return;
 
 		myDeltaTime += Time.deltaTime;
 		if(myDeltaTime < 0.5f) return;
@@ -223,7 +223,7 @@ public class EntityGardenBed : EntityBase
 	public override void ChangeState(string stateName)
 	{
 		if(states.Length == 0) return;
-		if(currentState != null && currentState.dropItems != null && currentState.dropItems.Length > 0 && lounched)
+		if(currentState != null && currentState.dropItems != null && currentState.dropItems.Length > 0 && launched)
 		{
 			Traning.changeState(EnableAction.ENTITY_DROP, gameObject);
 			Traning.changeState(EnableAction.ENTITY_HARVEST, gameObject);

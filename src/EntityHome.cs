@@ -40,7 +40,7 @@ public class EntityHome : EntityBase {
 
     #region entityBase
 
-    public override void lounch(bool forcibly = false) {
+    public override void launch(bool forcibly = false) {
         if (Instance == null) {
             Instance = this;
         }
@@ -134,7 +134,7 @@ public class EntityHome : EntityBase {
     #region Unity methods
 
     private void Start() {
-        lounch();
+        launch();
     }
 
     #endregion

@@ -39,10 +39,10 @@ public abstract class EntityMOBBase : EntityBase
 
     #region Entityreloads and overloading
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
-        if (lounched && !forcibly) return;
-        lounched = true;
+        if (launched && !forcibly) return;
+        launched = true;
         switchIconsOff();
         if (currentState == null || currentState.name == string.Empty)
         {
@@ -59,7 +59,7 @@ public abstract class EntityMOBBase : EntityBase
 
     public override void stop()
     {
-        lounched = false;
+        launched = false;
         currentState = null;
         currentSituation = null;
     }

@@ -31,7 +31,7 @@ public class EntityMailBox : EntityBase
 
     private void Start()
     {
-        lounch();
+        launch();
     }
 
     #endregion
@@ -47,7 +47,7 @@ public class EntityMailBox : EntityBase
     {
     }
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
         if (currentState == null)
         {

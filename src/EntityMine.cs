@@ -38,13 +38,13 @@ public class EntityMine : EntityBase
 		{
 			Debug.LogError(name + " doesnt have player!");
 		}
-		if(Profile.loaded) lounch();
+		if(Profile.loaded) launch();
 	}
 	
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
-		if(lounched && !forcibly) return;
-		lounched = true;
+		if(launched && !forcibly) return;
+		launched = true;
 		
 		if(currentState == null || currentState.name == string.Empty)
 		{
@@ -65,7 +65,7 @@ public class EntityMine : EntityBase
 	#region stop
 	public override void stop()
 	{		
-		lounched = false;
+		launched = false;
 		currentState = null;
 		currentSituation = null;
 	}
@@ -136,7 +136,7 @@ public class EntityMine : EntityBase
 
 	void Update()
 	{
-		if(!lounched) return;
+		if(!launched) return;
 
 		myDeltaTime += Time.deltaTime;
 		if (myDeltaTime < 0.5f) return;

@@ -32,11 +32,11 @@ public class EntityShop : EntityBase
 		}
 	}
 
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
-		if(lounched && !forcibly)
+		if(launched && !forcibly)
 			return;
-		lounched = true;
+		launched = true;
 		if(Profile.MyFarm)
 		{
 			if(currentState == null || currentState.name == string.Empty)
@@ -49,7 +49,7 @@ public class EntityShop : EntityBase
 	
 	public override void stop()
 	{
-		lounched = false;
+		launched = false;
 		currentState = null;
 		currentSituation = null;
 	}
@@ -105,7 +105,7 @@ public class EntityShop : EntityBase
 		}
 		if(data.HasField("timer") && (data.GetField ("timer")).str != string.Empty)
 			currentTimer = long.Parse((data.GetField("timer")).str);
-		lounch(false);
+		launch(false);
 	}
 
 	public override JSONObject Serialize() 
@@ -130,7 +130,7 @@ public class EntityShop : EntityBase
 	
 	void Update()
 	{
-		if(!lounched)
+		if(!launched)
 			return;
 		myDeltaTime += Time.deltaTime;
 		if(myDeltaTime < 0.5f)

@@ -75,7 +75,7 @@ public class EntityStorage : EntityBase
 	
 	void Start()
 	{
-		lounch();
+		launch();
 	}
 	
 	/// <summary>Рассчитаем количество необходимых материалов для улучшения склада</summary>
@@ -179,7 +179,7 @@ public class EntityStorage : EntityBase
 	}
 
 	/// <summary>Вызывается при создании</summary>
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
 		if(Serialized != string.Empty)
 		{

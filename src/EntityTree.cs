@@ -86,18 +86,18 @@ public class EntityTree : EntityBase
 	
 	public override void Placed()
 	{
-		lounch();
+		launch();
 		base.Placed();
 	}
 
 	public override void stop()
 	{
-		lounched = false;
+		launched = false;
 		currentState = null;
 		currentSituation = null;
 	}
 	/// <summary>Вызывается при создании</summary>
-	public override void lounch(bool forcibly = false)
+	public override void launch(bool forcibly = false)
 	{
 		InitPlaces();
 		if(currentState == null)
@@ -244,7 +244,7 @@ public class EntityTree : EntityBase
 		{
 			entity.myBuildingObject = this;
 			entity.movable = false;
-			entity.lounch();
+			entity.launch();
 			entity.transform.parent = gameObject.transform;
 			if(pTimer != 0)
 				entity.DoContinue(pTimer);

@@ -148,7 +148,7 @@ public class EntityWharf : EntityBase
         }
     }
 
-    public override void lounch(bool forcibly = false)
+    public override void launch(bool forcibly = false)
     {
         UpdateWharfNextTimers();
     }
@@ -480,7 +480,7 @@ public class EntityWharf : EntityBase
                     instance.mobs[i].mob.Show();
                 }
             }
-            instance.lounch(true);
+            instance.launch(true);
         }
         else
         {

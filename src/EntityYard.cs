@@ -28,13 +28,13 @@ public class EntityYard : EntityBase
     {
     }
     
-    public override void lounch (bool forcibly=false)
+    public override void launch (bool forcibly=false)
     {
     }
     
     public override void stop()
     {
-        lounched = false;
+        launched = false;
         currentState = null;
         currentSituation = null;
     }

@@ -44,7 +44,7 @@ public class Game : MonoBehaviour
 	{
 		if (Profile.MyFarm)
 		{
-			EntityStorage.instance.lounch(false);
+			EntityStorage.instance.launch(false);
 			Quests.Unserialize();
 			Profile.loaded = true;
 			FarmMobs.ReGenerate();

@@ -227,7 +227,7 @@ public class NetworkProfile : MonoBehaviour
 					TheMap.SerializedObjects = data["terrains"];
 					Sections.SerializedObjects = data["sections"];
 					EntityStorage.Serialized = data["store"];
-					EntityStorage.instance.lounch(false);
+					EntityStorage.instance.launch(false);
 					TheMap.instance.doLoadData(new JSONObject(TheMap.SerializedObjects));
 					Sections.instance.loadData();
 					Game.Show = true;

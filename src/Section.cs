@@ -52,7 +52,7 @@ public class Section : MonoBehaviour, iClickable
             if (c != null)
                 c.enabled = Player.instance.level >= userLevel;
 
-            e.lounch(false); 
+            e.launch(false); 
         }
     }
 

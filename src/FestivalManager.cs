@@ -674,6 +674,7 @@ public class FestivalManager : MonoBehaviour
     {
         var time = DateTime.Now;
         var hour = Clocks.GetClosestHour(RestockHours);
+        if (hour <= time.Hour) time = time.AddDays(1);
         if (time.Day != 1)
         {
             time = new DateTime(time.Year, time.Month, time.Day - 1, hour, 0, 0);

@@ -148,6 +148,17 @@ public class TradeTests
 		Farm.Do("tap festival", "wait 1");
 		Assert.Equal(0, PlayerItems.itemCount("wheat"));
 		Assert.True(FestivalManager.Current.IsPendingReward);
+
+		// level 6 brings the first stock, kept until the next restock hour when today's have all passed
+		FestivalManager.Current.RestockHours = new[] { 0 };
+		FestivalManager.Current.nextRestock = 0;
+		Player.instance.level = 5;
+		Player.instance.experience = 419;
+		PlayerItems.AddItem("experience", 1);
+		FestivalManager.ItemFlagged[] stock = FestivalManager.Current.BuyingItems.ToArray();
+		Assert.Equal("wheat", stock[0].name);
+		Farm.Do("wait 16");
+		Assert.Equal(stock, FestivalManager.Current.BuyingItems);
 	}
 
 	[Fact]
